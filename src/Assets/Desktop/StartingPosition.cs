@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class StartingPosition : MonoBehaviour 
+{
+	public Vector3 _Position;
+	
+	void Start () 
+	{
+		transform.position = _Position;
+	}
+}

@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;public class OverlayFX:MonoBehaviour{void Awake (){if( QualityManager._Selected != null && ( ! QualityManager._Selected._RenderVignette || ! QualityManager.singleton.Postpro )){Destroy( gameObject );}}}

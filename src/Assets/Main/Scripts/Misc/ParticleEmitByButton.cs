@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;public class ParticleEmitByButton:MonoBehaviour{ParticleSystem m_CoPSystem;void Start (){m_CoPSystem = GetComponent<ParticleSystem>();}void Update (){if( Input.GetMouseButton( 0 ) ){particleSystem.Emit( 1 );}}}

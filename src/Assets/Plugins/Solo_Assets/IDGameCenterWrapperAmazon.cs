@@ -1,0 +1,7 @@
+using UnityEngine;
+using GameCircleSDK;
+
+public class IDGameCenterWrapperAmazon : IDGameCenterWrapper
+{
+	
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using Prime31;
+
+public class IDGameCenterWrapperiOS : IDGameCenterWrapper
+{
+
+}

@@ -1,0 +1,6 @@
+public enum CustomTextCase
+{
+	None,
+	Lower,
+	Upper
+}

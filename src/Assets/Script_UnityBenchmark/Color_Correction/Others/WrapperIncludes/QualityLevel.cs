@@ -1,0 +1,7 @@
+namespace AmplifyColor {
+public enum Quality
+{
+    Mobile,
+    Standard
+}
+}

@@ -1,0 +1,8 @@
+	
+public enum AntiAliasingMode
+{
+    Disabled,
+    AA2x ,
+    AA4x ,
+    AA8x 
+}

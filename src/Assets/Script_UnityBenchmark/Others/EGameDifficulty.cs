@@ -1,0 +1,7 @@
+public enum EGameDifficulty
+{
+    Default    = 0,
+    Hard       = 1,
+    Insane     = 2,
+    Nightmare  = 3
+}

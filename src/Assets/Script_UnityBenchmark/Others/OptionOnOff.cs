@@ -1,0 +1,5 @@
+public enum OptionOnOff
+{
+    Off,
+    On
+}

@@ -1,0 +1,6 @@
+public enum WaterRenderMode
+{
+    Off,
+    Simple,
+    Detailed
+}

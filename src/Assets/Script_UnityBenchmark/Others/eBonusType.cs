@@ -1,0 +1,23 @@
+public enum eBonusType
+{
+    none = 0,
+    Star,
+    Coin,
+    Shield,
+    WeaponSingleShoot,
+    WeaponDoubleShoot,
+    WeaponTripleShoot,
+    WeaponMissile,
+    WeaponLaser,
+    WeaponWave,
+    WeaponFlamethrower,
+    Human,
+    EnergyShield,
+    Magnet,
+    MegaBomb,
+    Points,
+    ShieldForced,
+    WeaponLaserForced,
+    Star2x,
+    Card,
+}

@@ -1,0 +1,5 @@
+public struct sFPS
+{
+    public float z;
+    public int fps;
+}

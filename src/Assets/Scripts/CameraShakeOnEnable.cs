@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class CameraShakeOnEnable : MonoBehaviour {
+	
+	void OnEnable () 
+	{
+		TSingleton<CameraFX>.singleton.CallMediumShake();
+	}
+	
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class LocalizationTextMeshFont : LocalizationTextMesh 
+{
+	
+	protected override void UpdateText()
+	{
+
+	}
+}

@@ -1,0 +1,12 @@
+public enum eWeaponType
+{
+    none = 0,
+    SingleShot,
+    DoubleShot,
+    TripleShot,
+    Laser,
+    Missile,
+    Wave,
+    Flamethrower,
+    MegaBomb
+}

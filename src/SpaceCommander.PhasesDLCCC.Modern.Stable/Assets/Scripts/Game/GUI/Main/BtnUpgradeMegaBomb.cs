@@ -1,0 +1,29 @@
+using UnityEngine;
+
+public class BtnUpgradeMegaBomb : TButton 
+{	
+	public BlinkRenderer	_BlinkRenderer;
+	public ShopSlot			_ShopSlot;
+
+	public override bool IsSelected
+	{
+		set 
+		{
+			base.IsSelected = value;
+			if( _BlinkRenderer != null )
+			{
+				if( value )
+				{					
+					bool bEnabled = SaveGame.UpgradeLevelMegaBomb != -1;
+					
+					_BlinkRenderer.StartAnim(0, true, bEnabled ? _ShopSlot._ColorItemUpgradeActive : _ShopSlot._ColorItemEquipActive, 
+													bEnabled ? _ShopSlot._ColorItemUpgradeActive : _ShopSlot._ColorItemEquipNotActive, _BlinkRenderer._Delay );
+				}
+				else
+				{
+					_BlinkRenderer.Stop( SaveGame.UpgradeLevelMegaBomb < 0 ? _ShopSlot._ColorItemEquipNotActive : _ShopSlot._ColorItemUpgradeNotActive );
+				}
+			}
+		}
+	}
+}
