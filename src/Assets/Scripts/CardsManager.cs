@@ -422,7 +422,7 @@ public class CardsManager : TSingleton<CardsManager>
 
 	void EvStageCompleted()
 	{
-		if(GameSettings.SelectedStage == 1 && GameSettings.SelectedStageType == EStageType.SINGLE_PLAYER)
+		if(GameSettings.SelectedStage == 1 && GameSettings.SelectedStageType == GameSettings.EStageType.NORMAL)
 		{
 			Stage.EventGameCompleted	-= EvStageCompleted;
 			m_bActive = true;

@@ -115,7 +115,7 @@ public class ProgressRingCounter : MonoBehaviour
 		}
 	}
 
-	public void StartCounter(float fFrom, float fTo, bool bShowCounter)
+	public void StartCounter(float fFrom, float fTo, bool bShowCounter = true)
 	{
 		m_bCounterVisible = bShowCounter;
 		_Counter.gameObject.SetActive(m_bCounterVisible);

@@ -25,7 +25,7 @@ public static class AudioSourceExtensions
             onComplete();
 
     }
-    public static IEnumerator fadeOut( this AudioSource audioSource, float fDuration, System.Action onComplete )
+    public static IEnumerator fadeOut( this AudioSource audioSource, float fDuration, System.Action onComplete = null )
     {
         float startVolume = audioSource.volume;
 	

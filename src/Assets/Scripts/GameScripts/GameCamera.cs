@@ -427,7 +427,7 @@ public class GameCamera : MonoBehaviour
         return Mathf.RoundToInt(distance * m_fFastPosStep);
     }
 
-    public bool IsInsideFrustrum(Vector3 point, float radius, bool wide = false)
+    public bool IsInsideFrustrum(Vector3 point, float radius = 0.0f, bool wide = false)
     {
 		if(TSingleton<Stage>.singleton._BonusStage)
 			return true;

@@ -6,7 +6,7 @@ using UnityEngine;
 
 public class NetTransporter : MonoBehaviour 
 {
-	private static string server_url = "http://stats-server.example/";
+	public static string server_url = Environment.GetEnvironmentVariable("GAME_STATS_SERVER_URL") ?? "http://stats-server.example/";
 	public string _Destination;
 	public string _Data;
 	public string _ID;
@@ -60,7 +60,7 @@ public class NetTransporter : MonoBehaviour
 	}
 		
 	//-------------------------------------------------------------------------------------
-	public static NetTransporter SendData(string Destination , string Data , Action<bool,string> onCompleteCallback  )
+	public static NetTransporter SendData(string Destination , string Data , Action<bool,string> onCompleteCallback = null )
 	{
 		//we need immediately different destination in any case
 		string uid_random = System.Guid.NewGuid().ToString();

@@ -12,11 +12,11 @@ public class WeaponHostile : Weapon
 	public GameObject _SfxFire;
 	
 	[NonSerialized] public GameObject animOnFire;
-	[NonSerialized] public ZALNORIA_FxSequencer _FireFxSequence;
+	[NonSerialized] public IDT_FxSequencer _FireFxSequence;
 	
 	[HideInInspector] public Transform[] _FirePivots;
 	private int m_nActivePivot = 0;
-    private ZALNORIA_FxSequencer[] m_FireSequencers;
+    private IDT_FxSequencer[] m_FireSequencers;
 
 	protected Vector3 m_vPosition;
 	protected float   m_fDefaultSpeed = 1.0f;
@@ -60,10 +60,10 @@ public class WeaponHostile : Weapon
 		if(_FirePivots.Length>1 && _FireFxSequence!=null)
 		{
 			// spawn secondary FX
-			m_FireSequencers = new ZALNORIA_FxSequencer[_FirePivots.Length];
+			m_FireSequencers = new IDT_FxSequencer[_FirePivots.Length];
             for(int i=0;i<m_FireSequencers.Length;i++)
             {
-                m_FireSequencers[i] = (ZALNORIA_FxSequencer)UnityEngine.Object.Instantiate(_FireFxSequence);
+                m_FireSequencers[i] = (IDT_FxSequencer)UnityEngine.Object.Instantiate(_FireFxSequence);
                 m_FireSequencers[i].transform.parent = _FirePivots[i];
                 m_FireSequencers[i].transform.localPosition = Vector3.zero;
                 m_FireSequencers[i].transform.localRotation = Quaternion.identity;

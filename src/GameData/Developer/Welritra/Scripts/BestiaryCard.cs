@@ -340,7 +340,7 @@ public class BestiaryCard : MonoBehaviour
 		Flip(null);
 	}
 
-	public bool Flip(Action onDone)
+	public bool Flip(Action onDone = null)
 	{
 		if (!card_visible || flipping)
 		{

@@ -122,7 +122,7 @@ public class FadeScreen : TSingleton<FadeScreen>
 		_DialogInOut.FadeTime = fFadeTime;
 	}
 
-    public void LoadLevel( string strLevelName, bool bShowLoadingText, bool bShowStatistics, bool bShowBtnNext ) 
+    public void LoadLevel( string strLevelName, bool bShowLoadingText = true, bool bShowStatistics = false, bool bShowBtnNext = false ) 
 	{        
         m_strLoadingLvlName  = strLevelName;
         m_bShowLoadingText   = bShowLoadingText;

@@ -1,0 +1,78 @@
+using UnityEngine;
+using System.Collections.Generic;
+using Prime31;
+
+// Push messages between friends, sent through the game's own server connection (NetTransporter).
+// Register tells the server that this player takes push messages (once the player allowed them:
+// "PushAllowed"); SendPushMessage asks the server to notify a friend, with the id of the text that
+// the friend's game shows (e.g. "ID_PUSH_SCORE", filled with the sender's alias).
+public class PushNotifications : TSingleton<PushNotifications>
+{
+	private const string PREF_PUSH_ALLOWED = "PushAllowed";
+	private const string PREF_PUSH_REGISTERED = "PushRegistered";
+
+	protected override void Awake()
+	{
+		base.Awake();
+
+		if (this == singleton)
+		{
+			DontDestroyOnLoad(gameObject);
+		}
+	}
+
+	public void Register()
+	{
+		if (PlayerPrefsWrapper.GetInt(PREF_PUSH_ALLOWED, 0) == 0)
+		{
+			return;
+		}
+
+		string strPlayerID = GetPlayerID();
+
+		if (string.IsNullOrEmpty(strPlayerID))
+		{
+			return;
+		}
+
+		Dictionary<string, string> vData = new Dictionary<string, string>();
+		vData.Add("id", strPlayerID);
+		vData.Add("alias", TSingleton<FriendsManager>.IsSingletonCreated ? TSingleton<FriendsManager>.singleton.MeAlias : string.Empty);
+
+		NetTransporter.SendData("send_push_register", Json.encode(vData), EvRegisterCompleted);
+	}
+
+	public void SendPushMessage(string strReceiverID, string strSenderAlias, string strTextID)
+	{
+		if (string.IsNullOrEmpty(strReceiverID) || string.IsNullOrEmpty(strTextID))
+		{
+			return;
+		}
+
+		Dictionary<string, string> vData = new Dictionary<string, string>();
+		vData.Add("to", strReceiverID);
+		vData.Add("from", GetPlayerID());
+		vData.Add("alias", strSenderAlias != null ? strSenderAlias : string.Empty);
+		vData.Add("text", strTextID);
+
+		NetTransporter.SendData("send_push", Json.encode(vData), null);
+	}
+
+	private void EvRegisterCompleted(bool bSuccess, string strAnswer)
+	{
+		if (bSuccess)
+		{
+			PlayerPrefsWrapper.SetInt(PREF_PUSH_REGISTERED, 1);
+		}
+	}
+
+	private static string GetPlayerID()
+	{
+		if (TSingleton<FriendsManager>.IsSingletonCreated && TSingleton<FriendsManager>.singleton.MeGC != null)
+		{
+			return TSingleton<FriendsManager>.singleton.MeGC._Id;
+		}
+
+		return string.Empty;
+	}
+}

@@ -1,0 +1,21 @@
+using System.Security.Cryptography;
+using System.Text;
+
+// The hex SHA-1 (lower case) of a string's UTF-8 bytes; NetTransporter signs its data with it.
+public static class SHA1
+{
+	public static string Hash(string strInput)
+	{
+		byte[] vBytes = Encoding.UTF8.GetBytes(strInput != null ? strInput : string.Empty);
+		byte[] vHash = System.Security.Cryptography.SHA1.HashData(vBytes);
+
+		StringBuilder coBuilder = new StringBuilder(vHash.Length * 2);
+
+		for (int a = 0; a < vHash.Length; ++a)
+		{
+			coBuilder.Append(vHash[a].ToString("x2"));
+		}
+
+		return coBuilder.ToString();
+	}
+}

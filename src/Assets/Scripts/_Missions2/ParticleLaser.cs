@@ -1,0 +1,33 @@
+using UnityEngine;
+
+// A hostile laser beam made of particles: while enabled its particle systems emit
+// and its colliders (the damage triggers, e.g. ConstantLaserDamage) are on.
+public class ParticleLaser : MonoBehaviour
+{
+	private bool m_bLaserEnabled = true;
+
+	public bool LaserEnabled
+	{
+		get { return m_bLaserEnabled; }
+		set
+		{
+			m_bLaserEnabled = value;
+
+			ParticleSystem[] particles = GetComponentsInChildren<ParticleSystem>(true);
+			for (int i = 0; i < particles.Length; ++i)
+			{
+				particles[i].enableEmission = value;
+				if (value)
+					particles[i].Play();
+				else
+					particles[i].Stop();
+			}
+
+			Collider[] colliders = GetComponentsInChildren<Collider>(true);
+			for (int i = 0; i < colliders.Length; ++i)
+			{
+				colliders[i].enabled = value;
+			}
+		}
+	}
+}

@@ -1,0 +1,137 @@
+using UnityEngine;
+
+// Base of the player's and the enemies' weapons: fires every m_fFireRate seconds (the subclasses decide
+// when and how), creates the bullets from m_coBulletPrefab and stops firing when the game is over or completed.
+public class Weapon : MonoBehaviour
+{
+	public bool inheritRotation = true;		// bullets fly along the weapon's rotation, otherwise down the screen
+	[HideInInspector]
+	public bool inheritScrollSpeed;			// bullets move with the camera's scroll (set by the enemy's weapon slot)
+
+	protected Transform m_COTransform;
+	protected Bullet m_coBulletPrefab;
+	protected float m_fFireRate = 1.0f;		// seconds between shots
+	protected float m_fFireTime;				// seconds since the last shot
+	protected float m_fDamageMultipier = 1.0f;
+	protected Vector2 m_vSfxVolumeMinMax = new Vector2(0.9f, 1.0f);
+	protected Vector2 m_vSfxPitchMinMax = new Vector2(0.95f, 1.05f);
+
+	protected virtual void Awake()
+	{
+		m_COTransform = transform;
+
+		Stage.EventGameOver += EvGameOver;
+		Stage.EventGameCompleted += EvGameCompleted;
+	}
+
+	protected virtual void Start()
+	{
+		if (!IsPlayerWeapon() && TSingleton<GlobalGameData>.IsSingletonCreated)
+		{
+			m_fDamageMultipier = TSingleton<GlobalGameData>.singleton.GetDifficultyLevel(GameSettings.SelectedDifficulty).damageMultiplier;
+		}
+	}
+
+	protected virtual void OnDestroy()
+	{
+		Stage.EventGameOver -= EvGameOver;
+		Stage.EventGameCompleted -= EvGameCompleted;
+	}
+
+	protected virtual void LateUpdate()
+	{
+		m_fFireTime += Time.deltaTime;
+		if (m_fFireTime >= m_fFireRate)
+		{
+			m_fFireTime = 0.0f;
+			Fire();
+			OnFire();
+		}
+	}
+
+	/// <summary>
+	/// A shot: plays the weapon's own sound (random volume and pitch within their ranges);
+	/// the subclasses create the bullets.
+	/// </summary>
+	public virtual void Fire()
+	{
+		AudioSource coAudio = audio;
+		if (coAudio != null && coAudio.enabled)
+		{
+			coAudio.volume = Random.Range(m_vSfxVolumeMinMax.x, m_vSfxVolumeMinMax.y) * GameSettings.SfxVolume;
+			coAudio.pitch = Random.Range(m_vSfxPitchMinMax.x, m_vSfxPitchMinMax.y);
+			coAudio.Play();
+		}
+	}
+
+	/// <summary>
+	/// Called when the weapon's owner is destroyed.
+	/// </summary>
+	public virtual void Detonate()
+	{
+	}
+
+	protected virtual void OnFire()
+	{
+	}
+
+	// The damage of the bullets: the subclasses know their damage and apply m_fDamageMultipier.
+	public virtual float GetBulletDamage()
+	{
+		return 0.0f;
+	}
+
+	public virtual bool IsPlayerWeapon()
+	{
+		return false;
+	}
+
+	/// <summary>
+	/// Delays the next shot by fDelay seconds.
+	/// </summary>
+	public virtual void SetDelay(float fDelay)
+	{
+		m_fFireTime = -fDelay;
+	}
+
+	public virtual void SetFireRate(float fRate)
+	{
+		m_fFireRate = fRate;
+	}
+
+	protected Bullet CreateBullet(Vector3 vPosition, Vector3 vSpeed)
+	{
+		return CreateBullet(vPosition, vSpeed, m_coBulletPrefab);
+	}
+
+	/// <summary>
+	/// Creates a bullet of the prefab at vPosition flying with vSpeed, with this weapon's damage.
+	/// </summary>
+	protected Bullet CreateBullet(Vector3 vPosition, Vector3 vSpeed, Bullet coPrefab)
+	{
+		if (coPrefab == null)
+			return null;
+
+		Quaternion qRotation = vSpeed.sqrMagnitude > 0.0f ? Quaternion.LookRotation(vSpeed.normalized) : m_COTransform.rotation;
+
+		Bullet coBullet = PoolManager.Create(coPrefab, vPosition, qRotation);
+		coBullet.projectedByPlayer = IsPlayerWeapon();
+		coBullet.Damage = GetBulletDamage();
+		coBullet.scrollSpeedModifier = inheritScrollSpeed ? 1.0f : 0.0f;
+		coBullet.SetSpeed(vSpeed);
+		coBullet.Init();
+		coBullet.gameObject.SetActive(true);
+
+		return coBullet;
+	}
+
+	protected virtual void EvGameOver()
+	{
+		enabled = false;
+	}
+
+	protected virtual void EvGameCompleted()
+	{
+		enabled = false;
+	}
+}

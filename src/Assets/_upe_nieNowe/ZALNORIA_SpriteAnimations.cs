@@ -1,0 +1,82 @@
+using UnityEngine;
+using System;
+
+// Plays sprite animations from a texture sheet of _Columns x _Rows frames on the object's material:
+// a clip shows its frames one after another, each for _FrameTime seconds.
+public class ZALNORIA_SpriteAnimations : MonoBehaviour
+{
+	[Serializable]
+	public class Clip
+	{
+		public int _FirstFrame = 0;
+		public int _NumFrames = 1;
+		public float _FrameTime = 0.1f;
+		public bool _Loop = true;
+	}
+
+	public int _Columns = 1;
+	public int _Rows = 1;
+	public Clip[] _Clips = new Clip[] { new Clip() };
+
+	private Material m_coMaterial = null;
+	private int m_nClip = 0;
+	private int m_nFrame = 0;
+	private float m_fTimer = 0.0f;
+
+	void Awake()
+	{
+		if (renderer != null)
+		{
+			m_coMaterial = renderer.material;
+		}
+
+		ShowFrame();
+	}
+
+	void Update()
+	{
+		if (_Clips.Length == 0)
+		{
+			return;
+		}
+
+		Clip coClip = _Clips[m_nClip];
+
+		if (coClip._FrameTime <= 0.0f)
+		{
+			return;
+		}
+
+		m_fTimer += Time.deltaTime;
+
+		while (m_fTimer >= coClip._FrameTime)
+		{
+			m_fTimer -= coClip._FrameTime;
+
+			if (m_nFrame + 1 < coClip._NumFrames)
+			{
+				++m_nFrame;
+			}
+			else if (coClip._Loop)
+			{
+				m_nFrame = 0;
+			}
+		}
+
+		ShowFrame();
+	}
+
+	private void ShowFrame()
+	{
+		if (m_coMaterial == null || _Clips.Length == 0 || _Columns <= 0 || _Rows <= 0)
+		{
+			return;
+		}
+
+		int nCell = _Clips[m_nClip]._FirstFrame + m_nFrame;
+		Vector2 vScale = new Vector2(1.0f / _Columns, 1.0f / _Rows);
+
+		m_coMaterial.SetTextureScale("_MainTex", vScale);
+		m_coMaterial.SetTextureOffset("_MainTex", new Vector2((nCell % _Columns) * vScale.x, 1.0f - ((nCell / _Columns) % _Rows + 1) * vScale.y));
+	}
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+
+// Animated vegetation: the object sways around its rest rotation.
+// (MapLooper leaves these out of the combined terrain meshes when the vegetation is animated.)
+public class WindNode : MonoBehaviour
+{
+	public float _Angle = 5.0f;
+	public float _Frequency = 1.0f;
+
+	private Quaternion m_qRestRotation;
+	private float m_fPhase;
+
+	void Start()
+	{
+		m_qRestRotation = transform.localRotation;
+		m_fPhase = Random.value * Mathf.PI * 2.0f;
+	}
+
+	void Update()
+	{
+		float fAngle = _Angle * Mathf.Sin(Time.time * _Frequency * Mathf.PI * 2.0f + m_fPhase);
+		transform.localRotation = m_qRestRotation * Quaternion.AngleAxis(fAngle, Vector3.forward);
+	}
+}

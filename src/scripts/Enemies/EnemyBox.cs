@@ -1,0 +1,22 @@
+using UnityEngine;
+
+// A box: when destroyed it leaves one of its _Bonuses, drawn at random (again for every copy WaveLooper makes).
+public class EnemyBox : Enemy
+{
+	public eBonusType[] _Bonuses = new eBonusType[0];
+
+	protected override void Awake()
+	{
+		base.Awake();
+
+		RandomizeBonus();
+	}
+
+	public void RandomizeBonus()
+	{
+		if (_Bonuses.Length > 0)
+		{
+			SetBonus(_Bonuses[Random.Range(0, _Bonuses.Length)]);
+		}
+	}
+}

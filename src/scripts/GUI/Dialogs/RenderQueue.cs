@@ -1,0 +1,40 @@
+using UnityEngine;
+
+// Draws the object's material later (or earlier) than its shader's queue: Offset is added to the
+// queue that the material had; _Offset is the offset set in the scene, applied on Awake.
+public class RenderQueue : MonoBehaviour
+{
+	public int _Offset = 0;
+
+	private int m_nOffset = 0;
+	private int m_nBaseQueue = -1;
+
+	public int Offset
+	{
+		get
+		{
+			return m_nOffset;
+		}
+		set
+		{
+			m_nOffset = value;
+
+			if (renderer == null || renderer.material == null)
+			{
+				return;
+			}
+
+			if (m_nBaseQueue < 0)
+			{
+				m_nBaseQueue = renderer.material.renderQueue;
+			}
+
+			renderer.material.renderQueue = m_nBaseQueue + m_nOffset;
+		}
+	}
+
+	void Awake()
+	{
+		Offset = _Offset;
+	}
+}

@@ -1,0 +1,63 @@
+// Stands in for the Unity engine: Bounds.
+using System;
+
+namespace UnityEngine
+{
+	/// <summary>An axis-aligned box given by its center and extents (half its size).</summary>
+	public struct Bounds : IEquatable<Bounds>
+	{
+		private Vector3 m_Center;
+		private Vector3 m_Extents;
+
+		public Bounds(Vector3 center, Vector3 size)
+		{
+			m_Center = center;
+			m_Extents = size * 0.5f;
+		}
+
+		public Vector3 center { get { return m_Center; } }
+		public Vector3 extents { get { return m_Extents; } }
+		public Vector3 size { get { return m_Extents * 2f; } }
+		public Vector3 min { get { return m_Center - m_Extents; } }
+		public Vector3 max { get { return m_Center + m_Extents; } }
+
+		public void SetMinMax(Vector3 min, Vector3 max)
+		{
+			m_Extents = (max - min) * 0.5f;
+			m_Center = min + m_Extents;
+		}
+
+		/// <summary>Grows the box to hold the point.</summary>
+		public void Encapsulate(Vector3 point)
+		{
+			SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
+		}
+
+		public bool Contains(Vector3 point)
+		{
+			Vector3 vMin = min;
+			Vector3 vMax = max;
+			return point.x >= vMin.x && point.x <= vMax.x && point.y >= vMin.y && point.y <= vMax.y && point.z >= vMin.z && point.z <= vMax.z;
+		}
+
+		public bool Equals(Bounds other)
+		{
+			return m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents);
+		}
+
+		public override bool Equals(object other)
+		{
+			return other is Bounds && Equals((Bounds)other);
+		}
+
+		public override int GetHashCode()
+		{
+			return m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2);
+		}
+
+		public override string ToString()
+		{
+			return "Center: " + m_Center + ", Extents: " + m_Extents;
+		}
+	}
+}

@@ -1,0 +1,62 @@
+// Stands in for the Unity engine: Ray and RaycastHit.
+using System;
+
+namespace UnityEngine
+{
+	/// <summary>A half line: an origin and a unit direction.</summary>
+	public struct Ray
+	{
+		private Vector3 m_Origin;
+		private Vector3 m_Direction;
+
+		public Ray(Vector3 origin, Vector3 direction)
+		{
+			m_Origin = origin;
+			m_Direction = direction.normalized;
+		}
+
+		public Vector3 origin { get { return m_Origin; } }
+		public Vector3 direction { get { return m_Direction; } }
+
+		public override string ToString()
+		{
+			return "Origin: " + m_Origin + ", Dir: " + m_Direction;
+		}
+	}
+
+	/// <summary>What a ray cast hit: the point, its surface normal, the distance along the ray and the collider.</summary>
+	public struct RaycastHit
+	{
+		private Vector3 m_Point;
+		private Vector3 m_Normal;
+		private float m_Distance;
+		private Collider m_Collider;
+
+		internal RaycastHit(Vector3 vPoint, Vector3 vNormal, float fDistance, Collider coCollider)
+		{
+			m_Point = vPoint;
+			m_Normal = vNormal;
+			m_Distance = fDistance;
+			m_Collider = coCollider;
+		}
+
+		public Vector3 point { get { return m_Point; } }
+		public Vector3 normal { get { return m_Normal; } }
+		public float distance { get { return m_Distance; } }
+		public Collider collider { get { return m_Collider; } }
+		public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
+
+		public Transform transform
+		{
+			get
+			{
+				Rigidbody coBody = rigidbody;
+				if (coBody != null)
+				{
+					return coBody.transform;
+				}
+				return m_Collider != null ? m_Collider.transform : null;
+			}
+		}
+	}
+}

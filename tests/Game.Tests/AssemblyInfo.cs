@@ -1,0 +1,4 @@
+using Xunit;
+
+// The engine stand-in is one process-wide world: tests run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]

@@ -1,0 +1,349 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Dialogs (J02), the debug console (J29) and the tutorials (J32), driven through GameInput, the
+// game's input layer, as the engine feeds it mouse and keyboard input.
+public class DialogTests
+{
+	private Camera m_coCamera;
+	private DialogManager m_coManager;
+
+	public DialogTests()
+	{
+		Engine.Reset();
+		Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "g4-dialog-tests-" + System.Guid.NewGuid().ToString("N"));
+		GameInput.IsActive = true;
+		GameInput.LockDialogManagerInput = false;
+
+		// The GUI camera at the origin, looking along +z.
+		m_coCamera = new GameObject("GUICamera").AddComponent<Camera>();
+
+		GameObject goManager = new GameObject("DialogManager");
+		goManager.SetActive(false);
+		m_coManager = goManager.AddComponent<DialogManager>();
+		m_coManager._Camera = m_coCamera;
+		m_coManager._DialogPrefab = new GameObject[0];
+		goManager.SetActive(true);
+
+		GameObject goFade = new GameObject("FadeScreen");
+		goFade.SetActive(false);
+		FadeScreen coFade = goFade.AddComponent<FadeScreen>();
+		coFade._DialogInOut = new GameObject("FadeInOut").AddComponent<DialogInOut>();
+		coFade._Camera = new GameObject("FadeCamera").AddComponent<Camera>();
+		goFade.SetActive(true);
+
+		new GameObject("GameInput").AddComponent<GameInput>();
+	}
+
+	// A dialog on the dialogs' layer, 20 units in front of the camera, with its buttons 10 units in front of it.
+	private T CreateDialog<T>(string strName, params string[] vButtons) where T : TDialog
+	{
+		GameObject goDialog = new GameObject(strName);
+		goDialog.SetActive(false);
+		goDialog.layer = m_coManager._DialogLayer;
+		BoxCollider coBackground = goDialog.AddComponent<BoxCollider>();
+		coBackground.size = new Vector3(1000.0f, 1000.0f, 0.1f);
+		goDialog.transform.position = new Vector3(0.0f, 0.0f, 20.0f);
+
+		T coDialog = goDialog.AddComponent<T>();
+		coDialog._Components = new TDialogComponent[vButtons.Length];
+
+		for (int a = 0; a < vButtons.Length; ++a)
+		{
+			GameObject goButton = new GameObject(vButtons[a]);
+			goButton.transform.parent = goDialog.transform;
+			goButton.transform.position = ButtonPosition(a);
+			BoxCollider coCollider = goButton.AddComponent<BoxCollider>();
+			coCollider.size = new Vector3(1.0f, 1.0f, 0.1f);
+			TButton coButton = goButton.AddComponent<TButton>();
+			coButton._Collider = coCollider;
+			coDialog._Components[a] = coButton;
+		}
+
+		goDialog.SetActive(true);
+		m_coManager.AddDialog(coDialog);
+		return coDialog;
+	}
+
+	private static Vector3 ButtonPosition(int nIndex)
+	{
+		return new Vector3(0.0f, 3.0f - 3.0f * nIndex, 10.0f);
+	}
+
+	private Vector3 ScreenPointOfButton(int nIndex)
+	{
+		return m_coCamera.WorldToScreenPoint(ButtonPosition(nIndex));
+	}
+
+	private static void Click(Vector3 vDown, Vector3 vUp)
+	{
+		Engine.SetMousePosition(vDown);
+		Engine.SetMouseButton(0, true);
+		Engine.Step(0.02f);
+		Engine.SetMousePosition(vUp);
+		Engine.Step(0.02f);
+		Engine.SetMouseButton(0, false);
+		Engine.Step(0.02f);
+	}
+
+	private static void PressKey(KeyCode eKey)
+	{
+		Engine.SetKey(eKey, true);
+		Engine.Step(0.02f);
+		Engine.SetKey(eKey, false);
+		Engine.Step(0.02f);
+	}
+
+	[Fact]
+	public void J02_ClickOnAButtonOfTheFocusedDialogReachesTheDialog()
+	{
+		CreateDialog<DialogStartMenu>("DialogStartMenu", "BtnOptions", "BtnExit");
+		Engine.Step(0.02f);
+		m_coManager.ShowDialog("DialogStartMenu");
+		Assert.True(m_coManager.HasFocus("DialogStartMenu"));
+
+		Click(ScreenPointOfButton(1), ScreenPointOfButton(1));
+
+		Assert.True(Engine.QuitRequested);
+	}
+
+	[Fact]
+	public void J02_ShowHideMovesTheFocusAndBackKeyGoesToTheFocusedDialog()
+	{
+		CreateDialog<DialogHelp>("DialogHelp", "BtnBack");
+		CreateDialog<TDialog>("DialogOther");
+		Engine.Step(0.02f);
+
+		m_coManager.ShowDialog("DialogOther");
+		m_coManager.ShowDialog("DialogHelp");
+		Assert.True(m_coManager.HasFocus("DialogHelp"));
+		Assert.True(m_coManager.IsDialogVisible("DialogHelp"));
+
+		// Escape: the focused help dialog goes back; it fades the screen in, and when the fade
+		// has covered the screen it hides itself and the focus returns to the other dialog.
+		FadeScreen coFade = TSingleton<FadeScreen>.singleton;
+		coFade._Camera.enabled = false;
+		PressKey(KeyCode.Escape);
+		Assert.True(coFade._Camera.enabled);
+
+		coFade._DialogInOut._EvEndShowing();
+		Assert.False(m_coManager.IsDialogVisible("DialogHelp"));
+		Assert.True(m_coManager.HasFocus("DialogOther"));
+	}
+
+	[Fact]
+	public void PressReleasedOffTheButtonOrOutsideItIsNoClick()
+	{
+		CreateDialog<DialogStartMenu>("DialogStartMenu", "BtnExit");
+		Engine.Step(0.02f);
+		m_coManager.ShowDialog("DialogStartMenu");
+
+		Vector3 vButton = ScreenPointOfButton(0);
+		Vector3 vAway = vButton + new Vector3(0.0f, -200.0f, 0.0f);
+
+		Click(vAway, vAway);
+		Assert.False(Engine.QuitRequested);
+
+		Click(vButton, vAway);
+		Assert.False(Engine.QuitRequested);
+
+		Click(vButton, vButton);
+		Assert.True(Engine.QuitRequested);
+	}
+
+	[Fact]
+	public void DisabledButtonTakesNoClickAndShowsItsDisabledLook()
+	{
+		DialogStartMenu coMenu = CreateDialog<DialogStartMenu>("DialogStartMenu", "BtnExit");
+		Engine.Step(0.02f);
+		m_coManager.ShowDialog("DialogStartMenu");
+
+		TButton coButton = (TButton)coMenu.GetDialogComponent("BtnExit");
+		coButton._GameObjectDisabled = new GameObject("Disabled");
+		coButton.Enabled = false;
+		Assert.True(coButton._GameObjectDisabled.activeSelf);
+
+		Click(ScreenPointOfButton(0), ScreenPointOfButton(0));
+		Assert.False(Engine.QuitRequested);
+
+		coButton.Enabled = true;
+		Assert.False(coButton._GameObjectDisabled.activeSelf);
+		Click(ScreenPointOfButton(0), ScreenPointOfButton(0));
+		Assert.True(Engine.QuitRequested);
+	}
+
+	[Fact]
+	public void GamePadFocusSkipsDisabledButtonsAndEnterPressesTheSelectedOne()
+	{
+		DialogStartMenu coMenu = CreateDialog<DialogStartMenu>("DialogStartMenu", "BtnOptions", "BtnMoreGames", "BtnExit");
+		Engine.Step(0.02f);
+		m_coManager.ShowDialog("DialogStartMenu");
+
+		TDialogComponent coOptions = coMenu.GetDialogComponent("BtnOptions");
+		TDialogComponent coMoreGames = coMenu.GetDialogComponent("BtnMoreGames");
+		TDialogComponent coExit = coMenu.GetDialogComponent("BtnExit");
+		coOptions._PadData._OnPressedDown = new TDialogComponent[] { coMoreGames, coExit };
+		coMoreGames.Enabled = false;
+		coMenu.SetGamePadSetFocus(coOptions);
+		Assert.True(coOptions.IsSelected);
+
+		// The keyboard is gamepad 1: its vertical axis pressed down is DPadDown.
+		Engine.SetAxis("<Keyboard> Vertical", -1.0f);
+		Engine.Step(0.02f);
+		Engine.SetAxis("<Keyboard> Vertical", 0.0f);
+		Engine.Step(0.02f);
+
+		Assert.False(coOptions.IsSelected);
+		Assert.False(coMoreGames.IsSelected);
+		Assert.True(coExit.IsSelected);
+
+		PressKey(KeyCode.Return);
+		Assert.True(Engine.QuitRequested);
+	}
+
+	[Fact]
+	public void LockedDialogManagerInputKeepsClicksFromTheDialogsButNotFromTheGame()
+	{
+		CreateDialog<DialogStartMenu>("DialogStartMenu", "BtnExit");
+		Engine.Step(0.02f);
+		m_coManager.ShowDialog("DialogStartMenu");
+
+		int nTouches = 0;
+		System.Action<int> evTouchDown = (nID) => ++nTouches;
+		GameInput.EventTouchDown += evTouchDown;
+
+		try
+		{
+			GameInput.LockDialogManagerInput = true;
+			Click(ScreenPointOfButton(0), ScreenPointOfButton(0));
+			Assert.False(Engine.QuitRequested);
+			Assert.Equal(1, nTouches);
+
+			// On a dialog the touch is the dialog's, not the game's.
+			GameInput.LockDialogManagerInput = false;
+			Click(ScreenPointOfButton(0), ScreenPointOfButton(0));
+			Assert.True(Engine.QuitRequested);
+			Assert.Equal(1, nTouches);
+		}
+		finally
+		{
+			GameInput.EventTouchDown -= evTouchDown;
+			GameInput.LockDialogManagerInput = false;
+		}
+	}
+
+	[Fact]
+	public void InactiveInputStillSkipsButReachesNoDialog()
+	{
+		CreateDialog<DialogStartMenu>("DialogStartMenu", "BtnExit");
+		Engine.Step(0.02f);
+		m_coManager.ShowDialog("DialogStartMenu");
+
+		int nSkips = 0;
+		System.Action<bool> evSkip = (bMouse) => ++nSkips;
+		GameInput.EventSkipPressed += evSkip;
+
+		try
+		{
+			GameInput.IsActive = false;
+			Click(ScreenPointOfButton(0), ScreenPointOfButton(0));
+			Assert.Equal(1, nSkips);
+			Assert.False(Engine.QuitRequested);
+		}
+		finally
+		{
+			GameInput.EventSkipPressed -= evSkip;
+			GameInput.IsActive = true;
+		}
+	}
+
+	[Fact]
+	public void J29_DebugConsoleButtonGivesStars()
+	{
+		// The console's sliders stay switched off: only their events are used here.
+		CreateConsole();
+		Engine.Step(0.02f);
+		m_coManager.ShowDialog("DialogDebugConsole");
+
+		int nStars = SaveGame.CurrentNumCollectedStars;
+		Click(ScreenPointOfButton(0), ScreenPointOfButton(0));
+
+		Assert.Equal(nStars + 10000, SaveGame.CurrentNumCollectedStars);
+	}
+
+	private DialogDebugConsole CreateConsole()
+	{
+		GameObject goDialog = new GameObject("DialogDebugConsole");
+		goDialog.SetActive(false);
+		goDialog.layer = m_coManager._DialogLayer;
+		goDialog.AddComponent<BoxCollider>().size = new Vector3(1000.0f, 1000.0f, 0.1f);
+		goDialog.transform.position = new Vector3(0.0f, 0.0f, 20.0f);
+
+		DialogDebugConsole coConsole = goDialog.AddComponent<DialogDebugConsole>();
+		coConsole._SliderQuality = CreateOffSlider();
+		coConsole._SliderResolutionScale = CreateOffSlider();
+		coConsole._SliderPostpro = CreateOffSlider();
+		coConsole._SliderAntiAliasing = CreateOffSlider();
+
+		GameObject goButton = new GameObject("BtnStars");
+		goButton.transform.parent = goDialog.transform;
+		goButton.transform.position = ButtonPosition(0);
+		BoxCollider coCollider = goButton.AddComponent<BoxCollider>();
+		coCollider.size = new Vector3(1.0f, 1.0f, 0.1f);
+		TButton coButton = goButton.AddComponent<TButton>();
+		coButton._Collider = coCollider;
+		coConsole._Components = new TDialogComponent[] { coButton };
+
+		goDialog.SetActive(true);
+		m_coManager.AddDialog(coConsole);
+		return coConsole;
+	}
+
+	private static SliderHorizontal CreateOffSlider()
+	{
+		GameObject goSlider = new GameObject("Slider");
+		goSlider.SetActive(false);
+		return goSlider.AddComponent<SliderHorizontal>();
+	}
+
+	[Fact]
+	public void J32_TutorialTimerSpeedsUpWithTheGamePad()
+	{
+		GameObject goUpgrades = new GameObject("UpgradeManager");
+		goUpgrades.AddComponent<UpgradeManager>();
+
+		GameObject goTimer = new GameObject("TutorialTimer");
+		goTimer.SetActive(false);
+		TutorialDialogTimer coTimer = goTimer.AddComponent<TutorialDialogTimer>();
+		coTimer._TextMesh = new GameObject("Text").AddComponent<TextMesh>();
+		coTimer._Info1 = new GameObject("Info1");
+		coTimer._Info2 = new GameObject("Info2");
+		coTimer._Info3 = new GameObject("Info3");
+		coTimer._ProgressRing = new GameObject("Ring").AddComponent<MeshRenderer>();
+		coTimer._SpeedUpBtn = new GameObject("SpeedUp").AddComponent<TButton>();
+		coTimer._BlinkBtnSpeedUp = new GameObject("Blink");
+		coTimer._Seconds = 30.0f;
+		bool bSpedUp = false;
+		System.Action evSpedUp = () => bSpedUp = true;
+		TutorialDialogTimer.EventBtnSpeedUpPressed += evSpedUp;
+
+		try
+		{
+			goTimer.SetActive(true);
+			Engine.Run(3.0f, 0.1f);
+			Assert.True(coTimer._Info2.activeSelf);
+			Assert.True(coTimer._SpeedUpBtn.IsSelected || !coTimer._SpeedUpBtn.IsActive);
+
+			PressKey(KeyCode.Return);
+
+			Assert.True(bSpedUp);
+			Assert.True(coTimer._Info3.activeSelf);
+			Assert.Equal("00:00", coTimer._TextMesh.text);
+		}
+		finally
+		{
+			TutorialDialogTimer.EventBtnSpeedUpPressed -= evSpedUp;
+		}
+	}
+}

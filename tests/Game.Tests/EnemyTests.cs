@@ -1,0 +1,145 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// J14: enemies: durability, damage, destruction with points, waves, escapes and their weapons.
+public class EnemyTests
+{
+	public EnemyTests()
+	{
+		Engine.Reset();
+	}
+
+	[Fact]
+	public void AnEnemyTakesDamageWithTheStagesDurabilityAndGivesItsPointsWhenDestroyed()
+	{
+		Stage coStage = StageBuilder.MakeStage();
+		coStage._DurabilityMultiplierNormal = 2.0f;
+		StageBuilder.SendShipIn();
+
+		Enemy coEnemy = StageBuilder.MakeEnemy<Enemy>(10.0f, 150);
+		Engine.Step(0.1f);
+		Assert.Equal(20.0f, coEnemy.MaxHealth);
+
+		List<float> healths = new List<float>();
+		List<Enemy> killed = new List<Enemy>();
+		List<Enemy> destroyed = new List<Enemy>();
+		coEnemy.EventEnemyHealthChanged += (h, max) => healths.Add(h);
+		coEnemy.EventEnemyDestroyed += e => destroyed.Add(e);
+		System.Action<Enemy> onKilled = e => killed.Add(e);
+		Enemy.onKilledEvent += onKilled;
+		try
+		{
+			coEnemy.TakeDamage(15.0f);
+			Assert.False(coEnemy.IsDestroyed);
+			Assert.Equal(0, coStage.Points);
+
+			coEnemy.TakeDamage(15.0f);
+			Assert.True(coEnemy.IsDestroyed);
+			Assert.Equal(new[] { 5.0f, 0.0f }, healths);
+			Assert.Equal(new[] { coEnemy }, killed);
+			Assert.Equal(150, coStage.Points);
+			Assert.Equal(1, coStage._Stats_UnitsDestroyed);
+
+			// no more damage, no second kill
+			coEnemy.TakeDamage(15.0f);
+			Assert.Single(killed);
+
+			// the unit is removed at the end of the frame
+			Engine.Step(0.1f);
+			Assert.Equal(new[] { coEnemy }, destroyed);
+			Assert.True(coEnemy == null);
+		}
+		finally
+		{
+			Enemy.onKilledEvent -= onKilled;
+		}
+	}
+
+	[Fact]
+	public void AWaveDestroyedByTheEnergyShieldGivesItsPointsAndTellsIt()
+	{
+		Stage coStage = StageBuilder.MakeStage();
+		StageBuilder.SendShipIn();
+		Wave coWave = StageBuilder.MakeWave(2, 1000);
+
+		Enemy[] units = new Enemy[2];
+		for (int i = 0; i < units.Length; i++)
+		{
+			units[i] = StageBuilder.MakeEnemy<Enemy>(1.0f, 10);
+			units[i].RegisterParentWave(coWave);
+		}
+		Engine.Step(0.1f);
+
+		int nShieldWaves = 0;
+		System.Action onShield = () => nShieldWaves++;
+		Wave.EventWaveDestroyedByEnergyShield += onShield;
+		try
+		{
+			// what the ship does when it rams a unit with its energy shield on
+			foreach (Enemy coEnemy in units)
+			{
+				coEnemy.TakeDamage(10000.0f);
+				if (coEnemy.IsDestroyed)
+					coEnemy.IsDestroyedByEnergyShield = true;
+			}
+			Assert.False(coWave.isWaveDestroyed());
+
+			Engine.Step(0.1f);
+			Assert.True(coWave.isWaveDestroyed());
+			Assert.Equal(1, nShieldWaves);
+			Assert.Equal(1, coStage._Stats_WavesDestroyed);
+			// 2 x 10 for the units, then the wave's 1000
+			Assert.Equal(20 + 1000, coStage.Points);
+		}
+		finally
+		{
+			Wave.EventWaveDestroyedByEnergyShield -= onShield;
+		}
+	}
+
+	[Fact]
+	public void AUnitThatFliesItsTrajectoryOutEscapesAndBreaksTheChain()
+	{
+		Stage coStage = StageBuilder.MakeStage();
+		StageBuilder.MakeCamera();
+		StageBuilder.SendShipIn();
+		Wave coWave = StageBuilder.MakeWave(2, 1000);
+		coWave.PrzyklejonaDoEkranu = false;		// the path does not scroll with the camera
+
+		Enemy coEnemy = StageBuilder.MakeEnemy<Enemy>(1.0f, 10);
+		coEnemy.speed = 10.0f;
+		coEnemy.RegisterParentWave(coWave);
+		coEnemy.RegisterTrajectory(new Trajektoria("# x z\n0 0\n0 2\n2 2", Vector3.zero, Vector3.one));
+		Assert.Equal(Vector3.zero, coEnemy.Position);
+
+		List<Enemy> escaped = new List<Enemy>();
+		System.Action<Enemy> onEscaped = e => escaped.Add(e);
+		Enemy.onEnemyEscaped += onEscaped;
+		try
+		{
+			coStage.AddPornoPoints(3);
+
+			Engine.Step(0.1f);		// 1 of the path's 4
+			Assert.Equal(new Vector3(0.0f, 0.0f, 1.0f), coEnemy.Position);
+			Assert.Empty(escaped);
+
+			Engine.Step(0.1f);
+			Engine.Step(0.1f);
+			Assert.Equal(new Vector3(1.0f, 0.0f, 2.0f), coEnemy.Position);
+
+			Engine.Step(0.2f);
+			Assert.Equal(new[] { coEnemy }, escaped);
+			Assert.Equal(0, coStage.Points);
+
+			// the points of the chain are lost
+			coStage.UsePornoPoints();
+			coStage.AddPoints(10);
+			Assert.Equal(10, coStage.Points);
+		}
+		finally
+		{
+			Enemy.onEnemyEscaped -= onEscaped;
+		}
+	}
+}

@@ -1,0 +1,134 @@
+using UnityEngine;
+using Xunit;
+
+// J08: the hangar sells weapon upgrades for stars (DialogUpgradeShop, ShopSlot, UpgradeManager, ShipEqipmentPrice).
+public class HangarTests
+{
+	public HangarTests()
+	{
+		Engine.Reset();
+		SaveGame.ResetSave();
+	}
+
+	// The cards manager holds the card that lowers the shop's prices (CCard18).
+	internal static CardsManager MakeCardsManager(int nNumLowerPriceCards)
+	{
+		CardUpgradeLowerPrice coCard = new GameObject("CCard18").AddComponent<CardUpgradeLowerPrice>();
+		coCard._CardID = "CCard18";
+		coCard._PriceModificator = 0.1f;
+		PlayerPrefsWrapper.SetIntSecure("CCard18", nNumLowerPriceCards);
+
+		GameObject go = new GameObject("CardsManager");
+		go.SetActive(false);
+		CardsManager coManager = go.AddComponent<CardsManager>();
+		coManager._AllCards = new TCard[] { coCard };
+		go.SetActive(true);
+		return coManager;
+	}
+
+	internal static ShopSlot MakeSlot(string strUpgradeName, int nActivationPrice, params int[] tLvlPrices)
+	{
+		ShopSlot coSlot = new GameObject(strUpgradeName).AddComponent<ShopSlot>();
+		coSlot._UpgradeName = strUpgradeName;
+		coSlot._EquipmentPrice = new GameObject(strUpgradeName + "Price").AddComponent<ShipEqipmentPrice>();
+		coSlot._EquipmentPrice._InterpolateValues = false;
+		coSlot._EquipmentPrice._ActivationPrice = nActivationPrice;
+		coSlot._EquipmentPrice._LvlUpgradePrice = tLvlPrices;
+		coSlot._TextPriceOn = new GameObject("Price").AddComponent<TextMesh>();
+		return coSlot;
+	}
+
+	[Fact]
+	public void BuyingTheShieldSpendsItsPriceAndItsProductionRaisesTheLevel()
+	{
+		MakeCardsManager(0);
+		new GameObject("UpgradeManager").AddComponent<UpgradeManager>();
+
+		GameObject go = new GameObject("DialogUpgradeShop");
+		go.SetActive(false);
+		DialogUpgradeShop coDialog = go.AddComponent<DialogUpgradeShop>();
+		coDialog._Components = new TDialogComponent[0];
+		coDialog._ShopSlots = new ShopSlot[]
+		{
+			MakeSlot("Shield", 0, 30, 60, 90), MakeSlot("SingleShot", 0, 1000), MakeSlot("DoubleShot", 1000, 1000), MakeSlot("Laser", 1000, 1000),
+			MakeSlot("Missile", 1000, 1000), MakeSlot("EnergyShield", 1000, 1000), MakeSlot("Magnet", 1000, 1000), MakeSlot("MegaBomb", 1000, 1000),
+		};
+		go.SetActive(true);
+		Engine.Step(0.1f);
+
+		bool bCompleted = false;
+		System.Action onCompleted = () => bCompleted = true;
+		UpgradeManager.EventShieldCompleted += onCompleted;
+
+		SaveGame.CurrentNumCollectedStars = 100;
+		GameObject goBtnPlus = new GameObject("plus_shield");
+		goBtnPlus.AddComponent<BoxCollider>();
+		TButton coBtnPlus = goBtnPlus.AddComponent<TButton>();
+		coDialog.SetGamePadSetFocus(coBtnPlus);
+		coDialog.EvGamePadButtonPressed(GamePad.EGamePadButton.ButtonEnter, 0);
+		Engine.Step(0.1f);
+		UpgradeManager.EventShieldCompleted -= onCompleted;
+
+		Assert.True(bCompleted);
+		Assert.Equal(1, SaveGame.UpgradeLevelShield);
+		Assert.Equal(70, SaveGame.CurrentNumCollectedStars);
+		Assert.Equal(30, SaveGame.StarsSpentInShop);
+		Assert.Equal(1, PlayerPrefsWrapper.GetInt("QuadShieldJC", 0));
+
+		// The next level costs 60: 70 stars pay for it, then 10 don't.
+		Assert.True(coDialog.CanBuyUpgrade(SaveGame.CurrentNumCollectedStars));
+		coDialog.EvGamePadButtonPressed(GamePad.EGamePadButton.ButtonEnter, 0);
+		coDialog.EvGamePadButtonPressed(GamePad.EGamePadButton.ButtonEnter, 0);
+		Assert.Equal(2, SaveGame.UpgradeLevelShield);
+		Assert.Equal(10, SaveGame.CurrentNumCollectedStars);
+		Assert.False(coDialog.CanBuyUpgrade(SaveGame.CurrentNumCollectedStars));
+	}
+
+	[Fact]
+	public void ASlotSellsTheNextLevelOnlyWhenTheStarsPayAndTheMaximumAllows()
+	{
+		MakeCardsManager(0);
+		ShopSlot coSlot = MakeSlot("Magnet", 50, 20, 40);
+
+		coSlot.Init(-1, 2, null, 49, false);
+		Assert.Equal(50, coSlot.GetUpgradePrice(-1));
+		Assert.False(coSlot.CanBuyUpgrade(49, -1));
+		Assert.True(coSlot.CanBuyUpgrade(50, -1));
+		Assert.Equal("50", coSlot._TextPriceOn.text);
+
+		coSlot.SetUpgradePoints(1, 0, 1000);
+		Assert.True(coSlot.CanBuyUpgrade(1000, 1));
+		Assert.False(coSlot.CanBuyUpgrade(39, 1));
+
+		// A level in production counts toward the maximum.
+		coSlot.SetUpgradePoints(1, 1, 1000);
+		Assert.False(coSlot.CanBuyUpgrade(1000, 1));
+
+		coSlot.SetUpgradePoints(2, 0, 1000);
+		Assert.False(coSlot.CanBuyUpgrade(1000, 2));
+		Assert.False(coSlot._TextPriceOn.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void AnUpgradeJustCompletedShowsItsEffectUntilTheHangarCloses()
+	{
+		MakeCardsManager(0);
+		GameObject go = new GameObject("DialogUpgradeShop");
+		go.SetActive(false);
+		DialogUpgradeShop coDialog = go.AddComponent<DialogUpgradeShop>();
+		coDialog._TutorialFxJustCompleted = new GameObject("FxJustCompleted");
+		ShopSlot coSlot = MakeSlot("Laser", 10, 10, 10);
+
+		PlayerPrefsWrapper.SetInt("QuadLaserJC", 0);
+		coSlot.Init(0, 10, coDialog, 0, true);
+		Assert.Equal(0, coSlot.transform.childCount);
+
+		PlayerPrefsWrapper.SetInt("QuadLaserJC", 1);
+		coSlot.SetUpgradePoints(1, 0, 0);
+		Assert.Equal(1, coSlot.transform.childCount);
+
+		coSlot.DisableFxJustCompleted();
+		Engine.Step(0.1f);
+		Assert.Equal(0, coSlot.transform.childCount);
+	}
+}

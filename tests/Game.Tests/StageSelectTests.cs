@@ -1,0 +1,176 @@
+using UnityEngine;
+using Xunit;
+
+// J11: stage select. The unlock rules of StageDataNormalConsole (previous stage, medals, a purchase
+// that stays required), its missions and difficulties, and the stage selector that joins them.
+public class StageSelectTests
+{
+	public StageSelectTests()
+	{
+		Engine.Reset();
+		SaveGame.ResetSave();
+	}
+
+	private static void SetStageStatus(int nStageNr, StageDataConsole.EStageStatus eStatus)
+	{
+		PlayerPrefsWrapper.SetInt("Stage" + nStageNr + "Status", (int)eStatus);
+	}
+
+	private static StageDataNormalConsole MakeStageData(int nStageNr, int nRequiredMedals = 0, bool bRequireInApp = false)
+	{
+		StageDataNormalConsole coData = new GameObject("StageData" + nStageNr).AddComponent<StageDataNormalConsole>();
+		coData._RequireMedalsToPlay = nRequiredMedals;
+		coData._RequireInAppToPlay = bRequireInApp;
+		coData.Init(nStageNr, null);
+		coData.InitState(null);
+		return coData;
+	}
+
+	private static BtnSelectStageNormal MakeStageButton(int nStageNr)
+	{
+		GameObject go = new GameObject("Stage" + nStageNr);
+		go.SetActive(false);
+		go.AddComponent<BoxCollider>();
+		BtnSelectStageNormal coBtn = go.AddComponent<BtnSelectStageNormal>();
+		coBtn._Name = new GameObject("Name").AddComponent<TextMesh>();
+		coBtn._HiScore = new GameObject("HiScore").AddComponent<TextMesh>();
+		coBtn._StageData = new GameObject("Data").AddComponent<StageDataNormalConsole>();
+		coBtn._StageIcon = new GameObject("Icon").AddComponent<StageIconNormal>();
+		coBtn._StageIcon._IconLocked = new GameObject("Locked");
+		coBtn._StageIcon._IconUnlocked = new GameObject("Unlocked");
+		coBtn._BtnA = new GameObject("BtnA").AddComponent<DialogGamePadButton>();
+		coBtn._BtnA._Text = new GameObject("TextA").AddComponent<TextMesh>();
+		coBtn._BtnX = new GameObject("BtnX").AddComponent<DialogGamePadButton>();
+		coBtn._AlignConsoleButtons = new GameObject("Align").AddComponent<AlignConsoleButtons>();
+		coBtn._AlignConsoleButtons._Items = new AlignConsoleButtons.TextMeshData[0];
+		go.SetActive(true);
+		return coBtn;
+	}
+
+	[Fact]
+	public void CompletingAStageUnlocksTheNextOneInTheSelectorAndPressingItSelectsIt()
+	{
+		new GameObject("Localization").AddComponent<LocalizationManager>();
+		GameObject goManager = new GameObject("DialogManager");
+		goManager.SetActive(false);
+		DialogManager coManager = goManager.AddComponent<DialogManager>();
+		coManager._DialogPrefab = new GameObject[0];
+		coManager._DefaultAudioSource = goManager.AddComponent<AudioSource>();
+		goManager.SetActive(true);
+
+		SetStageStatus(1, StageDataConsole.EStageStatus.COMPLETED);
+		SetStageStatus(2, StageDataConsole.EStageStatus.LOCKED);
+
+		GameObject goDialog = new GameObject("DialogSelectStageConsole");
+		goDialog.SetActive(false);
+		DialogSelectStageConsole coDialog = goDialog.AddComponent<DialogSelectStageConsole>();
+		coDialog._BtnStages = new BtnSelectStage[] { MakeStageButton(1), MakeStageButton(2) };
+		coDialog._Components = coDialog._BtnStages;
+		goDialog.SetActive(true);
+
+		coDialog.Visible = true;
+
+		BtnSelectStageNormal coStage2 = (BtnSelectStageNormal)coDialog._BtnStages[1];
+		Assert.True(coStage2.IsPlayable);
+		Assert.Equal(StageDataConsole.EStageStatus.UNLOCKED_NOT_SELECTED, coStage2._StageData.StageState);
+		Assert.True(coStage2._StageIcon._IconUnlocked.activeSelf);
+		Assert.False(coStage2._StageIcon._IconLocked.activeSelf);
+		Assert.Equal((int)StageDataConsole.EStageStatus.UNLOCKED_NOT_SELECTED, PlayerPrefsWrapper.GetInt("Stage2Status", 0));
+
+		coDialog.SetGamePadSetFocus(coStage2);
+		coDialog.EvGamePadButtonPressed(GamePad.EGamePadButton.ButtonEnter, 0);
+
+		Assert.Equal(2, GameSettings.SelectedStage);
+		Assert.Equal(GameSettings.EStageType.NORMAL, GameSettings.SelectedStageType);
+		Assert.Equal(StageDataConsole.EStageStatus.UNLOCKED, coStage2._StageData.StageState);
+	}
+
+	[Fact]
+	public void AStageOpensOnlyWhenThePreviousOneIsCompleted()
+	{
+		SetStageStatus(1, StageDataConsole.EStageStatus.UNLOCKED);
+		StageDataNormalConsole coLocked = MakeStageData(2);
+		Assert.Equal(StageDataConsole.EStageStatus.LOCKED, coLocked.StageState);
+		Assert.False(coLocked.IsPlayable);
+		Assert.True(coLocked.RequirePrevStageToPlay);
+
+		SetStageStatus(1, StageDataConsole.EStageStatus.COMPLETED);
+		StageDataConsole coUnlocked = null;
+		System.Action<StageDataConsole> onUnlocked = coData => coUnlocked = coData;
+		StageDataConsole.EventStageJustUnlocked += onUnlocked;
+		StageDataNormalConsole coOpened = MakeStageData(2);
+		StageDataConsole.EventStageJustUnlocked -= onUnlocked;
+
+		Assert.True(coOpened.IsJustUnlocked);
+		Assert.True(coOpened.IsPlayable);
+		Assert.Same(coOpened, coUnlocked);
+	}
+
+	[Fact]
+	public void AStageThatRequiresMedalsWaitsForThem()
+	{
+		new GameObject("Missions").AddComponent<MissionsManager>();
+		SetStageStatus(2, StageDataConsole.EStageStatus.COMPLETED);
+
+		Assert.Equal(StageDataConsole.EStageStatus.LOCKED, MakeStageData(3, 2).StageState);
+
+		PlayerPrefsWrapper.SetInt(MissionsManager.GetNameForMission(1, 0, EGameDifficulty.Default, GameSettings.EStageType.NORMAL), 1);
+		PlayerPrefsWrapper.SetInt(MissionsManager.GetNameForMission(2, 3, EGameDifficulty.Hard, GameSettings.EStageType.NORMAL), 2);
+		Assert.Equal(StageDataConsole.EStageStatus.JUST_UNLOCKED, MakeStageData(3, 2).StageState);
+	}
+
+	[Fact]
+	public void AStageThatRequiresAPurchaseStaysLockedWhateverTheProgress()
+	{
+		SetStageStatus(1, StageDataConsole.EStageStatus.COMPLETED);
+		SetStageStatus(2, StageDataConsole.EStageStatus.COMPLETED);
+
+		StageDataNormalConsole coData = MakeStageData(2, 0, true);
+
+		Assert.Equal(StageDataConsole.EStageStatus.LOCKED, coData.StageState);
+		Assert.False(coData.IsPlayable);
+		Assert.True(coData.RequireInAppToPlay);
+	}
+
+	[Fact]
+	public void MissionsGiveMedalsAndUnlockTheNextDifficultyOnceAllAreShown()
+	{
+		SetStageStatus(1, StageDataConsole.EStageStatus.UNLOCKED);
+		for (int i = 0; i < 4; i++)
+		{
+			PlayerPrefsWrapper.SetInt(MissionsManager.GetNameForMission(1, i, EGameDifficulty.Default, GameSettings.EStageType.NORMAL), i < 3 ? 1 : 2);
+		}
+		StageDataNormalConsole coData = MakeStageData(1);
+
+		Assert.Equal(4, coData.TotalNumMedals);
+		Assert.True(coData.HasMissionJustUnlocked);
+		Assert.Equal(StageDataConsole.MissionsData.EState.JUST_COMPLETED, coData.GetMissionState(EGameDifficulty.Default, 3));
+		Assert.False(coData.IsDifficultyUnlocked(EGameDifficulty.Hard));
+
+		Assert.True(coData.UpdateMissionsJustCompleted());
+		Assert.False(coData.UpdateMissionsJustCompleted());
+
+		Assert.False(coData.HasMissionJustUnlocked);
+		Assert.True(coData.IsDifficultyUnlocked(EGameDifficulty.Hard));
+		Assert.False(coData.IsDifficultyUnlocked(EGameDifficulty.Insane));
+		Assert.Equal(1, PlayerPrefsWrapper.GetInt(MissionsManager.GetNameForMission(1, 3, EGameDifficulty.Default, GameSettings.EStageType.NORMAL), 0));
+	}
+
+	[Fact]
+	public void TheTournamentNeedsEnoughCompletedStagesAndAnActiveTournament()
+	{
+		StageDataTournamentConsole coData = new GameObject("Tournament").AddComponent<StageDataTournamentConsole>();
+		coData._RequiredNumCompletedStages = 2;
+		SetStageStatus(1, StageDataConsole.EStageStatus.COMPLETED);
+		coData.InitAvailable(1, null);
+		coData.InitState(null);
+		Assert.False(coData.HasRequiredNumCompletedStages);
+		Assert.Equal(StageDataConsole.EStageStatus.LOCKED, coData.StageState);
+
+		SetStageStatus(4, StageDataConsole.EStageStatus.COMPLETED);
+		coData.InitState(null);
+		Assert.True(coData.HasRequiredNumCompletedStages);
+		Assert.Equal(StageDataConsole.EStageStatus.UNLOCKED, coData.StageState);
+		Assert.False(coData.IsTournamentActive);
+	}
+}

@@ -1,0 +1,261 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// A stage as a level builder lays it out (blank art): the Stage, the equip dialog that sends the ship in,
+// and the units of the stage. Shared by the gameplay tests.
+public static class StageBuilder
+{
+	public static Stage MakeStage()
+	{
+		GameObject go = new GameObject("Stage");
+		go.SetActive(false);
+		Stage coStage = go.AddComponent<Stage>();
+		coStage._GameCompletedDelay = 1.0f;
+		go.SetActive(true);
+		return coStage;
+	}
+
+	// What the equip dialog does when the ship is sent in (DialogEquipShip.EvEndFadingToGame).
+	public static void SendShipIn()
+	{
+		GameObject go = new GameObject("DialogEquipShip");
+		go.SetActive(false);
+		DialogEquipShip coDialog = go.AddComponent<DialogEquipShip>();
+		GameObject goDemo = new GameObject("Demo");
+		goDemo.SetActive(false);
+		coDialog._EnergyShieldDemo = goDemo.AddComponent<DialogScaleInOut>();
+		coDialog._LaserDemo = goDemo.AddComponent<BulletLaserDemo>();
+		coDialog._SfxStartStage = new GameObject("SfxStartStage");
+		coDialog._SfxMenuSelect = new GameObject("SfxMenuSelect");
+		coDialog.EvEndFadingToGame();
+	}
+
+	// The game camera with its three cameras, looking down on the main plane.
+	public static GameCamera MakeCamera()
+	{
+		GlobalGameData coData = new GameObject("GlobalGameData").AddComponent<GlobalGameData>();
+		coData.difficultyNormal = new DifficultyLevel();
+		coData.difficultyHard = new DifficultyLevel();
+		coData.difficultyInsane = new DifficultyLevel();
+		coData.difficultyNightmare = new DifficultyLevel();
+
+		GameObject go = new GameObject("GameCamera");
+		go.SetActive(false);
+		GameCamera coCamera = go.AddComponent<GameCamera>();
+
+		GameObject goMain = new GameObject("Main Camera");
+		goMain.tag = "MainCamera";
+		goMain.AddComponent<Camera>();
+		goMain.transform.parent = go.transform;
+		goMain.transform.localPosition = new Vector3(0.0f, 14.0f, -6.0f);
+		goMain.transform.localRotation = Quaternion.Euler(65.0f, 0.0f, 0.0f);
+
+		coCamera._BulletsCamera = new GameObject("BulletsCamera").AddComponent<Camera>();
+		coCamera._CubeFontsCamera = new GameObject("CubeFontsCamera").AddComponent<Camera>();
+		go.SetActive(true);
+		return coCamera;
+	}
+
+	public static T MakeEnemy<T>(float fHealth, int nPoints) where T : Enemy
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.SetActive(false);
+		T coEnemy = go.AddComponent<T>();
+		coEnemy.health = fHealth;
+		coEnemy.points = nPoints;
+		coEnemy.speed = 0.0f;
+		go.SetActive(true);
+		return coEnemy;
+	}
+
+	// A wave whose units are already out (its own spawning needs the camera).
+	public static Wave MakeWave(int nEnemies, int nPoints)
+	{
+		GameObject go = new GameObject("Wave");
+		go.SetActive(false);
+		Wave coWave = go.AddComponent<Wave>();
+		coWave.EnemiesNo = nEnemies;
+		coWave.points = nPoints;
+		return coWave;
+	}
+}
+
+// J19: the stage's flow: start, completion after the boss, game over, quit; and its score and multiplier rules.
+public class StageTests
+{
+	public StageTests()
+	{
+		Engine.Reset();
+	}
+
+	[Fact]
+	public void TheStageStartsWhenTheShipIsSentInAndIsCompletedAfterTheBossIsKilled()
+	{
+		Stage coStage = StageBuilder.MakeStage();
+		List<string> events = new List<string>();
+		System.Action start = () => events.Add("start");
+		System.Action boss = () => events.Add("boss");
+		System.Action delayed = () => events.Add("delayed");
+		System.Action completed = () => events.Add("completed");
+		Stage.EventStartGame += start;
+		Stage.EventBossDestroyed += boss;
+		Stage.EventDelayedGameCompletedStarted += delayed;
+		Stage.EventGameCompleted += completed;
+		try
+		{
+			Engine.Step(0.1f);
+			Assert.False(coStage.isStarted());
+
+			StageBuilder.SendShipIn();
+			Assert.True(coStage.isStarted());
+			Assert.True(coStage.isGameActive());
+
+			Boss coBoss = StageBuilder.MakeEnemy<Boss>(1.0f, 5000);
+			coBoss.gameObject.AddComponent<Rigidbody>();
+			coBoss.towerSlots = new Boss.TowerSlot[0];
+			Engine.Step(0.1f);
+
+			coBoss.TakeDamage(10.0f, Vector3.zero);
+			Assert.Equal(new[] { "start", "boss", "delayed" }, events);
+			Assert.True(coStage.isGameCompleted());
+			Assert.False(coStage.isGameActive());
+			Assert.Equal(5000, coStage.Points);
+
+			Engine.Run(1.2f, 0.1f);
+			Assert.Equal(new[] { "start", "boss", "delayed", "completed" }, events);
+			Assert.False(coStage.isGameOver());
+		}
+		finally
+		{
+			Stage.EventStartGame -= start;
+			Stage.EventBossDestroyed -= boss;
+			Stage.EventDelayedGameCompletedStarted -= delayed;
+			Stage.EventGameCompleted -= completed;
+		}
+	}
+
+	[Fact]
+	public void AGameOverCannotBeCompletedAndAQuitEndsTheStage()
+	{
+		Stage coStage = StageBuilder.MakeStage();
+		int nGameOver = 0, nCompleted = 0, nQuit = 0;
+		System.Action over = () => nGameOver++;
+		System.Action completed = () => nCompleted++;
+		System.Action quit = () => nQuit++;
+		Stage.EventGameOver += over;
+		Stage.EventGameCompleted += completed;
+		Stage.EventQuitGame += quit;
+		try
+		{
+			coStage.EvGameOver();
+			Assert.Equal(0, nGameOver);		// not started yet
+
+			StageBuilder.SendShipIn();
+			coStage.EvGameOver();
+			coStage.EvGameOver();
+			Assert.Equal(1, nGameOver);
+			Assert.True(coStage.isGameOver());
+
+			// the boss dying after the ship does not complete the stage
+			Boss coBoss = StageBuilder.MakeEnemy<Boss>(1.0f, 100);
+			coBoss.gameObject.AddComponent<Rigidbody>();
+			coBoss.towerSlots = new Boss.TowerSlot[0];
+			Engine.Step(0.1f);
+			coBoss.TakeDamage(10.0f, Vector3.zero);
+			Engine.Run(2.0f, 0.1f);
+			Assert.Equal(0, nCompleted);
+			Assert.False(coStage.isGameCompleted());
+
+			// the pause menu's "yes" (its button handler): the stage is quit, then the menu loads the stage selector
+			// through the fade screen, which this stage does not have
+			GameObject goPause = new GameObject("DialogPauseMenu");
+			goPause.SetActive(false);
+			DialogPauseMenu coPause = goPause.AddComponent<DialogPauseMenu>();
+			Assert.Throws<System.Reflection.TargetInvocationException>(() =>
+				typeof(DialogPauseMenu).GetMethod("EvBtnYesPressed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(coPause, null));
+			Assert.Equal(1, nQuit);
+			Assert.False(coStage.isGameActive());
+		}
+		finally
+		{
+			Stage.EventGameOver -= over;
+			Stage.EventGameCompleted -= completed;
+			Stage.EventQuitGame -= quit;
+		}
+	}
+
+	[Fact]
+	public void MultiplierPointsCountOnlyForWholeWavesAndAnEscapeLosesThem()
+	{
+		Stage coStage = StageBuilder.MakeStage();
+		coStage._PornoPointsLevels = new int[] { 0, 2, 4 };
+		List<int[]> changes = new List<int[]>();
+		System.Action<int, int, int, int> changed = (a, b, c, d) => changes.Add(new[] { a, b, c, d });
+		Stage.EventPornoPointsChanged += changed;
+		try
+		{
+			StageBuilder.SendShipIn();
+			changes.Clear();
+
+			// a kill is pending until its wave is destroyed
+			coStage.AddPornoPoints(1);
+			Assert.Empty(changes);
+			coStage.AddPoints(10);
+			Assert.Equal(10, coStage.Points);
+
+			coStage.AddPornoPoints(1);
+			coStage.UsePornoPoints();
+			Assert.Equal(new[] { 2, 2, 4, 1 }, changes[changes.Count - 1]);
+			Assert.Equal("x2", coStage.getPornoName(1));
+
+			// points are multiplied by the level
+			coStage.AddPoints(10);
+			Assert.Equal(30, coStage.Points);
+
+			// top level: the bar stays full
+			coStage.AddPornoPoints(5);
+			coStage.UsePornoPoints();
+			Assert.Equal(new[] { 2, 4, 4, 2 }, changes[changes.Count - 1]);
+
+			// an escaping unit loses the chain; pending points too
+			coStage.AddPornoPoints(3);
+			coStage.ResetPornoPoints(true);
+			Assert.Equal(new[] { 0, 0, 2, 0 }, changes[changes.Count - 1]);
+			coStage.UsePornoPoints();
+			coStage.AddPoints(10);
+			Assert.Equal(40, coStage.Points);
+		}
+		finally
+		{
+			Stage.EventPornoPointsChanged -= changed;
+		}
+	}
+
+	[Fact]
+	public void TheSummaryReadsTheStagesTotalsAndWhatWasDestroyed()
+	{
+		Stage coStage = StageBuilder.MakeStage();
+		Enemy coTower = StageBuilder.MakeEnemy<Enemy>(5.0f, 100);
+		coTower.stars = 3;
+		Enemy coBossPart = StageBuilder.MakeEnemy<Enemy>(5.0f, 100);
+		coBossPart.ignoreStats = true;
+		Wave coWave = StageBuilder.MakeWave(4, 500);
+		GameObject goPrefab = new GameObject("UnitPrefab");
+		goPrefab.SetActive(false);
+		goPrefab.AddComponent<Enemy>().stars = 2;
+		coWave.EnemyPrefab = goPrefab;
+		coWave.gameObject.SetActive(true);
+
+		StageBuilder.SendShipIn();
+		coStage.AddExtraStageStars(10);
+
+		Assert.Equal(5, coStage._Stats_UnitsTotal);			// the wave's 4 and the tower (the prefab is no unit)
+		Assert.Equal(4 * 2 + 3 + 10, coStage._Stats_StarsTotal);
+
+		coTower.TakeDamage(5.0f);
+		coBossPart.TakeDamage(5.0f);
+		Assert.Equal(1, coStage._Stats_UnitsDestroyed);
+		Assert.Equal(200, coStage.Points);
+	}
+}
