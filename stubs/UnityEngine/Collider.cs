@@ -4,7 +4,7 @@ using System;
 namespace UnityEngine
 {
 	/// <summary>
-	/// A shape that rays can hit. There is no physics simulation: colliders answer ray casts
+	/// A shape that rays can hit and that raises trigger messages (TriggerPhysics). Nothing is simulated: colliders answer ray casts
 	/// (their own Raycast and Physics.Raycast) and report their world bounds.
 	/// </summary>
 	public class Collider : Component

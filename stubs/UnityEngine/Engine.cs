@@ -29,13 +29,14 @@ namespace UnityEngine
 
 		public static bool QuitRequested { get; set; }
 
-		// One frame: input edges, time, Start, Update, invokes and coroutines, LateUpdate, OnGUI,
+		// One frame: input edges, time, Start, the physics step (FixedUpdate, trigger messages), Update, invokes and coroutines, LateUpdate, OnGUI,
 		// end-of-frame coroutines, pending destroys, pending level load.
 		public static void Step(float deltaTime)
 		{
 			Input.BeginFrame();
 			Time.Advance(Math.Max(0f, deltaTime));
 			SceneState.RunStarts();
+			TriggerPhysics.Step();
 			SceneState.Broadcast("Update");
 			SceneState.ProcessInvokes();
 			SceneState.ProcessCoroutines(false);
@@ -112,6 +113,8 @@ namespace UnityEngine
 			Screen.Reset();
 			Resources.Reset();
 			LayerMask.Reset();
+			HolderSettings.Reset();
+			TriggerPhysics.Reset();
 			PlayerPrefs.Unload();
 			QuitRequested = false;
 		}

@@ -36,11 +36,12 @@ namespace UnityEngine
 		Material m_Material;
 		CharacterInfo[] m_CharacterInfo = new CharacterInfo[0];
 
-		// A font made without its art has a material of its own, as every font asset has.
+		// A font made without its art has a material and a (blank) atlas texture of its own, as every font asset has.
 		public Font()
 		{
 			m_Material = new Material(Shader.Find("GUI/Text Shader"));
 			m_Material.name = "Font Material";
+			m_Material.mainTexture = new Texture2D(8, 8);
 		}
 
 		public Material material

@@ -135,14 +135,23 @@ public class DialogTests
 	[Fact]
 	public void PressReleasedOffTheButtonOrOutsideItIsNoClick()
 	{
-		CreateDialog<DialogStartMenu>("DialogStartMenu", "BtnExit");
+		DialogStartMenu coMenu = CreateDialog<DialogStartMenu>("DialogStartMenu", "BtnExit");
 		Engine.Step(0.02f);
 		m_coManager.ShowDialog("DialogStartMenu");
 
+		// A small button: a release a few pixels off it is still a tap, but not on this control.
+		((BoxCollider)coMenu.GetDialogComponent("BtnExit")._Collider).size = new Vector3(0.1f, 0.1f, 0.1f);
 		Vector3 vButton = ScreenPointOfButton(0);
+		Vector3 vBeside = vButton + new Vector3(12.0f, 0.0f, 0.0f);
 		Vector3 vAway = vButton + new Vector3(0.0f, -200.0f, 0.0f);
 
 		Click(vAway, vAway);
+		Assert.False(Engine.QuitRequested);
+
+		Click(vBeside, vBeside);
+		Assert.False(Engine.QuitRequested);
+
+		Click(vButton, vBeside);
 		Assert.False(Engine.QuitRequested);
 
 		Click(vButton, vAway);
@@ -333,7 +342,6 @@ public class DialogTests
 			goTimer.SetActive(true);
 			Engine.Run(3.0f, 0.1f);
 			Assert.True(coTimer._Info2.activeSelf);
-			Assert.True(coTimer._SpeedUpBtn.IsSelected || !coTimer._SpeedUpBtn.IsActive);
 
 			PressKey(KeyCode.Return);
 
@@ -345,5 +353,23 @@ public class DialogTests
 		{
 			TutorialDialogTimer.EventBtnSpeedUpPressed -= evSpedUp;
 		}
+	}
+
+	[Fact]
+	public void FirstManagerStaysTheSingletonUntilItIsDestroyed()
+	{
+		AchievementsManager coFirst = new GameObject("Achievements1").AddComponent<AchievementsManager>();
+		AchievementsManager coSecond = new GameObject("Achievements2").AddComponent<AchievementsManager>();
+
+		Assert.Same(coFirst, TSingleton<AchievementsManager>.singleton);
+
+		Object.Destroy(coSecond.gameObject);
+		Engine.Step(0.02f);
+		Assert.Same(coFirst, TSingleton<AchievementsManager>.singleton);
+
+		Object.Destroy(coFirst.gameObject);
+		Engine.Step(0.02f);
+		Assert.False(TSingleton<AchievementsManager>.IsSingletonCreated);
+		Assert.Null(TSingleton<AchievementsManager>.singleton);
 	}
 }

@@ -22,10 +22,18 @@ public class LocalizationTests
 	{
 		LocalizationManager coManager = CreateManager();
 
+		// The scene gives the Cyrillic font; a font asset's material carries the font's texture.
+		LocalizationManager.LanguageData coRussian = new LocalizationManager.LanguageData();
+		coRussian._Language = LocalizationManager.ELanguageID.RUSSIAN;
+		coRussian._Font = new Font();
+		coRussian._Font.material.mainTexture = new Texture2D(1, 1);
+		coManager._LanguagesData = new LocalizationManager.LanguageData[] { coRussian };
+
 		GameObject goText = new GameObject("StageLabel");
 		goText.SetActive(false);
 		TextMesh coMesh = goText.AddComponent<TextMesh>();
 		coMesh.font = new Font();
+		coMesh.font.material.mainTexture = new Texture2D(1, 1);
 		LocalizationTextMesh coText = goText.AddComponent<LocalizationTextMesh>();
 		coText._TextMesh = coMesh;
 		coText._TextID = "ID_M_026";
@@ -40,6 +48,7 @@ public class LocalizationTests
 
 		Assert.Equal(LocalizationManager.ELanguageID.RUSSIAN, coManager.SelectedLanguage);
 		Assert.Equal("Stage", coMesh.text);
+		Assert.Same(coRussian._Font, coMesh.font);
 		Assert.Equal((int)LocalizationManager.ELanguageID.RUSSIAN, PlayerPrefs.GetInt("SelectedLanguage", 0));
 	}
 
