@@ -1,8 +1,43 @@
-// The start: does the host's part on the engine stand-in.
+using System.Globalization;
+using UnityEngine;
+
+// The start: does the host's part on the engine stand-in. It registers the levels, loads the first one
+// and runs the frames for a number of seconds (the first argument, 20 by default); the game's log is
+// printed by the engine, with each level loaded, and each dialog shown is printed here.
+// The saved progress is in Engine.PersistentDataPath (GAME_DATA_PATH): on a first run the splash asks
+// for the intro stage, Stage_0, which is not built here.
 public static class Program
 {
 	public static int Main(string[] args)
 	{
+		float fSeconds = args.Length > 0 ? float.Parse(args[0], CultureInfo.InvariantCulture) : 20.0f;
+
+		Engine.RegisterLevel("Start", Levels.BuildStart);
+		Engine.RegisterLevel("MainMenu", BuildMainMenu);
+		DialogManager.EventDialogOpened += EvDialogShown;
+
+		Application.LoadLevel(0);
+		Engine.Run(fSeconds);
 		return 0;
+	}
+
+	static void BuildMainMenu()
+	{
+		Levels.BuildMainMenu();
+
+		foreach (TDialog coDialog in UnityEngine.Object.FindObjectsOfType<TDialog>())
+		{
+			coDialog.EvDialogEndShowing += EvDialogEndShowing;
+		}
+	}
+
+	static void EvDialogShown(TDialog coDialog)
+	{
+		System.Console.WriteLine("Dialog shown: " + coDialog.name);
+	}
+
+	static void EvDialogEndShowing(string strName)
+	{
+		System.Console.WriteLine("Dialog shown: " + strName);
 	}
 }
