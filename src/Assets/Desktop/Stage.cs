@@ -163,6 +163,9 @@ public class Stage : TSingleton<Stage>
 		GameStatistics.IncStartStage();
 		ResetPornoPoints(false);
 
+		if (TSingleton<MissionsManager>.IsSingletonCreated)
+			TSingleton<MissionsManager>.singleton.StartAllMissions();
+
 		if (EventStartGame != null)
 			EventStartGame();
 	}

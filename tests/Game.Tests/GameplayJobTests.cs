@@ -1,0 +1,657 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// The player's ship as its prefab holds it (blank art): the ship's collider and body, the flash, the model,
+// the engine's particles and the five weapon slots. Shared by the gameplay job tests.
+public static class ShipBuilder
+{
+	// A player bullet: a BulletSimple with a small sphere collider.
+	public static BulletSimple MakeBulletPrefab()
+	{
+		GameObject go = new GameObject("PlayerBullet");
+		go.SetActive(false);
+		go.AddComponent<SphereCollider>().radius = 0.1f;
+		BulletSimple coBullet = go.AddComponent<BulletSimple>();
+		coBullet.ttl = 0.0f;
+		return coBullet;
+	}
+
+	// The ship flies under the game camera (the stage's pivot); its single shot fires coBullet.
+	// As a prefab (coCamera null) it stays out of the scene until the game instantiates it.
+	public static T MakeShip<T>(GameCamera coCamera, BulletSimple coBullet, float fDamage) where T : Player
+	{
+		bool bPrefab = coCamera == null;
+		if (!TSingleton<CardsManager>.IsSingletonCreated)
+		{
+			MakeCardsManager();
+		}
+
+		GameObject go = NewObject("PlayerShip", bPrefab);
+		go.tag = "Player";
+		if (!bPrefab)
+		{
+			go.SetActive(false);
+			go.transform.parent = coCamera.transform;
+			go.transform.localPosition = new Vector3(0.0f, 5.0f, -0.25f);
+		}
+
+		SphereCollider coCollider = go.AddComponent<SphereCollider>();
+		coCollider.radius = 0.32f;
+		go.AddComponent<Rigidbody>();
+		FlashHit coFlash = go.AddComponent<FlashHit>();
+		coFlash.target_renderers = new Renderer[0];
+		coFlash.animated_renderers = new Renderer[0];
+
+		T coShip = go.AddComponent<T>();
+		coShip._ShipCollider = coCollider;
+		coShip._BaseSpeed = 6.0f;
+		coShip.ShipModel = Child(go, "Model", Vector3.zero, bPrefab);
+		coShip.EngineFx = Child(go, "EngineFx", Vector3.zero, bPrefab).gameObject.AddComponent<ParticleSystem>();
+		coShip.KillPrefab = Prefab("Kill");
+
+		Weapon_SingleShot coSingle = WeaponPrefab<Weapon_SingleShot>(eWeaponType.SingleShot);
+		coSingle._UpgradeProbabilityCurve = new AnimationCurve();
+		coSingle._WeaponLevels = new Weapon_SingleShot.WeaponLevel_SingleShot[]
+		{
+			new Weapon_SingleShot.WeaponLevel_SingleShot
+			{
+				_Prefabs = new WeaponPlayer.WeaponBullet[] { new WeaponPlayer.WeaponBullet { _Prefab = coBullet } },
+				_Damage = fDamage,
+				_FireRate = 0.25f,
+				_Speed = 10.0f
+			}
+		};
+		Weapon_Laser coLaser = WeaponPrefab<Weapon_Laser>(eWeaponType.Laser);
+		coLaser._WeaponLevels = new Weapon_Laser.WeaponLevel_Laser[]
+		{
+			new Weapon_Laser.WeaponLevel_Laser { _Prefabs = new WeaponPlayer.WeaponBullet[] { new WeaponPlayer.WeaponBullet() } }
+		};
+		Weapon_DoubleShot coDouble = WeaponPrefab<Weapon_DoubleShot>(eWeaponType.DoubleShot);
+		coDouble._WeaponLevels = new Weapon_DoubleShot.WeaponLevel_DobleShot[0];
+		Weapon_Missile coMissile = WeaponPrefab<Weapon_Missile>(eWeaponType.Missile);
+		coMissile._WeaponLevels = new Weapon_Missile.WeaponLevel_Missile[0];
+		Weapon_MegaBomb coBomb = WeaponPrefab<Weapon_MegaBomb>(eWeaponType.MegaBomb);
+		coBomb._WeaponLevels = new Weapon_MegaBomb.WeaponLevel_MegaBomb[0];
+
+		// the gun's muzzle is at the ship's nose, ahead of its collider
+		WeaponPlayer[] weapons = { coSingle, coLaser, coDouble, coMissile, coBomb };
+		coShip.WeaponSlots = new Player.PlayerWeaponSlot[weapons.Length];
+		for (int i = 0; i < weapons.Length; i++)
+		{
+			coShip.WeaponSlots[i] = new Player.PlayerWeaponSlot { _WeaponPrefab = weapons[i], _Pivot = Child(go, "Pivot" + i, new Vector3(0.0f, 0.0f, 0.6f), bPrefab) };
+		}
+
+		if (!bPrefab)
+		{
+			go.SetActive(true);
+		}
+		return coShip;
+	}
+
+	// The cards manager with the game's 24 cards, none collected.
+	public static CardsManager MakeCardsManager()
+	{
+		GameObject go = new GameObject("CardsManager");
+		go.SetActive(false);
+		CardsManager coManager = go.AddComponent<CardsManager>();
+		coManager._AllCards = new TCard[24];
+		for (int i = 0; i < 24; i++)
+		{
+			coManager._AllCards[i] = new GameObject("CCard" + (i + 1)).AddComponent<TCard>();
+			coManager._AllCards[i]._CardID = "CCard" + (i + 1);
+		}
+		go.SetActive(true);
+		return coManager;
+	}
+
+	public static GameObject Prefab(string strName)
+	{
+		GameObject go = new GameObject(strName);
+		go.SetActive(false);
+		return go;
+	}
+
+	static T WeaponPrefab<T>(eWeaponType eType) where T : WeaponPlayer
+	{
+		T coWeapon = Prefab(typeof(T).Name).AddComponent<T>();
+		coWeapon.type = eType;
+		return coWeapon;
+	}
+
+	static int s_nAssets;
+
+	// A scene object, or an asset outside the scene (a prefab's part).
+	static GameObject NewObject(string strName, bool bPrefab)
+	{
+		return bPrefab ? Resources.Load<GameObject>("G5b/" + strName + (++s_nAssets)) : new GameObject(strName);
+	}
+
+	static Transform Child(GameObject goParent, string strName, Vector3 vLocalPosition, bool bPrefab)
+	{
+		GameObject go = NewObject(strName, bPrefab);
+		go.transform.parent = goParent.transform;
+		go.transform.localPosition = vLocalPosition;
+		return go.transform;
+	}
+}
+
+// J12, J13: flying the ship and its weapons.
+public class ShipTests
+{
+	public ShipTests()
+	{
+		Engine.Reset();
+		SaveGame.ResetSave();
+		GameSettings.SelectedStage = 1;
+		GameSettings.ControlType = GameSettings.EControlType.TOUCH;
+	}
+
+	// J12: with the mouse the ship flies to the pointer's point on the main plane, banks on the spring (RK4)
+	// while it moves, and the camera slides after it.
+	[Fact]
+	public void TheShipFollowsTheMouseBanksAndTheCameraFollows()
+	{
+		StageBuilder.MakeStage();
+		GameCamera coCamera = StageBuilder.MakeCamera();
+		coCamera.LevelWidth = 2.0f;
+		new GameObject("GameInput").AddComponent<GameInput>();
+		Player coShip = ShipBuilder.MakeShip<Player>(coCamera, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		Engine.SetMousePosition(new Vector3(Screen.width * 0.5f, Screen.height * 0.3f, 0.0f));
+
+		StageBuilder.SendShipIn();
+		Engine.Run(2.5f, 0.05f);
+		Assert.True(coShip.IsFlying);
+		float fCameraX = coCamera.LocalPosition.x;
+		Assert.InRange(coShip.Position.y, -0.01f, 0.01f);		// down on the main plane
+
+		// the pointer goes right: the ship banks on its way there
+		Engine.SetMousePosition(new Vector3(Screen.width * 0.8f, Screen.height * 0.3f, 0.0f));
+		float fMaxBank = 0.0f;
+		for (int i = 0; i < 40; i++)
+		{
+			Engine.Step(0.05f);
+			fMaxBank = Mathf.Max(fMaxBank, Mathf.Abs(Mathf.DeltaAngle(0.0f, coShip.ShipModel.localEulerAngles.z)));
+		}
+		Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+		Vector3 vPointer = ray.origin + ray.direction * (-ray.origin.y / ray.direction.y);
+		Assert.InRange(coShip.Position.x, vPointer.x - 0.05f, vPointer.x + 0.05f);
+		Assert.True(fMaxBank > 5.0f);
+		Assert.True(coCamera.LocalPosition.x > fCameraX + 0.1f);
+
+		// settled: level again
+		Engine.Run(3.0f, 0.05f);
+		Assert.InRange(Mathf.DeltaAngle(0.0f, coShip.ShipModel.localEulerAngles.z), -1.0f, 1.0f);
+	}
+
+	// J13: the single shot fires at its rate while the ship flies; a bullet that meets an enemy (the trigger
+	// between the bullet's collider and the enemy's body) damages it with the weapon's damage and is gone;
+	// the last hit destroys the enemy and gives its points.
+	[Fact]
+	public void TheShipsBulletsHitAnEnemyAheadAndDestroyIt()
+	{
+		Stage coStage = StageBuilder.MakeStage();
+		GameCamera coCamera = StageBuilder.MakeCamera();
+		ShipBuilder.MakeShip<Player>(coCamera, ShipBuilder.MakeBulletPrefab(), 3.0f);
+		Engine.SetMousePosition(new Vector3(Screen.width * 0.5f, Screen.height * 0.2f, 0.0f));
+		StageBuilder.SendShipIn();
+		Engine.Run(1.5f, 0.05f);
+		Assert.Equal(0, coStage._Stats_ShotsFired);		// no weapons while flying in
+
+		Engine.Run(2.0f, 0.05f);
+		Assert.True(coStage._Stats_ShotsFired >= 3);
+		Vector3 vShip = Player.singleton.Position;
+
+		Enemy coEnemy = StageBuilder.MakeEnemy<Enemy>(10.0f, 100);
+		coEnemy.gameObject.AddComponent<Rigidbody>();
+		coEnemy.gameObject.AddComponent<BoxCollider>().size = new Vector3(1.0f, 1.0f, 0.5f);
+		coEnemy.transform.position = vShip + new Vector3(0.0f, 0.0f, 2.5f);
+		List<float> healths = new List<float>();
+		coEnemy.EventEnemyHealthChanged += (h, max) => healths.Add(h);
+
+		Engine.Run(0.6f, 0.05f);
+		Assert.NotEmpty(healths);
+		Assert.Equal(10.0f - 3.0f * healths.Count, healths[healths.Count - 1], 3);
+		// every bullet that hit is gone: none is beyond the enemy
+		foreach (BulletSimple coBullet in Object.FindObjectsOfType<BulletSimple>())
+		{
+			Assert.True(coBullet.transform.position.z < coEnemy.transform.position.z);
+		}
+
+		Engine.Run(1.0f, 0.05f);
+		Assert.True(coEnemy == null);
+		Assert.Equal(100, coStage.Points);
+		Assert.Equal(1, coStage._Stats_UnitsDestroyed);
+	}
+}
+
+// J15: bonuses.
+public class BonusTests
+{
+	public BonusTests()
+	{
+		Engine.Reset();
+		SaveGame.ResetSave();
+		GameSettings.SelectedStage = 1;
+		GameSettings.ControlType = GameSettings.EControlType.TOUCH;
+	}
+
+	// A destroyed enemy's stars pop out (the bonus manager); the ship's magnet pulls those in its radius
+	// to the ship, which collects them on contact: the stage counts them.
+	[Fact]
+	public void TheMagnetPullsTheStarsOfAKilledEnemyToTheShipWhichCollectsThem()
+	{
+		Stage coStage = StageBuilder.MakeStage();
+		coStage._EnableWeapons = false;
+		GameCamera coCamera = StageBuilder.MakeCamera();
+
+		GameObject goStar = Resources.Load<GameObject>("G5b/Star");
+		goStar.AddComponent<SphereCollider>().radius = 0.2f;
+		goStar.AddComponent<BonusStar>().Type = eBonusType.Star;
+		GameObject go = new GameObject("BonusManager");
+		go.SetActive(false);
+		go.AddComponent<BonusManager>().StarPrefab = goStar;
+		go.SetActive(true);
+
+		GameObject goMagnet = Resources.Load<GameObject>("G5b/Magnet");
+		goMagnet.AddComponent<ShipEquipment_Magnet>()._RadiusMinMax = new Vector2(3.0f, 3.0f);
+		SaveGame.UpgradeLevelMagnet = 0;
+		Player coShip = ShipBuilder.MakeShip<Player>(coCamera, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		coShip._MagnetPrefab = goMagnet;
+		Engine.SetMousePosition(new Vector3(Screen.width * 0.5f, Screen.height * 0.2f, 0.0f));
+		StageBuilder.SendShipIn();
+		Engine.Run(3.0f, 0.05f);
+
+		Enemy coEnemy = StageBuilder.MakeEnemy<Enemy>(1.0f, 0);
+		coEnemy.stars = 3;
+		coEnemy.bonusStarsSpread = 0.5f;
+		coEnemy.transform.position = coShip.Position + new Vector3(0.0f, 0.0f, 2.0f);
+		Engine.Step(0.05f);
+		coEnemy.TakeDamage(1.0f);
+		Engine.Step(0.05f);
+		Assert.Equal(3, Object.FindObjectsOfType<BonusStar>().Length);
+		Assert.Equal(0, coStage._Stats_StarsCollected);
+
+		Engine.Run(2.0f, 0.05f);
+		Assert.Equal(3, coStage._Stats_StarsCollected);
+		Assert.Empty(Object.FindObjectsOfType<BonusStar>());
+		Assert.Empty(coStage.GetBonusList());
+	}
+}
+
+// J17: missions of a stage.
+public class MissionTests
+{
+	public MissionTests()
+	{
+		Engine.Reset();
+		SaveGame.ResetSave();
+		GameSettings.SelectedStage = 1;
+		GameSettings.SelectedStageType = GameSettings.EStageType.NORMAL;
+		GameSettings.SelectedDifficulty = EGameDifficulty.Default;
+	}
+
+	// The stage's missions start with the stage; when it is completed with every unit destroyed, the
+	// "destroy 90%" mission is completed, said and kept for the stage selector.
+	[Fact]
+	public void TheDestroyMissionIsCompletedWhenTheStageEndsWithItsUnitsDestroyed()
+	{
+		Stage coStage = StageBuilder.MakeStage();
+		GameObject goMission = ShipBuilder.Prefab("MissionDestroy");
+		goMission.AddComponent<MissionDestroyObjectsPercent>()._PercentToComplete = 90;
+		GameObject go = new GameObject("MissionsManager");
+		go.SetActive(false);
+		MissionsManager coMissions = go.AddComponent<MissionsManager>();
+		coMissions._GameMissions = new MissionsManager.LevelMissionsContainer[]
+		{
+			new MissionsManager.LevelMissionsContainer { _Missions = new TMission[] { goMission.GetComponent<TMission>() } }
+		};
+		go.SetActive(true);
+
+		Enemy coTower = StageBuilder.MakeEnemy<Enemy>(1.0f, 10);
+		Boss coBoss = StageBuilder.MakeEnemy<Boss>(1.0f, 100);
+		coBoss.gameObject.AddComponent<Rigidbody>();
+		coBoss.towerSlots = new Boss.TowerSlot[0];
+		List<TMission> completed = new List<TMission>();
+		System.Action<TMission> onCompleted = m => completed.Add(m);
+		TMission.EventMissionCompleted += onCompleted;
+		try
+		{
+			StageBuilder.SendShipIn();
+			Assert.Single(coMissions._Missions);
+			Assert.False(coMissions.AllMissionCompleted);
+
+			coTower.TakeDamage(1.0f);
+			Engine.Step(0.1f);
+			coBoss.TakeDamage(1.0f, Vector3.zero);
+			Engine.Run(1.2f, 0.1f);
+
+			Assert.True(coStage.isGameCompleted());
+			Assert.True(coMissions.AllMissionCompleted);
+			Assert.Equal(new[] { coMissions._Missions[0] }, completed);
+			Assert.Equal(2, PlayerPrefsWrapper.GetInt(MissionsManager.GetNameForMission(1, 0, EGameDifficulty.Default, GameSettings.EStageType.NORMAL), 0));
+		}
+		finally
+		{
+			TMission.EventMissionCompleted -= onCompleted;
+		}
+	}
+}
+
+// J18: the in-game panels: the enemy's health panel.
+public class PanelTests
+{
+	public PanelTests()
+	{
+		Engine.Reset();
+		SaveGame.ResetSave();
+	}
+
+	// The panel over an enemy shows its health in percent when it is hit, then 0% when it is destroyed,
+	// fades out and goes.
+	[Fact]
+	public void TheEnemyPanelShowsTheEnemysHealthAndGoesWithIt()
+	{
+		StageBuilder.MakeStage();
+		StageBuilder.SendShipIn();
+		Enemy coEnemy = StageBuilder.MakeEnemy<Enemy>(10.0f, 100);
+
+		GameObject go = new GameObject("EnemyPanel");
+		go.SetActive(false);
+		go.transform.parent = coEnemy.transform;
+		EnemyPanel coPanel = go.AddComponent<EnemyPanel>();
+		coPanel._Enemy = coEnemy;
+		coPanel._EnemyTransform = coEnemy.transform;
+		GameObject goFade = new GameObject("Fade");
+		goFade.SetActive(false);
+		goFade.transform.parent = go.transform;
+		coPanel._FadeInOut = goFade.AddComponent<DialogFadeInOut>();
+		coPanel._FadeInOut._Animation = new AnimationCurve { keys = new[] { new Keyframe(0.0f, 0.0f), new Keyframe(1.0f, 1.0f) } };
+		coPanel._FadeInOut._Renderers = new Renderer[0];
+		coPanel._FadeInOut._TextRenderers = new TextMesh[0];
+		coPanel._FadeInOut._SpriteRenderers = new SpriteRenderer[0];
+		coPanel._TextHealthPercent = new GameObject("Text").AddComponent<TextMesh>();
+		coPanel._TextHealthPercent.transform.parent = go.transform;
+		GameObject goLine = new GameObject("Line");
+		goLine.transform.parent = go.transform;
+		goLine.AddComponent<MeshFilter>();
+		coPanel._LineToShip = goLine.AddComponent<GUILineRenderer>();
+		coPanel._RendererHealthBar = new GameObject("Bar").AddComponent<MeshRenderer>();
+		coPanel._RendererHealthBar.transform.parent = go.transform;
+		go.SetActive(true);
+		Engine.Step(0.1f);
+		Assert.False(coPanel.Visible);
+
+		coEnemy.TakeDamage(7.5f);
+		Assert.True(coPanel.Visible);
+		Assert.Equal("25%", coPanel._TextHealthPercent.text);
+
+		coEnemy.TakeDamage(5.0f);
+		Engine.Step(0.1f);		// the unit goes at the end of the frame
+		Assert.Equal("0%", coPanel._TextHealthPercent.text);
+		Engine.Run(1.0f, 0.1f);		// faded out
+		Assert.True(coPanel == null);
+	}
+}
+
+// J34: camera and visual effects.
+public class FxTests
+{
+	public FxTests()
+	{
+		Engine.Reset();
+		SaveGame.ResetSave();
+		GameSettings.SelectedStage = 1;
+		GameSettings.ControlType = GameSettings.EControlType.TOUCH;
+	}
+
+	// A destroyed enemy's explosion (its destroy fx) throws its trails, shakes the camera (CameraFX) and goes
+	// after its time; the camera comes back to its place when the shake is over.
+	[Fact]
+	public void AnEnemysExplosionThrowsTrailsAndShakesTheCameraForAWhile()
+	{
+		StageBuilder.MakeStage();
+		GameCamera coCamera = StageBuilder.MakeCamera();
+		ShipBuilder.MakeShip<Player>(coCamera, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		GameObject go = new GameObject("CameraFX");
+		go.SetActive(false);
+		go.AddComponent<CameraFX>().shakeDefinitions = new CameraFX.CameraFX_ShakeDef[]
+		{
+			new CameraFX.CameraFX_ShakeDef { type = CameraFX.ShakeType.Medium, time = 0.5f, amplitude = 0.3f, speed = 20.0f, minMaxScale = new Vector2(1.0f, 1.0f) }
+		};
+		go.SetActive(true);
+
+		GameObject goTrail = Resources.Load<GameObject>("G5b/ExplodeTrail");
+		goTrail.AddComponent<ParticleSystem>().startLifetime = 0.2f;
+		goTrail.AddComponent<ExplodeTrail>();
+		GameObject goExplosion = Resources.Load<GameObject>("G5b/Explosion");
+		ExplodeFX coExplode = goExplosion.AddComponent<ExplodeFX>();
+		coExplode._TrailFX = goTrail.GetComponent<ExplodeTrail>();
+		coExplode._MinTrails = 3;
+		coExplode._MaxTrails = 4;
+		coExplode._SelfDestructTime = 0.5f;
+		goExplosion.AddComponent<CameraShakeOnEnable>();
+
+		StageBuilder.SendShipIn();
+		Enemy coEnemy = StageBuilder.MakeEnemy<Enemy>(1.0f, 10);
+		coEnemy.onDestroyFx = goExplosion;
+		Engine.Step(0.05f);
+		Transform coMain = Camera.main.transform;
+		Vector3 vRest = coMain.localPosition;
+
+		coEnemy.TakeDamage(1.0f);
+		Engine.Step(0.05f);
+		Assert.Single(Object.FindObjectsOfType<ExplodeFX>());
+		Assert.Equal(3, Object.FindObjectsOfType<ExplodeTrail>().Length);
+		Assert.True((coMain.localPosition - vRest).magnitude > 0.05f);
+
+		Engine.Run(1.0f, 0.05f);
+		Assert.Empty(Object.FindObjectsOfType<ExplodeFX>());
+		Assert.Equal(vRest, coMain.localPosition);
+	}
+}
+
+// J31: co-op.
+public class CoopTests
+{
+	public CoopTests()
+	{
+		Engine.Reset();
+		SaveGame.ResetSave();
+		GameSettings.SelectedStage = 1;
+		GameSettings.SelectedStageType = GameSettings.EStageType.NORMAL;
+		GameSettings.ControlType = GameSettings.EControlType.TOUCH;
+		GameSettings.CooperativeMode = false;
+	}
+
+	// A second gamepad's player joins the stage in flight (what the co-op dialog asks of the stage): its ship
+	// (the stage's co-op prefab) takes that gamepad, flies in beside the first and flies with it.
+	[Fact]
+	public void ASecondPlayerJoinsInFlightWithItsOwnGamepad()
+	{
+		Stage coStage = StageBuilder.MakeStage();
+		GameCamera coCamera = StageBuilder.MakeCamera();
+		Player coFirst = ShipBuilder.MakeShip<Player>(coCamera, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		coStage._SecondPlayerPrefab = ShipBuilder.MakeShip<PlayerCoop>(null, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		StageBuilder.SendShipIn();
+		Engine.Run(3.0f, 0.05f);
+		Assert.True(coFirst.IsFlying);
+		Assert.Single(coStage.GetPlayers());
+
+		int nConnected = 0;
+		System.Action onConnected = () => nConnected++;
+		Stage.EventSecondPlayerConnected += onConnected;
+		try
+		{
+			GameSettings.CooperativeMode = true;
+			coStage.EvCreateSecondPlayer(2);
+			coStage.EvCreateSecondPlayer(3);		// one second player only
+			Assert.Equal(1, nConnected);
+			Player coSecond = Player.secondPlayer;
+			Assert.NotNull(coSecond);
+			Assert.Equal(2, coSecond.ControllerIdx);
+			Assert.Equal(new[] { coFirst, coSecond }, coStage.GetPlayers());
+
+			Engine.Run(3.5f, 0.05f);
+			Assert.True(coSecond.IsFlying);
+			Assert.True(coFirst.IsFlying);
+			Assert.Equal(GameSettings.EControlType.JOYSTICK, coSecond.ControllerType);
+			Assert.Equal(0.0f, coSecond.Position.y, 2);
+		}
+		finally
+		{
+			Stage.EventSecondPlayerConnected -= onConnected;
+			GameSettings.CooperativeMode = false;
+		}
+	}
+}
+
+// J33: the intro stage.
+public class IntroTests
+{
+	public IntroTests()
+	{
+		Engine.Reset();
+		SaveGame.ResetSave();
+		SaveGame.IsIntroPlayed = false;
+		GameSettings.SelectedStage = 0;
+		GameSettings.ControlType = GameSettings.EControlType.TOUCH;
+	}
+
+	// The intro's animation hides the ship, flies it in and starts the game; the scripted loss of the ship
+	// ends the intro: its fade-out plays, the intro counts as played and leaving it selects the first stage.
+	[Fact]
+	public void TheIntroFliesTheShipInThenItsEndMarksTheIntroPlayed()
+	{
+		GameObject goStage = new GameObject("StageIntro");
+		goStage.SetActive(false);
+		StageIntro coStage = goStage.AddComponent<StageIntro>();
+		goStage.SetActive(true);
+		GameCamera coCamera = StageBuilder.MakeCamera();
+		PlayerIntro coShip = ShipBuilder.MakeShip<PlayerIntro>(coCamera, ShipBuilder.MakeBulletPrefab(), 1.0f);
+
+		GameObject goIntro = new GameObject("Intro");
+		goIntro.SetActive(false);
+		goIntro.AddComponent<Animator>();
+		Intro coIntro = goIntro.AddComponent<Intro>();
+		coIntro._FadeAnimator = new GameObject("Fade").AddComponent<Animator>();
+		coIntro._Activate = ShipBuilder.Prefab("AfterIntro");
+		goIntro.SetActive(true);
+		Assert.True(Stage._IntroStage);
+		int nStarted = 0;
+		System.Action onStart = () => nStarted++;
+		Stage.EventStartGame += onStart;
+		try
+		{
+			// the intro's animation events
+			Engine.Step(0.1f);
+			goIntro.SendMessage("onIntroStarted", SendMessageOptions.RequireReceiver);
+			Assert.False(coShip.gameObject.activeSelf);
+			Engine.Run(1.0f, 0.1f);
+			goIntro.SendMessage("onIntroFlyInto", SendMessageOptions.RequireReceiver);
+			Assert.True(coShip.gameObject.activeSelf);
+			goIntro.SendMessage("onIntroFinished", SendMessageOptions.RequireReceiver);
+			Assert.True(coStage.isGameActive());
+			Assert.Equal(0, nStarted);
+
+			Engine.Run(7.0f, 0.1f);
+			Assert.Equal(1, nStarted);
+			Assert.True(coShip.IsFlying);
+			Assert.False(SaveGame.IsIntroPlayed);
+
+			coStage.EvGameOver();
+			Assert.True(SaveGame.IsIntroPlayed);
+			Assert.True(coIntro._Activate.activeSelf);
+			Assert.False(coShip.gameObject.activeSelf);
+
+			Object.Destroy(goIntro);
+			Object.Destroy(goStage);
+			Engine.Step(0.1f);
+			Assert.False(Stage._IntroStage);
+			Assert.Equal(1, GameSettings.SelectedStage);
+		}
+		finally
+		{
+			Stage.EventStartGame -= onStart;
+		}
+	}
+}
+
+// J16: rescue humans.
+public class HumanTests
+{
+	public HumanTests()
+	{
+		Engine.Reset();
+		SaveGame.ResetSave();
+		GameSettings.SelectedStage = 1;
+		GameSettings.ControlType = GameSettings.EControlType.TOUCH;
+	}
+
+	static Renderer Part<T>(GameObject goParent, string strName, out T coPart) where T : Component
+	{
+		GameObject go = new GameObject(strName);
+		go.transform.parent = goParent.transform;
+		go.transform.localPosition = Vector3.zero;
+		Renderer coRenderer = go.AddComponent<MeshRenderer>();
+		coPart = go.GetComponent<T>() ?? go.AddComponent<T>();
+		return coRenderer;
+	}
+
+	// A human near the ship is rescued while the ship stays in its range: the progress ring fills for the
+	// rescue time, then the human is pulled up to the ship and counts for the stage.
+	[Fact]
+	public void AHumanInTheShipsRangeIsRescuedAsTheRingFills()
+	{
+		Stage coStage = StageBuilder.MakeStage();
+		coStage._EnableWeapons = false;
+		GameCamera coCamera = StageBuilder.MakeCamera();
+		GameObject goBonus = new GameObject("BonusManager");
+		goBonus.SetActive(false);
+		goBonus.AddComponent<BonusManager>().PointsPopupPrefab = Resources.Load<GameObject>("G5b/PointsPopup");
+		goBonus.SetActive(true);
+		Player coShip = ShipBuilder.MakeShip<Player>(coCamera, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		Engine.SetMousePosition(new Vector3(Screen.width * 0.5f, Screen.height * 0.2f, 0.0f));
+		StageBuilder.SendShipIn();
+		Engine.Run(3.0f, 0.05f);
+
+		GameObject go = new GameObject("Human");
+		go.SetActive(false);
+		go.transform.position = coShip.Position + new Vector3(1.0f, 0.0f, 0.5f);
+		go.AddComponent<AudioSource>();
+		Human coHuman = go.AddComponent<Human>();
+		coHuman.collectRadius = 2.0f;
+		coHuman.collectTime = 1.0f;
+		coHuman.Points = 500;
+		coHuman.ignoreStats = false;
+		Transform tr;
+		Part(go, "Human", out tr).gameObject.AddComponent<Animation>();
+		coHuman._Human = tr;
+		Part(go, "Pivot", out coHuman._RotationPivot);
+		Part(go, "Bubble", out coHuman.TextBubble);
+		Part(go, "Ring", out tr);
+		coHuman.ring = tr.gameObject;
+		Part(go, "Progress", out coHuman.progressRing);
+		Part(go, "Line", out coHuman.lineRenderer);
+		coHuman.gradient = new Human.GradientKey[] { new Human.GradientKey { time = 0.0f, color = Color.red }, new Human.GradientKey { time = 1.0f, color = Color.green } };
+		coHuman._TextBubbleFadeInScale = new AnimationCurve();
+		coHuman._TextBubbleSwitchScale = new AnimationCurve();
+		coHuman._TextBubbleFadeOut = new Gradient();
+		coHuman._TextBubbleStoryAnim = new Human.BubbleAnim[0];
+		coHuman._IdleAnimNames = new string[0];
+		go.SetActive(true);
+		Material coRing = coHuman.progressRing.renderer.material;
+
+		// the ring's texture slides from -0.5 (empty) to 0.5 (full)
+		Engine.Run(0.25f, 0.05f);
+		Assert.InRange(coRing.GetTextureOffset("_MainTex").x, -0.4f, -0.1f);
+		Engine.Run(0.5f, 0.05f);
+		Assert.InRange(coRing.GetTextureOffset("_MainTex").x, 0.1f, 0.4f);
+		Assert.Equal(0, coStage._Stats_HumanRescued);
+
+		Engine.Run(1.0f, 0.05f);
+		Assert.True(coHuman == null);
+		Assert.Equal(1, coStage._Stats_HumanRescued);
+		Assert.Equal(500, coStage.Points);
+	}
+}
