@@ -4,8 +4,7 @@ using UnityEngine;
 // The start: does the host's part on the engine stand-in. It registers the levels, loads the first one
 // and runs the frames for a number of seconds (the first argument, 20 by default); the game's log is
 // printed by the engine, with each level loaded, and each dialog shown is printed here.
-// The saved progress is in Engine.PersistentDataPath (GAME_DATA_PATH): on a first run the splash asks
-// for the intro stage, Stage_0, which is not built here.
+// The saved progress is in Engine.PersistentDataPath (GAME_DATA_PATH).
 public static class Program
 {
 	public static int Main(string[] args)
@@ -15,6 +14,10 @@ public static class Program
 		Engine.RegisterLevel("Start", Levels.BuildStart);
 		Engine.RegisterLevel("MainMenu", BuildMainMenu);
 		DialogManager.EventDialogOpened += EvDialogShown;
+
+		// The intro stage (Stage_0) goes on only through the animation events of its art, which is not here:
+		// the start counts it as seen, as the intro does when it ends, so that the splash opens the main menu.
+		SaveGame.IsIntroPlayed = true;
 
 		Application.LoadLevel(0);
 		Engine.Run(fSeconds);
