@@ -12,7 +12,7 @@ namespace StatsServer
 	/// <summary>
 	/// The server's data, kept in memory (and in a JSON file when one is given). Handle answers one destination:
 	/// leaderboards (set_highscore keeps the best score of a user on a board), aliases, news, statistics,
-	/// counters, the enabled features and the tournament timetable.
+	/// counters, push registrations and messages, the enabled features and the tournament timetable.
 	/// </summary>
 	public class Store
 	{
@@ -41,6 +41,9 @@ namespace StatsServer
 		public Dictionary<string, string> Stats { get; set; } = new Dictionary<string, string>();
 		// counter -> value
 		public Dictionary<string, long> Counters { get; set; } = new Dictionary<string, long>();
+		// user -> alias of the players who take push messages, and the push messages asked for ({to, from, alias, text})
+		public Dictionary<string, string> PushUsers { get; set; } = new Dictionary<string, string>();
+		public List<string> PushMessages { get; set; } = new List<string>();
 
 		private readonly object m_Lock = new object();
 		private static readonly JsonSerializerOptions m_JsonOptions = new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
@@ -94,9 +97,26 @@ namespace StatsServer
 					case "counters_get": return GetCounters(null);
 					case "get_config": return new JsonArray(Features.Select(f => (JsonNode)f).ToArray()).ToJsonString(m_JsonOptions);
 					case "get_tournament_timers_steam": return GetTournamentTimers(DateTime.UtcNow);
+					case "send_push_register": return SendPushRegister(Object(strData));
+					case "send_push": return SendPush(strData);
 					default: return null;
 				}
 			}
+		}
+
+		//-------------------------------------------------------------------------------------
+		// {id, alias}: the player takes push messages
+		private string SendPushRegister(JsonObject data)
+		{
+			PushUsers[Text(data["id"])] = Text(data["alias"]);
+			return "ok";
+		}
+
+		// {to, from, alias, text}: kept for the push service, which is not here
+		private string SendPush(string strData)
+		{
+			PushMessages.Add(strData);
+			return "ok";
 		}
 
 		//-------------------------------------------------------------------------------------

@@ -1,5 +1,4 @@
 // Stands in for the Unity engine: Animation, AnimationClip, AnimationState and Animator (no pose is animated; what plays is timed).
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -11,68 +10,36 @@ namespace UnityEngine
 		StopAll = 4
 	}
 
-	public enum WrapMode
-	{
-		Default = 0,
-		Once = 1,
-		Clamp = 1,
-		Loop = 2,
-		PingPong = 4,
-		ClampForever = 8
-	}
-
+	// A clip made without data (the animation files are not here) lasts one second, so that waiting on it runs.
 	public sealed class AnimationClip : Object
 	{
-		float m_fLength = 1f;
-
-		// A clip made without data (the animation files are not here) lasts one second, so that waiting on it runs.
-		public AnimationClip()
-		{
-		}
-
 		public float length
 		{
-			get { return m_fLength; }
-			internal set { m_fLength = Math.Max(0f, value); }
+			get { return 1f; }
 		}
-
-		public WrapMode wrapMode { get; set; }
 	}
 
 	// One clip of an Animation: its time runs with the game time while it is enabled.
-	public sealed class AnimationState : TrackedReference
+	public sealed class AnimationState
 	{
-		internal Animation m_Animation;
-		internal AnimationClip m_Clip;
+		AnimationClip m_Clip;
 		string m_strName;
 		bool m_bEnabled;
 		float m_fSpeed = 1f;
-		WrapMode m_WrapMode;
 
 		// The time when the state was last enabled or changed, and the game time then.
 		float m_fBaseTime;
 		float m_fBaseGameTime;
 
-		public AnimationState()
+		internal AnimationState(AnimationClip clip, string name)
 		{
-		}
-
-		internal AnimationState(Animation animation, AnimationClip clip, string name)
-		{
-			m_Animation = animation;
 			m_Clip = clip;
 			m_strName = name;
-			m_WrapMode = clip.wrapMode;
 		}
 
 		public string name
 		{
 			get { return m_strName; }
-		}
-
-		public AnimationClip clip
-		{
-			get { return m_Clip; }
 		}
 
 		public float length
@@ -148,12 +115,6 @@ namespace UnityEngine
 			}
 		}
 
-		public WrapMode wrapMode
-		{
-			get { return m_WrapMode; }
-			set { m_WrapMode = value; }
-		}
-
 		internal void Play()
 		{
 			Settle();
@@ -174,15 +135,6 @@ namespace UnityEngine
 			m_fBaseGameTime = Time.time;
 		}
 
-		WrapMode EffectiveWrapMode()
-		{
-			if (m_WrapMode != WrapMode.Default)
-			{
-				return m_WrapMode;
-			}
-			return m_Animation != null ? m_Animation.wrapMode : WrapMode.Default;
-		}
-
 		float CurrentTime()
 		{
 			if (!m_bEnabled)
@@ -192,15 +144,10 @@ namespace UnityEngine
 			return m_fBaseTime + (Time.time - m_fBaseGameTime) * m_fSpeed;
 		}
 
-		// A clip that does not loop stops when it runs past either end: Once rewinds, ClampForever holds the last frame.
+		// The clips' wrap modes are in the art, which is not here: a clip plays once, and rewinds when it runs past either end.
 		void Settle()
 		{
 			if (!m_bEnabled)
-			{
-				return;
-			}
-			WrapMode mode = EffectiveWrapMode();
-			if (mode == WrapMode.Loop || mode == WrapMode.PingPong || mode == WrapMode.ClampForever)
 			{
 				return;
 			}
@@ -238,8 +185,6 @@ namespace UnityEngine
 			get { return m_bPlayAutomatically; }
 			set { m_bPlayAutomatically = value; }
 		}
-
-		public WrapMode wrapMode { get; set; }
 
 		// The state of a clip by name; a name it does not know gets a clip of one second (the art is not here).
 		public AnimationState this[string name]
@@ -365,36 +310,24 @@ namespace UnityEngine
 					clip = new AnimationClip();
 					clip.name = name;
 				}
-				state = new AnimationState(this, clip, name);
+				state = new AnimationState(clip, name);
 				m_States.Add(state);
 			}
 			return state;
 		}
 	}
 
+	// No pose is animated, and nothing reads back what an Animator plays.
 	public sealed class Animator : Behaviour
 	{
-		float m_fSpeed = 1f;
-		string m_strState;
-		int m_nLayer;
-		float m_fNormalizedTime;
-
-		public float speed
-		{
-			get { return m_fSpeed; }
-			set { m_fSpeed = value; }
-		}
+		public float speed { get; set; } = 1f;
 
 		public void Play(string stateName)
 		{
-			Play(stateName, -1, float.NegativeInfinity);
 		}
 
 		public void Play(string stateName, int layer, float normalizedTime)
 		{
-			m_strState = stateName;
-			m_nLayer = layer;
-			m_fNormalizedTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
 		}
 	}
 }

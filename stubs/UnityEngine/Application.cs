@@ -8,19 +8,12 @@ namespace UnityEngine
 	public enum NetworkReachability
 	{
 		NotReachable = 0,
-		ReachableViaCarrierDataNetwork = 1,
 		ReachableViaLocalAreaNetwork = 2
 	}
 
+	// The game only passes it along: none of its values is named.
 	public enum ScreenOrientation
 	{
-		Unknown = 0,
-		Portrait = 1,
-		PortraitUpsideDown = 2,
-		LandscapeLeft = 3,
-		Landscape = 3,
-		LandscapeRight = 4,
-		AutoRotation = 5
 	}
 
 	public enum CursorMode
@@ -54,7 +47,6 @@ namespace UnityEngine
 		internal static readonly List<KeyValuePair<string, Action>> s_levels = new List<KeyValuePair<string, Action>>();
 		static int s_pendingLevel = -1;
 		static AsyncOperation s_pendingOperation;
-		static int s_loadedLevel;
 		static string s_loadedLevelName = "";
 		static NetworkReachability s_reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
@@ -95,11 +87,6 @@ namespace UnityEngine
 		}
 
 		// ---- levels ----
-
-		public static int loadedLevel
-		{
-			get { return s_loadedLevel; }
-		}
 
 		public static string loadedLevelName
 		{
@@ -151,7 +138,6 @@ namespace UnityEngine
 			string name = s_levels[index].Key;
 			Debug.Log("Loading level: " + name);
 			SceneState.DestroyRoots(true);
-			s_loadedLevel = index;
 			s_loadedLevelName = name;
 			Time.LevelLoaded();
 			try
@@ -210,7 +196,6 @@ namespace UnityEngine
 			s_levels.Clear();
 			s_pendingLevel = -1;
 			s_pendingOperation = null;
-			s_loadedLevel = 0;
 			s_loadedLevelName = "";
 			s_reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			runInBackground = false;

@@ -3,19 +3,12 @@ using System;
 
 namespace UnityEngine
 {
+	// A clip made without data (the sound files are not here) lasts one second, so that waiting on it runs.
 	public sealed class AudioClip : Object
 	{
-		float m_fLength = 1f;
-
-		// A clip made without data (the sound files are not here) lasts one second, so that waiting on it runs.
-		public AudioClip()
-		{
-		}
-
 		public float length
 		{
-			get { return m_fLength; }
-			internal set { m_fLength = Math.Max(0f, value); }
+			get { return 1f; }
 		}
 	}
 

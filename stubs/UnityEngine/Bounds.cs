@@ -33,13 +33,6 @@ namespace UnityEngine
 			SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
 		}
 
-		public bool Contains(Vector3 point)
-		{
-			Vector3 vMin = min;
-			Vector3 vMax = max;
-			return point.x >= vMin.x && point.x <= vMax.x && point.y >= vMin.y && point.y <= vMax.y && point.z >= vMin.z && point.z <= vMax.z;
-		}
-
 		public bool Equals(Bounds other)
 		{
 			return m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents);

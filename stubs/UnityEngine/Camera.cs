@@ -7,7 +7,6 @@ namespace UnityEngine
 	{
 		Skybox = 1,
 		SolidColor = 2,
-		Depth = 3,
 		Nothing = 4
 	}
 
@@ -81,7 +80,6 @@ namespace UnityEngine
 		public bool isOrthoGraphic
 		{
 			get { return m_bOrthographic; }
-			set { m_bOrthographic = value; }
 		}
 
 		/// <summary>Width over height: the pixel rect's unless set; ResetAspect goes back to that.</summary>

@@ -54,21 +54,17 @@ namespace UnityEngine
 			{
 				return false;
 			}
-			Vector3 vPoint;
-			Vector3 vNormal;
 			float fDistance;
-			if (!RaycastShape(ray, out vPoint, out vNormal, out fDistance) || fDistance > distance)
+			if (!RaycastShape(ray, out fDistance) || fDistance > distance)
 			{
 				return false;
 			}
-			hitInfo = new RaycastHit(vPoint, vNormal, fDistance, this);
+			hitInfo = new RaycastHit(fDistance, this);
 			return true;
 		}
 
-		internal virtual bool RaycastShape(Ray ray, out Vector3 vPoint, out Vector3 vNormal, out float fDistance)
+		internal virtual bool RaycastShape(Ray ray, out float fDistance)
 		{
-			vPoint = Vector3.zero;
-			vNormal = Vector3.zero;
 			fDistance = 0f;
 			return false;
 		}
@@ -106,13 +102,10 @@ namespace UnityEngine
 			}
 		}
 
-		internal override bool RaycastShape(Ray ray, out Vector3 vPoint, out Vector3 vNormal, out float fDistance)
+		internal override bool RaycastShape(Ray ray, out float fDistance)
 		{
-			vPoint = Vector3.zero;
-			vNormal = Vector3.zero;
 			fDistance = 0f;
-			Matrix4x4 mLocalToWorld = transform.localToWorldMatrix;
-			Matrix4x4 mWorldToLocal = mLocalToWorld.inverse;
+			Matrix4x4 mWorldToLocal = transform.localToWorldMatrix.inverse;
 			// In the box's space the ray keeps its parameter: a point at t there is the point at t in the world.
 			Vector3 vOrigin = mWorldToLocal.MultiplyPoint3x4(ray.origin);
 			Vector3 vDirection = mWorldToLocal.MultiplyVector(ray.direction);
@@ -125,8 +118,6 @@ namespace UnityEngine
 			Vector3 vMax = m_vCenter + vHalf;
 			float fNear = float.NegativeInfinity;
 			float fFar = float.PositiveInfinity;
-			int nNearAxis = -1;
-			float fNearSign = 0f;
 			for (int i = 0; i < 3; i++)
 			{
 				float fOrigin = vOrigin[i];
@@ -141,40 +132,19 @@ namespace UnityEngine
 				}
 				float fT1 = (vMin[i] - fOrigin) / fDir;
 				float fT2 = (vMax[i] - fOrigin) / fDir;
-				float fSign = -1f;
-				if (fT1 > fT2)
-				{
-					float fSwap = fT1;
-					fT1 = fT2;
-					fT2 = fSwap;
-					fSign = 1f;
-				}
-				if (fT1 > fNear)
-				{
-					fNear = fT1;
-					nNearAxis = i;
-					fNearSign = fSign;
-				}
-				fFar = Math.Min(fFar, fT2);
+				fNear = Math.Max(fNear, Math.Min(fT1, fT2));
+				fFar = Math.Min(fFar, Math.Max(fT1, fT2));
 				if (fNear > fFar)
 				{
 					return false;
 				}
 			}
-			if (nNearAxis < 0 || fNear < 0f)
+			if (fNear < 0f)
 			{
 				// Starting inside the box (or behind it): no hit.
 				return false;
 			}
 			fDistance = fNear;
-			vPoint = ray.origin + ray.direction * fNear;
-			Vector3 vLocalNormal = Vector3.zero;
-			vLocalNormal[nNearAxis] = fNearSign;
-			// Normals go to the world with the inverse transpose of the object's matrix.
-			vNormal = new Vector3(
-				mWorldToLocal.m00 * vLocalNormal.x + mWorldToLocal.m10 * vLocalNormal.y + mWorldToLocal.m20 * vLocalNormal.z,
-				mWorldToLocal.m01 * vLocalNormal.x + mWorldToLocal.m11 * vLocalNormal.y + mWorldToLocal.m21 * vLocalNormal.z,
-				mWorldToLocal.m02 * vLocalNormal.x + mWorldToLocal.m12 * vLocalNormal.y + mWorldToLocal.m22 * vLocalNormal.z).normalized;
 			return true;
 		}
 	}
@@ -220,10 +190,8 @@ namespace UnityEngine
 			}
 		}
 
-		internal override bool RaycastShape(Ray ray, out Vector3 vPoint, out Vector3 vNormal, out float fDistance)
+		internal override bool RaycastShape(Ray ray, out float fDistance)
 		{
-			vPoint = Vector3.zero;
-			vNormal = Vector3.zero;
 			fDistance = 0f;
 			Vector3 vCenter = WorldCenter;
 			float fRadius = WorldRadius;
@@ -245,8 +213,6 @@ namespace UnityEngine
 				return false;
 			}
 			fDistance = -fB - (float)Math.Sqrt(fDisc);
-			vPoint = ray.origin + ray.direction * fDistance;
-			vNormal = (vPoint - vCenter).normalized;
 			return true;
 		}
 	}

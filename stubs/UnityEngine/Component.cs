@@ -44,7 +44,6 @@ namespace UnityEngine
 		public string tag
 		{
 			get { return m_gameObject.tag; }
-			set { m_gameObject.tag = value; }
 		}
 
 		public bool CompareTag(string tag)
@@ -92,11 +91,6 @@ namespace UnityEngine
 			return m_gameObject.GetComponent<T>();
 		}
 
-		public T GetComponentInChildren<T>()
-		{
-			return m_gameObject.GetComponentInChildren<T>();
-		}
-
 		public T[] GetComponentsInChildren<T>()
 		{
 			return m_gameObject.GetComponentsInChildren<T>(false);
@@ -110,11 +104,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, SendMessageOptions options)
 		{
 			m_gameObject.SendMessage(methodName, null, options);
-		}
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			m_gameObject.SendMessage(methodName, value, options);
 		}
 	}
 
@@ -137,34 +126,6 @@ namespace UnityEngine
 					SceneState.EnabledChanged(this, value);
 				}
 			}
-		}
-	}
-
-	public class TrackedReference
-	{
-		public static bool operator ==(TrackedReference x, TrackedReference y)
-		{
-			return ReferenceEquals(x, y);
-		}
-
-		public static bool operator !=(TrackedReference x, TrackedReference y)
-		{
-			return !ReferenceEquals(x, y);
-		}
-
-		public override bool Equals(object o)
-		{
-			return ReferenceEquals(this, o);
-		}
-
-		public override int GetHashCode()
-		{
-			return base.GetHashCode();
-		}
-
-		public static implicit operator bool(TrackedReference exists)
-		{
-			return !ReferenceEquals(exists, null);
 		}
 	}
 }

@@ -166,16 +166,6 @@ namespace UnityEngine
 			get { return GetComponent<Animation>(); }
 		}
 
-		public ParticleSystem particleSystem
-		{
-			get { return GetComponent<ParticleSystem>(); }
-		}
-
-		public Rigidbody rigidbody
-		{
-			get { return GetComponent<Rigidbody>(); }
-		}
-
 		// ---- components ----
 
 		public T AddComponent<T>() where T : Component

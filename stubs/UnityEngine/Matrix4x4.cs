@@ -174,38 +174,25 @@ namespace UnityEngine
 			return mResult;
 		}
 
-		/// <summary>Translation, rotation and scale: scales first, then rotates, then moves.</summary>
+		/// <summary>Translation, rotation and scale: scales first, then rotates, then moves (each column is an axis, scaled and turned).</summary>
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
 		{
-			float fX = q.x * 2f;
-			float fY = q.y * 2f;
-			float fZ = q.z * 2f;
-			float fXX = q.x * fX;
-			float fYY = q.y * fY;
-			float fZZ = q.z * fZ;
-			float fXY = q.x * fY;
-			float fXZ = q.x * fZ;
-			float fYZ = q.y * fZ;
-			float fWX = q.w * fX;
-			float fWY = q.w * fY;
-			float fWZ = q.w * fZ;
-			Matrix4x4 mResult;
-			mResult.m00 = (1f - (fYY + fZZ)) * s.x;
-			mResult.m10 = (fXY + fWZ) * s.x;
-			mResult.m20 = (fXZ - fWY) * s.x;
-			mResult.m30 = 0f;
-			mResult.m01 = (fXY - fWZ) * s.y;
-			mResult.m11 = (1f - (fXX + fZZ)) * s.y;
-			mResult.m21 = (fYZ + fWX) * s.y;
-			mResult.m31 = 0f;
-			mResult.m02 = (fXZ + fWY) * s.z;
-			mResult.m12 = (fYZ - fWX) * s.z;
-			mResult.m22 = (1f - (fXX + fYY)) * s.z;
-			mResult.m32 = 0f;
+			Vector3 vX = q * new Vector3(s.x, 0f, 0f);
+			Vector3 vY = q * new Vector3(0f, s.y, 0f);
+			Vector3 vZ = q * new Vector3(0f, 0f, s.z);
+			Matrix4x4 mResult = identity;
+			mResult.m00 = vX.x;
+			mResult.m10 = vX.y;
+			mResult.m20 = vX.z;
+			mResult.m01 = vY.x;
+			mResult.m11 = vY.y;
+			mResult.m21 = vY.z;
+			mResult.m02 = vZ.x;
+			mResult.m12 = vZ.y;
+			mResult.m22 = vZ.z;
 			mResult.m03 = pos.x;
 			mResult.m13 = pos.y;
 			mResult.m23 = pos.z;
-			mResult.m33 = 1f;
 			return mResult;
 		}
 

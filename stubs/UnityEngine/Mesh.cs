@@ -110,7 +110,6 @@ namespace UnityEngine
 		public Bounds bounds
 		{
 			get { return m_Bounds; }
-			set { m_Bounds = value; }
 		}
 
 		public void SetTriangles(int[] triangles, int submesh)
@@ -224,7 +223,6 @@ namespace UnityEngine
 		public Mesh sharedMesh
 		{
 			get { return m_SharedMesh; }
-			set { m_SharedMesh = value; }
 		}
 
 		// The first read makes this filter its own copy of the shared mesh (or a new empty mesh), as the engine does.

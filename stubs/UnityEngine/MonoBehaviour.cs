@@ -34,11 +34,6 @@ namespace UnityEngine
 		{
 			get { return m_isDone; }
 		}
-
-		public float progress
-		{
-			get { return m_isDone ? 1f : 0f; }
-		}
 	}
 
 	// A running coroutine: the routine, what it waits for, and who waits for it.

@@ -19,14 +19,15 @@ namespace UnityEngine
 			public uint randomSeed;
 		}
 
+		// The engine's defaults for what the game does not set.
+		const float Duration = 5f;
+		const float StartSize = 1f;
+
 		bool m_bPlayOnAwake = true;
 		bool m_bLoop = true;
 		bool m_bEnableEmission = true;
-		float m_fDuration = 5f;
 		float m_fStartLifetime = 5f;
 		float m_fStartSpeed = 5f;
-		float m_fStartSize = 1f;
-		Color m_StartColor = Color.white;
 
 		// Playback: the system time when it last started or paused, and the game time then.
 		bool m_bPlaying;
@@ -56,12 +57,6 @@ namespace UnityEngine
 			set { m_bEnableEmission = value; }
 		}
 
-		public float duration
-		{
-			get { return m_fDuration; }
-			set { m_fDuration = Math.Max(0f, value); }
-		}
-
 		public float startLifetime
 		{
 			get { return m_fStartLifetime; }
@@ -74,18 +69,6 @@ namespace UnityEngine
 			set { m_fStartSpeed = value; }
 		}
 
-		public float startSize
-		{
-			get { return m_fStartSize; }
-			set { m_fStartSize = value; }
-		}
-
-		public Color startColor
-		{
-			get { return m_StartColor; }
-			set { m_StartColor = value; }
-		}
-
 		// Playing from Play until Stop or Pause; a system that does not loop ends once its duration and its particles' lifetime have passed.
 		public bool isPlaying
 		{
@@ -95,7 +78,7 @@ namespace UnityEngine
 				{
 					return false;
 				}
-				if (!m_bLoop && ElapsedTime() >= m_fDuration + Math.Max(0f, m_fStartLifetime))
+				if (!m_bLoop && ElapsedTime() >= Duration + Math.Max(0f, m_fStartLifetime))
 				{
 					m_bPlaying = false;
 					m_fBaseTime = 0f;
@@ -112,23 +95,14 @@ namespace UnityEngine
 				float fElapsed = ElapsedTime();
 				if (m_bLoop)
 				{
-					return m_fDuration > 0f ? fElapsed % m_fDuration : 0f;
+					return fElapsed % Duration;
 				}
-				return Math.Min(fElapsed, m_fDuration);
+				return Math.Min(fElapsed, Duration);
 			}
 			set
 			{
 				m_fBaseTime = Math.Max(0f, value);
 				m_fBaseGameTime = Time.time;
-			}
-		}
-
-		public int particleCount
-		{
-			get
-			{
-				AgeParticles();
-				return m_Particles.Count;
 			}
 		}
 
@@ -189,8 +163,8 @@ namespace UnityEngine
 				particle.velocity = vDirection * m_fStartSpeed;
 				particle.lifetime = m_fStartLifetime;
 				particle.startLifetime = m_fStartLifetime;
-				particle.size = m_fStartSize;
-				particle.color = m_StartColor;
+				particle.size = StartSize;
+				particle.color = Color.white;
 				particle.randomSeed = (uint)Random.Range(0, int.MaxValue);
 				m_Particles.Add(particle);
 			}

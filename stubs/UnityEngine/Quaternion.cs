@@ -122,10 +122,6 @@ namespace UnityEngine
 				}
 				return new Vector3(MakePositive(fX * Mathf.Rad2Deg), MakePositive(fY * Mathf.Rad2Deg), MakePositive(fZ * Mathf.Rad2Deg));
 			}
-			set
-			{
-				this = Euler(value);
-			}
 		}
 
 		private static float MakePositive(float fDegrees)

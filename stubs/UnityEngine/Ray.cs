@@ -24,26 +24,19 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>What a ray cast hit: the point, its surface normal, the distance along the ray and the collider.</summary>
+	/// <summary>What a ray cast hit: the distance along the ray and the collider.</summary>
 	public struct RaycastHit
 	{
-		private Vector3 m_Point;
-		private Vector3 m_Normal;
 		private float m_Distance;
 		private Collider m_Collider;
 
-		internal RaycastHit(Vector3 vPoint, Vector3 vNormal, float fDistance, Collider coCollider)
+		internal RaycastHit(float fDistance, Collider coCollider)
 		{
-			m_Point = vPoint;
-			m_Normal = vNormal;
 			m_Distance = fDistance;
 			m_Collider = coCollider;
 		}
 
-		public Vector3 point { get { return m_Point; } }
-		public Vector3 normal { get { return m_Normal; } }
 		public float distance { get { return m_Distance; } }
-		public Collider collider { get { return m_Collider; } }
 		public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
 
 		public Transform transform

@@ -82,12 +82,6 @@ namespace UnityEngine
 			set { m_Height = value - m_YMin; }
 		}
 
-		/// <summary>Whether the point's x and y lie inside (min edges included, max edges excluded).</summary>
-		public bool Contains(Vector2 point)
-		{
-			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-		}
-
 		public bool Equals(Rect other)
 		{
 			return m_XMin.Equals(other.m_XMin) && m_YMin.Equals(other.m_YMin) && m_Width.Equals(other.m_Width) && m_Height.Equals(other.m_Height);

@@ -11,16 +11,9 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		internal string m_text = "";
-		internal byte[] m_bytes = new byte[0];
-
 		public string text
 		{
 			get { return m_text; }
-		}
-
-		public byte[] bytes
-		{
-			get { return m_bytes; }
 		}
 
 		public override string ToString()
@@ -174,8 +167,7 @@ namespace UnityEngine
 		{
 			TextAsset asset = new TextAsset();
 			asset.name = Path.GetFileNameWithoutExtension(file);
-			asset.m_bytes = File.ReadAllBytes(file);
-			using (StreamReader reader = new StreamReader(new MemoryStream(asset.m_bytes), Encoding.UTF8, true))
+			using (StreamReader reader = new StreamReader(file, Encoding.UTF8, true))
 			{
 				asset.m_text = reader.ReadToEnd();
 			}

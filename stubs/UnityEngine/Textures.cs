@@ -7,8 +7,7 @@ namespace UnityEngine
 	public enum FilterMode
 	{
 		Point = 0,
-		Bilinear = 1,
-		Trilinear = 2
+		Bilinear = 1
 	}
 
 	public enum TextureFormat
@@ -21,8 +20,6 @@ namespace UnityEngine
 	public enum RenderTextureFormat
 	{
 		ARGB32 = 0,
-		Depth = 1,
-		ARGBHalf = 2,
 		Default = 7
 	}
 
@@ -34,13 +31,11 @@ namespace UnityEngine
 		public virtual int width
 		{
 			get { return 0; }
-			set { throw new Exception("not implemented"); }
 		}
 
 		public virtual int height
 		{
 			get { return 0; }
-			set { throw new Exception("not implemented"); }
 		}
 
 		public FilterMode filterMode
@@ -86,13 +81,11 @@ namespace UnityEngine
 		public override int width
 		{
 			get { return m_nWidth; }
-			set { throw new Exception("Texture2D.width is read-only: use Resize."); }
 		}
 
 		public override int height
 		{
 			get { return m_nHeight; }
-			set { throw new Exception("Texture2D.height is read-only: use Resize."); }
 		}
 
 		public Color GetPixelBilinear(float u, float v)
@@ -282,25 +275,11 @@ namespace UnityEngine
 		public override int width
 		{
 			get { return m_nWidth; }
-			set { m_nWidth = value; }
 		}
 
 		public override int height
 		{
 			get { return m_nHeight; }
-			set { m_nHeight = value; }
-		}
-
-		public int depth
-		{
-			get { return m_nDepth; }
-			set { m_nDepth = value; }
-		}
-
-		public RenderTextureFormat format
-		{
-			get { return m_Format; }
-			set { m_Format = value; }
 		}
 
 		public bool isPowerOfTwo

@@ -76,19 +76,9 @@ namespace UnityEngine
 			Start(form.data, form.headers);
 		}
 
-		public string url
-		{
-			get { return m_strUrl; }
-		}
-
 		public bool isDone
 		{
 			get { return m_bDone; }
-		}
-
-		public float progress
-		{
-			get { return m_bDone ? 1f : 0f; }
 		}
 
 		// Null while under way and on success; the reason when the request failed or the server answered with an error status.

@@ -20,6 +20,7 @@ public class BestiaryTests
 		return new GameObject(strName).AddComponent<SpriteRenderer>();
 	}
 
+	// J27
 	[Fact]
 	public void ACollectedCardFlipsToItsBack()
 	{

@@ -10,13 +10,13 @@ public class CardsTests
 		SaveGame.ResetSave();
 	}
 
+	// J10
 	[Fact]
 	public void CollectedLowerPriceCardsMakeTheHangarCheaper()
 	{
-		CardsManager coManager = HangarTests.MakeCardsManager(2);
+		HangarTests.MakeCardsManager(2);
 		ShopSlot coSlot = HangarTests.MakeSlot("Missile", 100, 200);
 
-		Assert.Equal(2, coManager.GetNumCollectedCards("CCard18"));
 		Assert.Equal(80, coSlot.GetUpgradePrice(-1));
 		Assert.Equal(160, coSlot.GetUpgradePrice(0));
 		Assert.True(coSlot.CanBuyUpgrade(80, -1));

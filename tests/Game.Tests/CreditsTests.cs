@@ -9,6 +9,7 @@ public class CreditsTests
 		Engine.Reset();
 	}
 
+	// J28
 	[Fact]
 	public void TheCreditsScrollUpAndStartAgainPastTheirEnd()
 	{

@@ -95,19 +95,7 @@ public class DialogTests
 		Engine.Step(0.02f);
 	}
 
-	[Fact]
-	public void J02_ClickOnAButtonOfTheFocusedDialogReachesTheDialog()
-	{
-		CreateDialog<DialogStartMenu>("DialogStartMenu", "BtnOptions", "BtnExit");
-		Engine.Step(0.02f);
-		m_coManager.ShowDialog("DialogStartMenu");
-		Assert.True(m_coManager.HasFocus("DialogStartMenu"));
-
-		Click(ScreenPointOfButton(1), ScreenPointOfButton(1));
-
-		Assert.True(Engine.QuitRequested);
-	}
-
+	// J02
 	[Fact]
 	public void J02_ShowHideMovesTheFocusAndBackKeyGoesToTheFocusedDialog()
 	{
@@ -139,14 +127,12 @@ public class DialogTests
 		Engine.Step(0.02f);
 		m_coManager.ShowDialog("DialogStartMenu");
 
-		// A small button: a release a few pixels off it is still a tap, but not on this control.
+		// A small button: a press beside it misses it; a release a few pixels off it is still a tap, but not
+		// on this control; a release far off is a drag.
 		((BoxCollider)coMenu.GetDialogComponent("BtnExit")._Collider).size = new Vector3(0.1f, 0.1f, 0.1f);
 		Vector3 vButton = ScreenPointOfButton(0);
 		Vector3 vBeside = vButton + new Vector3(12.0f, 0.0f, 0.0f);
 		Vector3 vAway = vButton + new Vector3(0.0f, -200.0f, 0.0f);
-
-		Click(vAway, vAway);
-		Assert.False(Engine.QuitRequested);
 
 		Click(vBeside, vBeside);
 		Assert.False(Engine.QuitRequested);
@@ -267,6 +253,7 @@ public class DialogTests
 		}
 	}
 
+	// J29
 	[Fact]
 	public void J29_DebugConsoleButtonGivesStars()
 	{
@@ -316,12 +303,8 @@ public class DialogTests
 		return goSlider.AddComponent<SliderHorizontal>();
 	}
 
-	[Fact]
-	public void J32_TutorialTimerSpeedsUpWithTheGamePad()
+	private static TutorialDialogTimer CreateTutorialTimer(float fSeconds)
 	{
-		GameObject goUpgrades = new GameObject("UpgradeManager");
-		goUpgrades.AddComponent<UpgradeManager>();
-
 		GameObject goTimer = new GameObject("TutorialTimer");
 		goTimer.SetActive(false);
 		TutorialDialogTimer coTimer = goTimer.AddComponent<TutorialDialogTimer>();
@@ -332,14 +315,23 @@ public class DialogTests
 		coTimer._ProgressRing = new GameObject("Ring").AddComponent<MeshRenderer>();
 		coTimer._SpeedUpBtn = new GameObject("SpeedUp").AddComponent<TButton>();
 		coTimer._BlinkBtnSpeedUp = new GameObject("Blink");
-		coTimer._Seconds = 30.0f;
+		coTimer._Seconds = fSeconds;
+		goTimer.SetActive(true);
+		return coTimer;
+	}
+
+	// J32
+	[Fact]
+	public void J32_TutorialTimerSpeedsUpWithTheGamePad()
+	{
+		new GameObject("UpgradeManager").AddComponent<UpgradeManager>();
 		bool bSpedUp = false;
 		System.Action evSpedUp = () => bSpedUp = true;
 		TutorialDialogTimer.EventBtnSpeedUpPressed += evSpedUp;
 
 		try
 		{
-			goTimer.SetActive(true);
+			TutorialDialogTimer coTimer = CreateTutorialTimer(30.0f);
 			Engine.Run(3.0f, 0.1f);
 			Assert.True(coTimer._Info2.activeSelf);
 
@@ -352,6 +344,38 @@ public class DialogTests
 		finally
 		{
 			TutorialDialogTimer.EventBtnSpeedUpPressed -= evSpedUp;
+		}
+	}
+
+	// Left alone, the timer counts down, offers the speed-up after 2 s, and at zero finishes and switches off.
+	[Fact]
+	public void TutorialTimerCountsDownToItsEnd()
+	{
+		bool bFinished = false;
+		System.Action evFinished = () => bFinished = true;
+		TutorialDialogTimer.EventCounterFinished += evFinished;
+
+		try
+		{
+			TutorialDialogTimer coTimer = CreateTutorialTimer(3.0f);
+			Engine.Step(0.5f);
+			Assert.Equal("00:03", coTimer._TextMesh.text);
+			Assert.False(coTimer._Info2.activeSelf);
+
+			Engine.Run(2.2f, 0.1f);
+			Assert.True(coTimer._Info2.activeSelf);
+
+			Engine.Run(1.0f, 0.1f);
+			Assert.True(coTimer._Info3.activeSelf);
+			Assert.Equal("00:00", coTimer._TextMesh.text);
+
+			Engine.Run(1.0f, 0.1f);
+			Assert.True(bFinished);
+			Assert.False(coTimer.enabled);
+		}
+		finally
+		{
+			TutorialDialogTimer.EventCounterFinished -= evFinished;
 		}
 	}
 

@@ -54,6 +54,7 @@ public class EquipShipTests
 		return coBtn;
 	}
 
+	// J09
 	[Fact]
 	public void APowerUpBoughtInTheHangarIsLoadedForStarsUpToItsMaximum()
 	{

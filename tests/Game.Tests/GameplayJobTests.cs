@@ -238,6 +238,7 @@ public class BonusTests
 
 	// A destroyed enemy's stars pop out (the bonus manager); the ship's magnet pulls those in its radius
 	// to the ship, which collects them on contact: the stage counts them.
+	// J15
 	[Fact]
 	public void TheMagnetPullsTheStarsOfAKilledEnemyToTheShipWhichCollectsThem()
 	{
@@ -293,6 +294,7 @@ public class MissionTests
 
 	// The stage's missions start with the stage; when it is completed with every unit destroyed, the
 	// "destroy 90%" mission is completed, said and kept for the stage selector.
+	// J17
 	[Fact]
 	public void TheDestroyMissionIsCompletedWhenTheStageEndsWithItsUnitsDestroyed()
 	{
@@ -309,9 +311,7 @@ public class MissionTests
 		go.SetActive(true);
 
 		Enemy coTower = StageBuilder.MakeEnemy<Enemy>(1.0f, 10);
-		Boss coBoss = StageBuilder.MakeEnemy<Boss>(1.0f, 100);
-		coBoss.gameObject.AddComponent<Rigidbody>();
-		coBoss.towerSlots = new Boss.TowerSlot[0];
+		Boss coBoss = StageBuilder.MakeBoss(100);
 		List<TMission> completed = new List<TMission>();
 		System.Action<TMission> onCompleted = m => completed.Add(m);
 		TMission.EventMissionCompleted += onCompleted;
@@ -349,6 +349,7 @@ public class PanelTests
 
 	// The panel over an enemy shows its health in percent when it is hit, then 0% when it is destroyed,
 	// fades out and goes.
+	// J18
 	[Fact]
 	public void TheEnemyPanelShowsTheEnemysHealthAndGoesWithIt()
 	{
@@ -407,6 +408,7 @@ public class FxTests
 
 	// A destroyed enemy's explosion (its destroy fx) throws its trails, shakes the camera (CameraFX) and goes
 	// after its time; the camera comes back to its place when the shake is over.
+	// J34
 	[Fact]
 	public void AnEnemysExplosionThrowsTrailsAndShakesTheCameraForAWhile()
 	{
@@ -466,6 +468,7 @@ public class CoopTests
 
 	// A second gamepad's player joins the stage in flight (what the co-op dialog asks of the stage): its ship
 	// (the stage's co-op prefab) takes that gamepad, flies in beside the first and flies with it.
+	// J31
 	[Fact]
 	public void ASecondPlayerJoinsInFlightWithItsOwnGamepad()
 	{
@@ -520,6 +523,7 @@ public class IntroTests
 
 	// The intro's animation hides the ship, flies it in and starts the game; the scripted loss of the ship
 	// ends the intro: its fade-out plays, the intro counts as played and leaving it selects the first stage.
+	// J33
 	[Fact]
 	public void TheIntroFliesTheShipInThenItsEndMarksTheIntroPlayed()
 	{
@@ -600,6 +604,7 @@ public class HumanTests
 
 	// A human near the ship is rescued while the ship stays in its range: the progress ring fills for the
 	// rescue time, then the human is pulled up to the ship and counts for the stage.
+	// J16
 	[Fact]
 	public void AHumanInTheShipsRangeIsRescuedAsTheRingFills()
 	{

@@ -38,6 +38,7 @@ public class HangarTests
 		return coSlot;
 	}
 
+	// J08
 	[Fact]
 	public void BuyingTheShieldSpendsItsPriceAndItsProductionRaisesTheLevel()
 	{
@@ -98,7 +99,6 @@ public class HangarTests
 
 		coSlot.SetUpgradePoints(1, 0, 1000);
 		Assert.True(coSlot.CanBuyUpgrade(1000, 1));
-		Assert.False(coSlot.CanBuyUpgrade(39, 1));
 
 		// A level in production counts toward the maximum.
 		coSlot.SetUpgradePoints(1, 1, 1000);

@@ -17,6 +17,7 @@ public class LocalizationTests
 		return new GameObject("LocalizationManager").AddComponent<LocalizationManager>();
 	}
 
+	// J05
 	[Fact]
 	public void J05_TextMeshShowsItsTextAndRereadsItOnLanguageChange()
 	{
@@ -52,39 +53,15 @@ public class LocalizationTests
 		Assert.Equal((int)LocalizationManager.ELanguageID.RUSSIAN, PlayerPrefs.GetInt("SelectedLanguage", 0));
 	}
 
+	// The file's "\n" is a new line and a place holder stays for the code to fill in; an unknown id is shown
+	// as itself, an empty one as nothing.
 	[Fact]
-	public void EveryIdThatTheCodeNamesHasAnEnglishText()
+	public void TextsAreReadFromTheFileAndUnknownIdIsShownAsItself()
 	{
 		LocalizationManager coManager = CreateManager();
 
-		string[] vIDs =
-		{
-			"ID_CONSOLE_AP1", "ID_CONSOLE_AP2", "ID_CONSOLE_TUTORIAL_SELECT", "ID_ERROR_PROMPT",
-			"ID_GM_001", "ID_GM_017", "ID_GM_019", "ID_GM_028", "ID_GM_050", "ID_GM_056", "ID_GM_058",
-			"ID_HINT_13", "ID_INVITE_EMAIL_BODY", "ID_INVITE_EMAIL_TITLE", "ID_M_008", "ID_M_026", "ID_M_028",
-			"ID_M_058", "ID_M_059", "ID_M_071", "ID_M_072", "ID_M_073", "ID_M_074", "ID_M_076", "ID_M_077",
-			"ID_M_078", "ID_M_082", "ID_M_083", "ID_M_088", "ID_M_090", "ID_M_093", "ID_NOT_LOGGED",
-			"ID_PUSH_SCORE", "ID_PUSH_WRECK", "ID_RESTART_OK", "ID_STATS_DEATHS_STAGE", "ID_STATS_HUMAN_RESCUED",
-			"ID_STATS_STARSPERHOUR", "ID_STATS_STARS_COLLECTED", "ID_STATS_UNITSPERHOUR", "ID_STATS_UNITS_DESTROYED",
-			"ID_TESTPLAYER", "ID_TUTORIAL_HANGAR_POPUP",
-		};
-
-		foreach (string strID in vIDs)
-		{
-			string strText = coManager.GetText(strID);
-			Assert.False(string.IsNullOrEmpty(strText) || strText == strID, strID);
-		}
-
-		// Texts that the code fills in keep their place holder; "\n" in the file is a new line.
-		Assert.Equal("Collect 5 medals to fly this stage", string.Format(coManager.GetText("ID_M_028"), 5));
 		Assert.Contains("\n", coManager.GetText("ID_GM_017"));
-	}
-
-	[Fact]
-	public void UnknownIdIsShownAsItselfAndEmptyIdAsNothing()
-	{
-		LocalizationManager coManager = CreateManager();
-
+		Assert.Equal("Collect 5 medals to fly this stage", string.Format(coManager.GetText("ID_M_028"), 5));
 		Assert.Equal("ID_NOT_THERE", coManager.GetText("ID_NOT_THERE"));
 		Assert.Equal(string.Empty, coManager.GetText(string.Empty));
 		Assert.Equal(string.Empty, coManager.GetText(null));

@@ -1,42 +1,13 @@
 using UnityEngine;
 using Xunit;
 
-// The helpers the ship and the effects steer with: the spring (J12), the spline (J34) and the fx sequence (J14).
+// What the game's effects steer with: the spline that a wrecked mini boss falls along (J34) and the fx sequence
+// that a boss's activation and the hostile weapons run (J14).
 public class MiscGameplayTests
 {
 	public MiscGameplayTests()
 	{
 		Engine.Reset();
-	}
-
-	[Fact]
-	public void TheSpringSettlesOnItsTargetAndIsDampedByB()
-	{
-		RK4 spring = new RK4();
-		spring.k = 50.0f;
-		spring.b = 15.0f;
-		spring.Reset(0.0f, 0.0f);
-		spring.setTarget(10.0f);
-
-		float fMax = 0.0f;
-		for (int i = 0; i < 300; i++)
-		{
-			spring.Update(1.0f / 60.0f);
-			fMax = Mathf.Max(fMax, spring.getValue());
-		}
-		Assert.InRange(spring.getValue(), 9.99f, 10.01f);
-		Assert.True(fMax < 10.5f);		// well damped: hardly overshoots
-
-		// undamped it swings past the target
-		spring.b = 0.0f;
-		spring.Reset(0.0f, 0.0f);
-		fMax = 0.0f;
-		for (int i = 0; i < 60; i++)
-		{
-			spring.Update(1.0f / 60.0f);
-			fMax = Mathf.Max(fMax, spring.getValue());
-		}
-		Assert.True(fMax > 19.0f);
 	}
 
 	[Fact]

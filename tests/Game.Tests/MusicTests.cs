@@ -27,6 +27,7 @@ public class MusicTests
 		return coManager;
 	}
 
+	// J06
 	[Fact]
 	public void J06_StageMusicFadesInAtTheMusicVolumeAndFollowsIt()
 	{

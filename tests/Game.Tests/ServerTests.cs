@@ -32,6 +32,8 @@ public class ServerTests : IDisposable
 		m_Server.Stop();
 	}
 
+	// The tournaments' leaderboards (IDLeaderboards, J22/J23) on the stats server: a score goes up through
+	// NetTransporter and the players' scores come back.
 	[Fact]
 	public void ScoreSentThroughNetTransporterComesBackFromTheServer()
 	{

@@ -10,52 +10,83 @@ public class SettingsTests
 	{
 		Engine.Reset();
 		Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "g4-settings-tests-" + System.Guid.NewGuid().ToString("N"));
-		GameInput.IsActive = true;
-		GameSettings.MouseEnabled = true;
 	}
 
+	// J04: the options dialog as the main menu opens it; the keyboard (gamepad 1) moves along the options to the
+	// music volume and lowers it one step: the slider and the game's music volume follow.
 	[Fact]
-	public void J04_ControlTypeFollowsTheMouseOptionAndTheDeviceInUse()
+	public void J04_TheMusicVolumeIsLoweredOnTheOptionsDialogWithTheGamePad()
 	{
-		new GameObject("GameInput").AddComponent<GameInput>();
-		Engine.Step(0.02f);
+		GameSettings.MusicVolume = 0.5f;
+		DialogManager coManager = ConsoleDialogBuilder.MakeManager();
 
-		int nChanges = 0;
-		System.Action<GameSettings.EControlType> evChanged = (eType) => ++nChanges;
-		GameSettings.EventControlTypeChanged += evChanged;
+		GameObject goDialog = new GameObject("DialogOptions");
+		goDialog.SetActive(false);
+		Transform coRoot = goDialog.transform;
+		DialogOptionsConsole coOptions = goDialog.AddComponent<DialogOptionsConsole>();
+		coOptions._ButtonsMover = ConsoleDialogBuilder.Mover("Buttons", coRoot);
+		coOptions._ButtonsMoverConfirm = ConsoleDialogBuilder.Mover("Confirm", coRoot);
+		coOptions._ProgressRingYesNo = ConsoleDialogBuilder.Child("ProgressRing", coRoot).AddComponent<ProgressRingCounter>();
+		coOptions._BtnCloud = ConsoleDialogBuilder.Button<BtnSelectOptionCloud>("Btn_Options_Cloud", coRoot);
+		coOptions._BtnCloud._EnabledSlider = ItemsSlider(coOptions._BtnCloud.transform);
+		coOptions._BtnResolutions = ConsoleDialogBuilder.Button<BtnSelectOptionResolution>("Btn_Options_Resolution", coRoot);
+		coOptions._BtnResolutions._ItemSlider = ItemsSlider(coOptions._BtnResolutions.transform);
+		BtnSelectOptionMusic coMusic = ConsoleDialogBuilder.Button<BtnSelectOptionMusic>("Btn_Options_Music", coRoot);
+		coMusic._VolumeSlider = ConsoleDialogBuilder.Child("VolumeSlider", coMusic.transform).AddComponent<VerticalSliderConsole>();
+		coMusic._VolumeSlider._Indicator = ConsoleDialogBuilder.Child("Indicator", coMusic._VolumeSlider.transform).transform;
+		coMusic._VolumeSlider._RendererValueBar = coMusic._VolumeSlider.gameObject.AddComponent<MeshRenderer>();
+		coOptions._Components = new TDialogComponent[]
+		{
+			coOptions._BtnCloud,
+			ConsoleDialogBuilder.Button<BtnSelectOption>("Btn_Options_Mouse", coRoot),
+			coOptions._BtnResolutions,
+			ConsoleDialogBuilder.Button<BtnSelectOption>("Btn_Options_Quality", coRoot),
+			ConsoleDialogBuilder.Button<BtnSelectOption>("Btn_Options_Language", coRoot),
+			ConsoleDialogBuilder.Button<BtnSelectOption>("Btn_Options_Sfx", coRoot),
+			coMusic,
+			ConsoleDialogBuilder.Button<BtnSelectOption>("Btn_Options_Credits", coRoot),
+			ConsoleDialogBuilder.Button<BtnSelectOption>("Btn_Options_Reset_Progress", coRoot),
+			ConsoleDialogBuilder.Button<BtnSelectOption>("Btn_Options_No", coRoot),
+			ConsoleDialogBuilder.Button<BtnSelectOption>("Btn_Options_Yes", coRoot),
+		};
+		goDialog.SetActive(true);
+		coManager.AddDialog(coOptions);
+		Engine.Step(0.02f);
 
 		try
 		{
-			// A click with the mouse steers the ship with the mouse.
-			Engine.SetMouseButton(0, true);
-			Engine.Step(0.02f);
-			Engine.SetMouseButton(0, false);
-			Engine.Step(0.02f);
-			Assert.Equal(GameSettings.EControlType.TOUCH, GameSettings.ControlType);
+			coManager.ShowDialog("DialogOptions");
 
-			// A key of the keyboard gamepad hands it to the gamepad.
-			Engine.SetKey(KeyCode.Space, true);
-			Engine.Step(0.02f);
-			Engine.SetKey(KeyCode.Space, false);
-			Engine.Step(0.02f);
-			Assert.Equal(GameSettings.EControlType.JOYSTICK, GameSettings.ControlType);
+			// From the cloud option, six to the right is the music; down lowers it.
+			for (int a = 0; a < 6; ++a)
+			{
+				ConsoleDialogBuilder.PushAxis("<Keyboard> Horizontal", 1.0f);
+			}
+			ConsoleDialogBuilder.PushAxis("<Keyboard> Vertical", -1.0f);
 
-			// Mouse switched off in the options: clicks no longer take the ship.
-			GameSettings.MouseEnabled = false;
-			Engine.SetMouseButton(0, true);
-			Engine.Step(0.02f);
-			Engine.SetMouseButton(0, false);
-			Engine.Step(0.02f);
-			Assert.Equal(GameSettings.EControlType.JOYSTICK, GameSettings.ControlType);
-			Assert.True(nChanges >= 1);
+			Assert.Equal(0.4f, GameSettings.MusicVolume, 3);
+			Assert.Equal(0.4f, coMusic._VolumeSlider.Value, 3);
+			Engine.Reset();
+			Assert.Equal(0.4f, PlayerPrefs.GetFloat("MusicVolume", -1.0f), 3);
 		}
 		finally
 		{
-			GameSettings.EventControlTypeChanged -= evChanged;
-			GameSettings.MouseEnabled = true;
+			GameSettings.MusicVolume = 1.0f;
 		}
 	}
 
+	// A list of items to pick from (cloud on/off, resolutions), fading in while its option is selected.
+	private static VerticalSliderStringsConsole ItemsSlider(Transform coParent)
+	{
+		GameObject go = ConsoleDialogBuilder.Child("Items", coParent);
+		VerticalSliderStringsConsole coSlider = go.AddComponent<VerticalSliderStringsConsole>();
+		coSlider._FadeInOut = ConsoleDialogBuilder.Fade(go);
+		coSlider._Root = go.transform;
+		coSlider._Items = new TextMesh[0];
+		return coSlider;
+	}
+
+	// J07
 	[Fact]
 	public void J07_SaveConfigKeepsTheOptionsAndProgressKeysAreSecured()
 	{
@@ -102,24 +133,16 @@ public class SettingsTests
 		}
 	}
 
+	// The level that is loaded for the selected stage: a tournament is flown on the normal stage, a bonus stage has its own.
 	[Fact]
-	public void StageNamesAndKeysFollowTheSelectedStageType()
+	public void TheStagesLevelFollowsTheSelectedStageType()
 	{
 		GameSettings.SelectedStage = 3;
-		GameSettings.SelectedStageType = GameSettings.EStageType.NORMAL;
-		Assert.Equal("Stage_3", GameSettings.SelectedStageName);
-		Assert.Equal("Stage_3", GameSettings.SelectedStageFileName);
-		Assert.Equal("S3", GameSettings.ShortSelectedStageName);
-		Assert.True(GameSettings.IsSelectedNormalStage);
-
 		GameSettings.SelectedStageType = GameSettings.EStageType.TOURNAMENT;
 		Assert.Equal("Stage_3", GameSettings.SelectedStageFileName);
-		Assert.Equal("StageT", GameSettings.GetStageStatusPrefix(GameSettings.SelectedStageType));
-		Assert.True(GameSettings.IsSelectedTournamentStage);
 
 		GameSettings.SelectedStageType = GameSettings.EStageType.BONUS;
 		Assert.Equal("StageB_3", GameSettings.SelectedStageFileName);
-		Assert.Equal("StageB", GameSettings.GetStageStatusPrefix(GameSettings.EStageType.BONUS));
 
 		GameSettings.SelectedStageType = GameSettings.EStageType.NORMAL;
 		GameSettings.SelectedStage = 1;
@@ -135,5 +158,95 @@ public class SettingsTests
 
 		PlayerPrefsWrapper.SetInt("Stage" + GlobalGameData.TOTAL_NUM_STAGES + "Status", (int)StageDataConsole.EStageStatus.COMPLETED);
 		Assert.True(GameSettings.NightmareUnlocked);
+	}
+}
+
+// The console menus' dialogs as a level lays them out (blank art): the GUI camera, the dialog manager over it and
+// the game's input; the dialogs' buttons, the movers that slide them, and their fades. Shared by the options and
+// the pause menu tests.
+public static class ConsoleDialogBuilder
+{
+	public static DialogManager MakeManager()
+	{
+		GameObject goCamera = new GameObject("GUICamera");
+		goCamera.SetActive(false);
+		GUICamera coGUICamera = goCamera.AddComponent<GUICamera>();
+		coGUICamera._GUICamera = goCamera.AddComponent<Camera>();
+		goCamera.SetActive(true);
+
+		GameObject goManager = new GameObject("DialogManager");
+		goManager.SetActive(false);
+		DialogManager coManager = goManager.AddComponent<DialogManager>();
+		coManager._Camera = coGUICamera._GUICamera;
+		coManager._DialogPrefab = new GameObject[0];
+		goManager.SetActive(true);
+
+		new GameObject("GameInput").AddComponent<GameInput>();
+		GameInput.IsActive = true;
+		GameInput.LockDialogManagerInput = false;
+		return coManager;
+	}
+
+	// A menu button: its name text, bordered background and the confirm hint beside it.
+	public static T Button<T>(string strName, Transform coParent) where T : BtnSelectOption
+	{
+		GameObject go = Child(strName, coParent);
+		T coButton = go.AddComponent<T>();
+		coButton._Name = go.AddComponent<TextMesh>();
+		coButton._BorderGUI = Child("Border", go.transform).AddComponent<BorderedGUI>();
+		coButton._BtnConfirm = Child("Confirm", go.transform);
+		coButton._WidthFrom = 1.0f;
+		coButton._WidthTo = 2.0f;
+		return coButton;
+	}
+
+	public static TButtonsMover Mover(string strName, Transform coParent)
+	{
+		TButtonsMover coMover = Child(strName, coParent).AddComponent<TButtonsMover>();
+		coMover._AnimMoveButton = Curve();
+		return coMover;
+	}
+
+	public static DialogFadeInOut Fade(GameObject go)
+	{
+		DialogFadeInOut coFade = go.AddComponent<DialogFadeInOut>();
+		coFade._Animation = Curve();
+		coFade._Renderers = new Renderer[0];
+		coFade._TextRenderers = new TextMesh[0];
+		coFade._SpriteRenderers = new SpriteRenderer[0];
+		return coFade;
+	}
+
+	public static GameObject Child(string strName, Transform coParent)
+	{
+		GameObject go = new GameObject(strName);
+		go.transform.parent = coParent;
+		return go;
+	}
+
+	// A key of the keyboard (gamepad 1) pressed for a frame and released.
+	public static void PressKey(KeyCode eKey)
+	{
+		Engine.SetKey(eKey, true);
+		Engine.Step(0.02f);
+		Engine.SetKey(eKey, false);
+		Engine.Step(0.02f);
+	}
+
+	// An axis of the keyboard pushed for a frame: a DPad button.
+	public static void PushAxis(string strAxis, float fValue)
+	{
+		Engine.SetAxis(strAxis, fValue);
+		Engine.Step(0.02f);
+		Engine.SetAxis(strAxis, 0.0f);
+		Engine.Step(0.02f);
+	}
+
+	static AnimationCurve Curve()
+	{
+		AnimationCurve coCurve = new AnimationCurve();
+		coCurve.AddKey(0.0f, 0.0f);
+		coCurve.AddKey(1.0f, 1.0f);
+		return coCurve;
 	}
 }

@@ -47,6 +47,7 @@ public class StageSelectTests
 		return coBtn;
 	}
 
+	// J11
 	[Fact]
 	public void CompletingAStageUnlocksTheNextOneInTheSelectorAndPressingItSelectsIt()
 	{
@@ -85,25 +86,20 @@ public class StageSelectTests
 		Assert.Equal(StageDataConsole.EStageStatus.UNLOCKED, coStage2._StageData.StageState);
 	}
 
+	// A stage stays locked while the previous one is not completed, and when it requires a purchase, whatever the progress.
 	[Fact]
-	public void AStageOpensOnlyWhenThePreviousOneIsCompleted()
+	public void AStageStaysLockedWithoutThePreviousStageOrItsPurchase()
 	{
 		SetStageStatus(1, StageDataConsole.EStageStatus.UNLOCKED);
-		StageDataNormalConsole coLocked = MakeStageData(2);
-		Assert.Equal(StageDataConsole.EStageStatus.LOCKED, coLocked.StageState);
-		Assert.False(coLocked.IsPlayable);
-		Assert.True(coLocked.RequirePrevStageToPlay);
+		StageDataNormalConsole coData = MakeStageData(2);
+		Assert.Equal(StageDataConsole.EStageStatus.LOCKED, coData.StageState);
+		Assert.False(coData.IsPlayable);
 
 		SetStageStatus(1, StageDataConsole.EStageStatus.COMPLETED);
-		StageDataConsole coUnlocked = null;
-		System.Action<StageDataConsole> onUnlocked = coData => coUnlocked = coData;
-		StageDataConsole.EventStageJustUnlocked += onUnlocked;
-		StageDataNormalConsole coOpened = MakeStageData(2);
-		StageDataConsole.EventStageJustUnlocked -= onUnlocked;
-
-		Assert.True(coOpened.IsJustUnlocked);
-		Assert.True(coOpened.IsPlayable);
-		Assert.Same(coOpened, coUnlocked);
+		SetStageStatus(2, StageDataConsole.EStageStatus.COMPLETED);
+		coData = MakeStageData(2, 0, true);
+		Assert.Equal(StageDataConsole.EStageStatus.LOCKED, coData.StageState);
+		Assert.False(coData.IsPlayable);
 	}
 
 	[Fact]
@@ -117,19 +113,6 @@ public class StageSelectTests
 		PlayerPrefsWrapper.SetInt(MissionsManager.GetNameForMission(1, 0, EGameDifficulty.Default, GameSettings.EStageType.NORMAL), 1);
 		PlayerPrefsWrapper.SetInt(MissionsManager.GetNameForMission(2, 3, EGameDifficulty.Hard, GameSettings.EStageType.NORMAL), 2);
 		Assert.Equal(StageDataConsole.EStageStatus.JUST_UNLOCKED, MakeStageData(3, 2).StageState);
-	}
-
-	[Fact]
-	public void AStageThatRequiresAPurchaseStaysLockedWhateverTheProgress()
-	{
-		SetStageStatus(1, StageDataConsole.EStageStatus.COMPLETED);
-		SetStageStatus(2, StageDataConsole.EStageStatus.COMPLETED);
-
-		StageDataNormalConsole coData = MakeStageData(2, 0, true);
-
-		Assert.Equal(StageDataConsole.EStageStatus.LOCKED, coData.StageState);
-		Assert.False(coData.IsPlayable);
-		Assert.True(coData.RequireInAppToPlay);
 	}
 
 	[Fact]

@@ -69,6 +69,15 @@ public static class StageBuilder
 		return coEnemy;
 	}
 
+	// A boss without towers; its body takes the hits.
+	public static Boss MakeBoss(int nPoints)
+	{
+		Boss coBoss = MakeEnemy<Boss>(1.0f, nPoints);
+		coBoss.gameObject.AddComponent<Rigidbody>();
+		coBoss.towerSlots = new Boss.TowerSlot[0];
+		return coBoss;
+	}
+
 	// A wave whose units are already out (its own spawning needs the camera).
 	public static Wave MakeWave(int nEnemies, int nPoints)
 	{
@@ -81,7 +90,7 @@ public static class StageBuilder
 	}
 }
 
-// J19: the stage's flow: start, completion after the boss, game over, quit; and its score and multiplier rules.
+// The stage's flow (J19): start, completion after the boss, game over, quit; and its score, multiplier and summary rules.
 public class StageTests
 {
 	public StageTests()
@@ -89,6 +98,7 @@ public class StageTests
 		Engine.Reset();
 	}
 
+	// J19
 	[Fact]
 	public void TheStageStartsWhenTheShipIsSentInAndIsCompletedAfterTheBossIsKilled()
 	{
@@ -111,9 +121,7 @@ public class StageTests
 			Assert.True(coStage.isStarted());
 			Assert.True(coStage.isGameActive());
 
-			Boss coBoss = StageBuilder.MakeEnemy<Boss>(1.0f, 5000);
-			coBoss.gameObject.AddComponent<Rigidbody>();
-			coBoss.towerSlots = new Boss.TowerSlot[0];
+			Boss coBoss = StageBuilder.MakeBoss(5000);
 			Engine.Step(0.1f);
 
 			coBoss.TakeDamage(10.0f, Vector3.zero);
@@ -136,16 +144,14 @@ public class StageTests
 	}
 
 	[Fact]
-	public void AGameOverCannotBeCompletedAndAQuitEndsTheStage()
+	public void AGameOverCannotBeCompleted()
 	{
 		Stage coStage = StageBuilder.MakeStage();
-		int nGameOver = 0, nCompleted = 0, nQuit = 0;
+		int nGameOver = 0, nCompleted = 0;
 		System.Action over = () => nGameOver++;
 		System.Action completed = () => nCompleted++;
-		System.Action quit = () => nQuit++;
 		Stage.EventGameOver += over;
 		Stage.EventGameCompleted += completed;
-		Stage.EventQuitGame += quit;
 		try
 		{
 			coStage.EvGameOver();
@@ -158,31 +164,98 @@ public class StageTests
 			Assert.True(coStage.isGameOver());
 
 			// the boss dying after the ship does not complete the stage
-			Boss coBoss = StageBuilder.MakeEnemy<Boss>(1.0f, 100);
-			coBoss.gameObject.AddComponent<Rigidbody>();
-			coBoss.towerSlots = new Boss.TowerSlot[0];
+			Boss coBoss = StageBuilder.MakeBoss(100);
 			Engine.Step(0.1f);
 			coBoss.TakeDamage(10.0f, Vector3.zero);
 			Engine.Run(2.0f, 0.1f);
 			Assert.Equal(0, nCompleted);
 			Assert.False(coStage.isGameCompleted());
-
-			// the pause menu's "yes" (its button handler): the stage is quit, then the menu loads the stage selector
-			// through the fade screen, which this stage does not have
-			GameObject goPause = new GameObject("DialogPauseMenu");
-			goPause.SetActive(false);
-			DialogPauseMenu coPause = goPause.AddComponent<DialogPauseMenu>();
-			Assert.Throws<System.Reflection.TargetInvocationException>(() =>
-				typeof(DialogPauseMenu).GetMethod("EvBtnYesPressed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(coPause, null));
-			Assert.Equal(1, nQuit);
-			Assert.False(coStage.isGameActive());
 		}
 		finally
 		{
 			Stage.EventGameOver -= over;
 			Stage.EventGameCompleted -= completed;
+		}
+	}
+
+	// The pause menu (opened by the game panel's pause button while the stage is on) asks before it quits:
+	// Enter on its exit, right to "yes", Enter. The stage is quit and the fade screen loads the stage selector.
+	[Fact]
+	public void ThePauseMenusYesQuitsTheStageAndTheFadeScreenLoadsTheStageSelector()
+	{
+		Engine.RegisterLevel("StageSelector", () => { });
+		Stage coStage = StageBuilder.MakeStage();
+		ShipBuilder.MakeShip<Player>(StageBuilder.MakeCamera(), ShipBuilder.MakeBulletPrefab(), 1.0f);
+		MakeFadeScreen();
+		int nQuit = 0;
+		System.Action quit = () => nQuit++;
+		Stage.EventQuitGame += quit;
+		try
+		{
+			StageBuilder.SendShipIn();
+			// made after the start: at the start it would fill in the stage's details (missions, texts), not built here
+			DialogManager coManager = MakePauseMenu();
+			Engine.Run(1.0f);
+			coManager.ShowDialog("DialogQuitGame");
+
+			ConsoleDialogBuilder.PressKey(KeyCode.Return);
+			ConsoleDialogBuilder.PushAxis("<Keyboard> Horizontal", 1.0f);
+			Assert.Equal(0, nQuit);
+			Assert.True(coStage.isGameActive());
+
+			ConsoleDialogBuilder.PressKey(KeyCode.Return);
+			Assert.Equal(1, nQuit);
+			Assert.False(coStage.isGameActive());
+
+			Engine.Run(3.0f);
+			Assert.Equal("StageSelector", Application.loadedLevelName);
+		}
+		finally
+		{
 			Stage.EventQuitGame -= quit;
 		}
+	}
+
+	// The stage level's pause menu ("DialogQuitGame") with its option buttons and the exit's yes/no.
+	private static DialogManager MakePauseMenu()
+	{
+		DialogManager coManager = ConsoleDialogBuilder.MakeManager();
+		GameObject goDialog = new GameObject("DialogQuitGame");
+		goDialog.SetActive(false);
+		DialogPauseMenu coPause = goDialog.AddComponent<DialogPauseMenu>();
+		coPause._ButtonsMover = ConsoleDialogBuilder.Mover("Buttons", goDialog.transform);
+		coPause._ButtonsMoverConfirm = ConsoleDialogBuilder.Mover("Confirm", goDialog.transform);
+		coPause._MissionsDetails = new DialogPauseMenu.MissionData[0];
+		string[] vNames = { "Btn_Pause_Sfx", "Btn_Pause_Music", "Btn_Pause_Exit", "Btn_Pause_No", "Btn_Pause_Yes" };
+		coPause._Components = new TDialogComponent[vNames.Length];
+		for (int a = 0; a < vNames.Length; ++a)
+		{
+			coPause._Components[a] = ConsoleDialogBuilder.Button<BtnSelectOption>(vNames[a], goDialog.transform);
+		}
+		goDialog.SetActive(true);
+		coManager.AddDialog(coPause);
+		return coManager;
+	}
+
+	// The fade screen of the start level (kept across levels), with its loading text, and the cloud manager
+	// whose downloaded data it hands over before the menus' levels.
+	private static void MakeFadeScreen()
+	{
+		GameObject goFade = new GameObject("FadeScreen");
+		goFade.SetActive(false);
+		FadeScreen coFade = goFade.AddComponent<FadeScreen>();
+		coFade._Camera = goFade.AddComponent<Camera>();
+		coFade._DialogInOut = ConsoleDialogBuilder.Fade(ConsoleDialogBuilder.Child("FadeInOut", goFade.transform));
+		coFade._TextLoadingFade = ConsoleDialogBuilder.Fade(ConsoleDialogBuilder.Child("TextLoading", goFade.transform));
+		coFade._TextLoadingFade._HideOnAction = DialogInOut.EHideType.ON_AWAKE;
+		GameObject goNews = ConsoleDialogBuilder.Child("DialogNews", goFade.transform);
+		goNews.SetActive(false);
+		coFade._DialogNews = goNews.AddComponent<DialogNews>();
+		coFade._DialogNews._Components = new TDialogComponent[0];
+		goFade.SetActive(true);
+		coFade.Visible = false;		// it fades out once the stage's level is loaded
+
+		new GameObject("IDCloudManager").AddComponent<IDCloudManager>();
 	}
 
 	[Fact]

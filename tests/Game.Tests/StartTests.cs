@@ -16,7 +16,7 @@ public class StartTests
 		Engine.RegisterLevel("MainMenu", Levels.BuildMainMenu);
 	}
 
-	// The splash loads the main menu once the intro was played, else the intro stage.
+	// J01: the splash loads the main menu once the intro was played, else the intro stage.
 	[Theory]
 	[InlineData(true, "MainMenu")]
 	[InlineData(false, "Stage_0")]
@@ -31,7 +31,7 @@ public class StartTests
 		Assert.Equal(strLevel, Application.loadedLevelName);
 	}
 
-	// The main menu is shown; a click on its start button fades to the stage selector.
+	// J03: the main menu is shown; a click on its start button fades to the stage selector.
 	[Fact]
 	public void J03_MainMenuStartButtonLoadsTheStageSelector()
 	{
@@ -54,7 +54,7 @@ public class StartTests
 		Assert.Equal("StageSelector", Application.loadedLevelName);
 	}
 
-	// The screenshot key writes a PNG file.
+	// J30: the screenshot key writes a PNG file.
 	[Fact]
 	public void J30_ScreenshotKeyWritesPng()
 	{

@@ -4,8 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 // Runs a stage: starts the game when the equip dialog sends the ship in, ends it in game over when
-// every player's ship is destroyed, completes it (after a delay) when the boss is killed or the camera
-// reaches _StageEnd, and quits it from the pause menu or the "next" button. It keeps the score,
+// every player's ship is destroyed, completes it (after a delay) when the boss is killed, and quits it from the pause menu or the "next" button. It keeps the score,
 // the multiplier ("porno") points and the statistics that the summary, the missions and the panel read.
 public class Stage : TSingleton<Stage>
 {
@@ -36,7 +35,6 @@ public class Stage : TSingleton<Stage>
 	public bool _EnableWeapons = true;
 	public float _BulletsSpeedMultipier = 1.0f;
 	public float _DurabilityMultiplierNormal = 1.0f;
-	public Transform _StageEnd;						// the stage is completed when the camera gets here
 	public float _GameCompletedDelay = 3.0f;		// seconds from the stage's end to its completion
 	public float _ReviveDelay = 3.0f;				// co-op: a destroyed ship comes back after this, while the other flies
 	public float _ReviveTime = 2.0f;
@@ -125,9 +123,6 @@ public class Stage : TSingleton<Stage>
 
 		if (m_nPornoLevel > 0)
 			_Stats_AccuracyTime += Time.deltaTime;
-
-		if (_StageEnd != null && GameCamera.singleton != null && GameCamera.singleton.Position.z >= _StageEnd.position.z)
-			StartDelayedGameCompleted();
 	}
 	#endregion
 
@@ -185,24 +180,8 @@ public class Stage : TSingleton<Stage>
 			EventGameOver();
 	}
 
-	private void StartDelayedGameCompleted()
-	{
-		if (!isGameActive())
-			return;
-
-		stage_state = eStageState.DelayedGameCompleted;
-
-		if (EventDelayedGameCompletedStarted != null)
-			EventDelayedGameCompletedStarted();
-
-		Invoke("GameCompleted", _GameCompletedDelay);
-	}
-
 	private void GameCompleted()
 	{
-		if (stage_state != eStageState.DelayedGameCompleted)
-			return;
-
 		stage_state = eStageState.GameCompleted;
 
 		GameStatistics.IncStageCompleted();
@@ -266,7 +245,12 @@ public class Stage : TSingleton<Stage>
 		if (EventBossDestroyed != null)
 			EventBossDestroyed();
 
-		StartDelayedGameCompleted();
+		stage_state = eStageState.DelayedGameCompleted;
+
+		if (EventDelayedGameCompletedStarted != null)
+			EventDelayedGameCompletedStarted();
+
+		Invoke("GameCompleted", _GameCompletedDelay);
 	}
 
 	public void EvCreateSecondPlayer(int nGamePadId)
@@ -357,7 +341,7 @@ public class Stage : TSingleton<Stage>
 
 	private void LaunchPornoPointsChanged()
 	{
-		if (EventPornoPointsChanged == null || _PornoPointsLevels.Length < 2)
+		if (EventPornoPointsChanged == null)
 			return;
 
 		int nLast = _PornoPointsLevels.Length - 1;
@@ -437,8 +421,7 @@ public class Stage : TSingleton<Stage>
 
 	private void EvBonusCreated(Bonus bonus)
 	{
-		if (!m_Bonuses.Contains(bonus))
-			m_Bonuses.Add(bonus);
+		m_Bonuses.Add(bonus);
 	}
 
 	private void EvBonusDestroyed(Bonus bonus)

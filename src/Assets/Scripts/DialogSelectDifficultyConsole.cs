@@ -78,7 +78,7 @@ public class DialogSelectDifficultyConsole : TDialog
 	protected override void ButtonPressed(TDialogComponent coDialogComponent, int nTouchID, Camera coCamera)
 	{
 		int nIndex = GetDifficultyIndex(coDialogComponent);
-		if (nIndex >= 0 && _StageData.IsDifficultyUnlocked((EGameDifficulty)nIndex))
+		if (nIndex >= 0)
 		{
 			EvBtnStartStagePressed((EGameDifficulty)nIndex);
 		}

@@ -2,7 +2,7 @@ using UnityEngine;
 
 // The player's choices and the game's options, kept in PlayerPrefs (through PlayerPrefsWrapper)
 // the way SaveGame keeps the progress: read once, written when they change; SaveConfig writes
-// the options of the options dialog.
+// the options of the options dialog again (after the progress is reset).
 public static class GameSettings
 {
 	public enum EControlType
@@ -26,8 +26,8 @@ public static class GameSettings
 		m_eSelectedDifficulty	= (EGameDifficulty)PlayerPrefsWrapper.GetInt("SelectedDifficulty", (int)EGameDifficulty.Default);
 		m_nSelectedShip			= PlayerPrefsWrapper.GetInt("SelectedShip", 0);
 
-		m_fMusicVolume			= Mathf.Clamp01(PlayerPrefsWrapper.GetFloat("MusicVolume", 1.0f));
-		m_fSfxVolume			= Mathf.Clamp01(PlayerPrefsWrapper.GetFloat("SfxVolume", 1.0f));
+		m_fMusicVolume			= PlayerPrefsWrapper.GetFloat("MusicVolume", 1.0f);
+		m_fSfxVolume			= PlayerPrefsWrapper.GetFloat("SfxVolume", 1.0f);
 		m_bMouseEnabled			= PlayerPrefsWrapper.GetInt("MouseEnabled", 1) == 1;
 		m_eControlType			= m_bMouseEnabled ? EControlType.TOUCH : EControlType.JOYSTICK;
 	}
@@ -180,17 +180,7 @@ public static class GameSettings
 	#endregion
 
 	#region PLAY
-	public static bool CooperativeMode
-	{
-		get
-		{
-			return m_bCooperativeMode;
-		}
-		set
-		{
-			m_bCooperativeMode = value;
-		}
-	}
+	public static bool CooperativeMode = false;
 
 	public static bool GodMode
 	{
@@ -248,6 +238,7 @@ public static class GameSettings
 		set
 		{
 			m_bMouseEnabled = value;
+			PlayerPrefsWrapper.SetInt("MouseEnabled", m_bMouseEnabled ? 1 : 0);
 
 			if (!m_bMouseEnabled)
 			{
@@ -271,6 +262,7 @@ public static class GameSettings
 			if (m_fMusicVolume != value)
 			{
 				m_fMusicVolume = value;
+				PlayerPrefsWrapper.SetFloat("MusicVolume", m_fMusicVolume);
 
 				if (EventMusicMaxVolumeChanged != null)
 				{
@@ -293,6 +285,7 @@ public static class GameSettings
 			if (m_fSfxVolume != value)
 			{
 				m_fSfxVolume = value;
+				PlayerPrefsWrapper.SetFloat("SfxVolume", m_fSfxVolume);
 
 				if (EventSfxMaxVolumeChanged != null)
 				{
@@ -303,44 +296,20 @@ public static class GameSettings
 	}
 	#endregion
 
-	// Writes the options (volumes, mouse) and the selection.
+	// Writes the options (volumes, mouse) again, as after PlayerPrefs were cleared.
 	public static void SaveConfig()
 	{
 		PlayerPrefsWrapper.SetFloat("MusicVolume", m_fMusicVolume);
 		PlayerPrefsWrapper.SetFloat("SfxVolume", m_fSfxVolume);
 		PlayerPrefsWrapper.SetInt("MouseEnabled", m_bMouseEnabled ? 1 : 0);
-
-		PlayerPrefsWrapper.SetInt("SelectedStage", m_nSelectedStage);
-		PlayerPrefsWrapper.SetInt("SelectedStageType", (int)m_eSelectedStageType);
-		PlayerPrefsWrapper.SetInt("SelectedDifficulty", (int)m_eSelectedDifficulty);
-		PlayerPrefsWrapper.SetInt("SelectedShip", m_nSelectedShip);
 	}
 
 	#region UNITS AND LAYERS
 	// The statistics count distances in metres; they are shown in kilometres.
-	public static string SystemUnitsName
-	{
-		get
-		{
-			return "km";
-		}
-	}
+	public const string SystemUnitsName = "km";
+	public const float SystemUnitsMultiplier = 0.001f;
 
-	public static float SystemUnitsMultiplier
-	{
-		get
-		{
-			return 0.001f;
-		}
-	}
-
-	public static int DefaultLayer
-	{
-		get
-		{
-			return 0;
-		}
-	}
+	public const int DefaultLayer = 0;
 
 	public static int EnemyLayer
 	{
@@ -363,7 +332,6 @@ public static class GameSettings
 	private static EStageType		m_eSelectedStageType;
 	private static EGameDifficulty	m_eSelectedDifficulty;
 	private static int				m_nSelectedShip;
-	private static bool				m_bCooperativeMode;
 	private static EControlType		m_eControlType;
 	private static bool				m_bMouseEnabled;
 	private static float			m_fMusicVolume;

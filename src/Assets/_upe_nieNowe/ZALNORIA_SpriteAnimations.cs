@@ -19,28 +19,19 @@ public class ZALNORIA_SpriteAnimations : MonoBehaviour
 	public Clip[] _Clips = new Clip[] { new Clip() };
 
 	private Material m_coMaterial = null;
-	private int m_nClip = 0;
 	private int m_nFrame = 0;
 	private float m_fTimer = 0.0f;
 
 	void Awake()
 	{
-		if (renderer != null)
-		{
-			m_coMaterial = renderer.material;
-		}
+		m_coMaterial = renderer.material;
 
 		ShowFrame();
 	}
 
 	void Update()
 	{
-		if (_Clips.Length == 0)
-		{
-			return;
-		}
-
-		Clip coClip = _Clips[m_nClip];
+		Clip coClip = _Clips[0];
 
 		if (coClip._FrameTime <= 0.0f)
 		{
@@ -68,12 +59,7 @@ public class ZALNORIA_SpriteAnimations : MonoBehaviour
 
 	private void ShowFrame()
 	{
-		if (m_coMaterial == null || _Clips.Length == 0 || _Columns <= 0 || _Rows <= 0)
-		{
-			return;
-		}
-
-		int nCell = _Clips[m_nClip]._FirstFrame + m_nFrame;
+		int nCell = _Clips[0]._FirstFrame + m_nFrame;
 		Vector2 vScale = new Vector2(1.0f / _Columns, 1.0f / _Rows);
 
 		m_coMaterial.SetTextureScale("_MainTex", vScale);

@@ -21,28 +21,14 @@ public class ZALNORIA_UniversalShifter : MonoBehaviour
 
 	void Awake()
 	{
-		if (renderer != null)
-		{
-			m_coMaterial = renderer.material;
-		}
+		m_coMaterial = renderer.material;
 	}
 
 	void Update()
 	{
-		if (m_coMaterial == null)
-		{
-			return;
-		}
-
 		for (int a = 0; a < _Shifts.Length; ++a)
 		{
 			ShiftData coShift = _Shifts[a];
-
-			if (coShift == null)
-			{
-				continue;
-			}
-
 			coShift._Offset += coShift._ShiftSpeed * Time.deltaTime;
 			coShift._Offset.x = Mathf.Repeat(coShift._Offset.x, 1.0f);
 			coShift._Offset.y = Mathf.Repeat(coShift._Offset.y, 1.0f);

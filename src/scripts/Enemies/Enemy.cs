@@ -187,7 +187,7 @@ public class Enemy : MonoBehaviour
 
 			FollowTrajectory();
 		}
-		else if (Mathf.Abs(speed) > float.Epsilon)
+		else
 		{
 			Position += m_COTransform.forward * (speed * dt);
 		}

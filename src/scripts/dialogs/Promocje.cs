@@ -10,7 +10,7 @@ public class Promocje : TSingleton<Promocje>
 
 	public bool IsDiscountAvailable(string strName)
 	{
-		return !string.IsNullOrEmpty(strName) && PlayerPrefsWrapper.GetInt(PREF_DISCOUNT_PREFIX + strName, 0) > 0;
+		return PlayerPrefsWrapper.GetInt(PREF_DISCOUNT_PREFIX + strName, 0) > 0;
 	}
 
 	public void EatPromocja(string strName)

@@ -1,6 +1,6 @@
 using UnityEngine;
 
+// The production timer of a ship's equipment (UpgradeManager's _*Production).
 public class ShipEqipmentTime : MonoBehaviour
 {
-    public int[] _LvlUpgradeTime;   ///< Production time in seconds of each upgrade level. */
 }

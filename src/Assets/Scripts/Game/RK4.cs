@@ -29,9 +29,6 @@ public class RK4
 
 	public void Update(float dt)
 	{
-		if (dt <= 0.0f)
-			return;
-
 		float x = m_fValue;
 		float v = m_fVelocity;
 

@@ -14,7 +14,6 @@ public class ShipEquipment_EnergyShield : MonoBehaviour
 	public static event Action<Player> EventDeactivated;
 	public static event Action EventShieldReused;
 
-	private int m_nUpgradeLvl;
 	private float m_fActiveTime;
 	private float m_fCurrentActiveTime;
 	private bool m_bActive;
@@ -47,8 +46,8 @@ public class ShipEquipment_EnergyShield : MonoBehaviour
 	// nNumCollected: the charges the ship starts with (they are kept in SaveGame.CollectedNumEnergyShield)
 	public void SetUpgradeLvl(int nLvl, int nNumCollected)
 	{
-		m_nUpgradeLvl = Mathf.Clamp(nLvl, 0, UpgradeManager._MaxUpgradeEnergyShieldLvl - 1);
-		float t = UpgradeManager._MaxUpgradeEnergyShieldLvl > 1 ? (float)m_nUpgradeLvl / (float)(UpgradeManager._MaxUpgradeEnergyShieldLvl - 1) : 0.0f;
+		int nUpgradeLvl = Mathf.Clamp(nLvl, 0, UpgradeManager._MaxUpgradeEnergyShieldLvl - 1);
+		float t = UpgradeManager._MaxUpgradeEnergyShieldLvl > 1 ? (float)nUpgradeLvl / (float)(UpgradeManager._MaxUpgradeEnergyShieldLvl - 1) : 0.0f;
 
 		m_fActiveTime = Mathf.Lerp(_ActiveTimeMinMax.x, _ActiveTimeMinMax.y, t);
 		if (TSingleton<CardsManager>.IsSingletonCreated)

@@ -9,7 +9,6 @@ using Prime31;
 public class PushNotifications : TSingleton<PushNotifications>
 {
 	private const string PREF_PUSH_ALLOWED = "PushAllowed";
-	private const string PREF_PUSH_REGISTERED = "PushRegistered";
 
 	protected override void Awake()
 	{
@@ -39,31 +38,18 @@ public class PushNotifications : TSingleton<PushNotifications>
 		vData.Add("id", strPlayerID);
 		vData.Add("alias", TSingleton<FriendsManager>.IsSingletonCreated ? TSingleton<FriendsManager>.singleton.MeAlias : string.Empty);
 
-		NetTransporter.SendData("send_push_register", Json.encode(vData), EvRegisterCompleted);
+		NetTransporter.SendData("send_push_register", Json.encode(vData));
 	}
 
 	public void SendPushMessage(string strReceiverID, string strSenderAlias, string strTextID)
 	{
-		if (string.IsNullOrEmpty(strReceiverID) || string.IsNullOrEmpty(strTextID))
-		{
-			return;
-		}
-
 		Dictionary<string, string> vData = new Dictionary<string, string>();
 		vData.Add("to", strReceiverID);
 		vData.Add("from", GetPlayerID());
-		vData.Add("alias", strSenderAlias != null ? strSenderAlias : string.Empty);
+		vData.Add("alias", strSenderAlias);
 		vData.Add("text", strTextID);
 
-		NetTransporter.SendData("send_push", Json.encode(vData), null);
-	}
-
-	private void EvRegisterCompleted(bool bSuccess, string strAnswer)
-	{
-		if (bSuccess)
-		{
-			PlayerPrefsWrapper.SetInt(PREF_PUSH_REGISTERED, 1);
-		}
+		NetTransporter.SendData("send_push", Json.encode(vData));
 	}
 
 	private static string GetPlayerID()

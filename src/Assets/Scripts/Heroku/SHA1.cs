@@ -6,7 +6,7 @@ public static class SHA1
 {
 	public static string Hash(string strInput)
 	{
-		byte[] vBytes = Encoding.UTF8.GetBytes(strInput != null ? strInput : string.Empty);
+		byte[] vBytes = Encoding.UTF8.GetBytes(strInput);
 		byte[] vHash = System.Security.Cryptography.SHA1.HashData(vBytes);
 
 		StringBuilder coBuilder = new StringBuilder(vHash.Length * 2);

@@ -33,31 +33,28 @@ public class Trajektoria
 	{
 		m_vPoints.Clear();
 
-		if (strData != null)
+		string[] lines = strData.Split('\n');
+		for (int i = 0; i < lines.Length; ++i)
 		{
-			string[] lines = strData.Split('\n');
-			for (int i = 0; i < lines.Length; ++i)
+			string line = lines[i].Trim();
+			if (line.Length == 0 || line.StartsWith("#"))
+				continue;
+
+			string[] values = line.Split(new char[] { ' ', '\t', ',', ';' }, System.StringSplitOptions.RemoveEmptyEntries);
+			float[] v = new float[values.Length];
+			bool bValid = values.Length >= 2;
+			for (int n = 0; n < values.Length && bValid; ++n)
 			{
-				string line = lines[i].Trim();
-				if (line.Length == 0 || line.StartsWith("#"))
-					continue;
-
-				string[] values = line.Split(new char[] { ' ', '\t', ',', ';' }, System.StringSplitOptions.RemoveEmptyEntries);
-				float[] v = new float[values.Length];
-				bool bValid = values.Length >= 2;
-				for (int n = 0; n < values.Length && bValid; ++n)
-				{
-					bValid = float.TryParse(values[n], NumberStyles.Float, CultureInfo.InvariantCulture, out v[n]);
-				}
-
-				if (!bValid)
-					continue;
-
-				if (v.Length >= 3)
-					m_vPoints.Add(new Vector3(v[0], v[1], v[2]));
-				else
-					m_vPoints.Add(new Vector3(v[0], 0.0f, v[1]));
+				bValid = float.TryParse(values[n], NumberStyles.Float, CultureInfo.InvariantCulture, out v[n]);
 			}
+
+			if (!bValid)
+				continue;
+
+			if (v.Length >= 3)
+				m_vPoints.Add(new Vector3(v[0], v[1], v[2]));
+			else
+				m_vPoints.Add(new Vector3(v[0], 0.0f, v[1]));
 		}
 
 		m_fDistances = new float[m_vPoints.Count];

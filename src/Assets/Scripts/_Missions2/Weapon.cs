@@ -109,9 +109,6 @@ public class Weapon : MonoBehaviour
 	/// </summary>
 	protected Bullet CreateBullet(Vector3 vPosition, Vector3 vSpeed, Bullet coPrefab)
 	{
-		if (coPrefab == null)
-			return null;
-
 		Quaternion qRotation = vSpeed.sqrMagnitude > 0.0f ? Quaternion.LookRotation(vSpeed.normalized) : m_COTransform.rotation;
 
 		Bullet coBullet = PoolManager.Create(coPrefab, vPosition, qRotation);

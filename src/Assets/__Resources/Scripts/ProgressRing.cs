@@ -4,15 +4,8 @@ using UnityEngine;
 // like ProgressRingCounter, the ring texture slides along its offset from -0.5 (empty) to 0.5 (full).
 public class ProgressRing : MonoBehaviour
 {
-	private float m_fProgress = 0.0f;
-
 	public void SetProgress(float fProgress)
 	{
-		m_fProgress = Mathf.Clamp01(fProgress);
-
-		if (renderer != null && renderer.material != null)
-		{
-			renderer.material.SetTextureOffset("_MainTex", new Vector2(-0.5f + m_fProgress, 0.0f));
-		}
+		renderer.material.SetTextureOffset("_MainTex", new Vector2(-0.5f + Mathf.Clamp01(fProgress), 0.0f));
 	}
 }

@@ -19,11 +19,6 @@ public class RenderQueue : MonoBehaviour
 		{
 			m_nOffset = value;
 
-			if (renderer == null || renderer.material == null)
-			{
-				return;
-			}
-
 			if (m_nBaseQueue < 0)
 			{
 				m_nBaseQueue = renderer.material.renderQueue;

@@ -17,17 +17,10 @@ public class IDT_MeshQuad : MonoBehaviour
 
 	public void GenerateQuad()
 	{
-		MeshFilter coFilter = GetComponent<MeshFilter>();
-
-		if (coFilter == null)
-		{
-			return;
-		}
-
 		if (m_coMesh == null)
 		{
 			m_coMesh = new Mesh();
-			coFilter.mesh = m_coMesh;
+			GetComponent<MeshFilter>().mesh = m_coMesh;
 		}
 
 		float fHalfHeight = _QuadSize.y * 0.5f;

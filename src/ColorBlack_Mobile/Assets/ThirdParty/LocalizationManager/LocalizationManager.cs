@@ -51,11 +51,6 @@ public class LocalizationManager : TSingleton<LocalizationManager>
 	{
 		get
 		{
-			if (!IsSingletonCreated)
-			{
-				return false;
-			}
-
 			switch (singleton.m_eSelectedLanguage)
 			{
 				case ELanguageID.JAPANESE:
@@ -80,14 +75,7 @@ public class LocalizationManager : TSingleton<LocalizationManager>
 
 		DontDestroyOnLoad(gameObject);
 
-		ELanguageID eLanguage = (ELanguageID)PlayerPrefsWrapper.GetInt(PREF_SELECTED_LANGUAGE, (int)ELanguageID.ENGLISH);
-
-		if (!Enum.IsDefined(typeof(ELanguageID), eLanguage) || eLanguage == ELanguageID.UNKNOWN)
-		{
-			eLanguage = ELanguageID.ENGLISH;
-		}
-
-		LoadLanguage(eLanguage);
+		LoadLanguage((ELanguageID)PlayerPrefsWrapper.GetInt(PREF_SELECTED_LANGUAGE, (int)ELanguageID.ENGLISH));
 	}
 
 	public void LoadLanguage(ELanguageID eLanguage)

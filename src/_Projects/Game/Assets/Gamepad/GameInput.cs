@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 // The game's one input layer over UnityEngine.Input and GamePad. One GameInput component,
 // created at the start and kept across levels, polls the engine every frame: the mouse is
@@ -35,9 +36,6 @@ public class GameInput : MonoBehaviour
 
 	private static GameInput m_coInstance = null;
 
-	private static bool m_bIsActive = true;
-	private static bool m_bLockDialogManagerInput = false;
-
 	private static List<int> m_vTouchIDs = new List<int>();
 	private static Dictionary<int, Vector3> m_vTouchStartPositions = new Dictionary<int, Vector3>();
 	private static List<int> m_vSkipKeys = new List<int>();
@@ -51,30 +49,10 @@ public class GameInput : MonoBehaviour
 
 	#region PROPERTIES
 	// While false the game and the dialogs get no input; skipping (cutscenes, loading) still works.
-	public static bool IsActive
-	{
-		get
-		{
-			return m_bIsActive;
-		}
-		set
-		{
-			m_bIsActive = value;
-		}
-	}
+	public static bool IsActive = true;
 
 	// While true the dialogs get no input; the game's events still come.
-	public static bool LockDialogManagerInput
-	{
-		get
-		{
-			return m_bLockDialogManagerInput;
-		}
-		set
-		{
-			m_bLockDialogManagerInput = value;
-		}
-	}
+	public static bool LockDialogManagerInput = false;
 
 	public static int touchCount
 	{
@@ -124,11 +102,6 @@ public class GameInput : MonoBehaviour
 
 	public static int GetTouchID(int nIndex)
 	{
-		if (nIndex < 0 || nIndex >= m_vTouchIDs.Count)
-		{
-			return -1;
-		}
-
 		return m_vTouchIDs[nIndex];
 	}
 
@@ -228,11 +201,6 @@ public class GameInput : MonoBehaviour
 
 	void Update()
 	{
-		if (m_coInstance != this)
-		{
-			return;
-		}
-
 		RefreshGamePads(true);
 
 		if (Input.GetKeyDown(KeyCode.Escape))
@@ -284,7 +252,7 @@ public class GameInput : MonoBehaviour
 			EventSkipPressed(true);
 		}
 
-		if (!m_bIsActive)
+		if (!IsActive)
 		{
 			return;
 		}
@@ -314,7 +282,7 @@ public class GameInput : MonoBehaviour
 
 	private static void TouchPressed(int nID, Vector3 vPos)
 	{
-		if (!m_bIsActive)
+		if (!IsActive)
 		{
 			return;
 		}
@@ -337,7 +305,7 @@ public class GameInput : MonoBehaviour
 			EventSkipReleased();
 		}
 
-		if (!m_bIsActive)
+		if (!IsActive)
 		{
 			return;
 		}
@@ -357,7 +325,7 @@ public class GameInput : MonoBehaviour
 	#region KEYS / GAMEPADS
 	private static void BtnBackPressed()
 	{
-		if (!m_bIsActive)
+		if (!IsActive)
 		{
 			return;
 		}
@@ -378,19 +346,14 @@ public class GameInput : MonoBehaviour
 	{
 		string[] vNames = Input.GetJoystickNames();
 
-		if (vNames == null)
-		{
-			vNames = new string[0];
-		}
-
-		if (m_vGamePads.Count > 0 && SameNames(vNames, m_vJoystickNames))
+		if (m_vGamePads.Count > 0 && vNames.SequenceEqual(m_vJoystickNames))
 		{
 			return;
 		}
 
 		int nPrevNum = m_vGamePads.Count;
 
-		m_vJoystickNames = (string[])vNames.Clone();
+		m_vJoystickNames = vNames;
 		m_vGamePads.Clear();
 
 		AddGamePad(new GamePad(KEYBOARD_GAMEPAD_ID, KEYBOARD_NAME, 0));
@@ -437,28 +400,10 @@ public class GameInput : MonoBehaviour
 		m_vGamePads.Add(coGamePad);
 	}
 
-	private static bool SameNames(string[] vNames, string[] vOldNames)
-	{
-		if (vNames.Length != vOldNames.Length)
-		{
-			return false;
-		}
-
-		for (int a = 0; a < vNames.Length; ++a)
-		{
-			if (vNames[a] != vOldNames[a])
-			{
-				return false;
-			}
-		}
-
-		return true;
-	}
-
 	// The dialogs get the input unless it is locked or the dialog manager is switched off (cutscenes).
 	private static bool DialogsTakeInput()
 	{
-		return !m_bLockDialogManagerInput && DialogManager.IsSingletonCreated && DialogManager.singleton.gameObject.activeInHierarchy;
+		return !LockDialogManagerInput && DialogManager.IsSingletonCreated && DialogManager.singleton.gameObject.activeInHierarchy;
 	}
 
 	private static GamePad FindGamePad(int nGamePadId)
@@ -483,7 +428,7 @@ public class GameInput : MonoBehaviour
 			SetDefaultGamePad(nGamePadId);
 		}
 
-		if (m_bIsActive)
+		if (IsActive)
 		{
 			SetGamePadActive(true);
 		}
@@ -526,7 +471,7 @@ public class GameInput : MonoBehaviour
 			}
 		}
 
-		if (!m_bIsActive)
+		if (!IsActive)
 		{
 			return;
 		}
@@ -556,7 +501,7 @@ public class GameInput : MonoBehaviour
 			EventSkipReleased();
 		}
 
-		if (!m_bIsActive)
+		if (!IsActive)
 		{
 			return;
 		}
@@ -579,7 +524,7 @@ public class GameInput : MonoBehaviour
 			GamePadUsed(nGamePadId);
 		}
 
-		if (m_bIsActive && EventGamePadAxisUpdated != null)
+		if (IsActive && EventGamePadAxisUpdated != null)
 		{
 			EventGamePadAxisUpdated(fHorizontal, fVertical, bMoved, nGamePadId);
 		}
@@ -587,7 +532,7 @@ public class GameInput : MonoBehaviour
 
 	private static void EvGamePadAnalogButtonUpdated(GamePad.EGamePadButton eButton, float fValue, int nGamePadId)
 	{
-		if (m_bIsActive && DialogsTakeInput())
+		if (IsActive && DialogsTakeInput())
 		{
 			DialogManager.singleton.EvGamePadAnalogButtonUpdated(eButton, fValue, nGamePadId);
 		}

@@ -15,9 +15,6 @@ public class ZALNORIA_RNS : MonoBehaviour
 
 	public Vector3 GetPosition(float fTime)
 	{
-		if (m_Nodes.Count != transform.childCount)
-			BuildSpline();
-
 		if (m_Nodes.Count == 0)
 			return transform.position;
 

@@ -41,7 +41,7 @@ public class IDCloudEditorBinding : MonoBehaviour
 
 		try
 		{
-			File.WriteAllText(CloudFilePath, strJSon != null ? strJSon : string.Empty);
+			File.WriteAllText(CloudFilePath, strJSon);
 		}
 		catch (Exception e)
 		{

@@ -195,12 +195,7 @@ public class TDialogComponent : MonoBehaviour
 	// that pressed this control, over this control.
 	public virtual bool EvBtnClick(int nID, Vector3 vPos, Camera coCamera, Action<TDialogComponent, int, Camera> performAction)
 	{
-		if (m_nTouchID != nID || !IsActive || !Enabled)
-		{
-			return false;
-		}
-
-		if (coCamera != null && !HitTest(coCamera.ScreenPointToRay(vPos)))
+		if (m_nTouchID != nID || !IsActive || !Enabled || !HitTest(coCamera.ScreenPointToRay(vPos)))
 		{
 			return false;
 		}
@@ -263,11 +258,6 @@ public class TDialogComponent : MonoBehaviour
 	// Passes the gamepad focus to the first of the candidates that can take it.
 	public void SetNextComponent(TDialogComponent[] vComponents)
 	{
-		if (vComponents == null)
-		{
-			return;
-		}
-
 		for (int a = 0; a < vComponents.Length; ++a)
 		{
 			TDialogComponent coComponent = vComponents[a];
@@ -286,17 +276,23 @@ public class TDialogComponent : MonoBehaviour
 
 	public virtual void PlaySwitchGamePadFocus()
 	{
-		if (!DialogManager.IsSingletonCreated)
+		PlayDefaultSfx(DialogManager.IsSingletonCreated ? DialogManager.singleton._DefaultSfxOnSwitchGamePadFocus : null);
+	}
+
+	// Plays one of the dialog manager's default sounds (null: none) on its audio source.
+	protected void PlayDefaultSfx(AudioClip coClip)
+	{
+		if (coClip == null)
 		{
 			return;
 		}
 
-		DialogManager coManager = DialogManager.singleton;
+		AudioSource coSource = DialogManager.singleton._DefaultAudioSource;
 
-		if (coManager._DefaultAudioSource != null && coManager._DefaultSfxOnSwitchGamePadFocus != null)
+		if (coSource != null)
 		{
-			coManager._DefaultAudioSource.volume = GameSettings.SfxVolume;
-			coManager._DefaultAudioSource.PlayOneShot(coManager._DefaultSfxOnSwitchGamePadFocus);
+			coSource.volume = GameSettings.SfxVolume;
+			coSource.PlayOneShot(coClip);
 		}
 	}
 	#endregion
