@@ -466,29 +466,41 @@ public class CoopTests
 		GameSettings.CooperativeMode = false;
 	}
 
-	// A second gamepad's player joins the stage in flight (what the co-op dialog asks of the stage): its ship
-	// (the stage's co-op prefab) takes that gamepad, flies in beside the first and flies with it.
+	// A second gamepad is plugged in while the co-op dialog is up at the stage's start; its Enter (on a PC pad
+	// the "Fire" button of its axis set) joins a second player: the stage's co-op ship takes that gamepad, flies
+	// in beside the first and flies with it. Another pad's Enter then joins no one.
 	// J31
 	[Fact]
 	public void ASecondPlayerJoinsInFlightWithItsOwnGamepad()
 	{
 		Stage coStage = StageBuilder.MakeStage();
-		GameCamera coCamera = StageBuilder.MakeCamera();
-		Player coFirst = ShipBuilder.MakeShip<Player>(coCamera, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		Player coFirst = ShipBuilder.MakeShip<Player>(StageBuilder.MakeCamera(), ShipBuilder.MakeBulletPrefab(), 1.0f);
 		coStage._SecondPlayerPrefab = ShipBuilder.MakeShip<PlayerCoop>(null, ShipBuilder.MakeBulletPrefab(), 1.0f);
-		StageBuilder.SendShipIn();
-		Engine.Run(3.0f, 0.05f);
-		Assert.True(coFirst.IsFlying);
-		Assert.Single(coStage.GetPlayers());
+		DialogManager coManager = ConsoleDialogBuilder.MakeManager();		// its input on, as the fade screen leaves it
+		GameObject goDialog = new GameObject("DialogStartCoop");
+		goDialog.SetActive(false);
+		DialogStartCoop coDialog = goDialog.AddComponent<DialogStartCoop>();
+		coDialog._Components = new TDialogComponent[0];
+		coDialog._IconsRoot = ConsoleDialogBuilder.Child("Icons", goDialog.transform);
+		coDialog._Player2PressA = ConsoleDialogBuilder.Child("Player2PressA", coDialog._IconsRoot.transform);
+		coDialog._Player2Disconnected = ConsoleDialogBuilder.Child("Player2Disconnected", coDialog._IconsRoot.transform);
+		goDialog.SetActive(true);
+		coManager.AddDialog(coDialog);
+		GameInput.LockDefaultGamePad(true);		// as the fade screen does when it loads the stage
+		Engine.SetJoystickNames("Gamepad A", "Gamepad B");		// gamepads 2 and 3 beside the keyboard's 1
+		Engine.Step(0.05f);
 
 		int nConnected = 0;
 		System.Action onConnected = () => nConnected++;
 		Stage.EventSecondPlayerConnected += onConnected;
 		try
 		{
-			GameSettings.CooperativeMode = true;
-			coStage.EvCreateSecondPlayer(2);
-			coStage.EvCreateSecondPlayer(3);		// one second player only
+			coDialog.Visible = true;		// what it does when the fade screen's Next is pressed
+			StageBuilder.SendShipIn();
+			Engine.Run(2.5f, 0.05f);		// the first flies; the dialog hides 3 s after the start
+			Assert.True(coFirst.IsFlying);
+			ConsoleDialogBuilder.PushAxis("<Gamepad1_PC> Fire", 1.0f);		// gamepad 2's Enter
+			ConsoleDialogBuilder.PushAxis("<Gamepad2_PC> Fire", 1.0f);		// one second player only
 			Assert.Equal(1, nConnected);
 			Player coSecond = Player.secondPlayer;
 			Assert.NotNull(coSecond);
@@ -505,6 +517,7 @@ public class CoopTests
 		{
 			Stage.EventSecondPlayerConnected -= onConnected;
 			GameSettings.CooperativeMode = false;
+			GameInput.LockDefaultGamePad(false);
 		}
 	}
 }
