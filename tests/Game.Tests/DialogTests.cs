@@ -198,32 +198,30 @@ public class DialogTests
 	}
 
 	[Fact]
-	public void LockedDialogManagerInputKeepsClicksFromTheDialogsButNotFromTheGame()
+	public void InputLockedToTheDialogsReachesTheDialogButNotTheGame()
 	{
 		CreateDialog<DialogStartMenu>("DialogStartMenu", "BtnExit");
 		Engine.Step(0.02f);
 		m_coManager.ShowDialog("DialogStartMenu");
 
 		int nTouches = 0;
-		System.Action<int> evTouchDown = (nID) => ++nTouches;
-		GameInput.EventTouchDown += evTouchDown;
+		System.Action<int> evTouchUp = (nID) => ++nTouches;
+		GameInput.EventTouchUp += evTouchUp;
 
 		try
 		{
 			GameInput.LockDialogManagerInput = true;
 			Click(ScreenPointOfButton(0), ScreenPointOfButton(0));
-			Assert.False(Engine.QuitRequested);
-			Assert.Equal(1, nTouches);
+			Assert.True(Engine.QuitRequested);
+			Assert.Equal(0, nTouches);
 
-			// On a dialog the touch is the dialog's, not the game's.
 			GameInput.LockDialogManagerInput = false;
 			Click(ScreenPointOfButton(0), ScreenPointOfButton(0));
-			Assert.True(Engine.QuitRequested);
 			Assert.Equal(1, nTouches);
 		}
 		finally
 		{
-			GameInput.EventTouchDown -= evTouchDown;
+			GameInput.EventTouchUp -= evTouchUp;
 			GameInput.LockDialogManagerInput = false;
 		}
 	}

@@ -51,7 +51,7 @@ public class GameInput : MonoBehaviour
 	// While false the game and the dialogs get no input; skipping (cutscenes, loading) still works.
 	public static bool IsActive = true;
 
-	// While true the dialogs get no input; the game's events still come.
+	// While true the input is locked to the dialogs (the equip dialog): the game's events do not come.
 	public static bool LockDialogManagerInput = false;
 
 	public static int touchCount
@@ -269,6 +269,11 @@ public class GameInput : MonoBehaviour
 			bOnDialog = DialogManager.singleton.EvMouseButtonDown(nID, vPos);
 		}
 
+		if (LockDialogManagerInput)
+		{
+			return;
+		}
+
 		if (EventTouchDownEx != null)
 		{
 			EventTouchDownEx(nID);
@@ -292,7 +297,7 @@ public class GameInput : MonoBehaviour
 			DialogManager.singleton.EvMouseButton(nID, vPos);
 		}
 
-		if (EventTouchPressed != null)
+		if (!LockDialogManagerInput && EventTouchPressed != null)
 		{
 			EventTouchPressed(nID);
 		}
@@ -315,7 +320,7 @@ public class GameInput : MonoBehaviour
 			DialogManager.singleton.EvMouseButtonUp(nID, vPos, bClicked);
 		}
 
-		if (EventTouchUp != null)
+		if (!LockDialogManagerInput && EventTouchUp != null)
 		{
 			EventTouchUp(nID);
 		}
@@ -335,7 +340,7 @@ public class GameInput : MonoBehaviour
 			DialogManager.singleton.EvKeyBackPressed();
 		}
 
-		if (EventBtnBackPressed != null)
+		if (!LockDialogManagerInput && EventBtnBackPressed != null)
 		{
 			EventBtnBackPressed();
 		}
@@ -400,10 +405,10 @@ public class GameInput : MonoBehaviour
 		m_vGamePads.Add(coGamePad);
 	}
 
-	// The dialogs get the input unless it is locked or the dialog manager is switched off (cutscenes).
+	// The dialogs get the input unless the dialog manager is switched off (cutscenes).
 	private static bool DialogsTakeInput()
 	{
-		return !LockDialogManagerInput && DialogManager.IsSingletonCreated && DialogManager.singleton.gameObject.activeInHierarchy;
+		return DialogManager.IsSingletonCreated && DialogManager.singleton.gameObject.activeInHierarchy;
 	}
 
 	private static GamePad FindGamePad(int nGamePadId)
@@ -486,7 +491,7 @@ public class GameInput : MonoBehaviour
 			DialogManager.singleton.EvGamePadButtonPressed(eButton, nGamePadId);
 		}
 
-		if (EventGamePadButtonPressed != null)
+		if (!LockDialogManagerInput && EventGamePadButtonPressed != null)
 		{
 			EventGamePadButtonPressed(eButton, nGamePadId);
 		}
@@ -511,7 +516,7 @@ public class GameInput : MonoBehaviour
 			DialogManager.singleton.EvGamePadButtonReleased(eButton, nGamePadId);
 		}
 
-		if (EventGamePadButtonReleased != null)
+		if (!LockDialogManagerInput && EventGamePadButtonReleased != null)
 		{
 			EventGamePadButtonReleased(eButton, nGamePadId);
 		}
@@ -524,7 +529,7 @@ public class GameInput : MonoBehaviour
 			GamePadUsed(nGamePadId);
 		}
 
-		if (IsActive && EventGamePadAxisUpdated != null)
+		if (IsActive && !LockDialogManagerInput && EventGamePadAxisUpdated != null)
 		{
 			EventGamePadAxisUpdated(fHorizontal, fVertical, bMoved, nGamePadId);
 		}
