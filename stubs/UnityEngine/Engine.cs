@@ -30,14 +30,17 @@ namespace UnityEngine
 		public static bool QuitRequested { get; set; }
 
 		// One frame: input edges, time, Start, the physics step (FixedUpdate, trigger messages), Update, invokes and coroutines, LateUpdate, OnGUI,
-		// end-of-frame coroutines, pending destroys, pending level load.
+		// end-of-frame coroutines, pending destroys, pending level load. As the engine's delayed calls do, a behaviour made in the physics
+		// step starts before Update, and one made in Update starts right after it (then has its LateUpdate in the same frame).
 		public static void Step(float deltaTime)
 		{
 			Input.BeginFrame();
 			Time.Advance(Math.Max(0f, deltaTime));
 			SceneState.RunStarts();
 			TriggerPhysics.Step();
+			SceneState.RunStarts();
 			SceneState.Broadcast("Update");
+			SceneState.RunStarts();
 			SceneState.ProcessInvokes();
 			SceneState.ProcessCoroutines(false);
 			SceneState.Broadcast("LateUpdate");

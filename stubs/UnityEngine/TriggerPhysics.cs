@@ -63,7 +63,11 @@ namespace UnityEngine
 				if (!k.m_seen)
 				{
 					s_contacts.Remove(k);
-					messages.Add(new KeyValuePair<Contact, string>(k, "OnTriggerExit"));
+					// A collider destroyed, deactivated or disabled while inside the other leaves without an exit message, as on the engine.
+					if (Takes(k.m_a) && Takes(k.m_b))
+					{
+						messages.Add(new KeyValuePair<Contact, string>(k, "OnTriggerExit"));
+					}
 				}
 			}
 			foreach (KeyValuePair<Contact, string> m in messages)

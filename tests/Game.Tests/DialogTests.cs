@@ -195,6 +195,14 @@ public class DialogTests
 
 		PressKey(KeyCode.Return);
 		Assert.True(Engine.QuitRequested);
+
+		// The intro forces a gamepad on its ship (which has none yet): the ship hears it even when it is the default one.
+		int nForced = 0;
+		System.Action<int> evForced = (nID) => nForced = nID;
+		GameInput.EventDefaultGamePadChanged += evForced;
+		GameInput.ForceGamepad(GameInput.DefaultGamePadID);
+		GameInput.EventDefaultGamePadChanged -= evForced;
+		Assert.Equal(1, nForced);
 	}
 
 	[Fact]

@@ -275,6 +275,7 @@ public class BonusTests
 
 		Engine.Run(2.0f, 0.05f);
 		Assert.Equal(3, coStage._Stats_StarsCollected);
+		Assert.Equal(3, SaveGame.CurrentNumCollectedStars);		// the hangar's stars
 		Assert.Empty(Object.FindObjectsOfType<BonusStar>());
 		Assert.Empty(coStage.GetBonusList());
 	}

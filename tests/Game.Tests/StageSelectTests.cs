@@ -1,3 +1,5 @@
+using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -155,5 +157,18 @@ public class StageSelectTests
 		Assert.True(coData.HasRequiredNumCompletedStages);
 		Assert.Equal(StageDataConsole.EStageStatus.UNLOCKED, coData.StageState);
 		Assert.False(coData.IsTournamentActive);
+
+		// A running tournament stays active while its timetable is downloaded again (isReady false):
+		// TournamentStatusPanel shows it as active and "updating" meanwhile.
+		Tournament coTournament = new GameObject("TournamentTimetable").AddComponent<Tournament>();
+		string strFormat = "yyyy-MM-dd HH:mm:ss";
+		DateTime now = DateTime.Now;
+		string strTimetable = "{\"start\":\"" + now.AddHours(-1).ToString(strFormat) + "\",\"end\":\"" + now.AddHours(1).ToString(strFormat) +
+			"\",\"now\":\"" + now.ToString(strFormat) + "\",\"endprev\":\"" + now.AddHours(-2).ToString(strFormat) +
+			"\",\"startnext\":\"" + now.AddHours(2).ToString(strFormat) + "\",\"config\":\"1\"}";
+		typeof(Tournament).GetMethod("OnServerData", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(coTournament, new object[] { true, strTimetable });
+		Assert.True(coTournament.isReady);
+		coTournament.isReady = false;
+		Assert.True(coData.IsTournamentActive);
 	}
 }

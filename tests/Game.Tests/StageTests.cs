@@ -319,12 +319,18 @@ public class StageTests
 		goPrefab.AddComponent<Enemy>().stars = 2;
 		coWave.EnemyPrefab = goPrefab;
 		coWave.gameObject.SetActive(true);
+		Wave coBossWave = StageBuilder.MakeWave(1, 0);
+		GameObject goBoss = new GameObject("BossPrefab");
+		goBoss.SetActive(false);
+		goBoss.AddComponent<Boss>().health = 20.0f;		// drops a quarter of its health in stars as it is hit
+		coBossWave.EnemyPrefab = goBoss;
+		coBossWave.gameObject.SetActive(true);
 
 		StageBuilder.SendShipIn();
 		coStage.AddExtraStageStars(10);
 
-		Assert.Equal(5, coStage._Stats_UnitsTotal);			// the wave's 4 and the tower (the prefab is no unit)
-		Assert.Equal(4 * 2 + 3 + 10, coStage._Stats_StarsTotal);
+		Assert.Equal(6, coStage._Stats_UnitsTotal);			// the waves' 4 + 1 and the tower (the prefabs are no units)
+		Assert.Equal(4 * 2 + 5 + 3 + 10, coStage._Stats_StarsTotal);
 
 		coTower.TakeDamage(5.0f);
 		coBossPart.TakeDamage(5.0f);

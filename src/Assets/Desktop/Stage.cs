@@ -366,7 +366,12 @@ public class Stage : TSingleton<Stage>
 			Enemy coPrefab = wave.EnemyPrefab != null ? wave.EnemyPrefab.GetComponent<Enemy>() : null;
 			if (coPrefab != null)
 				_Stats_StarsTotal += coPrefab.GetStarsNo() * wave.EnemiesNo;
+			if (coPrefab is Boss)		// a boss also drops stars as its health goes down
+				_Stats_StarsTotal += ((Boss)coPrefab).GetHealthStartNo() * wave.EnemiesNo;
 		}
+
+		foreach (StarsGenerator generator in FindObjectsOfType<StarsGenerator>())
+			_Stats_StarsTotal += generator.GetStartNo();
 
 		// units placed in the stage (the waves spawn theirs later)
 		foreach (Enemy enemy in FindObjectsOfType<Enemy>())
@@ -378,14 +383,23 @@ public class Stage : TSingleton<Stage>
 			}
 		}
 
-		_Stats_HumansTotal = FindObjectsOfType<Human>().Length;
+		_Stats_HumansTotal = 0;
+		foreach (Human human in FindObjectsOfType<Human>())
+		{
+			if (!human.ignoreStats)		// as Human counts the rescued ones
+				++_Stats_HumansTotal;
+		}
 
 		GameStatistics.UnitsTotal += _Stats_UnitsTotal;
 	}
 
+	// A big star is worth 5 (BonusManager.EmitStarsBold), as the totals count; the stars are the player's at once.
 	private void EvStarCollected(BonusStar star)
 	{
-		++_Stats_StarsCollected;
+		int nStars = star.Type == eBonusType.Star2x ? 5 : 1;
+		_Stats_StarsCollected += nStars;
+		SaveGame.CurrentNumCollectedStars += nStars;
+		GameStatistics.StarsTotalCollected += nStars;
 	}
 	#endregion
 

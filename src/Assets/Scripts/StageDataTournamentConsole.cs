@@ -29,7 +29,7 @@ public class StageDataTournamentConsole : StageDataConsole
     {
         get
         {
-            return Tournament.singleton != null && Tournament.singleton.isReady && Tournament.singleton.getTournamentisActive();
+            return Tournament.singleton != null && Tournament.singleton.getTournamentisActive();
         }
     }
 

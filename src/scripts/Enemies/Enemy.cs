@@ -133,7 +133,9 @@ public class Enemy : MonoBehaviour
 				slot.weapon.SetDelay(slot.delay);
 		}
 
-		EnableWeapons(m_bActive);
+		// the weapons are on from the start: only switch them off here (EnemyCannon holds them off during its tracking delay)
+		if (!m_bActive || (TSingleton<Stage>.IsSingletonCreated && (TSingleton<Stage>.singleton.isGameOver() || TSingleton<Stage>.singleton.isGameCompleted())))
+			EnableWeapons(false);
 	}
 
 	protected virtual void OnDestroy()
@@ -175,7 +177,7 @@ public class Enemy : MonoBehaviour
 						m_fTrajectoryDistance = Mathf.Clamp(m_fTrajectoryDistance, 0.0f, fMaxDistance);
 						break;
 					default:
-						m_fTrajectoryDistance = fMaxDistance;
+						m_fTrajectoryDistance = 0.0f;	// a unit that flies on (a boss, with its next path) starts it over
 						break;
 				}
 

@@ -2,8 +2,8 @@ using UnityEngine;
 using System;
 
 // The energy shield: while active the ship takes no damage and rams enemies with a bigger sphere.
-// Its charges are SaveGame.CollectedNumEnergyShield: the game panel's button uses one (EventShieldReused),
-// ActivateOnce() turns it on without using one. The active time grows with the upgrade level.
+// Its charges are SaveGame.CollectedNumEnergyShield: ActivateOnce() turns it on using one (the game panel's
+// button, then EventShieldReused; Player's lucky shield adds the charge it uses). The active time grows with the upgrade level.
 public class ShipEquipment_EnergyShield : MonoBehaviour
 {
 	public Player _Player;
@@ -55,10 +55,11 @@ public class ShipEquipment_EnergyShield : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Turns the shield on once, without using a charge.
+	/// Turns the shield on once, using a charge.
 	/// </summary>
 	public void ActivateOnce()
 	{
+		SaveGame.CollectedNumEnergyShield = Mathf.Max(0, SaveGame.CollectedNumEnergyShield - 1);
 		m_fCurrentActiveTime = m_fActiveTime;
 
 		if (!m_bActive)
@@ -106,12 +107,10 @@ public class ShipEquipment_EnergyShield : MonoBehaviour
 		if (player != GetPlayer() || SaveGame.CollectedNumEnergyShield <= 0)
 			return;
 
-		SaveGame.CollectedNumEnergyShield--;
+		ActivateOnce();
 
 		if (EventShieldReused != null)
 			EventShieldReused();
-
-		ActivateOnce();
 	}
 
 	private void EvGameEnded()

@@ -150,15 +150,16 @@ public class GameInput : MonoBehaviour
 		SetDefaultGamePad(m_nLastUsedGamePadID);
 	}
 
+	// The players take the forced gamepad even if it is the default one already (PlayerIntro).
 	public static void ForceGamepad(int nGamePadId)
 	{
 		m_nLastUsedGamePadID = nGamePadId;
-		SetDefaultGamePad(nGamePadId);
+		SetDefaultGamePad(nGamePadId, true);
 	}
 
-	private static void SetDefaultGamePad(int nGamePadId)
+	private static void SetDefaultGamePad(int nGamePadId, bool bForce = false)
 	{
-		if (FindGamePad(nGamePadId) == null || nGamePadId == m_nDefaultGamePadID)
+		if (FindGamePad(nGamePadId) == null || (nGamePadId == m_nDefaultGamePadID && !bForce))
 		{
 			return;
 		}
