@@ -102,6 +102,8 @@ public class StageTests
 	[Fact]
 	public void TheStageStartsWhenTheShipIsSentInAndIsCompletedAfterTheBossIsKilled()
 	{
+		GameSettings.SelectedStageType = GameSettings.EStageType.NORMAL;
+		GameSettings.SelectedStage = 2;
 		Stage coStage = StageBuilder.MakeStage();
 		List<string> events = new List<string>();
 		System.Action start = () => events.Add("start");
@@ -133,6 +135,7 @@ public class StageTests
 			Engine.Run(1.2f, 0.1f);
 			Assert.Equal(new[] { "start", "boss", "delayed", "completed" }, events);
 			Assert.False(coStage.isGameOver());
+			Assert.Equal((int)StageDataConsole.EStageStatus.COMPLETED, PlayerPrefsWrapper.GetInt("Stage2Status", 0));
 		}
 		finally
 		{

@@ -186,6 +186,10 @@ public class Stage : TSingleton<Stage>
 
 		GameStatistics.IncStageCompleted();
 
+		// The stage selector unlocks the next stage once this one is completed (StageDataNormalConsole).
+		if (!GameSettings.IsSelectedTournamentStage)
+			PlayerPrefsWrapper.SetInt(GameSettings.GetStageStatusPrefix(GameSettings.SelectedStageType) + GameSettings.SelectedStage + "Status", (int)StageDataConsole.EStageStatus.COMPLETED);
+
 		if (EventGameCompleted != null)
 			EventGameCompleted();
 	}
