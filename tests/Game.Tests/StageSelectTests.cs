@@ -11,6 +11,7 @@ public class StageSelectTests
 	{
 		Engine.Reset();
 		SaveGame.ResetSave();
+		GameSettings.SelectedStage = 1;
 	}
 
 	private static void SetStageStatus(int nStageNr, StageDataConsole.EStageStatus eStatus)
