@@ -80,12 +80,12 @@ internal abstract class GoTweenProperty
 
 	protected static Vector3 Lerp(Vector3 from, Vector3 to, float t)
 	{
-		return new Vector3(Lerp(from.x, to.x, t), Lerp(from.y, to.y, t), Lerp(from.z, to.z, t));
+		return from + (to - from) * t;
 	}
 
 	protected static Color Lerp(Color from, Color to, float t)
 	{
-		return new Color(Lerp(from.r, to.r, t), Lerp(from.g, to.g, t), Lerp(from.b, to.b, t), Lerp(from.a, to.a, t));
+		return from + (to - from) * t;
 	}
 
 	protected static void Require<T>(object target, string strWhat)
@@ -115,7 +115,7 @@ internal class GoPositionProperty : GoTweenProperty
 	internal override void Start(object target)
 	{
 		m_vFrom = ((Transform)target).position;
-		m_vTo = m_bRelative ? new Vector3(m_vFrom.x + m_vEnd.x, m_vFrom.y + m_vEnd.y, m_vFrom.z + m_vEnd.z) : m_vEnd;
+		m_vTo = m_bRelative ? m_vFrom + m_vEnd : m_vEnd;
 	}
 
 	internal override void Apply(object target, float t)
