@@ -1,13 +1,25 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// J10: a collected card applies its bonus: the card that lowers prices makes the hangar cheaper.
-public class CardsTests
+// J10: a card is won on a stage, collected, shown and counted; a collected card applies its bonus: the card that
+// lowers prices makes the hangar cheaper.
+public class CardsTests : System.IDisposable
 {
 	public CardsTests()
 	{
 		Engine.Reset();
 		SaveGame.ResetSave();
+	}
+
+	// A stage started on the difficulty dialog leaves the fade screen waiting, on its static event, to load the
+	// stage: the fade ends here, so the wait does not outlive the test.
+	public void Dispose()
+	{
+		if (TSingleton<FadeScreen>.IsSingletonCreated)
+		{
+			TSingleton<FadeScreen>.singleton._DialogInOut._EvEndShowing();
+		}
 	}
 
 	// J10
@@ -20,5 +32,175 @@ public class CardsTests
 		Assert.Equal(80, coSlot.GetUpgradePrice(-1));
 		Assert.Equal(160, coSlot.GetUpgradePrice(0));
 		Assert.True(coSlot.CanBuyUpgrade(80, -1));
+	}
+
+	// The card to win is drawn when a stage starts, once stage 1 is completed, one a stage: only a card of that
+	// stage with a chance on its difficulty and not at its maximum; the last card (CCard24) only once all the
+	// others are at theirs.
+	[Fact]
+	public void ARandomCardIsDrawnOnlyFromTheStagesCardsNotAtTheirMaximum()
+	{
+		// CCard1 has no chance on Default, CCard4 is not on stage 1, CCard3 and CCard5..23 are at their maximum:
+		// CCard2 is the one to win, CCard24 waits for the others.
+		CardsManager coManager = ShipBuilder.MakeCardsManager();
+		foreach (TCard coCard in coManager._AllCards)
+		{
+			coCard._AvailableAtStage = new bool[] { coCard._CardID != "CCard4" };
+			coCard._ProbNormal = (coCard._CardID != "CCard1") ? 1.0f : 0.0f;
+		}
+		PlayerPrefsWrapper.SetIntSecure("CCard3", 2);
+		for (int i = 5; i <= 23; i++)
+		{
+			PlayerPrefsWrapper.SetIntSecure("CCard" + i, 2);
+		}
+		DialogSelectDifficultyConsole coDialog = MakeDifficultyDialog();
+
+		// Stage 1 is not completed yet.
+		coDialog.EvGamePadButtonPressed(GamePad.EGamePadButton.ButtonEnter, 0);
+		Assert.False(coManager.CreateRandomCard(EGameDifficulty.Default));
+
+		PlayerPrefsWrapper.SetInt("Stage1Status", (int)StageDataConsole.EStageStatus.COMPLETED);
+		coDialog.EvGamePadButtonPressed(GamePad.EGamePadButton.ButtonEnter, 0);
+		Assert.True(coManager.CreateRandomCard(EGameDifficulty.Default));
+		Assert.False(coManager.CreateRandomCard(EGameDifficulty.Default));
+		Assert.Equal("CCard2", coManager.GetRandomCard(EGameDifficulty.Default)._CardID);
+
+		for (int i = 1; i <= 4; i++)
+		{
+			PlayerPrefsWrapper.SetIntSecure("CCard" + i, 2);
+		}
+		coDialog.EvGamePadButtonPressed(GamePad.EGamePadButton.ButtonEnter, 0);
+		Assert.Equal("CCard24", coManager.GetRandomCard(EGameDifficulty.Default)._CardID);
+	}
+
+	// J10: once stage 1 is completed, starting a stage draws its card; the first unit the ship destroys drops it
+	// (one card a stage: the next kill drops none), the ship collects it, and when the stage is completed the card
+	// is shown, counted and saved.
+	[Fact]
+	public void AWonCardDropsFromAKilledUnitIsCollectedAndCountedWhenTheStageIsCompleted()
+	{
+		GameSettings.SelectedStage = 1;
+		GameSettings.SelectedStageType = GameSettings.EStageType.NORMAL;
+		GameSettings.ControlType = GameSettings.EControlType.TOUCH;
+		PlayerPrefsWrapper.SetInt("Stage1Status", (int)StageDataConsole.EStageStatus.COMPLETED);
+		CardsManager coManager = MakeCardsManagerShowingCards();
+		Stage coStage = StageBuilder.MakeStage();
+		coStage._EnableWeapons = false;
+		GameCamera coCamera = StageBuilder.MakeCamera();
+		GameObject goCard = Resources.Load<GameObject>("G5b/BonusCard");
+		goCard.AddComponent<SphereCollider>().radius = 0.3f;
+		BonusCard coBonusCard = goCard.AddComponent<BonusCard>();
+		coBonusCard.Type = eBonusType.Card;
+		coBonusCard.Spread = 0.0f;
+		GameObject go = new GameObject("BonusManager");
+		go.SetActive(false);
+		go.AddComponent<BonusManager>().Card = goCard;
+		go.SetActive(true);
+		Player coShip = ShipBuilder.MakeShip<Player>(coCamera, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		MakeDifficultyDialog().EvGamePadButtonPressed(GamePad.EGamePadButton.ButtonEnter, 0);
+		Engine.SetMousePosition(new Vector3(Screen.width * 0.5f, Screen.height * 0.2f, 0.0f));
+		StageBuilder.SendShipIn();
+		Engine.Run(3.0f, 0.05f);
+
+		List<string> collected = new List<string>();
+		System.Action<CardsManager.CardData> onCollected = c => collected.Add(c._Card._CardID);
+		CardsManager.EventCollectedCard += onCollected;
+		try
+		{
+			// the unit is destroyed over the ship: its card drops there and the ship takes it
+			Enemy coEnemy = StageBuilder.MakeEnemy<Enemy>(1.0f, 0);
+			coEnemy.transform.position = coShip.Position;
+			coEnemy.TakeDamage(1.0f);
+			Assert.Single(Object.FindObjectsOfType<BonusCard>());
+			Engine.Run(0.5f, 0.05f);
+			Assert.Empty(Object.FindObjectsOfType<BonusCard>());
+			Assert.True(coManager.IsCardCollected);
+
+			// the boss drops no second card; its end completes the stage and shows the card
+			StageBuilder.MakeBoss(0).TakeDamage(1.0f, Vector3.zero);
+			Assert.Empty(Object.FindObjectsOfType<BonusCard>());
+			Assert.Equal(0, PlayerPrefsWrapper.GetIntSecure("CCard2", 0));
+			Engine.Run(2.0f, 0.05f);
+			Assert.Equal(new[] { "CCard2" }, collected);
+			Assert.Equal(1, coManager.GetNumCollectedCards("CCard2"));
+			Assert.Equal(1, PlayerPrefsWrapper.GetIntSecure("CCard2", 0));
+			Assert.Equal("02", Object.FindObjectOfType<CollectedCardRotator>()._Number.text);
+		}
+		finally
+		{
+			CardsManager.EventCollectedCard -= onCollected;
+		}
+	}
+
+	// The cards manager as a level holds it, CCard2 to win on stage 1 (certain on Default): the icon that flies up
+	// when the card is collected, the card shown at the end (its camera, the rotator and its parts), the GUI camera,
+	// the sfx and the texts.
+	private static CardsManager MakeCardsManagerShowingCards()
+	{
+		new GameObject("Localization").AddComponent<LocalizationManager>();
+		GameObject go = new GameObject("SfxManager");
+		go.SetActive(false);
+		go.AddComponent<SfxManager>()._SfxPrefabs = new SfxManager.SfxData[0];
+		go.SetActive(true);
+		go = new GameObject("GUICamera");
+		go.SetActive(false);
+		go.AddComponent<GUICamera>()._GUICamera = go.AddComponent<Camera>();
+		go.SetActive(true);
+
+		GameObject goShowing = Resources.Load<GameObject>("G5b/ShowingCollectedCard");
+		CollectedCardIntro coIntro = goShowing.AddComponent<CollectedCardIntro>();
+		coIntro._Camera = Part("Camera", goShowing.transform).AddComponent<Camera>();
+		coIntro._MovingObject = Part("Moving", goShowing.transform).transform;
+		CollectedCardRotator coRotator = Part("Rotator", coIntro._MovingObject).AddComponent<CollectedCardRotator>();
+		coRotator._RotatedObject = coRotator.transform;
+		coRotator._Card = Part("Card", coRotator.transform);
+		coRotator._Icon = Part("Icon", coRotator.transform);
+		coRotator._Number = Part("Number", coRotator.transform).AddComponent<TextMesh>();
+		coRotator._Label = Part("Label", coRotator.transform).AddComponent<TextMesh>();
+		coRotator._Label.font = new Font();
+		coRotator._Label.gameObject.AddComponent<LocalizationTextMesh>();
+		coRotator._Trails = new Renderer[] { Part("Trail", coRotator.transform).renderer };
+
+		CardsManager coManager = ShipBuilder.MakeCardsManager();
+		coManager._PrefabMovingCollectedCard = Resources.Load<GameObject>("G5b/MovingCollectedCard");
+		coManager._PrefabShowingCollectedCard = goShowing;
+		coManager._CardIconss = new Sprite[] { new Sprite() };
+		for (int i = 0; i < coManager._AllCards.Length; i++)
+		{
+			coManager._AllCards[i]._AvailableAtStage = new bool[] { i == 1 };
+			coManager._AllCards[i]._ProbNormal = 1.0f;
+			coManager._AllCards[i]._CardNumber = i + 1;
+			coManager._AllCards[i]._IconID = 1;
+		}
+		return coManager;
+	}
+
+	// A part of a prefab (an asset out of the scene) with its renderer.
+	private static GameObject Part(string strName, Transform coParent)
+	{
+		GameObject go = Resources.Load<GameObject>("G5b/" + strName);
+		go.AddComponent<MeshRenderer>();
+		go.transform.parent = coParent;
+		return go;
+	}
+
+	// Stage 1's difficulty dialog, its "Default" in focus (Enter starts the stage), and the fade screen that loads it.
+	private static DialogSelectDifficultyConsole MakeDifficultyDialog()
+	{
+		StageTests.MakeFadeScreen();
+
+		GameObject go = new GameObject("DialogSelectDifficultyConsole");
+		go.SetActive(false);
+		DialogSelectDifficultyConsole coDialog = go.AddComponent<DialogSelectDifficultyConsole>();
+		coDialog._StageData = ConsoleDialogBuilder.Child("StageData", go.transform).AddComponent<StageDataNormalConsole>();
+		BtnSelectDifficulty coBtn = ConsoleDialogBuilder.Child("Btn_Default", go.transform).AddComponent<BtnSelectDifficulty>();
+		coBtn._Name = coBtn.gameObject.AddComponent<TextMesh>();
+		coBtn._FadeMedalsDots = ConsoleDialogBuilder.Fade(ConsoleDialogBuilder.Child("Medals", coBtn.transform));
+		coBtn._DotsMedals = new BtnSelectDifficulty.MedalDotsData[0];
+		coDialog._BtnDifficulties = new BtnSelectDifficulty[] { coBtn };
+		coDialog._Components = coDialog._BtnDifficulties;
+		go.SetActive(true);
+		coDialog.Visible = true;
+		return coDialog;
 	}
 }

@@ -62,6 +62,39 @@ public class EquipShipTests
 		Assert.True(coBtn._TextMax.activeSelf);
 	}
 
+	// The extra power-up cards (CCard21 lasers, CCard22 megabombs) load their power-ups for free when the dialog opens,
+	// only for a power-up bought in the hangar; on stage 5, flown without equipment, they load nothing.
+	[Fact]
+	public void ExtraPowerUpCardsLoadOnlyBoughtPowerUpsForFree()
+	{
+		PlayerPrefsWrapper.SetIntSecure("CCard21", 2);
+		PlayerPrefsWrapper.SetIntSecure("CCard22", 1);
+		SaveGame.UpgradeLevelLaser = 0;
+		SaveGame.CurrentNumCollectedStars = 100;
+		OpenStageEquipDialog();
+
+		Assert.Equal(2, SaveGame.CollectedNumLaser);
+		Assert.Equal(0, SaveGame.CollectedNumMegaBomb);
+		Assert.Equal(100, SaveGame.CurrentNumCollectedStars);
+
+		// Stage 5's level.
+		Engine.Reset();
+		GameSettings.SelectedStage = 5;
+		OpenStageEquipDialog();
+		Assert.Equal(0, SaveGame.CollectedNumLaser);
+		GameSettings.SelectedStage = 1;
+	}
+
+	// A stage's level with the cards manager, the ship and the equip dialog; the dialog's start loads the power-ups.
+	private static void OpenStageEquipDialog()
+	{
+		ShipBuilder.MakeCardsManager();
+		StageBuilder.MakeStage();
+		ShipBuilder.MakeShip<Player>(StageBuilder.MakeCamera(), ShipBuilder.MakeBulletPrefab(), 1.0f);
+		MakeEquipDialog();
+		Engine.Step(0.02f);
+	}
+
 	// The equip dialog under the stage level's dialog manager: the start button and the three power-ups (shield,
 	// laser, megabomb, 30/40/50 stars each) on its mover, and the power-ups' demos.
 	private static DialogManager MakeEquipDialog()

@@ -616,27 +616,12 @@ public class HumanTests
 		return coRenderer;
 	}
 
-	// A human near the ship is rescued while the ship stays in its range: the progress ring fills for the
-	// rescue time, then the human is pulled up to the ship and counts for the stage.
-	// J16
-	[Fact]
-	public void AHumanInTheShipsRangeIsRescuedAsTheRingFills()
+	// A human to rescue (rescue range 2, rescue time 1 s, 500 points) standing at vPosition.
+	internal static Human MakeHuman(Vector3 vPosition)
 	{
-		Stage coStage = StageBuilder.MakeStage();
-		coStage._EnableWeapons = false;
-		GameCamera coCamera = StageBuilder.MakeCamera();
-		GameObject goBonus = new GameObject("BonusManager");
-		goBonus.SetActive(false);
-		goBonus.AddComponent<BonusManager>().PointsPopupPrefab = Resources.Load<GameObject>("G5b/PointsPopup");
-		goBonus.SetActive(true);
-		Player coShip = ShipBuilder.MakeShip<Player>(coCamera, ShipBuilder.MakeBulletPrefab(), 1.0f);
-		Engine.SetMousePosition(new Vector3(Screen.width * 0.5f, Screen.height * 0.2f, 0.0f));
-		StageBuilder.SendShipIn();
-		Engine.Run(3.0f, 0.05f);
-
 		GameObject go = new GameObject("Human");
 		go.SetActive(false);
-		go.transform.position = coShip.Position + new Vector3(1.0f, 0.0f, 0.5f);
+		go.transform.position = vPosition;
 		go.AddComponent<AudioSource>();
 		Human coHuman = go.AddComponent<Human>();
 		coHuman.collectRadius = 2.0f;
@@ -659,6 +644,28 @@ public class HumanTests
 		coHuman._TextBubbleStoryAnim = new Human.BubbleAnim[0];
 		coHuman._IdleAnimNames = new string[0];
 		go.SetActive(true);
+		return coHuman;
+	}
+
+	// A human near the ship is rescued while the ship stays in its range: the progress ring fills for the
+	// rescue time, then the human is pulled up to the ship and counts for the stage.
+	// J16
+	[Fact]
+	public void AHumanInTheShipsRangeIsRescuedAsTheRingFills()
+	{
+		Stage coStage = StageBuilder.MakeStage();
+		coStage._EnableWeapons = false;
+		GameCamera coCamera = StageBuilder.MakeCamera();
+		GameObject goBonus = new GameObject("BonusManager");
+		goBonus.SetActive(false);
+		goBonus.AddComponent<BonusManager>().PointsPopupPrefab = Resources.Load<GameObject>("G5b/PointsPopup");
+		goBonus.SetActive(true);
+		Player coShip = ShipBuilder.MakeShip<Player>(coCamera, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		Engine.SetMousePosition(new Vector3(Screen.width * 0.5f, Screen.height * 0.2f, 0.0f));
+		StageBuilder.SendShipIn();
+		Engine.Run(3.0f, 0.05f);
+
+		Human coHuman = MakeHuman(coShip.Position + new Vector3(1.0f, 0.0f, 0.5f));
 		Material coRing = coHuman.progressRing.renderer.material;
 
 		// the ring's texture slides from -0.5 (empty) to 0.5 (full)

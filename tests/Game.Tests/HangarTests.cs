@@ -26,11 +26,12 @@ public class HangarTests
 		return coManager;
 	}
 
+	// A slot of the hangar; its price sits on it, under the upgrade's name (a promotion is looked up by that name).
 	internal static ShopSlot MakeSlot(string strUpgradeName, int nActivationPrice, params int[] tLvlPrices)
 	{
 		ShopSlot coSlot = new GameObject(strUpgradeName).AddComponent<ShopSlot>();
 		coSlot._UpgradeName = strUpgradeName;
-		coSlot._EquipmentPrice = new GameObject(strUpgradeName + "Price").AddComponent<ShipEqipmentPrice>();
+		coSlot._EquipmentPrice = coSlot.gameObject.AddComponent<ShipEqipmentPrice>();
 		coSlot._EquipmentPrice._InterpolateValues = false;
 		coSlot._EquipmentPrice._ActivationPrice = nActivationPrice;
 		coSlot._EquipmentPrice._LvlUpgradePrice = tLvlPrices;
@@ -38,9 +39,9 @@ public class HangarTests
 		return coSlot;
 	}
 
-	// J08
-	[Fact]
-	public void BuyingTheShieldSpendsItsPriceAndItsProductionRaisesTheLevel()
+	// The hangar with its upgrade manager and its eight slots (the shield's levels cost 30, 60, 90), its shield's
+	// plus button in focus.
+	private static DialogUpgradeShop MakeShop()
 	{
 		MakeCardsManager(0);
 		new GameObject("UpgradeManager").AddComponent<UpgradeManager>();
@@ -57,15 +58,23 @@ public class HangarTests
 		go.SetActive(true);
 		Engine.Step(0.1f);
 
+		GameObject goBtnPlus = new GameObject("plus_shield");
+		goBtnPlus.AddComponent<BoxCollider>();
+		coDialog.SetGamePadSetFocus(goBtnPlus.AddComponent<TButton>());
+		return coDialog;
+	}
+
+	// J08
+	[Fact]
+	public void BuyingTheShieldSpendsItsPriceAndItsProductionRaisesTheLevel()
+	{
+		DialogUpgradeShop coDialog = MakeShop();
+
 		bool bCompleted = false;
 		System.Action onCompleted = () => bCompleted = true;
 		UpgradeManager.EventShieldCompleted += onCompleted;
 
 		SaveGame.CurrentNumCollectedStars = 100;
-		GameObject goBtnPlus = new GameObject("plus_shield");
-		goBtnPlus.AddComponent<BoxCollider>();
-		TButton coBtnPlus = goBtnPlus.AddComponent<TButton>();
-		coDialog.SetGamePadSetFocus(coBtnPlus);
 		coDialog.EvGamePadButtonPressed(GamePad.EGamePadButton.ButtonEnter, 0);
 		Engine.Step(0.1f);
 		UpgradeManager.EventShieldCompleted -= onCompleted;
@@ -83,6 +92,31 @@ public class HangarTests
 		Assert.Equal(2, SaveGame.UpgradeLevelShield);
 		Assert.Equal(10, SaveGame.CurrentNumCollectedStars);
 		Assert.False(coDialog.CanBuyUpgrade(SaveGame.CurrentNumCollectedStars));
+	}
+
+	// A promotion halves an upgrade's price for as many purchases as it holds: each purchase of that upgrade eats
+	// one, none of another upgrade's.
+	[Fact]
+	public void APromotionHalvesThePriceForAsManyPurchasesAsItHolds()
+	{
+		new GameObject("Promocje").AddComponent<Promocje>();
+		PlayerPrefsWrapper.SetInt("Promo_Shield", 2);
+		PlayerPrefsWrapper.SetInt("Promo_Laser", 1);
+		DialogUpgradeShop coDialog = MakeShop();
+		SaveGame.CurrentNumCollectedStars = 200;
+
+		coDialog.EvGamePadButtonPressed(GamePad.EGamePadButton.ButtonEnter, 0);
+		Assert.Equal(185, SaveGame.CurrentNumCollectedStars);
+		Assert.Equal(1, PlayerPrefsWrapper.GetInt("Promo_Shield", 0));
+
+		coDialog.EvGamePadButtonPressed(GamePad.EGamePadButton.ButtonEnter, 0);
+		Assert.Equal(155, SaveGame.CurrentNumCollectedStars);
+		Assert.False(PlayerPrefsWrapper.HasKey("Promo_Shield"));
+
+		coDialog.EvGamePadButtonPressed(GamePad.EGamePadButton.ButtonEnter, 0);
+		Assert.Equal(65, SaveGame.CurrentNumCollectedStars);
+		Assert.Equal(3, SaveGame.UpgradeLevelShield);
+		Assert.Equal(1, PlayerPrefsWrapper.GetInt("Promo_Laser", 0));
 	}
 
 	[Fact]

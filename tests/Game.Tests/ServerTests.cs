@@ -17,6 +17,7 @@ public class ServerTests : IDisposable
 	public ServerTests()
 	{
 		Engine.Reset();
+		SaveGame.ResetSave();
 		SteamStandIn.Reset();
 		m_Server = new StatsServer.Server();
 		m_Server.Start();
@@ -29,6 +30,7 @@ public class ServerTests : IDisposable
 		NetTransporter.server_url = m_strUrl;
 		NetConfig.IDLeaderboards = NetConfig.Statistics = NetConfig.News = NetConfig.Tournaments = false;
 		NetConfig.Wrecks = NetConfig.Scores = NetConfig.Counters = NetConfig.GlobalPush = false;
+		GameSettings.SelectedDifficulty = EGameDifficulty.Default;
 		m_Server.Stop();
 	}
 
@@ -40,10 +42,10 @@ public class ServerTests : IDisposable
 		NetConfig.IDLeaderboards = true;
 		string strBoard = "t2ournamentSTEAM:1:GLOB";
 
-		bool bSent = false;
-		IDLeaderboards.reportScore(1200, strBoard, "76561197960287931", (ok, text) => bSent = ok);
-		IDLeaderboards.reportScore(900, strBoard, "76561197960287932", null);
-		Net.RunUntil(() => bSent);
+		int nSent = 0;
+		IDLeaderboards.reportScore(1200, strBoard, "76561197960287931", (ok, text) => nSent += ok ? 1 : 0);
+		IDLeaderboards.reportScore(900, strBoard, "76561197960287932", (ok, text) => nSent += ok ? 1 : 0);
+		Net.RunUntil(() => nSent == 2);
 
 		string strAnswer = null;
 		IDLeaderboards.getScore(strBoard, Json.encode(new[] { "76561197960287931", "76561197960287932", "nobody" }), (ok, text) => strAnswer = ok ? text : "failed: " + text);
@@ -141,6 +143,212 @@ public class ServerTests : IDisposable
 		Assert.Equal(3, received.s);
 		Assert.Equal(2, received.d);
 		Assert.Equal(4, received.n);
+	}
+
+	// J20: with no connection NetTransporter reports false at once and keeps the data, which SystemManager
+	// sends when the game comes back with a connection; a server that is down reports false too.
+	[Fact]
+	public void NetTransporterReportsFalseOfflineOrWithTheServerDownAndResendsWhatItKept()
+	{
+		string strStats = "{\"uid\":\"76561197960287931\",\"stats\":\"{\\\"SC\\\":5}\"}";
+		new GameObject("System").AddComponent<SystemManager>();
+		Application.internetReachability = NetworkReachability.NotReachable;
+		bool? bOffline = null;
+		NetTransporter.SendData("send_stats", strStats, (ok, text) => bOffline = ok);
+		Assert.False(bOffline);
+		Net.Frames(30);
+		Assert.Empty(m_Server.Store.Stats);
+
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		Engine.SetPaused(false);
+		Net.RunUntil(() => m_Server.Store.Stats.ContainsKey("76561197960287931"));
+		Assert.Equal("{\"SC\":5}", m_Server.Store.Stats["76561197960287931"]);
+
+		NetTransporter.server_url = "http://127.0.0.1:" + StatsServer.Server.FreePort() + "/";	// no server there
+		bool? bDown = null;
+		string strDown = null;
+		NetTransporter.SendData("send_stats", strStats, (ok, text) => { bDown = ok; strDown = text; });
+		Net.RunUntil(() => bDown != null);
+		Assert.False(bDown);
+		Assert.StartsWith("www.error", strDown);
+	}
+
+	// J23: offline NetConfig switches on no feature and Tournament downloads nothing; when the game comes back
+	// with a connection both download. Between two tournaments it is not active, counts down to the next one
+	// and its board is the last tournament's (before the first config comes the last, 4).
+	[Fact]
+	public void TournamentWaitsForTheConnectionAndBetweenTournamentsKeepsTheLastBoard()
+	{
+		m_Server.Store.TournamentEpoch = DateTime.UtcNow.AddHours(-1);
+		m_Server.Store.TournamentLength = TimeSpan.FromMinutes(30);
+		Application.internetReachability = NetworkReachability.NotReachable;
+		Net.SignInToSteam();
+		Tournament tournament = new GameObject("Tournament").AddComponent<Tournament>();
+		new GameObject("NetConfig").AddComponent<NetConfig>();
+		Net.Frames(30);
+		Assert.False(NetConfig.Tournaments);
+		Assert.False(tournament.isReady);
+
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		Engine.SetPaused(false);
+		Net.RunUntil(() => tournament.isReady);
+
+		Assert.False(tournament.getTournamentisActive());
+		Assert.Equal("t2ournamentSTEAM:4", tournament.LeaderboardID());
+		Assert.InRange(tournament.getTimeSpan(), TimeSpan.FromDays(7) - TimeSpan.FromHours(1.1), TimeSpan.FromDays(7) - TimeSpan.FromHours(0.9));
+	}
+
+	// J26: the first news that comes down is only a start and is dropped; after it each news is shown once,
+	// also after the game starts again (the queue is kept).
+	[Fact]
+	public void TheFirstNewsIsDroppedAndEachNewsIsShownOnlyOnce()
+	{
+		NetConfig.News = true;
+		Net.SignInToSteam();
+		GameNews news = new GameObject("News").AddComponent<GameNews>();
+		Net.Frames(2);
+		string strPlayer = IDSocial.singleton.ID();
+
+		SendNews(strPlayer, "76561197960287901", 1);
+		news.DownloadNews();
+		Net.RunUntil(() => PlayerPrefsWrapper.HasKey("NewsFirstTime"));
+		Assert.Null(news.getNextNews());
+
+		SendNews(strPlayer, "76561197960287902", 2);
+		SendNews(strPlayer, "76561197960287903", 3);
+		news.DownloadNews();
+		cNewsData first = null;
+		Net.RunUntil(() => (first = news.getNextNews()) != null);
+
+		// the game starts again: the news not read yet is still there, once
+		UnityEngine.Object.Destroy(news.gameObject);
+		news = new GameObject("News").AddComponent<GameNews>();
+		Net.Frames(2);
+		cNewsData second = news.getNextNews();
+		Assert.NotNull(second);
+		Assert.NotEqual(first.uid, second.uid);
+		Assert.Equal(5, first.s + second.s);
+		Assert.Null(news.getNextNews());
+	}
+
+	private void SendNews(string strTo, string strFrom, int nStage)
+	{
+		cNewsData sent = new cNewsData();
+		sent.uid = strFrom;
+		sent.s = nStage;
+		sent.d = 1;
+		sent.n = 1;
+		Dictionary<string, string> vNews = new Dictionary<string, string>();
+		vNews.Add("news:" + strTo + ":" + strFrom, Json.encode(sent));
+		bool bSent = false;
+		NetTransporter.SendData("send_news", Json.encode(vNews), (ok, text) => bSent = ok);
+		Net.RunUntil(() => bSent);
+	}
+
+	// J20: the stars a friend collected since the last download give stars to harvest from them (1 for each
+	// 100), never below 0 and at most 100; the first download only counts where the friend stands.
+	[Fact]
+	public void StarsAFriendCollectsGiveStarsToHarvestUpToAHundred()
+	{
+		NetConfig.Statistics = true;
+		Net.SignInToSteam();
+		string strPlayer = IDSocial.singleton.ID();
+		IDGameCenterWrapper.singleton.ReportScore(500, "GlobalHS", false);
+		Net.Frames(5);
+
+		DownloadStarsCollected(strPlayer, 1000, () => PlayerPrefsWrapper.HasKey("SaveStarsCollected_" + strPlayer));
+		Assert.Equal(0, PlayerPrefsWrapper.GetInt("harvest_" + strPlayer, 0));
+		DownloadStarsCollected(strPlayer, 1700, () => PlayerPrefsWrapper.GetInt("SaveStarsCollected_" + strPlayer, 0) == 1700);
+		Assert.Equal(7, PlayerPrefsWrapper.GetInt("harvest_" + strPlayer, 0));
+		DownloadStarsCollected(strPlayer, 900, () => PlayerPrefsWrapper.GetInt("SaveStarsCollected_" + strPlayer, 0) == 900);
+		Assert.Equal(7, PlayerPrefsWrapper.GetInt("harvest_" + strPlayer, 0));
+		DownloadStarsCollected(strPlayer, 100000, () => PlayerPrefsWrapper.GetInt("SaveStarsCollected_" + strPlayer, 0) == 100000);
+		Assert.Equal(100, PlayerPrefsWrapper.GetInt("harvest_" + strPlayer, 0));
+	}
+
+	// The player's stars collected go to the server, then the app friends and their statistics come down.
+	private void DownloadStarsCollected(string strPlayer, int nStars, Func<bool> downloaded)
+	{
+		HerokuStatistics.singleton.SendStats("{\"SC\":" + nStars + "}");
+		Net.RunUntil(() => m_Server.Store.Handle("get_stats", Json.encode(new[] { strPlayer })).Contains(":" + nStars + "}"));
+		TSingleton<FriendsManager>.singleton.RetrieveAllAppFriends("GlobalHS");
+		Net.RunUntil(downloaded);
+	}
+
+	// J26: the ships lost on a stage are counted at each game over and, when the stage is first completed, sent
+	// as news to the app friends (not to the player); later runs of that stage send no news.
+	[Fact]
+	public void ShipsLostOnAStageAreSentToTheFriendsWhenItIsFirstCompleted()
+	{
+		NetConfig.News = true;
+		GameSettings.SelectedStage = 3;
+		GameSettings.SelectedDifficulty = EGameDifficulty.Hard;
+		SteamStandIn.Friends.Add(new SteamStandIn.Friend(76561197960287931UL, "Wingman"));
+		IDGameCenterWrapperSteam steam = Net.SignInToSteam();
+		ulong nPlayer = SteamStandIn.UserId;
+		SteamStandIn.UserId = 76561197960287931UL;		// the friend's score on the board
+		steam.ReportScore(900, "GlobalHS", false);
+		SteamStandIn.UserId = nPlayer;
+		Net.Frames(5);
+		TSingleton<FriendsManager>.singleton.RetrieveAllAppFriends("GlobalHS");
+		Net.RunUntil(() => TSingleton<FriendsManager>.singleton.GetAppFriend("76561197960287931") != null);
+		new GameObject("News").AddComponent<GameNews>();
+		Net.Frames(2);
+
+		PlayStage(false);
+		PlayStage(false);
+		PlayStage(true);
+		string strFrom = steam.PlayerIdentifier;
+		Assert.Equal(new[] { "news:76561197960287931:" + strFrom }, m_Server.Store.News.Keys);
+		cNewsData sent = Json.decode<cNewsData>(m_Server.Store.News["news:76561197960287931:" + strFrom]);
+		Assert.Equal(strFrom, sent.uid);
+		Assert.Equal(3, sent.s);
+		Assert.Equal(2, sent.d);
+		Assert.Equal(2, sent.n);
+
+		m_Server.Store.News.Clear();
+		PlayStage(false);
+		PlayStage(true);
+		Assert.Empty(m_Server.Store.News);
+	}
+
+	// One run of the selected stage, lost or won (the boss killed), until all that it sent has reached the server.
+	private static void PlayStage(bool bWon)
+	{
+		Stage coStage = StageBuilder.MakeStage();
+		StageBuilder.SendShipIn();
+		if (bWon)
+		{
+			Boss coBoss = StageBuilder.MakeBoss(100);
+			Engine.Step(0.1f);
+			coBoss.TakeDamage(10.0f, Vector3.zero);
+			Engine.Run(1.2f, 0.1f);
+			Assert.True(coStage.isGameCompleted());
+		}
+		else
+		{
+			coStage.EvGameOver();
+		}
+		Net.RunUntil(() => UnityEngine.Object.FindObjectsOfType<NetTransporter>().Length == 0);
+		UnityEngine.Object.Destroy(coStage.gameObject);
+		Net.Frames(1);
+	}
+
+	// J24: the player takes push messages only once they allowed them; then the server knows them by their alias.
+	[Fact]
+	public void PushMessagesAreRegisteredOnlyOnceThePlayerAllowedThem()
+	{
+		IDGameCenterWrapperSteam steam = Net.SignInToSteam();
+		PushNotifications push = new GameObject("Push").AddComponent<PushNotifications>();
+		PlayerPrefsWrapper.SetInt("PushAllowed", 0);
+		push.Register();
+		Net.RunUntil(() => UnityEngine.Object.FindObjectsOfType<NetTransporter>().Length == 0);
+		Assert.Empty(m_Server.Store.PushUsers);
+
+		PlayerPrefsWrapper.SetInt("PushAllowed", 1);
+		push.Register();
+		Net.RunUntil(() => m_Server.Store.PushUsers.Count > 0);
+		Assert.Equal(SteamStandIn.PersonaName, m_Server.Store.PushUsers[steam.PlayerIdentifier]);
 	}
 }
 

@@ -19,7 +19,35 @@ public class SettingsTests
 	{
 		GameSettings.MusicVolume = 0.5f;
 		DialogManager coManager = ConsoleDialogBuilder.MakeManager();
+		DialogOptionsConsole coOptions = MakeOptionsDialog(coManager);
+		BtnSelectOptionMusic coMusic = (BtnSelectOptionMusic)coOptions._Components[6];
+		Engine.Step(0.02f);
 
+		try
+		{
+			coManager.ShowDialog("DialogOptions");
+
+			// From the cloud option, six to the right is the music; down lowers it.
+			for (int a = 0; a < 6; ++a)
+			{
+				ConsoleDialogBuilder.PushAxis("<Keyboard> Horizontal", 1.0f);
+			}
+			ConsoleDialogBuilder.PushAxis("<Keyboard> Vertical", -1.0f);
+
+			Assert.Equal(0.4f, GameSettings.MusicVolume, 3);
+			Assert.Equal(0.4f, coMusic._VolumeSlider.Value, 3);
+			Engine.Reset();
+			Assert.Equal(0.4f, PlayerPrefs.GetFloat("MusicVolume", -1.0f), 3);
+		}
+		finally
+		{
+			GameSettings.MusicVolume = 1.0f;
+		}
+	}
+
+	// The options dialog as the main menu holds it: its options on one mover, "no" and "yes" on the other.
+	private static DialogOptionsConsole MakeOptionsDialog(DialogManager coManager)
+	{
 		GameObject goDialog = new GameObject("DialogOptions");
 		goDialog.SetActive(false);
 		Transform coRoot = goDialog.transform;
@@ -27,6 +55,7 @@ public class SettingsTests
 		coOptions._ButtonsMover = ConsoleDialogBuilder.Mover("Buttons", coRoot);
 		coOptions._ButtonsMoverConfirm = ConsoleDialogBuilder.Mover("Confirm", coRoot);
 		coOptions._ProgressRingYesNo = ConsoleDialogBuilder.Child("ProgressRing", coRoot).AddComponent<ProgressRingCounter>();
+		coOptions._BtnYesNoQuestion = ConsoleDialogBuilder.Child("Question", coRoot).AddComponent<TextMesh>();
 		coOptions._BtnCloud = ConsoleDialogBuilder.Button<BtnSelectOptionCloud>("Btn_Options_Cloud", coRoot);
 		coOptions._BtnCloud._EnabledSlider = ItemsSlider(coOptions._BtnCloud.transform);
 		coOptions._BtnResolutions = ConsoleDialogBuilder.Button<BtnSelectOptionResolution>("Btn_Options_Resolution", coRoot);
@@ -51,28 +80,7 @@ public class SettingsTests
 		};
 		goDialog.SetActive(true);
 		coManager.AddDialog(coOptions);
-		Engine.Step(0.02f);
-
-		try
-		{
-			coManager.ShowDialog("DialogOptions");
-
-			// From the cloud option, six to the right is the music; down lowers it.
-			for (int a = 0; a < 6; ++a)
-			{
-				ConsoleDialogBuilder.PushAxis("<Keyboard> Horizontal", 1.0f);
-			}
-			ConsoleDialogBuilder.PushAxis("<Keyboard> Vertical", -1.0f);
-
-			Assert.Equal(0.4f, GameSettings.MusicVolume, 3);
-			Assert.Equal(0.4f, coMusic._VolumeSlider.Value, 3);
-			Engine.Reset();
-			Assert.Equal(0.4f, PlayerPrefs.GetFloat("MusicVolume", -1.0f), 3);
-		}
-		finally
-		{
-			GameSettings.MusicVolume = 1.0f;
-		}
+		return coOptions;
 	}
 
 	// A list of items to pick from (cloud on/off, resolutions), fading in while its option is selected.
@@ -103,6 +111,81 @@ public class SettingsTests
 		Assert.Equal(0.75f, PlayerPrefs.GetFloat("SfxVolume", -1.0f));
 		Assert.Equal(1234, PlayerPrefsWrapper.GetIntSecure("PlayerXP", 0));
 		Assert.False(PlayerPrefs.HasKey("PlayerXP"));
+	}
+
+	// Resetting the progress from the options asks first: "no" keeps everything; "yes" clears the stars, stages and
+	// cards, and keeps the language and the options.
+	[Fact]
+	public void ResetProgressClearsTheProgressOnlyOnYesAndKeepsTheLanguageAndOptions()
+	{
+		SaveGame.ResetSave();
+		GameSettings.MusicVolume = 0.3f;
+		PlayerPrefs.SetInt("SelectedLanguage", (int)LocalizationManager.ELanguageID.RUSSIAN);
+		new GameObject("Localization").AddComponent<LocalizationManager>();
+		SaveGame.CurrentNumCollectedStars = 500;
+		PlayerPrefsWrapper.SetInt("Stage2Status", (int)StageDataConsole.EStageStatus.COMPLETED);
+		PlayerPrefsWrapper.SetIntSecure("CCard5", 1);
+		CardsManager coCards = ShipBuilder.MakeCardsManager();
+		new GameObject("AchievementsManager").AddComponent<AchievementsManager>();
+		new GameObject("UpgradeManager").AddComponent<UpgradeManager>();
+		new GameObject("IDCloudManager").AddComponent<IDCloudManager>();
+		DialogManager coManager = ConsoleDialogBuilder.MakeManager();
+		MakeOptionsDialog(coManager);
+		Engine.Step(0.02f);
+
+		try
+		{
+			coManager.ShowDialog("DialogOptions");
+
+			// From the cloud option, eight to the right is the reset; its question stands on "no".
+			for (int a = 0; a < 8; ++a)
+			{
+				ConsoleDialogBuilder.PushAxis("<Keyboard> Horizontal", 1.0f);
+			}
+			ConsoleDialogBuilder.PressKey(KeyCode.Return);
+			ConsoleDialogBuilder.PressKey(KeyCode.Return);
+			Assert.Equal(500, SaveGame.CurrentNumCollectedStars);
+			Assert.True(coCards.HasCollectedAnyCard);
+
+			// Again, over to "yes".
+			ConsoleDialogBuilder.PressKey(KeyCode.Return);
+			ConsoleDialogBuilder.PushAxis("<Keyboard> Horizontal", 1.0f);
+			ConsoleDialogBuilder.PressKey(KeyCode.Return);
+			Assert.Equal(0, SaveGame.CurrentNumCollectedStars);
+			Assert.False(coCards.HasCollectedAnyCard);
+			Assert.Equal(0, PlayerPrefsWrapper.GetInt("Stage2Status", 0));
+			Assert.Equal(-1, PlayerPrefsWrapper.GetIntSecure("PlayerXP", -1));
+
+			Engine.Reset();
+			Assert.Equal((int)LocalizationManager.ELanguageID.RUSSIAN, PlayerPrefs.GetInt("SelectedLanguage", -1));
+			Assert.Equal(0.3f, PlayerPrefs.GetFloat("MusicVolume", -1.0f), 3);
+			Assert.Equal((int)StageDataConsole.EStageStatus.UNLOCKED, PlayerPrefs.GetInt("Stage1Status", 0));
+		}
+		finally
+		{
+			GameSettings.MusicVolume = 1.0f;
+		}
+	}
+
+	// A secured key reads as its default when its stored value was tampered with (not hex, or not a number) or when
+	// it was written in the clear under its plain name.
+	[Fact]
+	public void ATamperedSecuredKeyFallsBackToItsDefault()
+	{
+		PlayerPrefsWrapper.SetIntSecure("PlayerXP", 1234);
+		PlayerPrefs.SetString(PlayerPrefsWrapper.Encrypt("PlayerXP"), "zz-zz");
+		Assert.Equal(7, PlayerPrefsWrapper.GetIntSecure("PlayerXP", 7));
+
+		PlayerPrefs.SetString(PlayerPrefsWrapper.Encrypt("PlayerXP"), PlayerPrefsWrapper.Encrypt("lots"));
+		Assert.Equal(7, PlayerPrefsWrapper.GetIntSecure("PlayerXP", 7));
+
+		PlayerPrefsWrapper.SetFloatSecure("Stats_TotalGameTime", 12.5f);
+		PlayerPrefs.SetString(PlayerPrefsWrapper.Encrypt("Stats_TotalGameTime"), "4");
+		Assert.Equal(3.0f, PlayerPrefsWrapper.GetFloatSecure("Stats_TotalGameTime", 3.0f));
+
+		PlayerPrefsWrapper.DeleteKeySecure("PlayerXP");
+		PlayerPrefs.SetInt("PlayerXP", 99999);
+		Assert.Equal(0, PlayerPrefsWrapper.GetIntSecure("PlayerXP", 0));
 	}
 
 	[Fact]

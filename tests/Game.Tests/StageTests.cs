@@ -220,7 +220,7 @@ public class StageTests
 	}
 
 	// The stage level's pause menu ("DialogQuitGame") with its option buttons and the exit's yes/no.
-	private static DialogManager MakePauseMenu()
+	internal static DialogManager MakePauseMenu()
 	{
 		DialogManager coManager = ConsoleDialogBuilder.MakeManager();
 		GameObject goDialog = new GameObject("DialogQuitGame");
@@ -242,7 +242,7 @@ public class StageTests
 
 	// The fade screen of the start level (kept across levels), with its loading text, and the cloud manager
 	// whose downloaded data it hands over before the menus' levels.
-	private static void MakeFadeScreen()
+	internal static void MakeFadeScreen()
 	{
 		GameObject goFade = new GameObject("FadeScreen");
 		goFade.SetActive(false);

@@ -82,6 +82,8 @@ public class SystemManager : MonoBehaviour
 			numRefreshing++;
 		}
 		
+		NetTransporter.ResendCachedData();
+
 		if (EventEndRefreshingInternetConnection != null)
 			EventEndRefreshingInternetConnection(IsInternetConnection);
 	}

@@ -399,6 +399,10 @@ public class Enemy : MonoBehaviour
 			if (!ignoreStats)
 				++GameStatistics.UnitsDestroyed;
 
+			// the stage's card (one at most) may come from any unit the players destroy
+			if (TSingleton<CardsManager>.IsSingletonCreated && BonusManager.singleton != null && TSingleton<CardsManager>.singleton.CreateRandomCard(GameSettings.SelectedDifficulty))
+				BonusManager.singleton.putBonus(eBonusType.Card, getRealPos(), false, 1.0f, true);
+
 			if (onKilledEvent != null)
 				onKilledEvent(this);
 		}

@@ -1,0 +1,353 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The rules that the flight rests on (J12, J13, J15, J17, J19, J31): the ship's health and its shields, bonuses,
+// the weapons' levels, failed missions, the pause menu's exit and the co-op revive.
+public class GameplayRuleTests
+{
+	public GameplayRuleTests()
+	{
+		Engine.Reset();
+		SaveGame.ResetSave();
+		GameSettings.SelectedStage = 1;
+		GameSettings.SelectedStageType = GameSettings.EStageType.NORMAL;
+		GameSettings.SelectedDifficulty = EGameDifficulty.Default;
+		GameSettings.ControlType = GameSettings.EControlType.TOUCH;
+		GameSettings.CooperativeMode = false;
+	}
+
+	// A stage's level: the stage, the game camera with its fx (a lost ship shakes it) and the bonus manager with
+	// the points popup and the single-shot bonus that a lost ship drops.
+	static Stage MakeLevel()
+	{
+		Stage coStage = StageBuilder.MakeStage();
+		StageBuilder.MakeCamera();
+		GameObject go = new GameObject("CameraFX");
+		go.SetActive(false);
+		go.AddComponent<CameraFX>().shakeDefinitions = new CameraFX.CameraFX_ShakeDef[0];
+		go.SetActive(true);
+
+		go = new GameObject("BonusManager");
+		go.SetActive(false);
+		BonusManager coManager = go.AddComponent<BonusManager>();
+		coManager.PointsPopupPrefab = Resources.Load<GameObject>("G5b/PointsPopup");
+		coManager.WeaponSingleShootPrefab = AddBonus<BonusSingleShot>(Resources.Load<GameObject>("G5b/BonusSingleShot")).gameObject;
+		go.SetActive(true);
+		return coStage;
+	}
+
+	// A bonus that lies still where it is put (go: a prefab, or an object of the scene at its place).
+	static T AddBonus<T>(GameObject go) where T : Bonus
+	{
+		go.AddComponent<SphereCollider>().radius = 0.2f;
+		T coBonus = go.AddComponent<T>();
+		coBonus.Spread = 0.0f;
+		return coBonus;
+	}
+
+	static T MakeBonus<T>(Vector3 vPosition) where T : Bonus
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.transform.position = vPosition;
+		return AddBonus<T>(go);
+	}
+
+	// The ship sent in and flying (weapons on after 2 s).
+	static Player FlyShipIn(Player coShip)
+	{
+		Engine.SetMousePosition(new Vector3(Screen.width * 0.5f, Screen.height * 0.2f, 0.0f));
+		StageBuilder.SendShipIn();
+		Engine.Run(3.0f, 0.05f);
+		Assert.True(coShip.IsFlying);
+		return coShip;
+	}
+
+	// A hostile bullet lying at vPosition.
+	static void MakeHostileBullet(Vector3 vPosition, float fDamage)
+	{
+		GameObject go = new GameObject("HostileBullet");
+		go.SetActive(false);
+		go.transform.position = vPosition;
+		go.AddComponent<SphereCollider>().radius = 0.1f;
+		BulletSimple coBullet = go.AddComponent<BulletSimple>();
+		coBullet.ttl = 5.0f;
+		coBullet.Damage = fDamage;
+		go.SetActive(true);
+	}
+
+	// The shield's upgrade sets the ship's health; hits count only once the ship flies, the energy shield keeps it
+	// whole while it is on (but for its penetration), and the hit that takes the rest destroys the ship: game over.
+	[Fact]
+	public void HitsLowerTheShipsHealthButNotUnderTheEnergyShieldAndTheLastEndsTheGame()
+	{
+		Stage coStage = MakeLevel();
+		GameObject goShield = Resources.Load<GameObject>("G5b/Shield");
+		goShield.AddComponent<ShipEquipment_Shield>()._BaseEnergy = 10.0f;
+		GameObject goEnergyShield = Resources.Load<GameObject>("G5b/EnergyShield");
+		goEnergyShield.AddComponent<ShipEquipment_EnergyShield>()._ActiveTimeMinMax = new Vector2(1.0f, 1.0f);
+		SaveGame.UpgradeLevelShield = 4;		// half the way to twice the base
+		SaveGame.UpgradeLevelEnergyShield = 0;
+		Player coShip = ShipBuilder.MakeShip<Player>(GameCamera.singleton, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		coShip._ShieldPrefab = goShield;
+		coShip._EnergyShieldPrefab = goEnergyShield;
+		int nTookDamage = 0;
+		System.Action<Player> onDamage = p => nTookDamage++;
+		Player.EventShipTookDamage += onDamage;
+		try
+		{
+			StageBuilder.SendShipIn();
+			Assert.Equal(15.0f, coShip.Shield);
+			coShip.TakeDamage(5.0f, coShip.Position);		// flying in
+			Assert.Equal(15.0f, coShip.Shield);
+
+			FlyShipIn(coShip);
+			MakeHostileBullet(coShip.Position, 4.0f);
+			Engine.Step(0.05f);
+			Assert.Equal(11.0f, coShip.Shield);
+			Assert.Equal(1, nTookDamage);
+			Assert.DoesNotContain(Object.FindObjectsOfType<BulletSimple>(), b => b.name == "HostileBullet");
+
+			Object.FindObjectOfType<ShipEquipment_EnergyShield>().ActivateOnce();
+			coShip.TakeDamage(5.0f, coShip.Position);
+			Assert.Equal(11.0f, coShip.Shield);
+			coShip.TakeDamage(4.0f, coShip.Position, 0.5f);
+			Assert.Equal(9.0f, coShip.Shield);
+
+			Engine.Run(1.2f, 0.05f);		// the energy shield is off
+			coShip.TakeDamage(8.0f, coShip.Position);
+			Assert.Equal(1.0f, coShip.Shield);
+			Assert.True(coStage.isGameActive());
+			coShip.TakeDamage(1.0f, coShip.Position);
+			Assert.True(coStage.isGameOver());
+			Assert.False(coShip.gameObject.activeSelf);
+		}
+		finally
+		{
+			Player.EventShipTookDamage -= onDamage;
+		}
+	}
+
+	// A shield bonus repairs a damaged ship by its shields, no further than the ship's health; taken by a whole ship it
+	// gives its points instead.
+	[Fact]
+	public void AShieldBonusRepairsTheShipOrGivesItsPointsWhenTheShipIsWhole()
+	{
+		Stage coStage = MakeLevel();
+		coStage._EnableWeapons = false;
+		Player coShip = FlyShipIn(ShipBuilder.MakeShip<Player>(GameCamera.singleton, ShipBuilder.MakeBulletPrefab(), 1.0f));
+		coShip.TakeDamage(6.0f, coShip.Position);
+		Assert.Equal(5.0f, coShip.Shield);
+
+		float[] shields = new float[3];
+		for (int i = 0; i < shields.Length; i++)
+		{
+			BonusShield coBonus = MakeBonus<BonusShield>(coShip.Position);
+			coBonus.Shields = 4;
+			coBonus._Points = 300;
+			Engine.Run(0.1f, 0.05f);
+			Assert.True(coBonus == null);
+			shields[i] = coShip.Shield;
+		}
+		Assert.Equal(new[] { 9.0f, 11.0f, 11.0f }, shields);
+		Assert.Equal(300, coStage.Points);
+	}
+
+	// The single shot's upgrade level picks its bullet and its damage (the level's share of the way to the next weapon
+	// level); each single-shot bonus shortens the time between shots, up to the last upgrade; a lost ship drops the
+	// upgrades it collected as bonuses.
+	[Fact]
+	public void TheSingleShotsLevelPicksItsBulletAndItsBonusesRaiseTheRateUntilTheShipIsLost()
+	{
+		Stage coStage = MakeLevel();
+		BulletSimple coBulletA = ShipBuilder.MakeBulletPrefab();
+		BulletSimple coBulletB = ShipBuilder.MakeBulletPrefab();
+		coBulletB.name = "PlayerBulletB";
+		SaveGame.UpgradeLevelSingleShot = 1;
+		Player coShip = ShipBuilder.MakeShip<Player>(GameCamera.singleton, coBulletA, 1.0f);
+		((Weapon_SingleShot)coShip.GetWeaponOfType(eWeaponType.SingleShot))._WeaponLevels = new Weapon_SingleShot.WeaponLevel_SingleShot[]
+		{
+			new Weapon_SingleShot.WeaponLevel_SingleShot
+			{
+				_Prefabs = new WeaponPlayer.WeaponBullet[] { new WeaponPlayer.WeaponBullet { _Prefab = coBulletA }, new WeaponPlayer.WeaponBullet { _Prefab = coBulletB } },
+				_Damage = 2.0f, _FireRate = 0.2f, _Speed = 10.0f
+			},
+			new Weapon_SingleShot.WeaponLevel_SingleShot
+			{
+				_Prefabs = new WeaponPlayer.WeaponBullet[] { new WeaponPlayer.WeaponBullet { _Prefab = coBulletA } },
+				_Damage = 12.0f, _FireRate = 0.2f, _Speed = 10.0f
+			}
+		};
+		FlyShipIn(coShip);
+		int nShots = coStage._Stats_ShotsFired;
+		Engine.Run(2.0f, 0.05f);
+		int nSlowShots = coStage._Stats_ShotsFired - nShots;
+		Assert.InRange(nSlowShots, 9, 11);
+		BulletSimple[] bullets = Object.FindObjectsOfType<BulletSimple>();
+		Assert.NotEmpty(bullets);
+		Assert.All(bullets, b => Assert.StartsWith("PlayerBulletB", b.name));
+		Assert.All(bullets, b => Assert.Equal(3.0f, b.Damage, 3));		// 2 + (12 - 2) / 10
+
+		Assert.Equal(0, coShip.GetSingleShotFireRate());
+		for (int i = 0; i < 11; i++)
+		{
+			MakeBonus<BonusSingleShot>(coShip.Position);
+		}
+		Engine.Step(0.05f);
+		Assert.Equal(10, coShip.GetSingleShotFireRate());		// the last of the 10 upgrades
+		nShots = coStage._Stats_ShotsFired;
+		Engine.Run(2.0f, 0.05f);
+		Assert.InRange(coStage._Stats_ShotsFired - nShots, 2 * nSlowShots - 3, 2 * nSlowShots + 1);
+
+		Assert.Empty(Object.FindObjectsOfType<BonusSingleShot>());
+		coShip.TakeDamage(100.0f, coShip.Position);
+		Assert.True(coStage.isGameOver());
+		Assert.Equal(10, Object.FindObjectsOfType<BonusSingleShot>().Length);
+	}
+
+	// The missions are judged when the stage is completed: a hit fails "take no damage", a human left behind fails
+	// "save all humans", too few stars fail "collect 50% of the stars" (a third passes 30%); a mission done before stays done.
+	[Fact]
+	public void MissionsFailWhenTheShipIsHitAHumanIsLeftOrTooFewStarsAreCollected()
+	{
+		Stage coStage = MakeLevel();
+		coStage._EnableWeapons = false;
+		GameObject go = new GameObject("MissionsManager");
+		go.SetActive(false);
+		MissionsManager coMissions = go.AddComponent<MissionsManager>();
+		TMission[] missions =
+		{
+			ShipBuilder.Prefab("NoDamageDone").AddComponent<MissionTakeNoDamage>(),
+			ShipBuilder.Prefab("NoDamage").AddComponent<MissionTakeNoDamage>(),
+			ShipBuilder.Prefab("SaveHumans").AddComponent<MissionSaveAllHumans>(),
+			ShipBuilder.Prefab("Stars30").AddComponent<MissionCollectStarsPercent>(),
+			ShipBuilder.Prefab("Stars50").AddComponent<MissionCollectStarsPercent>()
+		};
+		((MissionCollectStarsPercent)missions[3])._PercentStarsToComplete = 30;
+		((MissionCollectStarsPercent)missions[4])._PercentStarsToComplete = 50;
+		coMissions._GameMissions = new MissionsManager.LevelMissionsContainer[] { new MissionsManager.LevelMissionsContainer { _Missions = missions } };
+		go.SetActive(true);
+		string strDone = MissionsManager.GetNameForMission(1, 0, EGameDifficulty.Default, GameSettings.EStageType.NORMAL);
+		PlayerPrefsWrapper.SetInt(strDone, 1);
+
+		Player coShip = ShipBuilder.MakeShip<Player>(GameCamera.singleton, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		Engine.SetMousePosition(new Vector3(Screen.width * 0.5f, Screen.height * 0.2f, 0.0f));
+		Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+		Vector3 vPointer = ray.origin + ray.direction * (-ray.origin.y / ray.direction.y);
+		Human coNear = HumanTests.MakeHuman(vPointer);
+		HumanTests.MakeHuman(vPointer + new Vector3(4.0f, 0.0f, 0.0f));
+		Boss coBoss = StageBuilder.MakeBoss(100);
+		FlyShipIn(coShip);
+		coStage.AddExtraStageStars(3);
+		Assert.Equal(2, coStage._Stats_HumansTotal);
+
+		MakeBonus<BonusStar>(coShip.Position).Type = eBonusType.Star;
+		Engine.Run(1.0f, 0.05f);
+		Assert.True(coNear == null);
+		Assert.Equal(1, coStage._Stats_HumanRescued);
+		Assert.Equal(1, coStage._Stats_StarsCollected);
+		coShip.TakeDamage(1.0f, coShip.Position);
+
+		coBoss.TakeDamage(1.0f, Vector3.zero);
+		Engine.Run(1.2f, 0.1f);
+		Assert.Equal(new[] { true, false, false, true, false }, coMissions._Missions.Select(m => m.Completed).ToArray());
+		Assert.Equal(new[] { false, false, false, true, false }, coMissions._Missions.Select(m => m.JustCompleted).ToArray());
+		Assert.Equal(1, PlayerPrefsWrapper.GetInt(strDone, 0));
+		Assert.Equal(0, PlayerPrefsWrapper.GetInt(MissionsManager.GetNameForMission(1, 1, EGameDifficulty.Default, GameSettings.EStageType.NORMAL), 0));
+	}
+
+	// In co-op a lost ship comes back after the revive delay while the other flies, whole and safe from hits for the
+	// revive time; the game is over only when both are lost, and then neither comes back.
+	[Fact]
+	public void InCoopALostShipComesBackWhileTheOtherFliesAndBothLostEndTheGame()
+	{
+		Stage coStage = MakeLevel();
+		coStage._ReviveDelay = 1.0f;
+		coStage._ReviveTime = 1.0f;
+		Player coFirst = ShipBuilder.MakeShip<Player>(GameCamera.singleton, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		coStage._SecondPlayerPrefab = ShipBuilder.MakeShip<PlayerCoop>(null, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		try
+		{
+			FlyShipIn(coFirst);
+			GameSettings.CooperativeMode = true;		// what the co-op dialog does when a second pad joins
+			coStage.EvCreateSecondPlayer(2);
+			Player coSecond = Player.secondPlayer;
+			Engine.Run(3.0f, 0.05f);
+			Assert.True(coSecond.IsFlying);
+
+			coSecond.TakeDamage(100.0f, coSecond.Position);
+			Assert.True(coSecond.IsDestroyed);
+			Assert.False(coSecond.gameObject.activeSelf);
+			Assert.True(coStage.isGameActive());
+			Engine.Run(1.1f, 0.05f);
+			Assert.True(coSecond.gameObject.activeSelf);
+			Assert.Equal(Player.EState.REVIVING, coSecond.FlyingState);
+			Assert.Equal(coSecond.CurrentMaxShield, coSecond.Shield);
+			coSecond.TakeDamage(100.0f, coSecond.Position);
+			Engine.Run(1.0f, 0.05f);
+			Assert.True(coSecond.IsFlying);
+			Assert.Equal(coSecond.CurrentMaxShield, coSecond.Shield);
+
+			coFirst.TakeDamage(100.0f, coFirst.Position);
+			Assert.True(coStage.isGameActive());
+			coSecond.TakeDamage(100.0f, coSecond.Position);
+			Assert.True(coStage.isGameOver());
+			Engine.Run(2.0f, 0.05f);
+			Assert.False(coFirst.gameObject.activeSelf);
+			Assert.False(coSecond.gameObject.activeSelf);
+		}
+		finally
+		{
+			GameSettings.CooperativeMode = false;
+		}
+	}
+
+	// The pause menu's exit asks first: its "no" and the back key take the menu back to its options and the stage goes
+	// on; on the options the back key resumes the game, when it is paused.
+	[Fact]
+	public void ThePauseMenusNoAndBackKeyCancelTheExitAndTheBackKeyResumes()
+	{
+		Stage coStage = StageBuilder.MakeStage();
+		ShipBuilder.MakeShip<Player>(StageBuilder.MakeCamera(), ShipBuilder.MakeBulletPrefab(), 1.0f);
+		int nQuit = 0, nResumed = 0;
+		System.Action quit = () => nQuit++;
+		System.Action resumed = () => nResumed++;
+		Stage.EventQuitGame += quit;
+		DialogPauseMenu.EventBtnResumePressed += resumed;
+		try
+		{
+			StageBuilder.SendShipIn();
+			DialogManager coManager = StageTests.MakePauseMenu();
+			DialogPauseMenu coPause = Object.FindObjectOfType<DialogPauseMenu>();
+			Engine.Run(1.0f);
+			coManager.ShowDialog("DialogQuitGame");
+
+			ConsoleDialogBuilder.PressKey(KeyCode.Return);		// exit
+			Assert.True(coPause._ButtonsMoverConfirm.Visible);
+			ConsoleDialogBuilder.PressKey(KeyCode.Return);		// no
+			Assert.False(coPause._ButtonsMoverConfirm.Visible);
+			Assert.True(coPause._ButtonsMover.Visible);
+
+			ConsoleDialogBuilder.PressKey(KeyCode.Return);
+			Assert.True(coPause._ButtonsMoverConfirm.Visible);
+			ConsoleDialogBuilder.PressKey(KeyCode.Escape);
+			Assert.False(coPause._ButtonsMoverConfirm.Visible);
+			ConsoleDialogBuilder.PressKey(KeyCode.Escape);		// not paused: nothing to resume
+			Assert.True(coManager.IsDialogVisible("DialogQuitGame"));
+			Assert.Equal(0, nResumed);
+
+			Time.timeScale = 0.0f;		// as the game panel pauses the game
+			ConsoleDialogBuilder.PressKey(KeyCode.Escape);
+			Assert.Equal(1, nResumed);
+			Assert.False(coPause.Visible);
+			Assert.Equal(0, nQuit);
+			Assert.True(coStage.isGameActive());
+		}
+		finally
+		{
+			Time.timeScale = 1.0f;
+			Stage.EventQuitGame -= quit;
+			DialogPauseMenu.EventBtnResumePressed -= resumed;
+		}
+	}
+}
