@@ -26,12 +26,7 @@ public class DialogTests
 		m_coManager._DialogPrefab = new GameObject[0];
 		goManager.SetActive(true);
 
-		GameObject goFade = new GameObject("FadeScreen");
-		goFade.SetActive(false);
-		FadeScreen coFade = goFade.AddComponent<FadeScreen>();
-		coFade._DialogInOut = new GameObject("FadeInOut").AddComponent<DialogInOut>();
-		coFade._Camera = new GameObject("FadeCamera").AddComponent<Camera>();
-		goFade.SetActive(true);
+		StageTests.MakeFadeScreen();
 
 		new GameObject("GameInput").AddComponent<GameInput>();
 	}
@@ -264,7 +259,7 @@ public class DialogTests
 	public void J29_DebugConsoleButtonGivesStars()
 	{
 		// The console's sliders stay switched off: only their events are used here.
-		CreateConsole();
+		CreateConsole("BtnStars");
 		Engine.Step(0.02f);
 		m_coManager.ShowDialog("DialogDebugConsole");
 
@@ -274,7 +269,36 @@ public class DialogTests
 		Assert.Equal(nStars + 10000, SaveGame.CurrentNumCollectedStars);
 	}
 
-	private DialogDebugConsole CreateConsole()
+	// The debug console's "unlock all" completes the nine stages (and so opens the nightmare difficulty);
+	// Escape resumes: the screen fades and the console gives way to the help dialog.
+	[Fact]
+	public void TheDebugConsoleUnlocksAllStagesAndEscapeResumesToTheHelp()
+	{
+		SaveGame.ResetSave();
+		TDialog coHelp = new GameObject("DialogHelp").AddComponent<TDialog>();
+		coHelp._Components = new TDialogComponent[0];
+		m_coManager.AddDialog(coHelp);
+		coHelp.Visible = false;
+		DialogDebugConsole coConsole = CreateConsole("BtnUnlockAll");
+		Engine.Step(0.02f);
+		m_coManager.ShowDialog("DialogDebugConsole");
+		Assert.False(GameSettings.NightmareUnlocked);
+
+		Click(ScreenPointOfButton(0), ScreenPointOfButton(0));
+		for (int i = 1; i <= GlobalGameData.TOTAL_NUM_STAGES; i++)
+		{
+			Assert.Equal((int)StageDataConsole.EStageStatus.COMPLETED, PlayerPrefsWrapper.GetInt("Stage" + i + "Status", 0));
+		}
+		Assert.True(GameSettings.NightmareUnlocked);
+
+		ConsoleDialogBuilder.PressKey(KeyCode.Escape);
+		Engine.Run(3.0f, 0.05f);
+		Assert.False(coConsole.Visible);
+		Assert.True(coHelp.Visible);
+		Assert.True(m_coManager.HasFocus("DialogHelp"));
+	}
+
+	private DialogDebugConsole CreateConsole(string strButton)
 	{
 		GameObject goDialog = new GameObject("DialogDebugConsole");
 		goDialog.SetActive(false);
@@ -288,7 +312,7 @@ public class DialogTests
 		coConsole._SliderPostpro = CreateOffSlider();
 		coConsole._SliderAntiAliasing = CreateOffSlider();
 
-		GameObject goButton = new GameObject("BtnStars");
+		GameObject goButton = new GameObject(strButton);
 		goButton.transform.parent = goDialog.transform;
 		goButton.transform.position = ButtonPosition(0);
 		BoxCollider coCollider = goButton.AddComponent<BoxCollider>();
