@@ -8,10 +8,20 @@ using Xunit;
 
 internal static class TestRun
 {
-	// Each run keeps its saves in a folder of its own, so that nothing an earlier run saved changes this one.
+	// Each run keeps its saves, and the folders of the tests' own, in a folder of its own, deleted when the run ends,
+	// so that nothing an earlier run saved changes this one.
+	internal static readonly string Folder = Path.Combine(Path.GetTempPath(), "GameTests-" + Guid.NewGuid().ToString("N"));
+
 	[System.Runtime.CompilerServices.ModuleInitializer]
 	internal static void Init()
 	{
-		Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "GameTests-" + Guid.NewGuid().ToString("N"));
+		Engine.PersistentDataPath = Folder;
+		AppDomain.CurrentDomain.ProcessExit += (sender, args) =>
+		{
+			if (Directory.Exists(Folder))
+			{
+				Directory.Delete(Folder, true);
+			}
+		};
 	}
 }

@@ -12,7 +12,7 @@ public class DialogTests
 	public DialogTests()
 	{
 		Engine.Reset();
-		Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "g4-dialog-tests-" + System.Guid.NewGuid().ToString("N"));
+		Engine.PersistentDataPath = Path.Combine(TestRun.Folder, "g4-dialog-tests-" + System.Guid.NewGuid().ToString("N"));
 		GameInput.IsActive = true;
 		GameInput.LockDialogManagerInput = false;
 

@@ -9,7 +9,7 @@ public class LocalizationTests
 	public LocalizationTests()
 	{
 		Engine.Reset();
-		Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "g4-localization-tests-" + System.Guid.NewGuid().ToString("N"));
+		Engine.PersistentDataPath = Path.Combine(TestRun.Folder, "g4-localization-tests-" + System.Guid.NewGuid().ToString("N"));
 	}
 
 	private static LocalizationManager CreateManager()

@@ -68,7 +68,7 @@ public class MiscGameplayTests
 	[Fact]
 	public void EachScreenshotGetsTheNextNumberAndAHeldKeyTakesOneUnlessMultiple()
 	{
-		string strDir = Path.Combine(Path.GetTempPath(), "misc-shots-" + System.Guid.NewGuid().ToString("N"));
+		string strDir = Path.Combine(TestRun.Folder, "misc-shots-" + System.Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(strDir);
 		LargeScreenshotMaker coMaker = new GameObject("Screenshots").AddComponent<LargeScreenshotMaker>();
 		coMaker._PathBase = Path.Combine(strDir, "Shot");

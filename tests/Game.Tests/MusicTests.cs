@@ -8,7 +8,7 @@ public class MusicTests
 	public MusicTests()
 	{
 		Engine.Reset();
-		Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "g4-music-tests-" + System.Guid.NewGuid().ToString("N"));
+		Engine.PersistentDataPath = Path.Combine(TestRun.Folder, "g4-music-tests-" + System.Guid.NewGuid().ToString("N"));
 		GameSettings.MusicVolume = 1.0f;
 		GameSettings.SfxVolume = 1.0f;
 	}

@@ -9,7 +9,7 @@ public class SettingsTests
 	public SettingsTests()
 	{
 		Engine.Reset();
-		Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "g4-settings-tests-" + System.Guid.NewGuid().ToString("N"));
+		Engine.PersistentDataPath = Path.Combine(TestRun.Folder, "g4-settings-tests-" + System.Guid.NewGuid().ToString("N"));
 	}
 
 	// J04: the options dialog as the main menu opens it; the keyboard (gamepad 1) moves along the options to the

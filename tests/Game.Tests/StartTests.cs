@@ -10,7 +10,7 @@ public class StartTests
 	public StartTests()
 	{
 		Engine.Reset();
-		m_strDataPath = Path.Combine(Path.GetTempPath(), "start-tests-" + System.Guid.NewGuid().ToString("N"));
+		m_strDataPath = Path.Combine(TestRun.Folder, "start-tests-" + System.Guid.NewGuid().ToString("N"));
 		Engine.PersistentDataPath = m_strDataPath;
 		Engine.RegisterLevel("Start", Levels.BuildStart);
 		Engine.RegisterLevel("MainMenu", Levels.BuildMainMenu);

@@ -17,11 +17,11 @@ public class SteamTests : IDisposable
 	{
 		// PlayerPrefs of their own, as the cloud's and the cached scores' keys live there
 		m_strDataPath = Engine.PersistentDataPath;
-		m_strPrefs = Path.Combine(Path.GetTempPath(), "steam-prefs-" + Guid.NewGuid().ToString("N"));
+		m_strPrefs = Path.Combine(TestRun.Folder, "steam-prefs-" + Guid.NewGuid().ToString("N"));
 		Engine.PersistentDataPath = m_strPrefs;
 		Engine.Reset();
 		SteamStandIn.Reset();
-		m_strCloud = Path.Combine(Path.GetTempPath(), "steam-cloud-" + Guid.NewGuid().ToString("N"));
+		m_strCloud = Path.Combine(TestRun.Folder, "steam-cloud-" + Guid.NewGuid().ToString("N"));
 		SteamStandIn.RemoteStorageFolder = m_strCloud;
 	}
 
