@@ -103,7 +103,7 @@ public static class Levels
 	}
 
 	// A level's GUI camera, at the origin looking along +z.
-	static GUICamera BuildGUICamera()
+	public static GUICamera BuildGUICamera()
 	{
 		GameObject goCamera = Inactive("GUICamera", null);
 		GUICamera coGUICamera = goCamera.AddComponent<GUICamera>();
@@ -112,7 +112,7 @@ public static class Levels
 		return coGUICamera;
 	}
 
-	static TButtonsMover Mover(string strName, Transform coParent)
+	public static TButtonsMover Mover(string strName, Transform coParent)
 	{
 		TButtonsMover coMover = Child(strName, coParent).AddComponent<TButtonsMover>();
 		coMover._AnimMoveButton = Curve();
@@ -132,7 +132,7 @@ public static class Levels
 		return coButton;
 	}
 
-	static DialogFadeInOut Fade(GameObject go)
+	public static DialogFadeInOut Fade(GameObject go)
 	{
 		DialogFadeInOut coFade = go.AddComponent<DialogFadeInOut>();
 		coFade._Animation = Curve();
@@ -142,7 +142,7 @@ public static class Levels
 		return coFade;
 	}
 
-	static AnimationCurve Curve()
+	public static AnimationCurve Curve()
 	{
 		AnimationCurve coCurve = new AnimationCurve();
 		coCurve.AddKey(0.0f, 0.0f);
@@ -157,7 +157,7 @@ public static class Levels
 		return go;
 	}
 
-	static GameObject Child(string strName, Transform coParent)
+	public static GameObject Child(string strName, Transform coParent)
 	{
 		GameObject go = new GameObject(strName);
 		go.transform.parent = coParent;

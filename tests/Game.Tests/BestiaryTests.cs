@@ -24,7 +24,7 @@ public class BestiaryTests
 	{
 		BtnSelectCard coButton = go.AddComponent<BtnSelectCard>();
 		coButton._Name = go.AddComponent<TextMesh>();
-		coButton._BorderGUI = ConsoleDialogBuilder.Child("Border", go.transform).AddComponent<BorderedGUI>();
+		coButton._BorderGUI = Levels.Child("Border", go.transform).AddComponent<BorderedGUI>();
 		coButton._WidthFrom = 1.0f;
 		coButton._WidthTo = 2.0f;
 		return coButton;
@@ -100,16 +100,16 @@ public class BestiaryTests
 		GameObject go = new GameObject("DialogBestiary");
 		go.SetActive(false);
 		DialogBestiary coDialog = go.AddComponent<DialogBestiary>();
-		coDialog._ButtonsMover = ConsoleDialogBuilder.Mover("Buttons", go.transform);
-		coDialog._CardsGridPivot = ConsoleDialogBuilder.Child("Grid", go.transform);
-		coDialog._CardsCollectedPivot = ConsoleDialogBuilder.Child("Collected", go.transform);
-		coDialog._CardsCollectedMask = ConsoleDialogBuilder.Child("Mask", go.transform);
-		coDialog._FaderPlane = ConsoleDialogBuilder.Child("Fader", go.transform).AddComponent<MeshRenderer>();
-		coDialog._VignetteMask = ConsoleDialogBuilder.Child("Vignette", go.transform).AddComponent<MeshRenderer>();
+		coDialog._ButtonsMover = Levels.Mover("Buttons", go.transform);
+		coDialog._CardsGridPivot = Levels.Child("Grid", go.transform);
+		coDialog._CardsCollectedPivot = Levels.Child("Collected", go.transform);
+		coDialog._CardsCollectedMask = Levels.Child("Mask", go.transform);
+		coDialog._FaderPlane = Levels.Child("Fader", go.transform).AddComponent<MeshRenderer>();
+		coDialog._VignetteMask = Levels.Child("Vignette", go.transform).AddComponent<MeshRenderer>();
 		coDialog._CardsOrder = Enumerable.Range(1, 22).ToArray();
 		coDialog._CardPrefab = MakeCard(true).gameObject;
 		coDialog._ButtonCardPrefab = MakeButton(Resources.Load<GameObject>("G5b/BestiaryButton")).gameObject;
-		coDialog._Components = new TDialogComponent[] { MakeButton(ConsoleDialogBuilder.Child("Btn_Card_All", go.transform)) };
+		coDialog._Components = new TDialogComponent[] { MakeButton(Levels.Child("Btn_Card_All", go.transform)) };
 		go.SetActive(true);
 		coManager.AddDialog(coDialog);
 		Engine.Step(0.05f);

@@ -192,10 +192,10 @@ public class CardsTests : System.IDisposable
 		GameObject go = new GameObject("DialogSelectDifficultyConsole");
 		go.SetActive(false);
 		DialogSelectDifficultyConsole coDialog = go.AddComponent<DialogSelectDifficultyConsole>();
-		coDialog._StageData = ConsoleDialogBuilder.Child("StageData", go.transform).AddComponent<StageDataNormalConsole>();
-		BtnSelectDifficulty coBtn = ConsoleDialogBuilder.Child("Btn_Default", go.transform).AddComponent<BtnSelectDifficulty>();
+		coDialog._StageData = Levels.Child("StageData", go.transform).AddComponent<StageDataNormalConsole>();
+		BtnSelectDifficulty coBtn = Levels.Child("Btn_Default", go.transform).AddComponent<BtnSelectDifficulty>();
 		coBtn._Name = coBtn.gameObject.AddComponent<TextMesh>();
-		coBtn._FadeMedalsDots = ConsoleDialogBuilder.Fade(ConsoleDialogBuilder.Child("Medals", coBtn.transform));
+		coBtn._FadeMedalsDots = Levels.Fade(Levels.Child("Medals", coBtn.transform));
 		coBtn._DotsMedals = new BtnSelectDifficulty.MedalDotsData[0];
 		coDialog._BtnDifficulties = new BtnSelectDifficulty[] { coBtn };
 		coDialog._Components = coDialog._BtnDifficulties;

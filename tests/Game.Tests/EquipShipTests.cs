@@ -104,13 +104,13 @@ public class EquipShipTests
 		goDialog.SetActive(false);
 		Transform coRoot = goDialog.transform;
 		DialogEquipShip coDialog = goDialog.AddComponent<DialogEquipShip>();
-		coDialog._ButtonsMover = ConsoleDialogBuilder.Mover("Buttons", coRoot);
+		coDialog._ButtonsMover = Levels.Mover("Buttons", coRoot);
 
-		GameObject goStart = ConsoleDialogBuilder.Child("Btn_Start", coRoot);
+		GameObject goStart = Levels.Child("Btn_Start", coRoot);
 		coDialog._BtnStart = goStart.AddComponent<BtnSelectEquipStart>();
 		coDialog._BtnStart._Name = goStart.AddComponent<TextMesh>();
-		coDialog._BtnStart._BorderGUI = ConsoleDialogBuilder.Child("Border", goStart.transform).AddComponent<BorderedGUI>();
-		coDialog._BtnStart._BtnConfirm = ConsoleDialogBuilder.Child("Confirm", goStart.transform);
+		coDialog._BtnStart._BorderGUI = Levels.Child("Border", goStart.transform).AddComponent<BorderedGUI>();
+		coDialog._BtnStart._BtnConfirm = Levels.Child("Confirm", goStart.transform);
 		coDialog._BtnStart._WidthFrom = 1.0f;
 		coDialog._BtnStart._WidthTo = 2.0f;
 		coDialog._BtnBuyEnergyShield = PowerUp("Btn_EShield", coRoot);
@@ -118,7 +118,7 @@ public class EquipShipTests
 		coDialog._BtnBuyMegaBomb = PowerUp("Btn_Mega_Bomb", coRoot);
 		coDialog._Components = new TDialogComponent[] { coDialog._BtnStart, coDialog._BtnBuyEnergyShield, coDialog._BtnBuyLaser, coDialog._BtnBuyMegaBomb };
 
-		GameObject goDemo = ConsoleDialogBuilder.Child("Demo", coRoot);
+		GameObject goDemo = Levels.Child("Demo", coRoot);
 		goDemo.SetActive(false);
 		coDialog._EnergyShieldDemo = goDemo.AddComponent<DialogScaleInOut>();
 		coDialog._LaserDemo = goDemo.AddComponent<BulletLaserDemo>();
@@ -147,28 +147,28 @@ public class EquipShipTests
 		coBtn._MaterialUpgradeSlotNotSelectedOff = coBtn._MaterialUpgradeSlotNotSelectedOn;
 		coBtn._MaterialUpgradeSlotSelectedOn = coBtn._MaterialUpgradeSlotNotSelectedOn;
 		coBtn._MaterialUpgradeSlotSelectedOff = coBtn._MaterialUpgradeSlotNotSelectedOn;
-		coBtn._ParentFadeInOut = ConsoleDialogBuilder.Fade(go);
+		coBtn._ParentFadeInOut = Levels.Fade(go);
 		coBtn._UpgradeSlots = new BtnBuyPowerUp.UpgradeSlot[3];
 		for (int i = 0; i < coBtn._UpgradeSlots.Length; i++)
 		{
 			coBtn._UpgradeSlots[i] = new BtnBuyPowerUp.UpgradeSlot();
-			coBtn._UpgradeSlots[i]._Root = ConsoleDialogBuilder.Child("Slot" + i, go.transform);
+			coBtn._UpgradeSlots[i]._Root = Levels.Child("Slot" + i, go.transform);
 			coBtn._UpgradeSlots[i]._Renderer = coBtn._UpgradeSlots[i]._Root.AddComponent<MeshRenderer>();
 		}
 		coBtn._Name = go.AddComponent<TextMesh>();
 		coBtn._NameStatesColor = go.AddComponent<UpgradeStatesColor>();
-		coBtn._Bgr = ConsoleDialogBuilder.Child("Bgr", go.transform).AddComponent<MeshRenderer>();
+		coBtn._Bgr = Levels.Child("Bgr", go.transform).AddComponent<MeshRenderer>();
 		coBtn._BgrStatesColor = coBtn._NameStatesColor;
-		coBtn._TextPrice = ConsoleDialogBuilder.Child("Price", go.transform).AddComponent<TextMesh>();
-		ConsoleDialogBuilder.Child("Star", coBtn._TextPrice.transform).AddComponent<MeshRenderer>();
+		coBtn._TextPrice = Levels.Child("Price", go.transform).AddComponent<TextMesh>();
+		Levels.Child("Star", coBtn._TextPrice.transform).AddComponent<MeshRenderer>();
 		coBtn._TextPriceColor = coBtn._NameStatesColor;
-		coBtn._TextMax = ConsoleDialogBuilder.Child("Max", go.transform);
-		coBtn._IconLocked = ConsoleDialogBuilder.Child("Locked", go.transform);
-		coBtn._BorderGUI = ConsoleDialogBuilder.Child("Border", go.transform).AddComponent<BorderedGUI>();
+		coBtn._TextMax = Levels.Child("Max", go.transform);
+		coBtn._IconLocked = Levels.Child("Locked", go.transform);
+		coBtn._BorderGUI = Levels.Child("Border", go.transform).AddComponent<BorderedGUI>();
 		coBtn._WidthFrom = 1.0f;
 		coBtn._WidthTo = 2.0f;
-		coBtn._BarSelectMover = ConsoleDialogBuilder.Child("Bar", go.transform).AddComponent<DialogMoveFromTo>();
-		coBtn._BtnConfirmRoot = ConsoleDialogBuilder.Child("Confirm", go.transform);
+		coBtn._BarSelectMover = Levels.Child("Bar", go.transform).AddComponent<DialogMoveFromTo>();
+		coBtn._BtnConfirmRoot = Levels.Child("Confirm", go.transform);
 		coBtn._AlignButtons = coBtn._BtnConfirmRoot.AddComponent<AlignConsoleButtons>();
 		coBtn._AlignButtons._Items = new AlignConsoleButtons.TextMeshData[0];
 		go.SetActive(true);

@@ -482,9 +482,9 @@ public class CoopTests
 		goDialog.SetActive(false);
 		DialogStartCoop coDialog = goDialog.AddComponent<DialogStartCoop>();
 		coDialog._Components = new TDialogComponent[0];
-		coDialog._IconsRoot = ConsoleDialogBuilder.Child("Icons", goDialog.transform);
-		coDialog._Player2PressA = ConsoleDialogBuilder.Child("Player2PressA", coDialog._IconsRoot.transform);
-		coDialog._Player2Disconnected = ConsoleDialogBuilder.Child("Player2Disconnected", coDialog._IconsRoot.transform);
+		coDialog._IconsRoot = Levels.Child("Icons", goDialog.transform);
+		coDialog._Player2PressA = Levels.Child("Player2PressA", coDialog._IconsRoot.transform);
+		coDialog._Player2Disconnected = Levels.Child("Player2Disconnected", coDialog._IconsRoot.transform);
 		goDialog.SetActive(true);
 		coManager.AddDialog(coDialog);
 		GameInput.LockDefaultGamePad(true);		// as the fade screen does when it loads the stage

@@ -52,17 +52,17 @@ public class SettingsTests
 		goDialog.SetActive(false);
 		Transform coRoot = goDialog.transform;
 		DialogOptionsConsole coOptions = goDialog.AddComponent<DialogOptionsConsole>();
-		coOptions._ButtonsMover = ConsoleDialogBuilder.Mover("Buttons", coRoot);
-		coOptions._ButtonsMoverConfirm = ConsoleDialogBuilder.Mover("Confirm", coRoot);
-		coOptions._ProgressRingYesNo = ConsoleDialogBuilder.Child("ProgressRing", coRoot).AddComponent<ProgressRingCounter>();
-		coOptions._BtnYesNoQuestion = ConsoleDialogBuilder.Child("Question", coRoot).AddComponent<TextMesh>();
+		coOptions._ButtonsMover = Levels.Mover("Buttons", coRoot);
+		coOptions._ButtonsMoverConfirm = Levels.Mover("Confirm", coRoot);
+		coOptions._ProgressRingYesNo = Levels.Child("ProgressRing", coRoot).AddComponent<ProgressRingCounter>();
+		coOptions._BtnYesNoQuestion = Levels.Child("Question", coRoot).AddComponent<TextMesh>();
 		coOptions._BtnCloud = ConsoleDialogBuilder.Button<BtnSelectOptionCloud>("Btn_Options_Cloud", coRoot);
 		coOptions._BtnCloud._EnabledSlider = ItemsSlider(coOptions._BtnCloud.transform);
 		coOptions._BtnResolutions = ConsoleDialogBuilder.Button<BtnSelectOptionResolution>("Btn_Options_Resolution", coRoot);
 		coOptions._BtnResolutions._ItemSlider = ItemsSlider(coOptions._BtnResolutions.transform);
 		BtnSelectOptionMusic coMusic = ConsoleDialogBuilder.Button<BtnSelectOptionMusic>("Btn_Options_Music", coRoot);
-		coMusic._VolumeSlider = ConsoleDialogBuilder.Child("VolumeSlider", coMusic.transform).AddComponent<VerticalSliderConsole>();
-		coMusic._VolumeSlider._Indicator = ConsoleDialogBuilder.Child("Indicator", coMusic._VolumeSlider.transform).transform;
+		coMusic._VolumeSlider = Levels.Child("VolumeSlider", coMusic.transform).AddComponent<VerticalSliderConsole>();
+		coMusic._VolumeSlider._Indicator = Levels.Child("Indicator", coMusic._VolumeSlider.transform).transform;
 		coMusic._VolumeSlider._RendererValueBar = coMusic._VolumeSlider.gameObject.AddComponent<MeshRenderer>();
 		coOptions._Components = new TDialogComponent[]
 		{
@@ -86,9 +86,9 @@ public class SettingsTests
 	// A list of items to pick from (cloud on/off, resolutions), fading in while its option is selected.
 	private static VerticalSliderStringsConsole ItemsSlider(Transform coParent)
 	{
-		GameObject go = ConsoleDialogBuilder.Child("Items", coParent);
+		GameObject go = Levels.Child("Items", coParent);
 		VerticalSliderStringsConsole coSlider = go.AddComponent<VerticalSliderStringsConsole>();
-		coSlider._FadeInOut = ConsoleDialogBuilder.Fade(go);
+		coSlider._FadeInOut = Levels.Fade(go);
 		coSlider._Root = go.transform;
 		coSlider._Items = new TextMesh[0];
 		return coSlider;
@@ -244,18 +244,14 @@ public class SettingsTests
 	}
 }
 
-// The console menus' dialogs as a level lays them out (blank art): the GUI camera, the dialog manager over it and
-// the game's input; the dialogs' buttons, the movers that slide them, and their fades. Shared by the options and
+// The console menus' dialogs as a level lays them out (blank art, the start's own pieces from Levels): the GUI
+// camera, the dialog manager over it and the game's input, and the dialogs' buttons. Shared by the options and
 // the pause menu tests.
 public static class ConsoleDialogBuilder
 {
 	public static DialogManager MakeManager()
 	{
-		GameObject goCamera = new GameObject("GUICamera");
-		goCamera.SetActive(false);
-		GUICamera coGUICamera = goCamera.AddComponent<GUICamera>();
-		coGUICamera._GUICamera = goCamera.AddComponent<Camera>();
-		goCamera.SetActive(true);
+		GUICamera coGUICamera = Levels.BuildGUICamera();
 
 		GameObject goManager = new GameObject("DialogManager");
 		goManager.SetActive(false);
@@ -273,38 +269,14 @@ public static class ConsoleDialogBuilder
 	// A menu button: its name text, bordered background and the confirm hint beside it.
 	public static T Button<T>(string strName, Transform coParent) where T : BtnSelectOption
 	{
-		GameObject go = Child(strName, coParent);
+		GameObject go = Levels.Child(strName, coParent);
 		T coButton = go.AddComponent<T>();
 		coButton._Name = go.AddComponent<TextMesh>();
-		coButton._BorderGUI = Child("Border", go.transform).AddComponent<BorderedGUI>();
-		coButton._BtnConfirm = Child("Confirm", go.transform);
+		coButton._BorderGUI = Levels.Child("Border", go.transform).AddComponent<BorderedGUI>();
+		coButton._BtnConfirm = Levels.Child("Confirm", go.transform);
 		coButton._WidthFrom = 1.0f;
 		coButton._WidthTo = 2.0f;
 		return coButton;
-	}
-
-	public static TButtonsMover Mover(string strName, Transform coParent)
-	{
-		TButtonsMover coMover = Child(strName, coParent).AddComponent<TButtonsMover>();
-		coMover._AnimMoveButton = Curve();
-		return coMover;
-	}
-
-	public static DialogFadeInOut Fade(GameObject go)
-	{
-		DialogFadeInOut coFade = go.AddComponent<DialogFadeInOut>();
-		coFade._Animation = Curve();
-		coFade._Renderers = new Renderer[0];
-		coFade._TextRenderers = new TextMesh[0];
-		coFade._SpriteRenderers = new SpriteRenderer[0];
-		return coFade;
-	}
-
-	public static GameObject Child(string strName, Transform coParent)
-	{
-		GameObject go = new GameObject(strName);
-		go.transform.parent = coParent;
-		return go;
 	}
 
 	// A key of the keyboard (gamepad 1) pressed for a frame and released.
@@ -323,13 +295,5 @@ public static class ConsoleDialogBuilder
 		Engine.Step(0.02f);
 		Engine.SetAxis(strAxis, 0.0f);
 		Engine.Step(0.02f);
-	}
-
-	static AnimationCurve Curve()
-	{
-		AnimationCurve coCurve = new AnimationCurve();
-		coCurve.AddKey(0.0f, 0.0f);
-		coCurve.AddKey(1.0f, 1.0f);
-		return coCurve;
 	}
 }

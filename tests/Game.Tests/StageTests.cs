@@ -226,8 +226,8 @@ public class StageTests
 		GameObject goDialog = new GameObject("DialogQuitGame");
 		goDialog.SetActive(false);
 		DialogPauseMenu coPause = goDialog.AddComponent<DialogPauseMenu>();
-		coPause._ButtonsMover = ConsoleDialogBuilder.Mover("Buttons", goDialog.transform);
-		coPause._ButtonsMoverConfirm = ConsoleDialogBuilder.Mover("Confirm", goDialog.transform);
+		coPause._ButtonsMover = Levels.Mover("Buttons", goDialog.transform);
+		coPause._ButtonsMoverConfirm = Levels.Mover("Confirm", goDialog.transform);
 		coPause._MissionsDetails = new DialogPauseMenu.MissionData[0];
 		string[] vNames = { "Btn_Pause_Sfx", "Btn_Pause_Music", "Btn_Pause_Exit", "Btn_Pause_No", "Btn_Pause_Yes" };
 		coPause._Components = new TDialogComponent[vNames.Length];
@@ -248,10 +248,10 @@ public class StageTests
 		goFade.SetActive(false);
 		FadeScreen coFade = goFade.AddComponent<FadeScreen>();
 		coFade._Camera = goFade.AddComponent<Camera>();
-		coFade._DialogInOut = ConsoleDialogBuilder.Fade(ConsoleDialogBuilder.Child("FadeInOut", goFade.transform));
-		coFade._TextLoadingFade = ConsoleDialogBuilder.Fade(ConsoleDialogBuilder.Child("TextLoading", goFade.transform));
+		coFade._DialogInOut = Levels.Fade(Levels.Child("FadeInOut", goFade.transform));
+		coFade._TextLoadingFade = Levels.Fade(Levels.Child("TextLoading", goFade.transform));
 		coFade._TextLoadingFade._HideOnAction = DialogInOut.EHideType.ON_AWAKE;
-		GameObject goNews = ConsoleDialogBuilder.Child("DialogNews", goFade.transform);
+		GameObject goNews = Levels.Child("DialogNews", goFade.transform);
 		goNews.SetActive(false);
 		coFade._DialogNews = goNews.AddComponent<DialogNews>();
 		coFade._DialogNews._Components = new TDialogComponent[0];

@@ -238,20 +238,20 @@ public class SteamTests : IDisposable
 		goBoard.SetActive(false);
 		LeaderboardControlerTLocal coBoard = goBoard.AddComponent<LeaderboardControlerTLocal>();
 		coBoard._MaxNumFriendsToShow = nMaxNumFriendsToShow;
-		coBoard._Status = ConsoleDialogBuilder.Child("Status", goBoard.transform).AddComponent<TextMesh>();
-		coBoard._Fade = ConsoleDialogBuilder.Fade(ConsoleDialogBuilder.Child("Fade", goBoard.transform));
-		coBoard._Scroll = ConsoleDialogBuilder.Child("Scroll", goBoard.transform).AddComponent<DialogCOScrollerOpt>();
+		coBoard._Status = Levels.Child("Status", goBoard.transform).AddComponent<TextMesh>();
+		coBoard._Fade = Levels.Fade(Levels.Child("Fade", goBoard.transform));
+		coBoard._Scroll = Levels.Child("Scroll", goBoard.transform).AddComponent<DialogCOScrollerOpt>();
 		coBoard._Scroll._Slider = new DialogCOScrollerOpt.SliderData();
 		coBoard._Scroll._Items = new Transform[0];
-		coBoard._AllItems = ConsoleDialogBuilder.Child("Items", goBoard.transform).transform;
+		coBoard._AllItems = Levels.Child("Items", goBoard.transform).transform;
 
 		GameObject goSlot = new GameObject("FriendSlot");
 		GUIFriend coSlot = goSlot.AddComponent<GUIFriend>();
 		coSlot._BgrColors = new Color[0];
-		coSlot._AvatarBgr = ConsoleDialogBuilder.Child("AvatarBgr", goSlot.transform);
-		coSlot._FriendName = ConsoleDialogBuilder.Child("Name", goSlot.transform).AddComponent<TextMesh>();
-		coSlot._FriendScore = ConsoleDialogBuilder.Child("Score", goSlot.transform).AddComponent<TextMesh>();
-		coSlot._FriendIndex = ConsoleDialogBuilder.Child("Index", goSlot.transform).AddComponent<TextMesh>();
+		coSlot._AvatarBgr = Levels.Child("AvatarBgr", goSlot.transform);
+		coSlot._FriendName = Levels.Child("Name", goSlot.transform).AddComponent<TextMesh>();
+		coSlot._FriendScore = Levels.Child("Score", goSlot.transform).AddComponent<TextMesh>();
+		coSlot._FriendIndex = Levels.Child("Index", goSlot.transform).AddComponent<TextMesh>();
 		coBoard._FriendPrefab = goSlot;
 
 		goBoard.SetActive(true);
@@ -325,14 +325,14 @@ public class SteamTests : IDisposable
 		GameObject goDialog = new GameObject("DialogOptions");
 		goDialog.SetActive(false);
 		BtnSelectOptionCloud coCloud = ConsoleDialogBuilder.Button<BtnSelectOptionCloud>("Btn_Options_Cloud", goDialog.transform);
-		GameObject goItems = ConsoleDialogBuilder.Child("Items", coCloud.transform);
+		GameObject goItems = Levels.Child("Items", coCloud.transform);
 		coCloud._EnabledSlider = goItems.AddComponent<VerticalSliderStringsConsole>();
-		coCloud._EnabledSlider._FadeInOut = ConsoleDialogBuilder.Fade(goItems);
+		coCloud._EnabledSlider._FadeInOut = Levels.Fade(goItems);
 		coCloud._EnabledSlider._Root = goItems.transform;
 		coCloud._EnabledSlider._Items = new[]
 		{
-			ConsoleDialogBuilder.Child("On", goItems.transform).AddComponent<TextMesh>(),
-			ConsoleDialogBuilder.Child("Off", goItems.transform).AddComponent<TextMesh>(),
+			Levels.Child("On", goItems.transform).AddComponent<TextMesh>(),
+			Levels.Child("Off", goItems.transform).AddComponent<TextMesh>(),
 		};
 		goDialog.SetActive(true);
 		return coCloud;
