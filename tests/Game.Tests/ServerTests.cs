@@ -58,20 +58,19 @@ public class ServerTests : IDisposable
 		Assert.Equal("1200", best["val"].ToString());
 	}
 
-	// J20: the player's statistics go to the server and come back as a friend's statistics.
+	// J20: the player's statistics go to the server when the game saves them and come back as a friend's statistics.
 	[Fact]
 	public void StatisticsSentAreReadBackForTheSignedInPlayer()
 	{
 		NetConfig.Statistics = true;
 		Net.SignInToSteam();
+		SaveGame.IsIntroPlayed = true;
+		GameStatistics.StarsTotalCollected = 340;
 		GameStatistics.IncHumanRescued(false);
 		GameStatistics.IncHumanRescued(false);
 
 		string strPlayer = IDSocial.singleton.ID();
-		Dictionary<string, int> vStats = new Dictionary<string, int>();
-		vStats.Add("HR", GameStatistics.HumansRescued);
-		vStats.Add("SC", 340);
-		HerokuStatistics.singleton.SendStats(Json.encode(vStats));
+		GameStatistics.Save();
 		Net.RunUntil(() => m_Server.Store.Handle("get_stats", Json.encode(new[] { strPlayer })) != "[]");
 
 		// the player's score puts them among the app friends, whose statistics HerokuStatistics then downloads

@@ -276,6 +276,7 @@ public class GameStatistics : TSingleton<GameStatistics>
 		PlayerPrefsWrapper.SetFloatSecure( "Stats_TotalGameTime", m_fTotalGameTime );
 		
 		SaveLocalStats();
+		HerokuStatistics.singleton.SendStats( Prime31.Json.encode( new Dictionary<string,int>(){{ "SC", m_nStarsTotalCollected }, { "HR", m_nHumansRescued }, { "UD", m_nUnitsDestroyed }, { "GT", (int)m_fTotalGameTime }} ) );
 	}
 
 	public static void Reset()
