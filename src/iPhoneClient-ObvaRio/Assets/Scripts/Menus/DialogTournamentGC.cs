@@ -342,6 +342,16 @@ public class DialogTournamentGC : TDialog
 			{
 				ShowError(TSingleton<LocalizationManager>.singleton.GetText("ID_M_077"));
 			}
+			else
+			{
+				IDGameCenterWrapper.EventRetrieveUsersDataSuccess 	+= EvRetrievePlayersDataCompleted;
+				IDGameCenterWrapper.EventRetrieveUsersDataFailed 	+= EvRetrievePlayersDataFailed;
+				IDGameCenterWrapper.EventRetrieveAliasesSuccess		+= EvRetrieveAliasesSuccess;
+				IDGameCenterWrapper.EventRetrieveAliasesFailed 		+= EvRetrievePlayersDataFailed;
+				string[] vUserIDs = new List<string>( m_vUsersDictionary.Keys ).ToArray();
+				TSingleton<IDGameCenterWrapper>.singleton.RetrieveUsersData(vUserIDs, true, false);
+				TSingleton<IDGameCenterWrapper>.singleton.RetrieveAliases(vUserIDs);
+			}
 		}
 		else
 		{
