@@ -44,6 +44,8 @@ namespace StatsServer
 		// user -> alias of the players who take push messages, and the push messages asked for ({to, from, alias, text})
 		public Dictionary<string, string> PushUsers { get; set; } = new Dictionary<string, string>();
 		public List<string> PushMessages { get; set; } = new List<string>();
+		// "<user>:<stage>" -> the user's last wreck on the stage (JSON of WrecksManager.Wreck)
+		public Dictionary<string, string> Wrecks { get; set; } = new Dictionary<string, string>();
 
 		private readonly object m_Lock = new object();
 		private static readonly JsonSerializerOptions m_JsonOptions = new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
@@ -99,6 +101,8 @@ namespace StatsServer
 					case "get_tournament_timers_steam": return GetTournamentTimers(DateTime.UtcNow);
 					case "send_push_register": return SendPushRegister(Object(strData));
 					case "send_push": return SendPush(strData);
+					case "send_wreck": return SendWreck(strData);
+					case "get_wrecks": return GetWrecks(Object(strData));
 					default: return null;
 				}
 			}
@@ -294,6 +298,30 @@ namespace StatsServer
 				if (Stats.TryGetValue(strUser, out strStats))
 				{
 					answer.Add(new JsonObject { ["user"] = strUser, ["value"] = strStats });
+				}
+			}
+			return answer.ToJsonString(m_JsonOptions);
+		}
+
+		//-------------------------------------------------------------------------------------
+		// {ID, GUID, Stage, SubStage, Distance}
+		private string SendWreck(string strData)
+		{
+			JsonObject data = Object(strData);
+			Wrecks[Text(data["ID"]) + ":" + Text(data["Stage"])] = strData;
+			return "ok";
+		}
+
+		// {uids: [ids], s} -> [{ID, GUID, Stage, SubStage, Distance}] of those users on stage s
+		private string GetWrecks(JsonObject data)
+		{
+			JsonArray answer = new JsonArray();
+			foreach (string strUser in Strings(data["uids"]))
+			{
+				string strWreck;
+				if (Wrecks.TryGetValue(strUser + ":" + Text(data["s"]), out strWreck))
+				{
+					answer.Add(JsonNode.Parse(strWreck));
 				}
 			}
 			return answer.ToJsonString(m_JsonOptions);

@@ -19,7 +19,7 @@ public class GameplayRuleTests
 
 	// A stage's level: the stage, the game camera with its fx (a lost ship shakes it) and the bonus manager with
 	// the points popup and the single-shot bonus that a lost ship drops.
-	static Stage MakeLevel()
+	internal static Stage MakeLevel()
 	{
 		Stage coStage = StageBuilder.MakeStage();
 		StageBuilder.MakeCamera();

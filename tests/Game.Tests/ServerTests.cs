@@ -349,6 +349,69 @@ public class ServerTests : IDisposable
 		Net.RunUntil(() => m_Server.Store.PushUsers.Count > 0);
 		Assert.Equal(SteamStandIn.PersonaName, m_Server.Store.PushUsers[steam.PlayerIdentifier]);
 	}
+
+	// J24: a ship lost by a friend on stage 2 lies there as a wreck for the player, who finds it on flying stage 2
+	// past that place; picking it up pays its stars and sends the friend the news.
+	[Fact]
+	public void AShipLostByAFriendIsAWreckThatThePlayerPicksUp()
+	{
+		NetConfig.Wrecks = NetConfig.News = true;
+		ulong nPlayer = SteamStandIn.UserId;
+		SteamStandIn.UserId = 76561197960287931UL;		// the friend, with a score that makes them an app friend
+		Net.SignInToSteam().ReportScore(900, "GlobalHS", false);
+		Player coShip = MakeWrecksLevel();
+		Engine.Run(3.0f, 0.05f);
+		coShip.TakeDamage(100.0f, coShip.Position);
+		Net.RunUntil(() => m_Server.Store.Wrecks.Count > 0);
+
+		// the player's game
+		Engine.Reset();
+		SteamStandIn.UserId = nPlayer;
+		SteamStandIn.Friends.Add(new SteamStandIn.Friend(76561197960287931UL, "Wingman"));
+		Net.SignInToSteam();
+		TSingleton<FriendsManager>.singleton.RetrieveAllAppFriends("GlobalHS");
+		Net.RunUntil(() => TSingleton<FriendsManager>.singleton.GetAppFriend("76561197960287931") != null);
+		MakeWrecksLevel();
+		Engine.Run(2.0f, 0.05f);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<FriendWreck>());
+		Net.RunUntil(() => UnityEngine.Object.FindObjectOfType<FriendWreck>() != null);
+		FriendWreck coWreck = UnityEngine.Object.FindObjectOfType<FriendWreck>();
+		Assert.Equal("76561197960287931", coWreck.wreck.ID);
+
+		Net.RunUntil(() => m_Server.Store.News.Count > 0);
+		Assert.Equal(10, TSingleton<Stage>.singleton._Stats_StarsTotal);
+		cNewsData news = Json.decode<cNewsData>(new List<string>(m_Server.Store.News.Values)[0]);
+		Assert.Equal((int)ENewsType.EXTRAPLANE, news.typ);
+		Assert.Equal(SteamStandIn.UserId.ToString(), news.uid);
+		Assert.StartsWith("news:76561197960287931:", new List<string>(m_Server.Store.News.Keys)[0]);
+	}
+
+	// Stage 2's level with the camera flying on (its speed-up), the stars that a wreck pays, the wrecks manager with
+	// its FriendWreck prefab, and the ship sent in (the mouse keeps it low in the middle).
+	private static Player MakeWrecksLevel()
+	{
+		GameSettings.SelectedStage = 2;
+		GameplayRuleTests.MakeLevel()._EnableWeapons = false;
+		GameCamera.singleton.ScrollSpeedUp = 5.0f;
+		BonusManager.singleton.StarNoPointsPrefab = BonusManager.singleton.Star2NoPointsPrefab = Resources.Load<GameObject>("G5b/Star");
+
+		GameObject goWreck = Resources.Load<GameObject>("G5b/FriendWreck");
+		goWreck.AddComponent<AudioSource>().clip = new AudioClip();
+		FriendWreck coPrefab = goWreck.AddComponent<FriendWreck>();
+		coPrefab._RendererAvatar = goWreck.AddComponent<MeshRenderer>();
+		coPrefab._Ring = goWreck;
+		coPrefab.progressRing = goWreck.AddComponent<ProgressRing>();
+		coPrefab.collectTime = 0.5f;
+		GameObject go = new GameObject("WrecksManager");
+		go.SetActive(false);
+		go.AddComponent<WrecksManager>()._FriendWreckPrefab = coPrefab;
+		go.SetActive(true);
+
+		Player coShip = ShipBuilder.MakeShip<Player>(GameCamera.singleton, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		Engine.SetMousePosition(new Vector3(Screen.width * 0.5f, Screen.height * 0.2f, 0.0f));
+		StageBuilder.SendShipIn();
+		return coShip;
+	}
 }
 
 /// <summary>What the tests of the server and of Steam share: stepping the engine, and signing in as the program does.</summary>

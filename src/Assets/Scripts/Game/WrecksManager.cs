@@ -12,6 +12,9 @@ public class WrecksManager : TSingleton<WrecksManager>
 	{
 		public string ID;
 		public string GUID;
+		public int Stage;
+		public int SubStage;
+		public float Distance;
 	}
 
 	// Types of the news sent to a friend (cNewsData.typ).
@@ -21,8 +24,87 @@ public class WrecksManager : TSingleton<WrecksManager>
 		eRetrieved = 1
 	}
 
+	public FriendWreck _FriendWreckPrefab;
+
 	private int m_nSubStage;
 	private float m_fDistance;
+	private System.Collections.Generic.List<Wreck> m_vWrecks = new System.Collections.Generic.List<Wreck>();
+
+	protected override void Awake()
+	{
+		base.Awake();
+		Player.EventPlayerDestroyed += EvPlayerDestroyed;
+	}
+
+	protected override void OnDestroy()
+	{
+		Player.EventPlayerDestroyed -= EvPlayerDestroyed;
+		base.OnDestroy();
+	}
+
+	// The app friends' wrecks of this stage that the player has not picked up yet.
+	private void Start()
+	{
+		if (!NetConfig.Wrecks)
+			return;
+
+		System.Collections.Generic.List<string> vFriends = new System.Collections.Generic.List<string>();
+		foreach (IDGameCenterWrapper.GCFriend friend in TSingleton<FriendsManager>.singleton.GetAllAppFriends())
+		{
+			if (friend._Id != IDSocial.singleton.ID())
+				vFriends.Add(friend._Id);
+		}
+		System.Collections.Hashtable h = new System.Collections.Hashtable();
+		h.Add("uids", vFriends);
+		h.Add("s", GameSettings.SelectedStage);
+		NetTransporter.SendData("get_wrecks", Prime31.Json.encode(h), EvGetWrecksComplete);
+	}
+
+	private void EvGetWrecksComplete(bool ok, string data)
+	{
+		if (!ok)
+			return;
+
+		try
+		{
+			foreach (Wreck wreck in Prime31.Json.decode<System.Collections.Generic.List<Wreck>>(data))
+			{
+				if (!PlayerPrefsWrapper.HasKey("WreckPickup_" + wreck.GUID))
+					m_vWrecks.Add(wreck);
+			}
+		}
+		catch (Exception) {}
+	}
+
+	private void Update()
+	{
+		for (int i = m_vWrecks.Count - 1; i >= 0; --i)
+		{
+			Wreck wreck = m_vWrecks[i];
+			if (wreck.SubStage == m_nSubStage && wreck.Distance <= m_fDistance)
+			{
+				m_vWrecks.RemoveAt(i);
+				FriendWreck coWreck = (FriendWreck)Instantiate(_FriendWreckPrefab, GameCamera.singleton.Position, Quaternion.identity);
+				coWreck.wreck = wreck;
+				coWreck.setAvatar(TSingleton<IDGameCenterWrapper>.singleton.GetUserAvatar(wreck.ID));
+			}
+		}
+	}
+
+	// The player's ship is lost here: its wreck waits for the friends on this stage.
+	private void EvPlayerDestroyed(Player player)
+	{
+		if (!NetConfig.Wrecks)
+			return;
+
+		Wreck wreck = new Wreck();
+		wreck.ID = IDSocial.singleton.ID();
+		wreck.GUID = Guid.NewGuid().ToString();
+		wreck.Stage = GameSettings.SelectedStage;
+		wreck.SubStage = m_nSubStage;
+		wreck.Distance = m_fDistance;
+		NetTransporter.SendData("send_wreck", Prime31.Json.encode(wreck), null);
+	}
 
 	public void AddDistance(float fDistance)
 	{
