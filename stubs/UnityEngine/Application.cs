@@ -33,13 +33,6 @@ namespace UnityEngine
 		public int width { get; set; }
 
 		public int height { get; set; }
-
-		public int refreshRate { get; set; }
-
-		public override string ToString()
-		{
-			return width + " x " + height + " @ " + refreshRate + "Hz";
-		}
 	}
 
 	public static class Application
@@ -242,12 +235,12 @@ namespace UnityEngine
 				bool hasCurrent = false;
 				for (int i = 0; i < sizes.GetLength(0); i++)
 				{
-					list.Add(new Resolution { width = sizes[i, 0], height = sizes[i, 1], refreshRate = 60 });
+					list.Add(new Resolution { width = sizes[i, 0], height = sizes[i, 1] });
 					hasCurrent |= sizes[i, 0] == s_width && sizes[i, 1] == s_height;
 				}
 				if (!hasCurrent)
 				{
-					list.Add(new Resolution { width = s_width, height = s_height, refreshRate = 60 });
+					list.Add(new Resolution { width = s_width, height = s_height });
 					list.Sort((a, b) => a.width != b.width ? a.width.CompareTo(b.width) : a.height.CompareTo(b.height));
 				}
 				return list.ToArray();

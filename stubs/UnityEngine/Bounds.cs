@@ -1,10 +1,8 @@
 // Stands in for the Unity engine: Bounds.
-using System;
-
 namespace UnityEngine
 {
 	/// <summary>An axis-aligned box given by its center and extents (half its size).</summary>
-	public struct Bounds : IEquatable<Bounds>
+	public struct Bounds
 	{
 		private Vector3 m_Center;
 		private Vector3 m_Extents;
@@ -31,21 +29,6 @@ namespace UnityEngine
 		public void Encapsulate(Vector3 point)
 		{
 			SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
-		}
-
-		public bool Equals(Bounds other)
-		{
-			return m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents);
-		}
-
-		public override bool Equals(object other)
-		{
-			return other is Bounds && Equals((Bounds)other);
-		}
-
-		public override int GetHashCode()
-		{
-			return m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2);
 		}
 
 		public override string ToString()

@@ -43,18 +43,10 @@ namespace UnityEngine
 		static readonly List<string> s_userLayers = new List<string>();
 		const int FirstUserLayer = 8;
 
-		int m_Mask;
-
+		// The masks are set in the engine's inspector, which is not here: every mask is empty.
 		public static implicit operator int(LayerMask mask)
 		{
-			return mask.m_Mask;
-		}
-
-		public static implicit operator LayerMask(int intVal)
-		{
-			LayerMask mask;
-			mask.m_Mask = intVal;
-			return mask;
+			return 0;
 		}
 
 		// The engine's built-in layers, then each other name the game asks for gets the next free user layer (8 and up).

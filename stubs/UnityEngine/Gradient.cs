@@ -1,6 +1,4 @@
 // Stands in for the Unity engine: Gradient, GradientColorKey and GradientAlphaKey.
-using System;
-
 namespace UnityEngine
 {
 	public struct GradientColorKey
@@ -35,15 +33,6 @@ namespace UnityEngine
 	{
 		private GradientColorKey[] m_ColorKeys = new GradientColorKey[] { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
 		private GradientAlphaKey[] m_AlphaKeys = new GradientAlphaKey[] { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
-
-		/// <summary>Replaces the keys (each set sorted by time).</summary>
-		public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-		{
-			m_ColorKeys = (GradientColorKey[])(colorKeys ?? new GradientColorKey[0]).Clone();
-			Array.Sort(m_ColorKeys, (a, b) => a.time.CompareTo(b.time));
-			m_AlphaKeys = (GradientAlphaKey[])(alphaKeys ?? new GradientAlphaKey[0]).Clone();
-			Array.Sort(m_AlphaKeys, (a, b) => a.time.CompareTo(b.time));
-		}
 
 		public Color Evaluate(float time)
 		{

@@ -7,7 +7,7 @@ namespace UnityEngine
 	/// A 4x4 matrix acting on column vectors (<c>m03, m13, m23</c> hold a translation); projections follow the
 	/// OpenGL convention of the engine: eye space looks down -Z and clip space z runs from -1 (near) to 1 (far).
 	/// </summary>
-	public struct Matrix4x4 : IEquatable<Matrix4x4>
+	public struct Matrix4x4
 	{
 		public float m00;
 		public float m10;
@@ -262,33 +262,6 @@ namespace UnityEngine
 				}
 				return mResult;
 			}
-		}
-
-		public bool Equals(Matrix4x4 other)
-		{
-			for (int i = 0; i < 16; i++)
-			{
-				if (!this[i].Equals(other[i]))
-				{
-					return false;
-				}
-			}
-			return true;
-		}
-
-		public override bool Equals(object other)
-		{
-			return other is Matrix4x4 && Equals((Matrix4x4)other);
-		}
-
-		public override int GetHashCode()
-		{
-			int nHash = 0;
-			for (int i = 0; i < 16; i++)
-			{
-				nHash = nHash * 31 + this[i].GetHashCode();
-			}
-			return nHash;
 		}
 
 		public override string ToString()

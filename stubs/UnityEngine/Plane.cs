@@ -1,6 +1,4 @@
 // Stands in for the Unity engine: Plane.
-using System;
-
 namespace UnityEngine
 {
 	/// <summary>A plane: the points p with Dot(normal, p) + distance == 0; the normal side is positive.</summary>
@@ -39,11 +37,6 @@ namespace UnityEngine
 			}
 			enter = fNDot / fVDot;
 			return enter > 0f;
-		}
-
-		public override string ToString()
-		{
-			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "(normal:{0}, distance:{1:F1})", m_Normal, m_Distance);
 		}
 	}
 }

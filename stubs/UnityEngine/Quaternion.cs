@@ -7,7 +7,7 @@ namespace UnityEngine
 	/// A rotation. Euler angles are in degrees and apply about Z first, then X, then Y (the engine's order);
 	/// <c>q * v</c> rotates a vector and <c>a * b</c> applies b first, then a.
 	/// </summary>
-	public struct Quaternion : IEquatable<Quaternion>
+	public struct Quaternion
 	{
 		public const float kEpsilon = 1e-6f;
 
@@ -267,21 +267,6 @@ namespace UnityEngine
 			float fA = (float)Math.Sin((1f - t) * fTheta) / fSin;
 			float fB = (float)Math.Sin(t * fTheta) / fSin;
 			return Normalize(new Quaternion(from.x * fA + to.x * fB, from.y * fA + to.y * fB, from.z * fA + to.z * fB, from.w * fA + to.w * fB));
-		}
-
-		public bool Equals(Quaternion other)
-		{
-			return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
-		}
-
-		public override bool Equals(object other)
-		{
-			return other is Quaternion && Equals((Quaternion)other);
-		}
-
-		public override int GetHashCode()
-		{
-			return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
 		}
 
 		public override string ToString()

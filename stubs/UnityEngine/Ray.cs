@@ -1,6 +1,4 @@
 // Stands in for the Unity engine: Ray and RaycastHit.
-using System;
-
 namespace UnityEngine
 {
 	/// <summary>A half line: an origin and a unit direction.</summary>
@@ -17,11 +15,6 @@ namespace UnityEngine
 
 		public Vector3 origin { get { return m_Origin; } }
 		public Vector3 direction { get { return m_Direction; } }
-
-		public override string ToString()
-		{
-			return "Origin: " + m_Origin + ", Dir: " + m_Direction;
-		}
 	}
 
 	/// <summary>What a ray cast hit: the distance along the ray and the collider.</summary>

@@ -1,10 +1,8 @@
 // Stands in for the Unity engine: Rect.
-using System;
-
 namespace UnityEngine
 {
 	/// <summary>An axis-aligned rectangle: position (x, y) and size (width, height).</summary>
-	public struct Rect : IEquatable<Rect>
+	public struct Rect
 	{
 		private float m_XMin;
 		private float m_YMin;
@@ -80,21 +78,6 @@ namespace UnityEngine
 		{
 			get { return m_Height + m_YMin; }
 			set { m_Height = value - m_YMin; }
-		}
-
-		public bool Equals(Rect other)
-		{
-			return m_XMin.Equals(other.m_XMin) && m_YMin.Equals(other.m_YMin) && m_Width.Equals(other.m_Width) && m_Height.Equals(other.m_Height);
-		}
-
-		public override bool Equals(object other)
-		{
-			return other is Rect && Equals((Rect)other);
-		}
-
-		public override int GetHashCode()
-		{
-			return m_XMin.GetHashCode() ^ (m_Width.GetHashCode() << 2) ^ (m_YMin.GetHashCode() >> 2) ^ (m_Height.GetHashCode() >> 1);
 		}
 
 		public override string ToString()

@@ -78,11 +78,6 @@ namespace UnityEngine
 		// The renderer whose `material` made this instance (see Renderer.material).
 		internal Renderer m_InstanceOwner;
 
-		// For the engine's loaders: a material of the default shader.
-		internal Material() : this(Shader.Find("Diffuse"))
-		{
-		}
-
 		public Material(Shader shader)
 		{
 			m_Shader = shader;

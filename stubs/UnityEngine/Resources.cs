@@ -15,11 +15,6 @@ namespace UnityEngine
 		{
 			get { return m_text; }
 		}
-
-		public override string ToString()
-		{
-			return m_text;
-		}
 	}
 
 	public static class Resources

@@ -4,7 +4,7 @@ using System;
 namespace UnityEngine
 {
 	/// <summary>A 2D point or direction; converts to and from Vector3 by dropping or zeroing z.</summary>
-	public struct Vector2 : IEquatable<Vector2>
+	public struct Vector2
 	{
 		public const float kEpsilon = 1e-5f;
 
@@ -66,21 +66,6 @@ namespace UnityEngine
 		public static Vector2 operator *(Vector2 a, float d)
 		{
 			return new Vector2(a.x * d, a.y * d);
-		}
-
-		public bool Equals(Vector2 other)
-		{
-			return x.Equals(other.x) && y.Equals(other.y);
-		}
-
-		public override bool Equals(object other)
-		{
-			return other is Vector2 && Equals((Vector2)other);
-		}
-
-		public override int GetHashCode()
-		{
-			return x.GetHashCode() ^ (y.GetHashCode() << 2);
 		}
 
 		public override string ToString()

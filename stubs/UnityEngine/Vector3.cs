@@ -239,16 +239,6 @@ namespace UnityEngine
 			return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z);
 		}
 
-		public override bool Equals(object other)
-		{
-			return other is Vector3 && Equals((Vector3)other);
-		}
-
-		public override int GetHashCode()
-		{
-			return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2);
-		}
-
 		public override string ToString()
 		{
 			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);

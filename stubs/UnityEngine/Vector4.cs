@@ -1,10 +1,8 @@
 // Stands in for the Unity engine: Vector4.
-using System;
-
 namespace UnityEngine
 {
 	/// <summary>Four floats: shader parameters and homogeneous points; converts to and from Vector3.</summary>
-	public struct Vector4 : IEquatable<Vector4>
+	public struct Vector4
 	{
 		public float x;
 		public float y;
@@ -27,21 +25,6 @@ namespace UnityEngine
 		public static Vector4 operator -(Vector4 a, Vector4 b)
 		{
 			return new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
-		}
-
-		public bool Equals(Vector4 other)
-		{
-			return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
-		}
-
-		public override bool Equals(object other)
-		{
-			return other is Vector4 && Equals((Vector4)other);
-		}
-
-		public override int GetHashCode()
-		{
-			return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
 		}
 
 		public override string ToString()

@@ -6,7 +6,6 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -54,12 +53,11 @@ namespace UnityEngine
 	}
 
 	// A request started when made; a coroutine that yields it waits until isDone.
-	public sealed class WWW : IDisposable
+	public sealed class WWW
 	{
 		static readonly HttpClient s_Client = CreateClient();
 
 		readonly string m_strUrl;
-		readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
 		volatile bool m_bDone;
 		byte[] m_Bytes = new byte[0];
 		string m_strError;
@@ -113,11 +111,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void Dispose()
-		{
-			m_Cancel.Cancel();
-		}
-
 		void Start(byte[] postData, Dictionary<string, string> headers)
 		{
 			Task.Run(() => Run(postData, headers));
@@ -135,7 +128,7 @@ namespace UnityEngine
 				}
 				if (uri.IsFile)
 				{
-					m_Bytes = await File.ReadAllBytesAsync(uri.LocalPath, m_Cancel.Token);
+					m_Bytes = await File.ReadAllBytesAsync(uri.LocalPath);
 					return;
 				}
 				using (HttpRequestMessage request = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, uri))
@@ -161,14 +154,14 @@ namespace UnityEngine
 							}
 						}
 					}
-					using (HttpResponseMessage response = await s_Client.SendAsync(request, m_Cancel.Token))
+					using (HttpResponseMessage response = await s_Client.SendAsync(request))
 					{
 						if (!response.IsSuccessStatusCode)
 						{
 							m_strError = (int)response.StatusCode + " " + response.ReasonPhrase;
 							return;
 						}
-						m_Bytes = await response.Content.ReadAsByteArrayAsync(m_Cancel.Token);
+						m_Bytes = await response.Content.ReadAsByteArrayAsync();
 					}
 				}
 			}
