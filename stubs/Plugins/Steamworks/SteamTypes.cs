@@ -3,7 +3,7 @@ using System;
 
 namespace Steamworks
 {
-	public struct CSteamID : IEquatable<CSteamID>
+	public struct CSteamID
 	{
 		public ulong m_SteamID;
 
@@ -12,9 +12,6 @@ namespace Steamworks
 			m_SteamID = ulSteamID;
 		}
 
-		public bool Equals(CSteamID other) { return m_SteamID == other.m_SteamID; }
-		public override bool Equals(object other) { return other is CSteamID && Equals((CSteamID)other); }
-		public override int GetHashCode() { return m_SteamID.GetHashCode(); }
 		public override string ToString() { return m_SteamID.ToString(); }
 	}
 
