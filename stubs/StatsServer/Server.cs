@@ -15,26 +15,15 @@ namespace StatsServer
 	/// and "hash" (the SHA1 of data, as NetTransporter sends it). Sends are kept in a Store; gets are answered
 	/// from it. The answer is plain text: JSON, "ok" for a send, "empty" when there is no news.
 	/// </summary>
-	public class Server : IDisposable
+	public class Server
 	{
 		private HttpListener m_Listener;
 		private Task m_Loop;
-		private readonly Store m_Store;
-		private readonly string m_strFile;
+		private readonly Store m_Store = new Store();
 
 		public int Port { get; private set; }
 		public string Url { get { return "http://127.0.0.1:" + Port + "/"; } }
 		public Store Store { get { return m_Store; } }
-
-		/// <summary>Whether a post whose hash is not the SHA1 of its data is refused (403).</summary>
-		public bool VerifyHash { get; set; }
-
-		public Server(string strFile = null)
-		{
-			m_strFile = strFile;
-			m_Store = Store.Load(strFile);
-			VerifyHash = true;
-		}
 
 		//-------------------------------------------------------------------------------------
 		/// <summary>Starts listening on the port; 0 takes a free one.</summary>
@@ -67,11 +56,6 @@ namespace StatsServer
 			catch (AggregateException)
 			{
 			}
-		}
-
-		public void Dispose()
-		{
-			Stop();
 		}
 
 		public static int FreePort()
@@ -127,7 +111,8 @@ namespace StatsServer
 			string strHash;
 			vFields.TryGetValue("hash", out strHash);
 
-			if (VerifyHash && !string.Equals(strHash, Sha1Hex(strData), StringComparison.OrdinalIgnoreCase))
+			// a post whose hash is not the SHA1 of its data is refused
+			if (!string.Equals(strHash, Sha1Hex(strData), StringComparison.OrdinalIgnoreCase))
 			{
 				Reply(context, 403, "error");
 				return;
@@ -138,10 +123,6 @@ namespace StatsServer
 			{
 				Reply(context, 404, "error");
 				return;
-			}
-			if (m_strFile != null && Store.IsSend(strDestination))
-			{
-				m_Store.Save(m_strFile);
 			}
 			Reply(context, 200, strAnswer);
 		}
@@ -157,7 +138,7 @@ namespace StatsServer
 		}
 
 		//-------------------------------------------------------------------------------------
-		/// <summary>The fields of a url-encoded or multipart form post (and of the query).</summary>
+		/// <summary>The fields of a url-encoded form post, as WWWForm sends them (and of the query).</summary>
 		private static Dictionary<string, string> ReadForm(HttpListenerRequest request)
 		{
 			Dictionary<string, string> vFields = new Dictionary<string, string>();
@@ -167,21 +148,9 @@ namespace StatsServer
 				return vFields;
 			}
 
-			string strBody;
 			using (StreamReader reader = new StreamReader(request.InputStream, Encoding.UTF8))
 			{
-				strBody = reader.ReadToEnd();
-			}
-
-			string strType = request.ContentType ?? string.Empty;
-			int nBoundary = strType.IndexOf("boundary=", StringComparison.OrdinalIgnoreCase);
-			if (strType.StartsWith("multipart/form-data", StringComparison.OrdinalIgnoreCase) && nBoundary >= 0)
-			{
-				ParseMultipart(strBody, strType.Substring(nBoundary + 9).Trim('"'), vFields);
-			}
-			else
-			{
-				ParseUrlEncoded(strBody, vFields);
+				ParseUrlEncoded(reader.ReadToEnd(), vFields);
 			}
 			return vFields;
 		}
@@ -194,32 +163,6 @@ namespace StatsServer
 				string strKey = nEq < 0 ? strPair : strPair.Substring(0, nEq);
 				string strValue = nEq < 0 ? string.Empty : strPair.Substring(nEq + 1);
 				vFields[WebUtility.UrlDecode(strKey)] = WebUtility.UrlDecode(strValue);
-			}
-		}
-
-		private static void ParseMultipart(string strBody, string strBoundary, Dictionary<string, string> vFields)
-		{
-			foreach (string strPart in strBody.Split("--" + strBoundary))
-			{
-				int nHeadersEnd = strPart.IndexOf("\r\n\r\n", StringComparison.Ordinal);
-				if (nHeadersEnd < 0)
-				{
-					continue;
-				}
-				string strHeaders = strPart.Substring(0, nHeadersEnd);
-				int nName = strHeaders.IndexOf("name=\"", StringComparison.OrdinalIgnoreCase);
-				if (nName < 0)
-				{
-					continue;
-				}
-				nName += 6;
-				string strName = strHeaders.Substring(nName, strHeaders.IndexOf('"', nName) - nName);
-				string strValue = strPart.Substring(nHeadersEnd + 4);
-				if (strValue.EndsWith("\r\n", StringComparison.Ordinal))
-				{
-					strValue = strValue.Substring(0, strValue.Length - 2);
-				}
-				vFields[strName] = strValue;
 			}
 		}
 

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -10,7 +9,7 @@ using System.Text.Json.Nodes;
 namespace StatsServer
 {
 	/// <summary>
-	/// The server's data, kept in memory (and in a JSON file when one is given). Handle answers one destination:
+	/// The server's data, kept in memory. Handle answers one destination:
 	/// leaderboards (set_highscore keeps the best score of a user on a board), aliases, news, statistics,
 	/// counters, push registrations and messages, the enabled features and the tournament timetable.
 	/// </summary>
@@ -21,56 +20,32 @@ namespace StatsServer
 		public const int SurroundingCount = 5;
 
 		/// <summary>The features get_config names (NetConfig switches each on).</summary>
-		public List<string> Features { get; set; } = new List<string> { "global", "wrecks", "news", "stats", "scores", "counters", "tournaments", "leaderboards" };
+		public List<string> Features { get; } = new List<string> { "global", "wrecks", "news", "stats", "scores", "counters", "tournaments", "leaderboards" };
 
 		/// <summary>Tournaments: each period starts at TournamentEpoch + k * TournamentPeriod and runs TournamentLength; its config is the level 1..TournamentLevels.</summary>
 		public DateTime TournamentEpoch { get; set; } = new DateTime(2024, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-		public TimeSpan TournamentPeriod { get; set; } = TimeSpan.FromDays(7);
+		public TimeSpan TournamentPeriod { get; } = TimeSpan.FromDays(7);
 		public TimeSpan TournamentLength { get; set; } = TimeSpan.FromDays(6);
-		public int TournamentLevels { get; set; } = 4;
+		public int TournamentLevels { get; } = 4;
 
 		// leaderboard -> user -> best score
-		public Dictionary<string, Dictionary<string, long>> Scores { get; set; } = new Dictionary<string, Dictionary<string, long>>();
+		public Dictionary<string, Dictionary<string, long>> Scores { get; } = new Dictionary<string, Dictionary<string, long>>();
 		// user -> alias
-		public Dictionary<string, string> Aliases { get; set; } = new Dictionary<string, string>();
+		public Dictionary<string, string> Aliases { get; } = new Dictionary<string, string>();
 		// game service id -> facebook id
-		public Dictionary<string, string> ServiceToFacebook { get; set; } = new Dictionary<string, string>();
+		public Dictionary<string, string> ServiceToFacebook { get; } = new Dictionary<string, string>();
 		// "news:<to>:<from>" -> news (JSON of cNewsData)
-		public Dictionary<string, string> News { get; set; } = new Dictionary<string, string>();
+		public Dictionary<string, string> News { get; } = new Dictionary<string, string>();
 		// user -> statistics (JSON object of counters)
-		public Dictionary<string, string> Stats { get; set; } = new Dictionary<string, string>();
+		public Dictionary<string, string> Stats { get; } = new Dictionary<string, string>();
 		// counter -> value
-		public Dictionary<string, long> Counters { get; set; } = new Dictionary<string, long>();
+		public Dictionary<string, long> Counters { get; } = new Dictionary<string, long>();
 		// user -> alias of the players who take push messages, and the push messages asked for ({to, from, alias, text})
-		public Dictionary<string, string> PushUsers { get; set; } = new Dictionary<string, string>();
-		public List<string> PushMessages { get; set; } = new List<string>();
+		public Dictionary<string, string> PushUsers { get; } = new Dictionary<string, string>();
+		public List<string> PushMessages { get; } = new List<string>();
 
 		private readonly object m_Lock = new object();
 		private static readonly JsonSerializerOptions m_JsonOptions = new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
-
-		//-------------------------------------------------------------------------------------
-		public static Store Load(string strFile)
-		{
-			if (string.IsNullOrEmpty(strFile) || !File.Exists(strFile))
-			{
-				return new Store();
-			}
-			return JsonSerializer.Deserialize<Store>(File.ReadAllText(strFile)) ?? new Store();
-		}
-
-		public void Save(string strFile)
-		{
-			lock (m_Lock)
-			{
-				File.WriteAllText(strFile, JsonSerializer.Serialize(this, new JsonSerializerOptions { WriteIndented = true }));
-			}
-		}
-
-		public static bool IsSend(string strDestination)
-		{
-			return strDestination.StartsWith("set_", StringComparison.Ordinal) || strDestination.StartsWith("send_", StringComparison.Ordinal)
-				|| strDestination == "counter_inc" || strDestination == "counter_dec" || strDestination == "get_news";
-		}
 
 		//-------------------------------------------------------------------------------------
 		/// <summary>The answer to a post of data to the destination; null for an unknown destination.</summary>
