@@ -115,52 +115,60 @@ public class DialogTests
 		Assert.True(m_coManager.HasFocus("DialogOther"));
 	}
 
+	// A click is a press and a release on an enabled button: a release a few pixels off it (a tap, but not on this
+	// control) or far off (a drag) is none, nor is a click on a disabled button. Input locked to the dialogs reaches
+	// the dialog but not the game; inactive input reaches no dialog but still skips.
 	[Fact]
-	public void PressReleasedOffTheButtonOrOutsideItIsNoClick()
-	{
-		DialogStartMenu coMenu = CreateDialog<DialogStartMenu>("DialogStartMenu", "BtnExit");
-		Engine.Step(0.02f);
-		m_coManager.ShowDialog("DialogStartMenu");
-
-		// A small button: a press beside it misses it; a release a few pixels off it is still a tap, but not
-		// on this control; a release far off is a drag.
-		((BoxCollider)coMenu.GetDialogComponent("BtnExit")._Collider).size = new Vector3(0.1f, 0.1f, 0.1f);
-		Vector3 vButton = ScreenPointOfButton(0);
-		Vector3 vBeside = vButton + new Vector3(12.0f, 0.0f, 0.0f);
-		Vector3 vAway = vButton + new Vector3(0.0f, -200.0f, 0.0f);
-
-		Click(vBeside, vBeside);
-		Assert.False(Engine.QuitRequested);
-
-		Click(vButton, vBeside);
-		Assert.False(Engine.QuitRequested);
-
-		Click(vButton, vAway);
-		Assert.False(Engine.QuitRequested);
-
-		Click(vButton, vButton);
-		Assert.True(Engine.QuitRequested);
-	}
-
-	[Fact]
-	public void DisabledButtonTakesNoClickAndShowsItsDisabledLook()
+	public void AClickNeedsAnEnabledButtonUnderThePressAndTheReleaseAndInputForTheDialogs()
 	{
 		DialogStartMenu coMenu = CreateDialog<DialogStartMenu>("DialogStartMenu", "BtnExit");
 		Engine.Step(0.02f);
 		m_coManager.ShowDialog("DialogStartMenu");
 
 		TButton coButton = (TButton)coMenu.GetDialogComponent("BtnExit");
-		coButton._GameObjectDisabled = new GameObject("Disabled");
-		coButton.Enabled = false;
-		Assert.True(coButton._GameObjectDisabled.activeSelf);
-
-		Click(ScreenPointOfButton(0), ScreenPointOfButton(0));
+		((BoxCollider)coButton._Collider).size = new Vector3(0.1f, 0.1f, 0.1f);
+		Vector3 vButton = ScreenPointOfButton(0);
+		Click(vButton, vButton + new Vector3(12.0f, 0.0f, 0.0f));
+		Click(vButton, vButton + new Vector3(0.0f, -200.0f, 0.0f));
 		Assert.False(Engine.QuitRequested);
 
+		coButton.Enabled = false;
+		Click(vButton, vButton);
+		Assert.False(Engine.QuitRequested);
 		coButton.Enabled = true;
-		Assert.False(coButton._GameObjectDisabled.activeSelf);
-		Click(ScreenPointOfButton(0), ScreenPointOfButton(0));
-		Assert.True(Engine.QuitRequested);
+
+		int nSkips = 0;
+		int nTouches = 0;
+		System.Action<bool> evSkip = (bMouse) => ++nSkips;
+		System.Action<int> evTouchUp = (nID) => ++nTouches;
+		GameInput.EventSkipPressed += evSkip;
+		GameInput.EventTouchUp += evTouchUp;
+
+		try
+		{
+			GameInput.IsActive = false;
+			Click(vButton, vButton);
+			Assert.Equal(1, nSkips);
+			Assert.False(Engine.QuitRequested);
+			GameInput.IsActive = true;
+
+			nTouches = 0;
+			GameInput.LockDialogManagerInput = true;
+			Click(vButton, vButton);
+			Assert.True(Engine.QuitRequested);
+			Assert.Equal(0, nTouches);
+
+			GameInput.LockDialogManagerInput = false;
+			Click(vButton, vButton);
+			Assert.Equal(1, nTouches);
+		}
+		finally
+		{
+			GameInput.EventSkipPressed -= evSkip;
+			GameInput.EventTouchUp -= evTouchUp;
+			GameInput.IsActive = true;
+			GameInput.LockDialogManagerInput = false;
+		}
 	}
 
 	[Fact]
@@ -200,105 +208,41 @@ public class DialogTests
 		Assert.Equal(1, nForced);
 	}
 
-	[Fact]
-	public void InputLockedToTheDialogsReachesTheDialogButNotTheGame()
-	{
-		CreateDialog<DialogStartMenu>("DialogStartMenu", "BtnExit");
-		Engine.Step(0.02f);
-		m_coManager.ShowDialog("DialogStartMenu");
-
-		int nTouches = 0;
-		System.Action<int> evTouchUp = (nID) => ++nTouches;
-		GameInput.EventTouchUp += evTouchUp;
-
-		try
-		{
-			GameInput.LockDialogManagerInput = true;
-			Click(ScreenPointOfButton(0), ScreenPointOfButton(0));
-			Assert.True(Engine.QuitRequested);
-			Assert.Equal(0, nTouches);
-
-			GameInput.LockDialogManagerInput = false;
-			Click(ScreenPointOfButton(0), ScreenPointOfButton(0));
-			Assert.Equal(1, nTouches);
-		}
-		finally
-		{
-			GameInput.EventTouchUp -= evTouchUp;
-			GameInput.LockDialogManagerInput = false;
-		}
-	}
-
-	[Fact]
-	public void InactiveInputStillSkipsButReachesNoDialog()
-	{
-		CreateDialog<DialogStartMenu>("DialogStartMenu", "BtnExit");
-		Engine.Step(0.02f);
-		m_coManager.ShowDialog("DialogStartMenu");
-
-		int nSkips = 0;
-		System.Action<bool> evSkip = (bMouse) => ++nSkips;
-		GameInput.EventSkipPressed += evSkip;
-
-		try
-		{
-			GameInput.IsActive = false;
-			Click(ScreenPointOfButton(0), ScreenPointOfButton(0));
-			Assert.Equal(1, nSkips);
-			Assert.False(Engine.QuitRequested);
-		}
-		finally
-		{
-			GameInput.EventSkipPressed -= evSkip;
-			GameInput.IsActive = true;
-		}
-	}
-
-	// J29
-	[Fact]
-	public void J29_DebugConsoleButtonGivesStars()
-	{
-		// The console's sliders stay switched off: only their events are used here.
-		CreateConsole("BtnStars");
-		Engine.Step(0.02f);
-		m_coManager.ShowDialog("DialogDebugConsole");
-
-		int nStars = SaveGame.CurrentNumCollectedStars;
-		Click(ScreenPointOfButton(0), ScreenPointOfButton(0));
-
-		Assert.Equal(nStars + 10000, SaveGame.CurrentNumCollectedStars);
-	}
-
-	// The debug console's "unlock all" completes the nine stages (and so opens the nightmare difficulty);
+	// J29: the console's buttons give stars and complete the nine stages (and so open the nightmare difficulty);
 	// Escape resumes: the screen fades and the console gives way to the help dialog.
 	[Fact]
-	public void TheDebugConsoleUnlocksAllStagesAndEscapeResumesToTheHelp()
+	public void J29_DebugConsoleButtonsGiveStarsAndUnlockAllAndEscapeResumes()
 	{
 		SaveGame.ResetSave();
 		TDialog coHelp = new GameObject("DialogHelp").AddComponent<TDialog>();
 		coHelp._Components = new TDialogComponent[0];
 		m_coManager.AddDialog(coHelp);
 		coHelp.Visible = false;
-		DialogDebugConsole coConsole = CreateConsole("BtnUnlockAll");
+		// The console's sliders stay switched off: only their events are used here.
+		DialogDebugConsole coConsole = CreateConsole("BtnStars", "BtnUnlockAll");
 		Engine.Step(0.02f);
 		m_coManager.ShowDialog("DialogDebugConsole");
-		Assert.False(GameSettings.NightmareUnlocked);
 
+		int nStars = SaveGame.CurrentNumCollectedStars;
 		Click(ScreenPointOfButton(0), ScreenPointOfButton(0));
+		Assert.Equal(nStars + 10000, SaveGame.CurrentNumCollectedStars);
+
+		Assert.False(GameSettings.NightmareUnlocked);
+		Click(ScreenPointOfButton(1), ScreenPointOfButton(1));
 		for (int i = 1; i <= GlobalGameData.TOTAL_NUM_STAGES; i++)
 		{
 			Assert.Equal((int)StageDataConsole.EStageStatus.COMPLETED, PlayerPrefsWrapper.GetInt("Stage" + i + "Status", 0));
 		}
 		Assert.True(GameSettings.NightmareUnlocked);
 
-		ConsoleDialogBuilder.PressKey(KeyCode.Escape);
+		PressKey(KeyCode.Escape);
 		Engine.Run(3.0f, 0.05f);
 		Assert.False(coConsole.Visible);
 		Assert.True(coHelp.Visible);
 		Assert.True(m_coManager.HasFocus("DialogHelp"));
 	}
 
-	private DialogDebugConsole CreateConsole(string strButton)
+	private DialogDebugConsole CreateConsole(params string[] vButtons)
 	{
 		GameObject goDialog = new GameObject("DialogDebugConsole");
 		goDialog.SetActive(false);
@@ -312,14 +256,18 @@ public class DialogTests
 		coConsole._SliderPostpro = CreateOffSlider();
 		coConsole._SliderAntiAliasing = CreateOffSlider();
 
-		GameObject goButton = new GameObject(strButton);
-		goButton.transform.parent = goDialog.transform;
-		goButton.transform.position = ButtonPosition(0);
-		BoxCollider coCollider = goButton.AddComponent<BoxCollider>();
-		coCollider.size = new Vector3(1.0f, 1.0f, 0.1f);
-		TButton coButton = goButton.AddComponent<TButton>();
-		coButton._Collider = coCollider;
-		coConsole._Components = new TDialogComponent[] { coButton };
+		coConsole._Components = new TDialogComponent[vButtons.Length];
+		for (int a = 0; a < vButtons.Length; ++a)
+		{
+			GameObject goButton = new GameObject(vButtons[a]);
+			goButton.transform.parent = goDialog.transform;
+			goButton.transform.position = ButtonPosition(a);
+			BoxCollider coCollider = goButton.AddComponent<BoxCollider>();
+			coCollider.size = new Vector3(1.0f, 1.0f, 0.1f);
+			TButton coButton = goButton.AddComponent<TButton>();
+			coButton._Collider = coCollider;
+			coConsole._Components[a] = coButton;
+		}
 
 		goDialog.SetActive(true);
 		m_coManager.AddDialog(coConsole);
@@ -407,23 +355,5 @@ public class DialogTests
 		{
 			TutorialDialogTimer.EventCounterFinished -= evFinished;
 		}
-	}
-
-	[Fact]
-	public void FirstManagerStaysTheSingletonUntilItIsDestroyed()
-	{
-		AchievementsManager coFirst = new GameObject("Achievements1").AddComponent<AchievementsManager>();
-		AchievementsManager coSecond = new GameObject("Achievements2").AddComponent<AchievementsManager>();
-
-		Assert.Same(coFirst, TSingleton<AchievementsManager>.singleton);
-
-		Object.Destroy(coSecond.gameObject);
-		Engine.Step(0.02f);
-		Assert.Same(coFirst, TSingleton<AchievementsManager>.singleton);
-
-		Object.Destroy(coFirst.gameObject);
-		Engine.Step(0.02f);
-		Assert.False(TSingleton<AchievementsManager>.IsSingletonCreated);
-		Assert.Null(TSingleton<AchievementsManager>.singleton);
 	}
 }

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // The rules that the flight rests on (J12, J13, J15, J17, J19, J31): the ship's health and its shields, bonuses,
-// the weapons' levels, failed missions, the pause menu's exit and the co-op revive.
+// the weapons' levels, failed missions and the co-op revive.
 public class GameplayRuleTests
 {
 	public GameplayRuleTests()
@@ -299,55 +299,6 @@ public class GameplayRuleTests
 		finally
 		{
 			GameSettings.CooperativeMode = false;
-		}
-	}
-
-	// The pause menu's exit asks first: its "no" and the back key take the menu back to its options and the stage goes
-	// on; on the options the back key resumes the game, when it is paused.
-	[Fact]
-	public void ThePauseMenusNoAndBackKeyCancelTheExitAndTheBackKeyResumes()
-	{
-		Stage coStage = StageBuilder.MakeStage();
-		ShipBuilder.MakeShip<Player>(StageBuilder.MakeCamera(), ShipBuilder.MakeBulletPrefab(), 1.0f);
-		int nQuit = 0, nResumed = 0;
-		System.Action quit = () => nQuit++;
-		System.Action resumed = () => nResumed++;
-		Stage.EventQuitGame += quit;
-		DialogPauseMenu.EventBtnResumePressed += resumed;
-		try
-		{
-			StageBuilder.SendShipIn();
-			DialogManager coManager = StageTests.MakePauseMenu();
-			DialogPauseMenu coPause = Object.FindObjectOfType<DialogPauseMenu>();
-			Engine.Run(1.0f);
-			coManager.ShowDialog("DialogQuitGame");
-
-			ConsoleDialogBuilder.PressKey(KeyCode.Return);		// exit
-			Assert.True(coPause._ButtonsMoverConfirm.Visible);
-			ConsoleDialogBuilder.PressKey(KeyCode.Return);		// no
-			Assert.False(coPause._ButtonsMoverConfirm.Visible);
-			Assert.True(coPause._ButtonsMover.Visible);
-
-			ConsoleDialogBuilder.PressKey(KeyCode.Return);
-			Assert.True(coPause._ButtonsMoverConfirm.Visible);
-			ConsoleDialogBuilder.PressKey(KeyCode.Escape);
-			Assert.False(coPause._ButtonsMoverConfirm.Visible);
-			ConsoleDialogBuilder.PressKey(KeyCode.Escape);		// not paused: nothing to resume
-			Assert.True(coManager.IsDialogVisible("DialogQuitGame"));
-			Assert.Equal(0, nResumed);
-
-			Time.timeScale = 0.0f;		// as the game panel pauses the game
-			ConsoleDialogBuilder.PressKey(KeyCode.Escape);
-			Assert.Equal(1, nResumed);
-			Assert.False(coPause.Visible);
-			Assert.Equal(0, nQuit);
-			Assert.True(coStage.isGameActive());
-		}
-		finally
-		{
-			Time.timeScale = 1.0f;
-			Stage.EventQuitGame -= quit;
-			DialogPauseMenu.EventBtnResumePressed -= resumed;
 		}
 	}
 }

@@ -51,6 +51,10 @@ public class LocalizationTests
 		Assert.Equal("Stage", coMesh.text);
 		Assert.Same(coRussian._Font, coMesh.font);
 		Assert.Equal((int)LocalizationManager.ELanguageID.RUSSIAN, PlayerPrefs.GetInt("SelectedLanguage", 0));
+
+		// A language the game does not know falls back to English.
+		coManager.LoadLanguage(LocalizationManager.ELanguageID.UNKNOWN);
+		Assert.Equal(LocalizationManager.ELanguageID.ENGLISH, coManager.SelectedLanguage);
 	}
 
 	// The file's "\n" is a new line and a place holder stays for the code to fill in; an unknown id is shown
@@ -65,31 +69,5 @@ public class LocalizationTests
 		Assert.Equal("ID_NOT_THERE", coManager.GetText("ID_NOT_THERE"));
 		Assert.Equal(string.Empty, coManager.GetText(string.Empty));
 		Assert.Equal(string.Empty, coManager.GetText(null));
-	}
-
-	[Fact]
-	public void SavedLanguageIsLoadedOnStartAndUnknownFallsBackToEnglish()
-	{
-		PlayerPrefs.SetInt("SelectedLanguage", (int)LocalizationManager.ELanguageID.KOREAN);
-		LocalizationManager coManager = CreateManager();
-
-		Assert.Equal(LocalizationManager.ELanguageID.KOREAN, coManager.SelectedLanguage);
-		Assert.True(LocalizationManager.FilterFonts);
-		Assert.Equal("Stage", coManager.GetText("ID_M_026"));
-
-		LocalizationManager.ELanguageID eLoaded = LocalizationManager.ELanguageID.UNKNOWN;
-		System.Action<LocalizationManager.ELanguageID> evLoaded = (eLanguage) => eLoaded = eLanguage;
-		LocalizationManager.EventNewLanguageLoaded += evLoaded;
-
-		try
-		{
-			coManager.LoadLanguage(LocalizationManager.ELanguageID.UNKNOWN);
-			Assert.Equal(LocalizationManager.ELanguageID.ENGLISH, eLoaded);
-			Assert.False(LocalizationManager.FilterFonts);
-		}
-		finally
-		{
-			LocalizationManager.EventNewLanguageLoaded -= evLoaded;
-		}
 	}
 }

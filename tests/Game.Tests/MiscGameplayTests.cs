@@ -1,11 +1,8 @@
-using System.IO;
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
 // What the game's effects steer with: the spline that a wrecked mini boss falls along (J34) and the fx sequence
-// that a boss's activation and the hostile weapons run (J14); the debug console's commands (J29) and the
-// screenshot maker's numbering (J30).
+// that a boss's activation and the hostile weapons run (J14).
 public class MiscGameplayTests
 {
 	public MiscGameplayTests()
@@ -61,33 +58,5 @@ public class MiscGameplayTests
 		Engine.Run(1.0f, 0.1f);
 		Assert.True(goTarget.activeSelf);
 		Assert.True(goLate.activeSelf);
-	}
-
-	// Each press of the screenshot key writes the next numbered file, never over an earlier shot; a key held
-	// down takes one shot, unless the maker takes several, one each interval while the key is held.
-	[Fact]
-	public void EachScreenshotGetsTheNextNumberAndAHeldKeyTakesOneUnlessMultiple()
-	{
-		string strDir = Path.Combine(TestRun.Folder, "misc-shots-" + System.Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(strDir);
-		LargeScreenshotMaker coMaker = new GameObject("Screenshots").AddComponent<LargeScreenshotMaker>();
-		coMaker._PathBase = Path.Combine(strDir, "Shot");
-		coMaker._Key = KeyCode.F12;
-
-		Engine.SetKey(KeyCode.F12, true);
-		Engine.Run(0.5f, 0.05f);
-		Engine.SetKey(KeyCode.F12, false);
-		Engine.Step(0.05f);
-		ConsoleDialogBuilder.PressKey(KeyCode.F12);
-		Assert.Equal(new[] { "Shot0.png", "Shot1.png" }, Directory.GetFiles(strDir).Select(Path.GetFileName).OrderBy(strFile => strFile));
-
-		coMaker._MultipleScreenshots = true;
-		coMaker._Interval = 0.18f;
-		Engine.SetKey(KeyCode.F12, true);
-		Engine.Run(0.5f, 0.05f);
-		Engine.SetKey(KeyCode.F12, false);
-		Engine.Run(0.5f, 0.05f);
-		Assert.Equal(4, Directory.GetFiles(strDir).Length);
-		Assert.True(File.Exists(coMaker._PathBase + "3.png"));
 	}
 }

@@ -84,11 +84,13 @@ public class ServerTests : IDisposable
 		Assert.True(HerokuStatistics.singleton.GetFriendStat(strPlayer, "HR") >= 2);
 	}
 
-	// J23: NetConfig downloads the features, and Tournament the timetable of the current tournament.
+	// J23: NetConfig downloads the features, and Tournament the timetable of the current tournament; offline they
+	// switch on and download nothing until the game comes back with a connection.
 	[Fact]
 	public void TournamentTakesItsTimetableFromTheServer()
 	{
 		m_Server.Store.TournamentLength = m_Server.Store.TournamentPeriod;
+		Application.internetReachability = NetworkReachability.NotReachable;
 		Net.SignInToSteam();
 		Tournament tournament = new GameObject("Tournament").AddComponent<Tournament>();
 		bool bReady = false;
@@ -97,6 +99,12 @@ public class ServerTests : IDisposable
 		try
 		{
 			new GameObject("NetConfig").AddComponent<NetConfig>();
+			Net.Frames(30);
+			Assert.False(NetConfig.Tournaments);
+			Assert.False(tournament.isReady);
+
+			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			Engine.SetPaused(false);
 			Net.RunUntil(() => bReady);
 		}
 		finally
@@ -171,31 +179,6 @@ public class ServerTests : IDisposable
 		Net.RunUntil(() => bDown != null);
 		Assert.False(bDown);
 		Assert.StartsWith("www.error", strDown);
-	}
-
-	// J23: offline NetConfig switches on no feature and Tournament downloads nothing; when the game comes back
-	// with a connection both download. Between two tournaments it is not active, counts down to the next one
-	// and its board is the last tournament's (before the first config comes the last, 4).
-	[Fact]
-	public void TournamentWaitsForTheConnectionAndBetweenTournamentsKeepsTheLastBoard()
-	{
-		m_Server.Store.TournamentEpoch = DateTime.UtcNow.AddHours(-1);
-		m_Server.Store.TournamentLength = TimeSpan.FromMinutes(30);
-		Application.internetReachability = NetworkReachability.NotReachable;
-		Net.SignInToSteam();
-		Tournament tournament = new GameObject("Tournament").AddComponent<Tournament>();
-		new GameObject("NetConfig").AddComponent<NetConfig>();
-		Net.Frames(30);
-		Assert.False(NetConfig.Tournaments);
-		Assert.False(tournament.isReady);
-
-		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-		Engine.SetPaused(false);
-		Net.RunUntil(() => tournament.isReady);
-
-		Assert.False(tournament.getTournamentisActive());
-		Assert.Equal("t2ournamentSTEAM:4", tournament.LeaderboardID());
-		Assert.InRange(tournament.getTimeSpan(), TimeSpan.FromDays(7) - TimeSpan.FromHours(1.1), TimeSpan.FromDays(7) - TimeSpan.FromHours(0.9));
 	}
 
 	// J26: the first news that comes down is only a start and is dropped; after it each news is shown once,

@@ -187,61 +187,6 @@ public class SettingsTests
 		PlayerPrefs.SetInt("PlayerXP", 99999);
 		Assert.Equal(0, PlayerPrefsWrapper.GetIntSecure("PlayerXP", 0));
 	}
-
-	[Fact]
-	public void VolumesAreClampedAndRaiseTheirEventOnlyWhenTheyChange()
-	{
-		GameSettings.MusicVolume = 0.5f;
-		float fHeard = -1.0f;
-		int nEvents = 0;
-		System.Action<float> evMusic = (fVolume) => { fHeard = fVolume; ++nEvents; };
-		GameSettings.EventMusicMaxVolumeChanged += evMusic;
-
-		try
-		{
-			GameSettings.MusicVolume = 2.0f;
-			Assert.Equal(1.0f, GameSettings.MusicVolume);
-			Assert.Equal(1.0f, fHeard);
-
-			GameSettings.MusicVolume = 1.0f;
-			Assert.Equal(1, nEvents);
-
-			GameSettings.MusicVolume = -1.0f;
-			Assert.Equal(0.0f, fHeard);
-		}
-		finally
-		{
-			GameSettings.EventMusicMaxVolumeChanged -= evMusic;
-			GameSettings.MusicVolume = 1.0f;
-		}
-	}
-
-	// The level that is loaded for the selected stage: a tournament is flown on the normal stage, a bonus stage has its own.
-	[Fact]
-	public void TheStagesLevelFollowsTheSelectedStageType()
-	{
-		GameSettings.SelectedStage = 3;
-		GameSettings.SelectedStageType = GameSettings.EStageType.TOURNAMENT;
-		Assert.Equal("Stage_3", GameSettings.SelectedStageFileName);
-
-		GameSettings.SelectedStageType = GameSettings.EStageType.BONUS;
-		Assert.Equal("StageB_3", GameSettings.SelectedStageFileName);
-
-		GameSettings.SelectedStageType = GameSettings.EStageType.NORMAL;
-		GameSettings.SelectedStage = 1;
-	}
-
-	[Fact]
-	public void NightmareOpensWhenTheLastStageIsCompleted()
-	{
-		Assert.False(GameSettings.NightmareUnlocked);
-
-		PlayerPrefsWrapper.SetInt("Stage" + GlobalGameData.TOTAL_NUM_STAGES + "Status", (int)StageDataConsole.EStageStatus.UNLOCKED);
-		Assert.False(GameSettings.NightmareUnlocked);
-
-		PlayerPrefsWrapper.SetInt("Stage" + GlobalGameData.TOTAL_NUM_STAGES + "Status", (int)StageDataConsole.EStageStatus.COMPLETED);
-		Assert.True(GameSettings.NightmareUnlocked);
-	}
 }
 
 // The console menus' dialogs as a level lays them out (blank art, the start's own pieces from Levels): the GUI

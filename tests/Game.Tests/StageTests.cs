@@ -181,8 +181,10 @@ public class StageTests
 		}
 	}
 
-	// The pause menu (opened by the game panel's pause button while the stage is on) asks before it quits:
-	// Enter on its exit, right to "yes", Enter. The stage is quit and the fade screen loads the stage selector.
+	// The pause menu (opened by the game panel's pause button while the stage is on) asks before it quits: Enter on
+	// its exit and Enter on "no" (or the back key) take it back to its options; there the back key resumes the game
+	// when it is paused. Enter on its exit, right to "yes", Enter: the stage is quit and the fade screen loads the
+	// stage selector.
 	[Fact]
 	public void ThePauseMenusYesQuitsTheStageAndTheFadeScreenLoadsTheStageSelector()
 	{
@@ -190,15 +192,35 @@ public class StageTests
 		Stage coStage = StageBuilder.MakeStage();
 		ShipBuilder.MakeShip<Player>(StageBuilder.MakeCamera(), ShipBuilder.MakeBulletPrefab(), 1.0f);
 		MakeFadeScreen();
-		int nQuit = 0;
+		int nQuit = 0, nResumed = 0;
 		System.Action quit = () => nQuit++;
+		System.Action resumed = () => nResumed++;
 		Stage.EventQuitGame += quit;
+		DialogPauseMenu.EventBtnResumePressed += resumed;
 		try
 		{
 			StageBuilder.SendShipIn();
 			// made after the start: at the start it would fill in the stage's details (missions, texts), not built here
 			DialogManager coManager = MakePauseMenu();
+			DialogPauseMenu coPause = Object.FindObjectOfType<DialogPauseMenu>();
 			Engine.Run(1.0f);
+			coManager.ShowDialog("DialogQuitGame");
+
+			ConsoleDialogBuilder.PressKey(KeyCode.Return);		// exit
+			ConsoleDialogBuilder.PressKey(KeyCode.Return);		// no
+			Assert.False(coPause._ButtonsMoverConfirm.Visible);
+			ConsoleDialogBuilder.PressKey(KeyCode.Return);
+			ConsoleDialogBuilder.PressKey(KeyCode.Escape);
+			Assert.False(coPause._ButtonsMoverConfirm.Visible);
+			Assert.True(coPause._ButtonsMover.Visible);
+			ConsoleDialogBuilder.PressKey(KeyCode.Escape);		// not paused: nothing to resume
+			Assert.Equal(0, nResumed);
+
+			Time.timeScale = 0.0f;		// as the game panel pauses the game
+			ConsoleDialogBuilder.PressKey(KeyCode.Escape);
+			Time.timeScale = 1.0f;
+			Assert.Equal(1, nResumed);
+			Assert.False(coPause.Visible);
 			coManager.ShowDialog("DialogQuitGame");
 
 			ConsoleDialogBuilder.PressKey(KeyCode.Return);
@@ -215,7 +237,9 @@ public class StageTests
 		}
 		finally
 		{
+			Time.timeScale = 1.0f;
 			Stage.EventQuitGame -= quit;
+			DialogPauseMenu.EventBtnResumePressed -= resumed;
 		}
 	}
 

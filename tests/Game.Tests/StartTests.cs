@@ -54,7 +54,7 @@ public class StartTests
 		Assert.Equal("StageSelector", Application.loadedLevelName);
 	}
 
-	// J30: the screenshot key writes a PNG file.
+	// J30: the screenshot key writes a PNG file; the next press writes the next number, never over an earlier shot.
 	[Fact]
 	public void J30_ScreenshotKeyWritesPng()
 	{
@@ -67,5 +67,11 @@ public class StartTests
 
 		byte[] vFile = File.ReadAllBytes(coMaker._PathBase + "0.png");
 		Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, vFile[0..4]);
+
+		Engine.SetKey(KeyCode.F12, false);
+		Engine.Step(1.0f / 60.0f);
+		Engine.SetKey(KeyCode.F12, true);
+		Engine.Step(1.0f / 60.0f);
+		Assert.True(File.Exists(coMaker._PathBase + "1.png"));
 	}
 }
