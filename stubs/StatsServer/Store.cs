@@ -23,7 +23,7 @@ namespace StatsServer
 		public List<string> Features { get; } = new List<string> { "global", "wrecks", "news", "stats", "scores", "counters", "tournaments", "leaderboards" };
 
 		/// <summary>Tournaments: each period starts at TournamentEpoch + k * TournamentPeriod and runs TournamentLength; its config is the level 1..TournamentLevels.</summary>
-		public DateTime TournamentEpoch { get; set; } = new DateTime(2024, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+		public DateTime TournamentEpoch { get; } = new DateTime(2024, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		public TimeSpan TournamentPeriod { get; } = TimeSpan.FromDays(7);
 		public TimeSpan TournamentLength { get; set; } = TimeSpan.FromDays(6);
 		public int TournamentLevels { get; } = 4;
