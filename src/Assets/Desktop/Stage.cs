@@ -3,9 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-// Runs a stage: starts the game when the equip dialog sends the ship in, ends it in game over when
-// every player's ship is destroyed, completes it (after a delay) when the boss is killed, and quits it from the pause menu or the "next" button. It keeps the score,
-// the multiplier ("porno") points and the statistics that the summary, the missions and the panel read.
 public class Stage : TSingleton<Stage>
 {
 	public enum eStageState

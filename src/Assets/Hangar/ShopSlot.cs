@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/** One upgrade slot of the hangar: the upgrade's name and level, its price (see UpgradeData),
-  * whether it can be bought with the stars the player has, its equip animation and its price text.
-  */
 public class ShopSlot : UpgradeData
 {
 	public string			_UpgradeName;		///< The name of the upgrade in UpgradeManager ("Shield", "SingleShot", ...). */

@@ -1,9 +1,6 @@
 using System;
 using UnityEngine;
 
-/** Chooses the difficulty of the stage selected in DialogSelectStageConsole and starts the stage.
-  * A difficulty is unlocked by completing all the missions of the one before.
-  */
 public class DialogSelectDifficultyConsole : TDialog
 {
 	public static event Action EventBtnStartStagePressed;

@@ -1,9 +1,6 @@
 using System;
 using UnityEngine;
 
-/** The stage selector on consoles: the home base (the hangar), the normal stages and the tournament.
-  * A playable stage leads to DialogSelectDifficultyConsole; the tournament starts at once.
-  */
 public class DialogSelectStageConsole : TDialog
 {
 	public static event Action EventBtnStartTournamentPressed;

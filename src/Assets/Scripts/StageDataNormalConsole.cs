@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/** A normal stage of the stage selector: its state from the saved progress, its hi-score,
-  * its missions (medals) for each difficulty and what it requires to be played.
-  */
 public class StageDataNormalConsole : StageDataConsole
 {
     public bool _RequireInAppToPlay = false;        ///< The stage needs a purchase: nothing in the game records one, so it stays locked. */

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/** The tournament of the stage selector: available once enough normal stages are completed,
-  * playable while the player is logged in and the tournament is active.
-  */
 public class StageDataTournamentConsole : StageDataConsole
 {
     public int _RequiredNumCompletedStages = 1;    ///< Normal stages to complete before the tournament is available. */

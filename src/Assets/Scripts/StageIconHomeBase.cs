@@ -1,6 +1,5 @@
 using UnityEngine;
 
-/** The icon of the home base (the hangar) in the stage selector, with its mark for a new item to buy. */
 public class StageIconHomeBase : MonoBehaviour
 {
 	public GameObject	_IconNewItemAvailable;

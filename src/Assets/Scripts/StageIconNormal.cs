@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/** The icon of a normal stage in the stage selector: locked, requiring a purchase, unlocked
-  * or completed, its medals and the difficulties unlocked by them.
-  */
 public class StageIconNormal : MonoBehaviour
 {
 	[System.Serializable]

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-/** The icon of the tournament in the stage selector: locked until enough stages are completed, then active or not. */
 public class StageIconTournament : MonoBehaviour
 {
 	public GameObject	_IconLocked;

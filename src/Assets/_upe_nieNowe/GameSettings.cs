@@ -1,8 +1,5 @@
 using UnityEngine;
 
-// The player's choices and the game's options, kept in PlayerPrefs (through PlayerPrefsWrapper)
-// the way SaveGame keeps the progress: read once, written when they change; SaveConfig writes
-// the options of the options dialog again (after the progress is reset).
 public static class GameSettings
 {
 	public enum EControlType

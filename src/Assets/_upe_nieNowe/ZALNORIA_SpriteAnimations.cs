@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 
-// Plays sprite animations from a texture sheet of _Columns x _Rows frames on the object's material:
-// a clip shows its frames one after another, each for _FrameTime seconds.
 public class ZALNORIA_SpriteAnimations : MonoBehaviour
 {
 	[Serializable]

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 
-// Scrolls textures of the object's material (water, clouds, tracks): each shift moves one
-// texture of it by _ShiftSpeed (UV per second).
 public class ZALNORIA_UniversalShifter : MonoBehaviour
 {
 	[Serializable]

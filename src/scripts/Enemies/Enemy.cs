@@ -1,9 +1,6 @@
 using UnityEngine;
 using System;
 
-// An enemy unit: its health (durability, multiplied by the stage's), the damage it deals when rammed,
-// the points and stars it gives when destroyed, the bonus it leaves, its weapons and its move:
-// along the trajectory of its Wave (when spawned by one) or straight ahead with its speed.
 public class Enemy : MonoBehaviour
 {
 	[Serializable]

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// A box: when destroyed it leaves one of its _Bonuses, drawn at random (again for every copy WaveLooper makes).
 public class EnemyBox : Enemy
 {
 	public eBonusType[] _Bonuses = new eBonusType[0];

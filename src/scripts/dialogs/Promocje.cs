@@ -1,8 +1,5 @@
 using UnityEngine;
 
-// Promotions, kept in PlayerPrefs: a discount on an upgrade ("Promo_<upgrade name>" holds how many
-// purchases it still halves; the shop eats one on each purchase), and a VIP human waiting on a stage
-// ("VipStage", 0 = none) that is gone once rescued.
 public class Promocje : TSingleton<Promocje>
 {
 	private const string PREF_DISCOUNT_PREFIX = "Promo_";

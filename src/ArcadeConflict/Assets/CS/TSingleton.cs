@@ -1,8 +1,5 @@
 using UnityEngine;
 
-// Base of the game's managers: the first instance that wakes up is the singleton of its type.
-// A later instance (e.g. the copy in a reloaded scene of a manager kept with DontDestroyOnLoad)
-// does not replace it; the managers check "this == singleton" after base.Awake().
 public class TSingleton<T> : MonoBehaviour where T : MonoBehaviour
 {
 	private static T m_coSingleton = null;

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// Put on a cutscene: Skip fades its sounds out over the time that the screen takes to fade out,
-// and stops them; the sequence that owns the cutscene switches it off.
 public class CutsceneSkipHelper : MonoBehaviour
 {
 	private AudioSource[] m_vAudioSources = null;

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// Damped spring integrated with the 4th order Runge-Kutta method:
-// the value is pulled towards the target with stiffness k and damped with b.
 public class RK4
 {
 	public float k = 50.0f;	// spring stiffness

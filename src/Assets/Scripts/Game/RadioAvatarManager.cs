@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// The radio in the corner of the screen: ShowAvatar shows the girl's avatar picture (Avatars,
-// "Avatars/Girl/Girl_<n>") on _Avatar for _ShowTime seconds.
 public class RadioAvatarManager : TSingleton<RadioAvatarManager>
 {
 	public Renderer _Avatar;

@@ -1,9 +1,6 @@
 using UnityEngine;
 using System;
 
-// The energy shield: while active the ship takes no damage and rams enemies with a bigger sphere.
-// Its charges are SaveGame.CollectedNumEnergyShield: ActivateOnce() turns it on using one (the game panel's
-// button, then EventShieldReused; Player's lucky shield adds the charge it uses). The active time grows with the upgrade level.
 public class ShipEquipment_EnergyShield : MonoBehaviour
 {
 	public Player _Player;

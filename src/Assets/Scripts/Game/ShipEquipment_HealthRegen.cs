@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// Regenerates the player's shield (card "health regen"): fSpeed shield points a second, up to its maximum,
-// while the ship flies.
 public class ShipEquipment_HealthRegen : MonoBehaviour
 {
 	private Player m_Player;

@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-// The magnet: once activated it pulls the bonuses of its list that are within its radius towards the ship.
-// Its list is kept from the bonuses' events, unless a shared list is given with SetBonusList(list, true).
-// The radius grows with the upgrade level.
 public class ShipEquipment_Magnet : MonoBehaviour
 {
 	public Vector2 _RadiusMinMax = new Vector2(1.0f, 3.0f);	// radius at the first and the last upgrade level

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// The ship's shield: its energy is the player's maximum shield (health).
-// Every upgrade level adds energy, up to _BaseEnergy * GlobalGameData._UpgradeShieldMultiplier at the last level.
 public class ShipEquipment_Shield : MonoBehaviour
 {
 	public float _BaseEnergy = 11.0f;

@@ -1,9 +1,6 @@
 using UnityEngine;
 using System;
 
-// Keeps the place of the ship in the stage for the wrecks of friends: the sub-stage
-// (MapLooper moves on at the last level tile, at the boss and after the boss) and the distance
-// flown in it (GameCamera adds it every frame).
 public class WrecksManager : TSingleton<WrecksManager>
 {
 	// A friend's wreck: whose it is (ID, for the push message) and which one (GUID, marks it picked up).

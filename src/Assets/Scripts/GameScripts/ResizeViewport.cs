@@ -1,8 +1,5 @@
 using UnityEngine;
 
-// On the game camera: keeps its viewport at most _MaxAspect wide (width / height), centred, so a
-// wide screen shows the vertical play area between borders. Left, Right and Width tell the play
-// area in screen pixels; without a ResizeViewport they are the whole screen.
 [RequireComponent(typeof(Camera))]
 public class ResizeViewport : MonoBehaviour
 {

@@ -2,10 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Prime31;
 
-// Push messages between friends, sent through the game's own server connection (NetTransporter).
-// Register tells the server that this player takes push messages (once the player allowed them:
-// "PushAllowed"); SendPushMessage asks the server to notify a friend, with the id of the text that
-// the friend's game shows (e.g. "ID_PUSH_SCORE", filled with the sender's alias).
 public class PushNotifications : TSingleton<PushNotifications>
 {
 	private const string PREF_PUSH_ALLOWED = "PushAllowed";

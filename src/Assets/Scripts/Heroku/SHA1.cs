@@ -1,7 +1,6 @@
 using System.Security.Cryptography;
 using System.Text;
 
-// The hex SHA-1 (lower case) of a string's UTF-8 bytes; NetTransporter signs its data with it.
 public static class SHA1
 {
 	public static string Hash(string strInput)

@@ -2,10 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Globalization;
 
-// A wave's path: the points of its trajectory file (one point a line: "x z" or "x y z",
-// numbers split by spaces, tabs, commas or semicolons; lines starting with '#' are comments),
-// scaled and placed at the wave's root position. Positions along it are asked for with
-// a normalized distance: 0 is the first point, 1 the last one.
 public class Trajektoria
 {
 	public enum eTrajectoryWrapMode

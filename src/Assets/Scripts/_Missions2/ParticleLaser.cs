@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// A hostile laser beam made of particles: while enabled its particle systems emit
-// and its colliders (the damage triggers, e.g. ConstantLaserDamage) are on.
 public class ParticleLaser : MonoBehaviour
 {
 	private bool m_bLaserEnabled = true;

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// Base of the player's and the enemies' weapons: fires every m_fFireRate seconds (the subclasses decide
-// when and how), creates the bullets from m_coBulletPrefab and stops firing when the game is over or completed.
 public class Weapon : MonoBehaviour
 {
 	public bool inheritRotation = true;		// bullets fly along the weapon's rotation, otherwise down the screen

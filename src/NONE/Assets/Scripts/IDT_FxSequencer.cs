@@ -1,9 +1,6 @@
 using UnityEngine;
 using System;
 
-// Runs its actions at their _Times (seconds after the sequence was started), in time order.
-// An action sends its _Message to its _Target (e.g. "Fire" to a weapon), or activates the
-// _Target when it has no message. The sequence starts with the object and again on ResetSequence().
 public class IDT_FxSequencer : MonoBehaviour
 {
 	[Serializable]

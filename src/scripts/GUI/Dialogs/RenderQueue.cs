@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// Draws the object's material later (or earlier) than its shader's queue: Offset is added to the
-// queue that the material had; _Offset is the offset set in the scene, applied on Awake.
 public class RenderQueue : MonoBehaviour
 {
 	public int _Offset = 0;

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-// The music of the menus, on the object's AudioSource: FadeIn starts a song of _Songs (or brings
-// the last one back), FadeOut fades it away over _FadeTime; it plays at the song's volume times
-// the music volume of the options.
 [RequireComponent(typeof(AudioSource))]
 public class MainMenuMusicManager : TSingleton<MainMenuMusicManager>
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-// A song of the menus and how loud it plays (times the music volume of the options).
 [Serializable]
 public class MusicData
 {

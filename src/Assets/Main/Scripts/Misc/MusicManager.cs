@@ -1,8 +1,5 @@
 using UnityEngine;
 
-// The music of a stage, on the object's AudioSource, at _Volume times the music volume of the options:
-// _Music fades in when the stage starts; FadeOut / FadeIn change songs (MusicChanger), and the boss
-// theme takes over when the final boss comes.
 [RequireComponent(typeof(AudioSource))]
 public class MusicManager : TSingleton<MusicManager>
 {

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// A quad mesh of _QuadSize, growing to the right from the object's origin, textured with the
-// _UVs part of its texture (the game panel's bars shrink both to show a percentage).
 [RequireComponent(typeof(MeshFilter))]
 public class IDT_MeshQuad : MonoBehaviour
 {

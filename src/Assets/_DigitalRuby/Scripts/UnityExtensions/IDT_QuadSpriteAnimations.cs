@@ -1,8 +1,5 @@
 using UnityEngine;
 
-// An animated sprite on a quad: frames of a texture sheet of _Columns x _Rows, each shown for
-// _FrameTime seconds. UV are the current frame's corners in the order of a batched quad:
-// bottom-left, top-left, top-right, bottom-right (see DynamicBatchObject).
 public class IDT_QuadSpriteAnimations : MonoBehaviour
 {
 	public int _Columns = 1;

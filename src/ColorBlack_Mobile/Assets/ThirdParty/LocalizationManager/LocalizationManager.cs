@@ -2,9 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-// The game's texts. Each language is a text asset "Languages/<Language>" under a Resources folder
-// holding "ID=text" lines; an id that a language lacks is taken from English. Loading a language
-// raises EventNewLanguageLoaded, and the LocalizationTextMesh components re-read their texts.
 public class LocalizationManager : TSingleton<LocalizationManager>
 {
 	public enum ELanguageID

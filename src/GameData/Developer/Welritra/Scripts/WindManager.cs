@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// The stage's wind: a WindZone applies its wind at its position; the WindNodes sway with it.
 public class WindManager : TSingleton<WindManager>
 {
 	public enum eWindType

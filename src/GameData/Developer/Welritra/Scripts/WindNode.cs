@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// Animated vegetation: the object sways around its rest rotation.
-// (MapLooper leaves these out of the combined terrain meshes when the vegetation is animated.)
 public class WindNode : MonoBehaviour
 {
 	public float _Angle = 5.0f;

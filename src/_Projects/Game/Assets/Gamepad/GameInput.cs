@@ -3,10 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-// The game's one input layer over UnityEngine.Input and GamePad. One GameInput component,
-// created at the start and kept across levels, polls the engine every frame: the mouse is
-// touch 0, the keyboard is gamepad 1 and every joystick is one more gamepad (2, 3, ...).
-// Presses go first to the dialogs (DialogManager), then to the game through the events.
 public class GameInput : MonoBehaviour
 {
 	private const int MOUSE_TOUCH_ID = 0;

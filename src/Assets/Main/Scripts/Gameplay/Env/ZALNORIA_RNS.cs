@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-// Rounded nonuniform spline through the positions of this object's children (in their order).
-// GetPosition takes the normalized distance along the spline: 0 is the first child, 1 the last.
 public class ZALNORIA_RNS : MonoBehaviour
 {
 	private List<RNSData> m_Nodes = new List<RNSData>();

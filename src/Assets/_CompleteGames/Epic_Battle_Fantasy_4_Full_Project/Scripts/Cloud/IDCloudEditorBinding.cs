@@ -3,9 +3,6 @@ using System;
 using System.Collections;
 using System.IO;
 
-// The cloud of the editor (IDCloudWrapperEditor): the data sent to the cloud is kept in a local
-// file and loaded back from it. Each binding does one transfer on the next frame, raises one of its
-// events and removes its game object.
 public class IDCloudEditorBinding : MonoBehaviour
 {
 	private const string CLOUD_FILE_NAME = "EditorCloud.json";

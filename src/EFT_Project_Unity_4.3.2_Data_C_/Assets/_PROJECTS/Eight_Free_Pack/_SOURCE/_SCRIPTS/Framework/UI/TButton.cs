@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 
-// The dialogs' push button: pressed and clicked through its collider, or through the gamepad
-// while it has the focus. A disabled button shows _GameObjectDisabled and takes no input.
 public class TButton : TDialogComponent
 {
 	public GameObject _GameObjectDisabled;

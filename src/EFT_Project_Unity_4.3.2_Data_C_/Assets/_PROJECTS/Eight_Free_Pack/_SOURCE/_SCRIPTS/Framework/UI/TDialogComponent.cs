@@ -1,10 +1,6 @@
 using UnityEngine;
 using System;
 
-// Base of every control of a dialog. TDialog dispatches the input to its _Components:
-// a touch (or mouse button) goes down, is held and goes up; a release over the same control
-// is a click. With a gamepad the dialog passes its buttons to the selected component,
-// which moves the focus on through _PadData.
 public class TDialogComponent : MonoBehaviour
 {
 	public enum EReactionType
