@@ -32,8 +32,8 @@ public class Stage : TSingleton<Stage>
 	public bool _EnableWeapons = true;
 	public float _BulletsSpeedMultipier = 1.0f;
 	public float _DurabilityMultiplierNormal = 1.0f;
-	public float _GameCompletedDelay = 3.0f;		// seconds from the stage's end to its completion
-	public float _ReviveDelay = 3.0f;				// co-op: a destroyed ship comes back after this, while the other flies
+	public float _GameCompletedDelay = 3.0f;
+	public float _ReviveDelay = 3.0f;
 	public float _ReviveTime = 2.0f;
 	public PlayerCoop _SecondPlayerPrefab;
 	public int[] _PornoPointsLevels = new int[] { 0, 10, 25, 50, 100 };	// points that open each multiplier level
@@ -204,9 +204,6 @@ public class Stage : TSingleton<Stage>
 			EventQuitGame();
 	}
 
-	/// <summary>
-	/// The endless stage's map has looped (MapLooper).
-	/// </summary>
 	public void EndlessLoop()
 	{
 		if (EventEndlessLap != null)
@@ -332,9 +329,6 @@ public class Stage : TSingleton<Stage>
 		LaunchPornoPointsChanged();
 	}
 
-	/// <summary>
-	/// Name shown on the panel for a multiplier level.
-	/// </summary>
 	public string getPornoName(int nLevel)
 	{
 		return "x" + (nLevel + 1);

@@ -30,7 +30,6 @@ public class ShopSlot : UpgradeData
 		SetUpgradePoints(nUpgradeLvl, 0, nNumStars);
 	}
 
-	/** Shows the slot as equipped with the given level, without its equip animation. */
 	public void InitEquip(int nUpgradeLvl)
 	{
 		m_nUpgradeLvl = nUpgradeLvl;
@@ -46,7 +45,6 @@ public class ShopSlot : UpgradeData
 		}
 	}
 
-	/** Sets the level of the upgrade and the levels still in production. */
 	public void SetUpgradePoints(int nUpgradeLvl, int nUpgradingPoints, int nNumStars)
 	{
 		m_nUpgradeLvl = nUpgradeLvl;
@@ -90,7 +88,6 @@ public class ShopSlot : UpgradeData
 				_AnimEquip._Root.SetActive(bEquip);
 			}
 
-			// A power-up that can be equipped now blinks to draw the eye.
 			if (bEquip && bCanBuy && m_bPowerUp)
 			{
 				_AnimEquip.StartAnim(_ColorItemEquipActive, _ColorItemEquipNotActive);

@@ -8,7 +8,7 @@ public class DialogSelectDifficultyConsole : TDialog
 	public BtnSelectDifficulty[]		_BtnDifficulties;	///< Default, Hard, Insane, Nightmare. */
 	public DialogDifficultyPanel		_DifficultyPanel;
 	public DialogDifficultyIconMover	_DifficultyIconMover;
-	public StageDataNormalConsole		_StageData;			///< Filled with the selected stage. */
+	public StageDataNormalConsole		_StageData;
 
 	public override bool Visible
 	{

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class StageDataTournamentConsole : StageDataConsole
 {
-    public int _RequiredNumCompletedStages = 1;    ///< Normal stages to complete before the tournament is available. */
+    public int _RequiredNumCompletedStages = 1;
 
     public override GameSettings.EStageType StageType { get { return GameSettings.EStageType.TOURNAMENT; } }
 

@@ -8,9 +8,9 @@ public class Enemy : MonoBehaviour
 	{
 		public Transform pivot;
 		public WeaponHostile weapon;
-		public bool inheritScrollSpeed;		// bullets move with the camera's scroll
-		public float delay;					// seconds before the first shot
-		public float fireRate;				// seconds between shots (0: the weapon's own)
+		public bool inheritScrollSpeed;
+		public float delay;
+		public float fireRate;				// 0: the weapon's own
 	}
 
 	public float health = 10.0f;
@@ -31,11 +31,11 @@ public class Enemy : MonoBehaviour
 	public GameObject wreckObject;
 
 	[HideInInspector] public float BlokadaRuchPoSciezce = 0.0f;	// seconds before it starts following its trajectory
-	[HideInInspector] public bool BlokujRotacje = false;			// keeps its rotation along the trajectory
+	[HideInInspector] public bool BlokujRotacje = false;
 	[HideInInspector] public Trajektoria.eTrajectoryWrapMode trajectoryWrapMode = Trajektoria.eTrajectoryWrapMode.Once;
 
 	public static event Action<Enemy> onKilledEvent;		// destroyed by the players
-	public static event Action<Enemy> onEnemyEscaped;		// left the screen alive
+	public static event Action<Enemy> onEnemyEscaped;
 
 	public event Action<Enemy> EventEnemyDestroyed;
 	public event Action EventEnemyEscaped;
@@ -244,9 +244,6 @@ public class Enemy : MonoBehaviour
 		m_Wysokosc = curve;
 	}
 
-	/// <summary>
-	/// Point of the trajectory at fOffset (normalized) ahead of the unit.
-	/// </summary>
 	public Vector3 getCurrentTrajectoryPoint(float fOffset)
 	{
 		if (trajektoria == null)
@@ -255,9 +252,6 @@ public class Enemy : MonoBehaviour
 		return GetTrajectoryPoint(GetTrajectoryTime() + fOffset);
 	}
 
-	/// <summary>
-	/// Called when the unit reaches the end of its trajectory: a unit that flies it once has escaped.
-	/// </summary>
 	public virtual void onWaveTrajectoryComplete()
 	{
 		if (trajectoryWrapMode == Trajektoria.eTrajectoryWrapMode.Once)
@@ -348,10 +342,6 @@ public class Enemy : MonoBehaviour
 			onDestroyed(pos, true);
 	}
 
-	/// <summary>
-	/// Destroys the unit: its effects and wreck, its weapons detonate, its bonus is handed on;
-	/// when the players destroyed it (bPlayerHit), its points and stars are theirs.
-	/// </summary>
 	public virtual void onDestroyed(Vector3 fxPos, bool playerHit)
 	{
 		if (m_bDestroyed)

@@ -51,9 +51,6 @@ public class ShipEquipment_EnergyShield : MonoBehaviour
 			m_fActiveTime *= TSingleton<CardsManager>.singleton.EnergyShieldTimeModificator;
 	}
 
-	/// <summary>
-	/// Turns the shield on once, using a charge.
-	/// </summary>
 	public void ActivateOnce()
 	{
 		SaveGame.CollectedNumEnergyShield = Mathf.Max(0, SaveGame.CollectedNumEnergyShield - 1);

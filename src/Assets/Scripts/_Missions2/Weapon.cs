@@ -9,7 +9,7 @@ public class Weapon : MonoBehaviour
 	protected Transform m_COTransform;
 	protected Bullet m_coBulletPrefab;
 	protected float m_fFireRate = 1.0f;		// seconds between shots
-	protected float m_fFireTime;				// seconds since the last shot
+	protected float m_fFireTime;
 	protected float m_fDamageMultipier = 1.0f;
 	protected Vector2 m_vSfxVolumeMinMax = new Vector2(0.9f, 1.0f);
 	protected Vector2 m_vSfxPitchMinMax = new Vector2(0.95f, 1.05f);
@@ -47,10 +47,7 @@ public class Weapon : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// A shot: plays the weapon's own sound (random volume and pitch within their ranges);
-	/// the subclasses create the bullets.
-	/// </summary>
+	// The subclasses create the bullets.
 	public virtual void Fire()
 	{
 		AudioSource coAudio = audio;
@@ -62,9 +59,7 @@ public class Weapon : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// Called when the weapon's owner is destroyed.
-	/// </summary>
+	// Called when the weapon's owner is destroyed.
 	public virtual void Detonate()
 	{
 	}
@@ -84,9 +79,6 @@ public class Weapon : MonoBehaviour
 		return false;
 	}
 
-	/// <summary>
-	/// Delays the next shot by fDelay seconds.
-	/// </summary>
 	public virtual void SetDelay(float fDelay)
 	{
 		m_fFireTime = -fDelay;
@@ -102,9 +94,6 @@ public class Weapon : MonoBehaviour
 		return CreateBullet(vPosition, vSpeed, m_coBulletPrefab);
 	}
 
-	/// <summary>
-	/// Creates a bullet of the prefab at vPosition flying with vSpeed, with this weapon's damage.
-	/// </summary>
 	protected Bullet CreateBullet(Vector3 vPosition, Vector3 vSpeed, Bullet coPrefab)
 	{
 		Quaternion qRotation = vSpeed.sqrMagnitude > 0.0f ? Quaternion.LookRotation(vSpeed.normalized) : m_COTransform.rotation;

@@ -11,7 +11,7 @@ public class MusicManager : TSingleton<MusicManager>
 	private AudioSource m_coAudio;
 	private float m_fLevel = 0.0f;			// 0..1: where the fade is
 	private float m_fTargetLevel = 0.0f;
-	private float m_fFadeSpeed = 0.0f;		// level per second
+	private float m_fFadeSpeed = 0.0f;
 	private AudioClip m_coNextClip = null;	// played when the fade out ends
 	private float m_fNextFadeInTime = 0.0f;
 
