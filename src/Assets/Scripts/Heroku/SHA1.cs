@@ -6,7 +6,8 @@ public static class SHA1
 	public static string Hash(string strInput)
 	{
 		byte[] vBytes = Encoding.UTF8.GetBytes(strInput);
-		byte[] vHash = System.Security.Cryptography.SHA1.HashData(vBytes);
+		SHA1CryptoServiceProvider coSHA1 = new SHA1CryptoServiceProvider();
+		byte[] vHash = coSHA1.ComputeHash(vBytes);
 
 		StringBuilder coBuilder = new StringBuilder(vHash.Length * 2);
 
