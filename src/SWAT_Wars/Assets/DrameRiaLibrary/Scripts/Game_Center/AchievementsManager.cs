@@ -2,11 +2,11 @@ using UnityEngine;
 
 public class AchievementsManager : TSingleton<AchievementsManager>
 {
-	public void Reset()
-	{
-		if (TSingleton<IDGameCenterWrapper>.IsSingletonCreated)
-		{
-			TSingleton<IDGameCenterWrapper>.singleton.ResetAchievements();
-		}
-	}
+    public void Reset()
+    {
+        if (TSingleton<IDGameCenterWrapper>.IsSingletonCreated)
+        {
+            TSingleton<IDGameCenterWrapper>.singleton.ResetAchievements();
+        }
+    }
 }
