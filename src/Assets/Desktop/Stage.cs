@@ -3,9 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-// Runs a stage: starts the game when the equip dialog sends the ship in, ends it in game over when
-// every player's ship is destroyed, completes it (after a delay) when the boss is killed, and quits it from the pause menu or the "next" button. It keeps the score,
-// the multiplier ("porno") points and the statistics that the summary, the missions and the panel read.
 public class Stage : TSingleton<Stage>
 {
 	public enum eStageState
@@ -35,8 +32,8 @@ public class Stage : TSingleton<Stage>
 	public bool _EnableWeapons = true;
 	public float _BulletsSpeedMultipier = 1.0f;
 	public float _DurabilityMultiplierNormal = 1.0f;
-	public float _GameCompletedDelay = 3.0f;		// seconds from the stage's end to its completion
-	public float _ReviveDelay = 3.0f;				// co-op: a destroyed ship comes back after this, while the other flies
+	public float _GameCompletedDelay = 3.0f;
+	public float _ReviveDelay = 3.0f;
 	public float _ReviveTime = 2.0f;
 	public PlayerCoop _SecondPlayerPrefab;
 	public int[] _PornoPointsLevels = new int[] { 0, 10, 25, 50, 100 };	// points that open each multiplier level
@@ -207,9 +204,6 @@ public class Stage : TSingleton<Stage>
 			EventQuitGame();
 	}
 
-	/// <summary>
-	/// The endless stage's map has looped (MapLooper).
-	/// </summary>
 	public void EndlessLoop()
 	{
 		if (EventEndlessLap != null)
@@ -335,9 +329,6 @@ public class Stage : TSingleton<Stage>
 		LaunchPornoPointsChanged();
 	}
 
-	/// <summary>
-	/// Name shown on the panel for a multiplier level.
-	/// </summary>
 	public string getPornoName(int nLevel)
 	{
 		return "x" + (nLevel + 1);

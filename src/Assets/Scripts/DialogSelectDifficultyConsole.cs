@@ -1,9 +1,6 @@
 using System;
 using UnityEngine;
 
-/** Chooses the difficulty of the stage selected in DialogSelectStageConsole and starts the stage.
-  * A difficulty is unlocked by completing all the missions of the one before.
-  */
 public class DialogSelectDifficultyConsole : TDialog
 {
 	public static event Action EventBtnStartStagePressed;
@@ -11,7 +8,7 @@ public class DialogSelectDifficultyConsole : TDialog
 	public BtnSelectDifficulty[]		_BtnDifficulties;	///< Default, Hard, Insane, Nightmare. */
 	public DialogDifficultyPanel		_DifficultyPanel;
 	public DialogDifficultyIconMover	_DifficultyIconMover;
-	public StageDataNormalConsole		_StageData;			///< Filled with the selected stage. */
+	public StageDataNormalConsole		_StageData;
 
 	public override bool Visible
 	{

@@ -1,13 +1,13 @@
 using System.Security.Cryptography;
 using System.Text;
 
-// The hex SHA-1 (lower case) of a string's UTF-8 bytes; NetTransporter signs its data with it.
 public static class SHA1
 {
 	public static string Hash(string strInput)
 	{
 		byte[] vBytes = Encoding.UTF8.GetBytes(strInput);
-		byte[] vHash = System.Security.Cryptography.SHA1.HashData(vBytes);
+		SHA1CryptoServiceProvider coSHA1 = new SHA1CryptoServiceProvider();
+		byte[] vHash = coSHA1.ComputeHash(vBytes);
 
 		StringBuilder coBuilder = new StringBuilder(vHash.Length * 2);
 

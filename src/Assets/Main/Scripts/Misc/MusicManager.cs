@@ -1,8 +1,5 @@
 using UnityEngine;
 
-// The music of a stage, on the object's AudioSource, at _Volume times the music volume of the options:
-// _Music fades in when the stage starts; FadeOut / FadeIn change songs (MusicChanger), and the boss
-// theme takes over when the final boss comes.
 [RequireComponent(typeof(AudioSource))]
 public class MusicManager : TSingleton<MusicManager>
 {
@@ -14,7 +11,7 @@ public class MusicManager : TSingleton<MusicManager>
 	private AudioSource m_coAudio;
 	private float m_fLevel = 0.0f;			// 0..1: where the fade is
 	private float m_fTargetLevel = 0.0f;
-	private float m_fFadeSpeed = 0.0f;		// level per second
+	private float m_fFadeSpeed = 0.0f;
 	private AudioClip m_coNextClip = null;	// played when the fade out ends
 	private float m_fNextFadeInTime = 0.0f;
 
