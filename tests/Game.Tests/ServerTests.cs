@@ -361,7 +361,12 @@ public class ServerTests : IDisposable
 		FriendWreck coWreck = UnityEngine.Object.FindObjectOfType<FriendWreck>();
 		Assert.Equal("76561197960287931", coWreck.wreck.ID);
 
-		Net.RunUntil(() => m_Server.Store.News.Count > 0);
+		// the player flies over it until it is picked up
+		Net.RunUntil(() =>
+		{
+			Engine.SetMousePosition(GameCamera.singleton.MainCamera.WorldToScreenPoint(coWreck.transform.position));
+			return m_Server.Store.News.Count > 0;
+		});
 		Assert.Equal(10, TSingleton<Stage>.singleton._Stats_StarsTotal);
 		cNewsData news = Json.decode<cNewsData>(new List<string>(m_Server.Store.News.Values)[0]);
 		Assert.Equal((int)ENewsType.EXTRAPLANE, news.typ);
