@@ -144,6 +144,28 @@ public class EnemyTests
 		}
 	}
 
+	// A boss's body takes no hits while its towers stand; a tower destroyed is gone at once, and the body takes the hits.
+	[Fact]
+	public void ADestroyedTowerIsGoneAndTheBossTakesTheHits()
+	{
+		StageBuilder.MakeStage();
+		StageBuilder.SendShipIn();
+		Boss coBoss = StageBuilder.MakeBoss(100);
+		Enemy coTower = StageBuilder.MakeEnemy<Enemy>(1.0f, 10);
+		coTower.transform.parent = coBoss.transform;
+		coBoss.towerSlots = new Boss.TowerSlot[] { new Boss.TowerSlot { pivot = coTower.transform } };
+		List<Enemy> destroyed = new List<Enemy>();
+		coTower.EventEnemyDestroyed += e => destroyed.Add(e);
+		Engine.Step(0.1f);
+		Assert.False(coBoss.rigidbody.detectCollisions);
+
+		coTower.TakeDamage(1.0f);
+		Assert.Equal(new[] { coTower }, destroyed);
+		Assert.True(coBoss.rigidbody.detectCollisions);
+		Engine.Step(0.1f);
+		Assert.True(coTower == null);
+	}
+
 	// An enemy's weapon fires bullets at its rate with its damage, and stops when the game is over.
 	[Fact]
 	public void AnEnemysWeaponFiresBulletsDownTheScreenUntilTheGameIsOver()

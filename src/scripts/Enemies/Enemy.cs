@@ -148,6 +148,17 @@ public class Enemy : MonoBehaviour
 
 	public virtual void OnDisable()
 	{
+		// a destroyed unit is finished when it is switched off: at its LateUpdate, or sooner (a boss switches its towers off)
+		if (m_bDestroyed)
+		{
+			if (m_bDestroyedByPlayer && parent_wave != null)
+				parent_wave.onUnitDestroyedByPlayer(this, m_vDestroyedPosition);
+
+			if (EventEnemyDestroyed != null)
+				EventEnemyDestroyed(this);
+
+			PoolManager.Remove(this);
+		}
 	}
 
 	public virtual void Update()
@@ -206,18 +217,9 @@ public class Enemy : MonoBehaviour
 
 	protected virtual void LateUpdate()
 	{
+		// switched off here, so that whoever destroyed the unit this frame could note how (e.g. the energy shield)
 		if (m_bDestroyed)
-		{
-			// finished here, so that whoever destroyed the unit this frame could note how (e.g. the energy shield)
-			if (m_bDestroyedByPlayer && parent_wave != null)
-				parent_wave.onUnitDestroyedByPlayer(this, m_vDestroyedPosition);
-
-			if (EventEnemyDestroyed != null)
-				EventEnemyDestroyed(this);
-
 			enabled = false;
-			PoolManager.Remove(this);
-		}
 	}
 	#endregion
 
