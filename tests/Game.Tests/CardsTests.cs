@@ -34,7 +34,7 @@ public class CardsTests : System.IDisposable
 		Assert.True(coSlot.CanBuyUpgrade(80, -1));
 	}
 
-	// The card to win is drawn when a stage starts, once stage 1 is completed, one a stage: only a card of that
+	// The card to win is drawn when a stage starts, once stage 1 is completed, one roll a stage: only a card of that
 	// stage with a chance on its difficulty and not at its maximum; the last card (CCard24) only once all the
 	// others are at theirs.
 	[Fact]
@@ -60,6 +60,12 @@ public class CardsTests : System.IDisposable
 		Assert.False(coManager.CreateRandomCard(EGameDifficulty.Default));
 
 		PlayerPrefsWrapper.SetInt("Stage1Status", (int)StageDataConsole.EStageStatus.COMPLETED);
+		coDialog.EvGamePadButtonPressed(GamePad.EGamePadButton.ButtonEnter, 0);
+		coManager._AllCards[1]._ProbNormal = -1.0f;		// the stage's roll fails: no second roll
+		Assert.False(coManager.CreateRandomCard(EGameDifficulty.Default));
+		coManager._AllCards[1]._ProbNormal = 1.0f;
+		Assert.False(coManager.CreateRandomCard(EGameDifficulty.Default));
+
 		coDialog.EvGamePadButtonPressed(GamePad.EGamePadButton.ButtonEnter, 0);
 		Assert.True(coManager.CreateRandomCard(EGameDifficulty.Default));
 		Assert.False(coManager.CreateRandomCard(EGameDifficulty.Default));

@@ -192,6 +192,7 @@ public class CardsManager : TSingleton<CardsManager>
 	{
 		if(m_bCardCreated == false && m_bActive == true)
 		{
+			m_bCardCreated	= true;
 			m_COCreatedCard	= GetRandomCard(eDifficulty);
 			return(m_COCreatedCard != null);
 		}
