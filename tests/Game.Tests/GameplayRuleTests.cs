@@ -106,6 +106,7 @@ public class GameplayRuleTests
 			Engine.Step(0.05f);
 			Assert.Equal(11.0f, coShip.Shield);
 			Assert.Equal(1, nTookDamage);
+			Assert.True(coStage._Stats_ShipTookDamage);		// no untouched bonus
 			Assert.DoesNotContain(Object.FindObjectsOfType<BulletSimple>(), b => b.name == "HostileBullet");
 
 			Object.FindObjectOfType<ShipEquipment_EnergyShield>().ActivateOnce();

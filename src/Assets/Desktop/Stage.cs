@@ -89,6 +89,7 @@ public class Stage : TSingleton<Stage>
 		DialogPauseMenu.EventQuitStage += EvQuitGame;
 		DialogGamePanel.EventBtnNextPressed += EvQuitGame;
 		Player.EventPlayerDestroyed += EvPlayerDestroyed;
+		Player.EventShipTookDamage += EvShipTookDamage;
 		Boss.EventBossKilled += EvBossKilled;
 		BonusStar.EventStarCollected += EvStarCollected;
 		Bonus.EventCreated += EvBonusCreated;
@@ -108,6 +109,7 @@ public class Stage : TSingleton<Stage>
 		DialogPauseMenu.EventQuitStage -= EvQuitGame;
 		DialogGamePanel.EventBtnNextPressed -= EvQuitGame;
 		Player.EventPlayerDestroyed -= EvPlayerDestroyed;
+		Player.EventShipTookDamage -= EvShipTookDamage;
 		Boss.EventBossKilled -= EvBossKilled;
 		BonusStar.EventStarCollected -= EvStarCollected;
 		Bonus.EventCreated -= EvBonusCreated;
@@ -395,6 +397,11 @@ public class Stage : TSingleton<Stage>
 		}
 
 		GameStatistics.UnitsTotal += _Stats_UnitsTotal;
+	}
+
+	private void EvShipTookDamage(Player player)
+	{
+		_Stats_ShipTookDamage = true;
 	}
 
 	// A big star is worth 5 (BonusManager.EmitStarsBold), as the totals count; the stars are the player's at once.
