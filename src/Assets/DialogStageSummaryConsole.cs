@@ -285,7 +285,7 @@ public class DialogStageSummaryConsole : TDialog
 	private void EvSpeedFinished()
 	{
 		_TotalScore.TotalScore += _StatAnimSpeed.ExtraPoints;
-		_StatAnimScoreMulti.StartAnim(EvScoreMultiplierFinished);
+		_StatAnimScoreMulti.StartAnim(EvScoreMultiplierFinished, _StatAnimSpeed.InitLocalPos);
 	}
 	
 	private void EvScoreMultiplierFinished()
