@@ -125,6 +125,7 @@ public class StageTests
 
 			Boss coBoss = StageBuilder.MakeBoss(5000);
 			Engine.Step(0.1f);
+			int nCompleted = GameStatistics.StagesCompleted;
 
 			coBoss.TakeDamage(10.0f, Vector3.zero);
 			Assert.Equal(new[] { "start", "boss", "delayed" }, events);
@@ -134,6 +135,7 @@ public class StageTests
 
 			Engine.Run(1.2f, 0.1f);
 			Assert.Equal(new[] { "start", "boss", "delayed", "completed" }, events);
+			Assert.Equal(nCompleted + 1, GameStatistics.StagesCompleted);
 			Assert.False(coStage.isGameOver());
 			Assert.Equal((int)StageDataConsole.EStageStatus.COMPLETED, PlayerPrefsWrapper.GetInt("Stage2Status", 0));
 		}
@@ -161,9 +163,11 @@ public class StageTests
 			Assert.Equal(0, nGameOver);		// not started yet
 
 			StageBuilder.SendShipIn();
+			int nFailed = GameStatistics.StagesFailed;
 			coStage.EvGameOver();
 			coStage.EvGameOver();
 			Assert.Equal(1, nGameOver);
+			Assert.Equal(nFailed + 1, GameStatistics.StagesFailed);
 			Assert.True(coStage.isGameOver());
 
 			// the boss dying after the ship does not complete the stage

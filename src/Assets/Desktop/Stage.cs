@@ -176,6 +176,7 @@ public class Stage : TSingleton<Stage>
 		stage_state = eStageState.GameOver;
 
 		GameStatistics.IncStageFailed();
+		++GameStatistics.StagesFailed;
 		GameStatistics.AllShipsLost(true);
 
 		if (EventGameOver != null)
@@ -187,6 +188,7 @@ public class Stage : TSingleton<Stage>
 		stage_state = eStageState.GameCompleted;
 
 		GameStatistics.IncStageCompleted();
+		++GameStatistics.StagesCompleted;
 
 		// The stage selector unlocks the next stage once this one is completed (StageDataNormalConsole).
 		if (!GameSettings.IsSelectedTournamentStage)
