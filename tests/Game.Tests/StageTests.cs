@@ -305,6 +305,12 @@ public class StageTests
 			coStage.UsePornoPoints();
 			coStage.AddPoints(10);
 			Assert.Equal(40, coStage.Points);
+
+			// the difficulty's score multiplier (raised at each lap of an endless stage) counts too
+			GameSettings.SelectedDifficulty = EGameDifficulty.Default;
+			new GameObject("GlobalGameData").AddComponent<GlobalGameData>().difficultyNormal = new DifficultyLevel { scoreMultiplier = 1.5f };
+			coStage.AddPoints(10);
+			Assert.Equal(55, coStage.Points);
 		}
 		finally
 		{

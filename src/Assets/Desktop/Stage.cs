@@ -277,7 +277,8 @@ public class Stage : TSingleton<Stage>
 	#region Score
 	public void AddPoints(int nPoints)
 	{
-		m_nPoints += nPoints * (m_nPornoLevel + 1);
+		float fMultiplier = TSingleton<GlobalGameData>.IsSingletonCreated ? TSingleton<GlobalGameData>.singleton.GetScoreMultiplier(GameSettings.SelectedDifficulty) : 1.0f;
+		m_nPoints += Mathf.RoundToInt(nPoints * (m_nPornoLevel + 1) * fMultiplier);
 	}
 
 	/// <summary>
