@@ -154,6 +154,25 @@ public class GameplayRuleTests
 		Assert.Equal(300, coStage.Points);
 	}
 
+	// An energy shield bonus gives a ship without one its energy shield, with the charge collected.
+	[Fact]
+	public void AnEnergyShieldBonusGivesTheShipItsEnergyShield()
+	{
+		MakeLevel()._EnableWeapons = false;
+		Player coShip = ShipBuilder.MakeShip<Player>(GameCamera.singleton, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		coShip._EnergyShieldPrefab = Resources.Load<GameObject>("G5b/EnergyShield");
+		coShip._EnergyShieldPrefab.AddComponent<ShipEquipment_EnergyShield>();
+		FlyShipIn(coShip);
+		Assert.Null(Object.FindObjectOfType<ShipEquipment_EnergyShield>());
+
+		MakeBonus<BonusEnergyShield>(coShip.Position);
+		Engine.Run(0.1f, 0.05f);
+		Assert.Equal(1, SaveGame.CollectedNumEnergyShield);
+		Object.FindObjectOfType<ShipEquipment_EnergyShield>().ActivateOnce();
+		coShip.TakeDamage(5.0f, coShip.Position);
+		Assert.Equal(coShip.CurrentMaxShield, coShip.Shield);
+	}
+
 	// The single shot's upgrade level picks its bullet and its damage (the level's share of the way to the next weapon
 	// level); each single-shot bonus shortens the time between shots, up to the last upgrade; a lost ship drops the
 	// upgrades it collected as bonuses.

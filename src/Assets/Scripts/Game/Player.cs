@@ -390,6 +390,7 @@ public class Player : MonoBehaviour
 		BonusShield.EventShieldCollected		+= EvCollectedShield;
 		BonusSingleShot.EventSingleShotCollected+= EvSingleShotCollected;
 		BonusMissile.EventMissileCollected		+= EvMissileCollected;
+		BonusEnergyShield.EventEnergyShieldCollected+= EvCollectedEnergyShield;
 
 		DialogGamePanel.EventBtnEnergyShieldPressed	+= EvBtnEnergyShieldPressed;
 		DialogGamePanel.EventBtnLaserPressed		+= EvBtnlaserPressed;
