@@ -147,8 +147,8 @@ public class ShipTests
 		GameSettings.ControlType = GameSettings.EControlType.TOUCH;
 	}
 
-	// J12: with the mouse the ship flies to the pointer's point on the main plane, banks on the spring (RK4)
-	// while it moves, and the camera slides after it.
+	// J12: with the mouse (taken again after a gamepad) the ship flies to the pointer's point on the main plane,
+	// banks on the spring (RK4) while it moves, and the camera slides after it.
 	[Fact]
 	public void TheShipFollowsTheMouseBanksAndTheCameraFollows()
 	{
@@ -156,6 +156,12 @@ public class ShipTests
 		GameCamera coCamera = StageBuilder.MakeCamera();
 		coCamera.LevelWidth = 2.0f;
 		new GameObject("GameInput").AddComponent<GameInput>();
+		Engine.SetJoystickNames("Gamepad A");
+		ConsoleDialogBuilder.PushAxis("<Gamepad1_PC> Fire", 1.0f);		// gamepad 2 used in the menus
+		Engine.SetMouseButton(0, true);
+		Engine.Step(0.05f);
+		Engine.SetMouseButton(0, false);
+		Engine.Step(0.05f);
 		Player coShip = ShipBuilder.MakeShip<Player>(coCamera, ShipBuilder.MakeBulletPrefab(), 1.0f);
 		Engine.SetMousePosition(new Vector3(Screen.width * 0.5f, Screen.height * 0.3f, 0.0f));
 

@@ -260,6 +260,13 @@ public class GameInput : MonoBehaviour
 
 		if (GameSettings.MouseEnabled)
 		{
+			m_nLastUsedGamePadID = KEYBOARD_GAMEPAD_ID;
+
+			if (!m_bDefaultGamePadLocked)
+			{
+				SetDefaultGamePad(KEYBOARD_GAMEPAD_ID);
+			}
+
 			SetGamePadActive(false);
 		}
 
