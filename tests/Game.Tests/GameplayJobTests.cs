@@ -622,12 +622,13 @@ public class HumanTests
 		return coRenderer;
 	}
 
-	// A human to rescue (rescue range 2, rescue time 1 s, 500 points) standing at vPosition.
+	// A human to rescue (rescue range 2, rescue time 1 s, 500 points) standing on the ground, 2.5 below vPosition on
+	// the ship's plane.
 	internal static Human MakeHuman(Vector3 vPosition)
 	{
 		GameObject go = new GameObject("Human");
 		go.SetActive(false);
-		go.transform.position = vPosition;
+		go.transform.position = vPosition - new Vector3(0.0f, 2.5f, 0.0f);
 		go.AddComponent<AudioSource>();
 		Human coHuman = go.AddComponent<Human>();
 		coHuman.collectRadius = 2.0f;
@@ -642,7 +643,7 @@ public class HumanTests
 		Part(go, "Ring", out tr);
 		coHuman.ring = tr.gameObject;
 		Part(go, "Progress", out coHuman.progressRing);
-		Part(go, "Line", out coHuman.lineRenderer);
+		Part(go, "Line", out coHuman.lineRenderer).gameObject.AddComponent<MeshFilter>();
 		coHuman.gradient = new Human.GradientKey[] { new Human.GradientKey { time = 0.0f, color = Color.red }, new Human.GradientKey { time = 1.0f, color = Color.green } };
 		coHuman._TextBubbleFadeInScale = new AnimationCurve();
 		coHuman._TextBubbleSwitchScale = new AnimationCurve();
