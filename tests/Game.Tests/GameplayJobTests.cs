@@ -156,6 +156,7 @@ public class ShipTests
 		GameCamera coCamera = StageBuilder.MakeCamera();
 		coCamera.LevelWidth = 2.0f;
 		new GameObject("GameInput").AddComponent<GameInput>();
+		GameInput.IsActive = true;		// as the menus leave it
 		Engine.SetJoystickNames("Gamepad A");
 		ConsoleDialogBuilder.PushAxis("<Gamepad1_PC> Fire", 1.0f);		// gamepad 2 used in the menus
 		Engine.SetMouseButton(0, true);
@@ -475,14 +476,18 @@ public class CoopTests
 
 	// A second gamepad is plugged in while the co-op dialog is up at the stage's start; its Enter (on a PC pad
 	// the "Fire" button of its axis set) joins a second player: the stage's co-op ship takes that gamepad, flies
-	// in beside the first and flies with it. Another pad's Enter then joins no one.
+	// in beside the first and flies with it. Another pad's Enter then joins no one. The first ship flies with the
+	// wingmen of its cards.
 	// J31
 	[Fact]
 	public void ASecondPlayerJoinsInFlightWithItsOwnGamepad()
 	{
+		PlayerPrefsWrapper.SetIntSecure("CCard2", 1);		// the wingman cards
+		PlayerPrefsWrapper.SetIntSecure("CCard3", 1);
 		Stage coStage = StageBuilder.MakeStage();
 		Player coFirst = ShipBuilder.MakeShip<Player>(StageBuilder.MakeCamera(), ShipBuilder.MakeBulletPrefab(), 1.0f);
 		coStage._SecondPlayerPrefab = ShipBuilder.MakeShip<PlayerCoop>(null, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		coStage._WingmanPrefab = ShipBuilder.MakeShip<PlayerWingman>(null, ShipBuilder.MakeBulletPrefab(), 1.0f);
 		DialogManager coManager = ConsoleDialogBuilder.MakeManager();		// its input on, as the fade screen leaves it
 		GameObject goDialog = new GameObject("DialogStartCoop");
 		goDialog.SetActive(false);
@@ -519,6 +524,11 @@ public class CoopTests
 			Assert.True(coFirst.IsFlying);
 			Assert.Equal(GameSettings.EControlType.JOYSTICK, coSecond.ControllerType);
 			Assert.Equal(0.0f, coSecond.Position.y, 2);
+			PlayerWingman[] wingmen = Object.FindObjectsOfType<PlayerWingman>();
+			Assert.Equal(2, wingmen.Length);		// one on each side of the first
+			Assert.Equal(coFirst.Position.x, (wingmen[0].Position.x + wingmen[1].Position.x) * 0.5f, 1);
+			Assert.Equal(2.0f, Mathf.Abs(wingmen[0].Position.x - wingmen[1].Position.x), 1);
+			Assert.Equal(Player.EState.WINGMAN_FLYING, wingmen[0].FlyingState);
 		}
 		finally
 		{

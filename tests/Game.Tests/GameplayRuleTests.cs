@@ -277,15 +277,18 @@ public class GameplayRuleTests
 	}
 
 	// In co-op a lost ship comes back after the revive delay while the other flies, whole and safe from hits for the
-	// revive time; the game is over only when both are lost, and then neither comes back.
+	// revive time (with the ghost card it flies on as a ghost until then); the game is over only when both are lost,
+	// and then neither comes back.
 	[Fact]
 	public void InCoopALostShipComesBackWhileTheOtherFliesAndBothLostEndTheGame()
 	{
+		PlayerPrefsWrapper.SetIntSecure("CCard7", 1);
 		Stage coStage = MakeLevel();
 		coStage._ReviveDelay = 1.0f;
 		coStage._ReviveTime = 1.0f;
 		Player coFirst = ShipBuilder.MakeShip<Player>(GameCamera.singleton, ShipBuilder.MakeBulletPrefab(), 1.0f);
 		coStage._SecondPlayerPrefab = ShipBuilder.MakeShip<PlayerCoop>(null, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		coStage._GhostPrefab = ShipBuilder.MakeShip<PlayerGhost>(null, ShipBuilder.MakeBulletPrefab(), 1.0f);
 		try
 		{
 			FlyShipIn(coFirst);
@@ -299,7 +302,10 @@ public class GameplayRuleTests
 			Assert.True(coSecond.IsDestroyed);
 			Assert.False(coSecond.gameObject.activeSelf);
 			Assert.True(coStage.isGameActive());
+			PlayerGhost coGhost = Object.FindObjectOfType<PlayerGhost>();
+			Assert.Equal(2, coGhost.ControllerIdx);
 			Engine.Run(1.1f, 0.05f);
+			Assert.True(coGhost == null);
 			Assert.True(coSecond.gameObject.activeSelf);
 			Assert.Equal(Player.EState.REVIVING, coSecond.FlyingState);
 			Assert.Equal(coSecond.CurrentMaxShield, coSecond.Shield);

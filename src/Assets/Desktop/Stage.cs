@@ -39,6 +39,9 @@ public class Stage : TSingleton<Stage>
 	public float _ReviveDelay = 3.0f;				// co-op: a destroyed ship comes back after this, while the other flies
 	public float _ReviveTime = 2.0f;
 	public PlayerCoop _SecondPlayerPrefab;
+	public PlayerWingman _WingmanPrefab;			// the wingman cards' ships
+	public Vector3 _WingmanOffset = new Vector3(1.0f, 0.0f, -0.5f);	// the right wingman's from the ship; the left one's mirrored
+	public PlayerGhost _GhostPrefab;				// the ghost card's: a lost co-op ship flies on as a ghost until it is revived
 	public int[] _PornoPointsLevels = new int[] { 0, 10, 25, 50, 100 };	// points that open each multiplier level
 	public GameObject _SfxPornoPointsLost;
 
@@ -163,6 +166,11 @@ public class Stage : TSingleton<Stage>
 		if (TSingleton<MissionsManager>.IsSingletonCreated)
 			TSingleton<MissionsManager>.singleton.StartAllMissions();
 
+		if (_WingmanPrefab != null && TSingleton<CardsManager>.singleton.HasLeftWingman)
+			((PlayerWingman)Instantiate(_WingmanPrefab)).Init(new Vector3(-_WingmanOffset.x, _WingmanOffset.y, _WingmanOffset.z), Player.singleton);
+		if (_WingmanPrefab != null && TSingleton<CardsManager>.singleton.HasRightWingman)
+			((PlayerWingman)Instantiate(_WingmanPrefab)).Init(_WingmanOffset, Player.singleton);
+
 		if (EventStartGame != null)
 			EventStartGame();
 	}
@@ -236,7 +244,14 @@ public class Stage : TSingleton<Stage>
 
 	private IEnumerator RevivePlayer(Player player)
 	{
+		PlayerGhost coGhost = TSingleton<CardsManager>.singleton.HasCoopModeGhostEnabled ? (PlayerGhost)Instantiate(_GhostPrefab) : null;
+		if (coGhost != null)
+			coGhost.Init(player);
+
 		yield return new WaitForSeconds(_ReviveDelay);
+
+		if (coGhost != null)
+			Destroy(coGhost.gameObject);
 
 		if (isGameActive() && player != null && player.IsDestroyed)
 		{
