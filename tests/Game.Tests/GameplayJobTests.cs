@@ -147,8 +147,8 @@ public class ShipTests
 		GameSettings.ControlType = GameSettings.EControlType.TOUCH;
 	}
 
-	// J12: with the mouse the ship flies to the pointer's point on the main plane, banks on the spring (RK4)
-	// while it moves, and the camera slides after it.
+	// J12: with the mouse (taken again after a gamepad) the ship flies to the pointer's point on the main plane,
+	// banks on the spring (RK4) while it moves, and the camera slides after it.
 	[Fact]
 	public void TheShipFollowsTheMouseBanksAndTheCameraFollows()
 	{
@@ -156,6 +156,13 @@ public class ShipTests
 		GameCamera coCamera = StageBuilder.MakeCamera();
 		coCamera.LevelWidth = 2.0f;
 		new GameObject("GameInput").AddComponent<GameInput>();
+		GameInput.IsActive = true;		// as the menus leave it
+		Engine.SetJoystickNames("Gamepad A");
+		ConsoleDialogBuilder.PushAxis("<Gamepad1_PC> Fire", 1.0f);		// gamepad 2 used in the menus
+		Engine.SetMouseButton(0, true);
+		Engine.Step(0.05f);
+		Engine.SetMouseButton(0, false);
+		Engine.Step(0.05f);
 		Player coShip = ShipBuilder.MakeShip<Player>(coCamera, ShipBuilder.MakeBulletPrefab(), 1.0f);
 		Engine.SetMousePosition(new Vector3(Screen.width * 0.5f, Screen.height * 0.3f, 0.0f));
 
@@ -469,14 +476,18 @@ public class CoopTests
 
 	// A second gamepad is plugged in while the co-op dialog is up at the stage's start; its Enter (on a PC pad
 	// the "Fire" button of its axis set) joins a second player: the stage's co-op ship takes that gamepad, flies
-	// in beside the first and flies with it. Another pad's Enter then joins no one.
+	// in beside the first and flies with it. Another pad's Enter then joins no one. The first ship flies with the
+	// wingmen of its cards.
 	// J31
 	[Fact]
 	public void ASecondPlayerJoinsInFlightWithItsOwnGamepad()
 	{
+		PlayerPrefsWrapper.SetIntSecure("CCard2", 1);		// the wingman cards
+		PlayerPrefsWrapper.SetIntSecure("CCard3", 1);
 		Stage coStage = StageBuilder.MakeStage();
 		Player coFirst = ShipBuilder.MakeShip<Player>(StageBuilder.MakeCamera(), ShipBuilder.MakeBulletPrefab(), 1.0f);
 		coStage._SecondPlayerPrefab = ShipBuilder.MakeShip<PlayerCoop>(null, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		coStage._WingmanPrefab = ShipBuilder.MakeShip<PlayerWingman>(null, ShipBuilder.MakeBulletPrefab(), 1.0f);
 		DialogManager coManager = ConsoleDialogBuilder.MakeManager();		// its input on, as the fade screen leaves it
 		GameObject goDialog = new GameObject("DialogStartCoop");
 		goDialog.SetActive(false);
@@ -513,6 +524,11 @@ public class CoopTests
 			Assert.True(coFirst.IsFlying);
 			Assert.Equal(GameSettings.EControlType.JOYSTICK, coSecond.ControllerType);
 			Assert.Equal(0.0f, coSecond.Position.y, 2);
+			PlayerWingman[] wingmen = Object.FindObjectsOfType<PlayerWingman>();
+			Assert.Equal(2, wingmen.Length);		// one on each side of the first
+			Assert.Equal(coFirst.Position.x, (wingmen[0].Position.x + wingmen[1].Position.x) * 0.5f, 1);
+			Assert.Equal(2.0f, Mathf.Abs(wingmen[0].Position.x - wingmen[1].Position.x), 1);
+			Assert.Equal(Player.EState.WINGMAN_FLYING, wingmen[0].FlyingState);
 		}
 		finally
 		{
@@ -616,12 +632,13 @@ public class HumanTests
 		return coRenderer;
 	}
 
-	// A human to rescue (rescue range 2, rescue time 1 s, 500 points) standing at vPosition.
+	// A human to rescue (rescue range 2, rescue time 1 s, 500 points) standing on the ground, 2.5 below vPosition on
+	// the ship's plane.
 	internal static Human MakeHuman(Vector3 vPosition)
 	{
 		GameObject go = new GameObject("Human");
 		go.SetActive(false);
-		go.transform.position = vPosition;
+		go.transform.position = vPosition - new Vector3(0.0f, 2.5f, 0.0f);
 		go.AddComponent<AudioSource>();
 		Human coHuman = go.AddComponent<Human>();
 		coHuman.collectRadius = 2.0f;
@@ -636,7 +653,7 @@ public class HumanTests
 		Part(go, "Ring", out tr);
 		coHuman.ring = tr.gameObject;
 		Part(go, "Progress", out coHuman.progressRing);
-		Part(go, "Line", out coHuman.lineRenderer);
+		Part(go, "Line", out coHuman.lineRenderer).gameObject.AddComponent<MeshFilter>();
 		coHuman.gradient = new Human.GradientKey[] { new Human.GradientKey { time = 0.0f, color = Color.red }, new Human.GradientKey { time = 1.0f, color = Color.green } };
 		coHuman._TextBubbleFadeInScale = new AnimationCurve();
 		coHuman._TextBubbleSwitchScale = new AnimationCurve();

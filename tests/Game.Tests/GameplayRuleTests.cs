@@ -106,6 +106,7 @@ public class GameplayRuleTests
 			Engine.Step(0.05f);
 			Assert.Equal(11.0f, coShip.Shield);
 			Assert.Equal(1, nTookDamage);
+			Assert.True(coStage._Stats_ShipTookDamage);		// no untouched bonus
 			Assert.DoesNotContain(Object.FindObjectsOfType<BulletSimple>(), b => b.name == "HostileBullet");
 
 			Object.FindObjectOfType<ShipEquipment_EnergyShield>().ActivateOnce();
@@ -151,6 +152,25 @@ public class GameplayRuleTests
 		}
 		Assert.Equal(new[] { 9.0f, 11.0f, 11.0f }, shields);
 		Assert.Equal(300, coStage.Points);
+	}
+
+	// An energy shield bonus gives a ship without one its energy shield, with the charge collected.
+	[Fact]
+	public void AnEnergyShieldBonusGivesTheShipItsEnergyShield()
+	{
+		MakeLevel()._EnableWeapons = false;
+		Player coShip = ShipBuilder.MakeShip<Player>(GameCamera.singleton, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		coShip._EnergyShieldPrefab = Resources.Load<GameObject>("G5b/EnergyShield");
+		coShip._EnergyShieldPrefab.AddComponent<ShipEquipment_EnergyShield>();
+		FlyShipIn(coShip);
+		Assert.Null(Object.FindObjectOfType<ShipEquipment_EnergyShield>());
+
+		MakeBonus<BonusEnergyShield>(coShip.Position);
+		Engine.Run(0.1f, 0.05f);
+		Assert.Equal(1, SaveGame.CollectedNumEnergyShield);
+		Object.FindObjectOfType<ShipEquipment_EnergyShield>().ActivateOnce();
+		coShip.TakeDamage(5.0f, coShip.Position);
+		Assert.Equal(coShip.CurrentMaxShield, coShip.Shield);
 	}
 
 	// The single shot's upgrade level picks its bullet and its damage (the level's share of the way to the next weapon
@@ -257,15 +277,18 @@ public class GameplayRuleTests
 	}
 
 	// In co-op a lost ship comes back after the revive delay while the other flies, whole and safe from hits for the
-	// revive time; the game is over only when both are lost, and then neither comes back.
+	// revive time (with the ghost card it flies on as a ghost until then); the game is over only when both are lost,
+	// and then neither comes back.
 	[Fact]
 	public void InCoopALostShipComesBackWhileTheOtherFliesAndBothLostEndTheGame()
 	{
+		PlayerPrefsWrapper.SetIntSecure("CCard7", 1);
 		Stage coStage = MakeLevel();
 		coStage._ReviveDelay = 1.0f;
 		coStage._ReviveTime = 1.0f;
 		Player coFirst = ShipBuilder.MakeShip<Player>(GameCamera.singleton, ShipBuilder.MakeBulletPrefab(), 1.0f);
 		coStage._SecondPlayerPrefab = ShipBuilder.MakeShip<PlayerCoop>(null, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		coStage._GhostPrefab = ShipBuilder.MakeShip<PlayerGhost>(null, ShipBuilder.MakeBulletPrefab(), 1.0f);
 		try
 		{
 			FlyShipIn(coFirst);
@@ -279,7 +302,10 @@ public class GameplayRuleTests
 			Assert.True(coSecond.IsDestroyed);
 			Assert.False(coSecond.gameObject.activeSelf);
 			Assert.True(coStage.isGameActive());
+			PlayerGhost coGhost = Object.FindObjectOfType<PlayerGhost>();
+			Assert.Equal(2, coGhost.ControllerIdx);
 			Engine.Run(1.1f, 0.05f);
+			Assert.True(coGhost == null);
 			Assert.True(coSecond.gameObject.activeSelf);
 			Assert.Equal(Player.EState.REVIVING, coSecond.FlyingState);
 			Assert.Equal(coSecond.CurrentMaxShield, coSecond.Shield);

@@ -36,6 +36,9 @@ public class Stage : TSingleton<Stage>
 	public float _ReviveDelay = 3.0f;
 	public float _ReviveTime = 2.0f;
 	public PlayerCoop _SecondPlayerPrefab;
+	public PlayerWingman _WingmanPrefab;			// the wingman cards' ships
+	public Vector3 _WingmanOffset = new Vector3(1.0f, 0.0f, -0.5f);	// the right wingman's from the ship; the left one's mirrored
+	public PlayerGhost _GhostPrefab;				// the ghost card's: a lost co-op ship flies on as a ghost until it is revived
 	public int[] _PornoPointsLevels = new int[] { 0, 10, 25, 50, 100 };	// points that open each multiplier level
 	public GameObject _SfxPornoPointsLost;
 
@@ -86,6 +89,7 @@ public class Stage : TSingleton<Stage>
 		DialogPauseMenu.EventQuitStage += EvQuitGame;
 		DialogGamePanel.EventBtnNextPressed += EvQuitGame;
 		Player.EventPlayerDestroyed += EvPlayerDestroyed;
+		Player.EventShipTookDamage += EvShipTookDamage;
 		Boss.EventBossKilled += EvBossKilled;
 		BonusStar.EventStarCollected += EvStarCollected;
 		Bonus.EventCreated += EvBonusCreated;
@@ -105,6 +109,7 @@ public class Stage : TSingleton<Stage>
 		DialogPauseMenu.EventQuitStage -= EvQuitGame;
 		DialogGamePanel.EventBtnNextPressed -= EvQuitGame;
 		Player.EventPlayerDestroyed -= EvPlayerDestroyed;
+		Player.EventShipTookDamage -= EvShipTookDamage;
 		Boss.EventBossKilled -= EvBossKilled;
 		BonusStar.EventStarCollected -= EvStarCollected;
 		Bonus.EventCreated -= EvBonusCreated;
@@ -158,6 +163,11 @@ public class Stage : TSingleton<Stage>
 		if (TSingleton<MissionsManager>.IsSingletonCreated)
 			TSingleton<MissionsManager>.singleton.StartAllMissions();
 
+		if (_WingmanPrefab != null && TSingleton<CardsManager>.singleton.HasLeftWingman)
+			((PlayerWingman)Instantiate(_WingmanPrefab)).Init(new Vector3(-_WingmanOffset.x, _WingmanOffset.y, _WingmanOffset.z), Player.singleton);
+		if (_WingmanPrefab != null && TSingleton<CardsManager>.singleton.HasRightWingman)
+			((PlayerWingman)Instantiate(_WingmanPrefab)).Init(_WingmanOffset, Player.singleton);
+
 		if (EventStartGame != null)
 			EventStartGame();
 	}
@@ -171,6 +181,7 @@ public class Stage : TSingleton<Stage>
 		stage_state = eStageState.GameOver;
 
 		GameStatistics.IncStageFailed();
+		++GameStatistics.StagesFailed;
 		GameStatistics.AllShipsLost(true);
 
 		if (EventGameOver != null)
@@ -182,6 +193,7 @@ public class Stage : TSingleton<Stage>
 		stage_state = eStageState.GameCompleted;
 
 		GameStatistics.IncStageCompleted();
+		++GameStatistics.StagesCompleted;
 
 		// The stage selector unlocks the next stage once this one is completed (StageDataNormalConsole).
 		if (!GameSettings.IsSelectedTournamentStage)
@@ -226,7 +238,14 @@ public class Stage : TSingleton<Stage>
 
 	private IEnumerator RevivePlayer(Player player)
 	{
+		PlayerGhost coGhost = TSingleton<CardsManager>.singleton.HasCoopModeGhostEnabled ? (PlayerGhost)Instantiate(_GhostPrefab) : null;
+		if (coGhost != null)
+			coGhost.Init(player);
+
 		yield return new WaitForSeconds(_ReviveDelay);
+
+		if (coGhost != null)
+			Destroy(coGhost.gameObject);
 
 		if (isGameActive() && player != null && player.IsDestroyed)
 		{
@@ -267,7 +286,8 @@ public class Stage : TSingleton<Stage>
 	#region Score
 	public void AddPoints(int nPoints)
 	{
-		m_nPoints += nPoints * (m_nPornoLevel + 1);
+		float fMultiplier = TSingleton<GlobalGameData>.IsSingletonCreated ? TSingleton<GlobalGameData>.singleton.GetScoreMultiplier(GameSettings.SelectedDifficulty) : 1.0f;
+		m_nPoints += Mathf.RoundToInt(nPoints * (m_nPornoLevel + 1) * fMultiplier);
 	}
 
 	/// <summary>
@@ -386,6 +406,11 @@ public class Stage : TSingleton<Stage>
 		}
 
 		GameStatistics.UnitsTotal += _Stats_UnitsTotal;
+	}
+
+	private void EvShipTookDamage(Player player)
+	{
+		_Stats_ShipTookDamage = true;
 	}
 
 	// A big star is worth 5 (BonusManager.EmitStarsBold), as the totals count; the stars are the player's at once.
