@@ -14,6 +14,7 @@ public static class Levels
 		goSystem.AddComponent<SystemVersion>();
 
 		new GameObject("GameInput").AddComponent<GameInput>();
+		new GameObject("LocalizationManager").AddComponent<LocalizationManager>();
 
 		GameObject goQuality = Inactive("QualityManager", null);
 		QualityManager coQuality = goQuality.AddComponent<QualityManager>();
@@ -28,20 +29,13 @@ public static class Levels
 		}
 		goQuality.SetActive(true);
 
-		new GameObject("ScreenManager").AddComponent<ScreenManager>();
+		GameObject goScreen = new GameObject("ScreenManager");
+		goScreen.AddComponent<Camera>();
+		goScreen.AddComponent<ScreenManager>();
 
 		BuildGUICamera();
 
-		GameObject goFade = Inactive("FadeScreen", null);
-		FadeScreen coFade = goFade.AddComponent<FadeScreen>();
-		coFade._Camera = goFade.AddComponent<Camera>();
-		coFade._DialogInOut = Fade(Child("FadeInOut", goFade.transform));
-		coFade._TextLoadingFade = Fade(Child("TextLoading", goFade.transform));
-		coFade._TextLoadingFade._HideOnAction = DialogInOut.EHideType.ON_AWAKE;
-		GameObject goNews = Inactive("DialogNews", goFade.transform);
-		coFade._DialogNews = goNews.AddComponent<DialogNews>();
-		coFade._DialogNews._Components = new TDialogComponent[0];
-		goFade.SetActive(true);
+		BuildFadeScreen();
 
 		GameObject goLoading = Inactive("LevelLoadingScreen", null);
 		LevelLoadingScreen coLoading = goLoading.AddComponent<LevelLoadingScreen>();
@@ -65,41 +59,849 @@ public static class Levels
 		goTitle.SetActive(true);
 	}
 
-	// The main menu: its camera, music and the dialog manager with the PC main menu dialog.
+	// The fade screen (kept across levels) with its loading text, the news that it shows while a stage loads and the
+	// Next button that it waits for.
+	public static FadeScreen BuildFadeScreen()
+	{
+		GameObject goFade = Inactive("FadeScreen", null);
+		FadeScreen coFade = goFade.AddComponent<FadeScreen>();
+		coFade._Camera = goFade.AddComponent<Camera>();
+		goFade.AddComponent<AudioSource>();
+		coFade._DialogInOut = Fade(Child("FadeInOut", goFade.transform));
+		coFade._TextLoadingFade = Fade(Child("TextLoading", goFade.transform));
+		coFade._TextLoadingFade._HideOnAction = DialogInOut.EHideType.ON_AWAKE;
+		DialogFadeInOut coNext = Fade(Child("ButtonNext", goFade.transform));
+		coNext._HideOnAction = DialogInOut.EHideType.ON_AWAKE;
+		coFade._ButtonNext = coNext;
+		coFade._BtnNextBlinking = coNext.gameObject.AddComponent<BlinkRenderer>();
+		coFade._BtnNextBlinking._Renderer = new Renderer[0];
+		coFade._BtnNextBlinking._TextRenderer = new TextMesh[0];
+		coFade._DialogNews = BuildNewsDialog(goFade.transform);
+		goFade.SetActive(true);
+		return coFade;
+	}
+
+	// The news: a friend's statistics against the player's, a friend's news, a friend's plane to rescue, or a hint.
+	static DialogNews BuildNewsDialog(Transform coParent)
+	{
+		DialogNews coNews = Inactive("DialogNews", coParent).AddComponent<DialogNews>();
+		Transform coRoot = coNews.transform;
+		coNews._Components = new TDialogComponent[0];
+		coNews._StatsRoot = Child("Stats", coRoot);
+		Transform coStats = coNews._StatsRoot.transform;
+		coNews._BarL = Child("BarL", coStats);
+		coNews._BarR = Child("BarR", coStats);
+		coNews._AvatarPivotL = Child("AvatarPivotL", coStats);
+		coNews._AvatarPivotR = Child("AvatarPivotR", coStats);
+		coNews._AvatarL = Quad("AvatarL", coStats).gameObject;
+		coNews._AvatarR = Quad("AvatarR", coStats).gameObject;
+		coNews._AliasL = Text("AliasL", coStats);
+		coNews._AliasR = Text("AliasR", coStats);
+		coNews._ValueL = Text("ValueL", coStats);
+		coNews._ValueR = Text("ValueR", coStats);
+		coNews._IconL = Quad("IconL", coStats).gameObject;
+		coNews._IconR = Quad("IconR", coStats).gameObject;
+		coNews._Title = Text("Title", coStats);
+		coNews._Icons = new Texture2D[4];
+		coNews._NewsRoot = Child("News", coRoot);
+		coNews._NewsAvatar = Quad("Avatar", coNews._NewsRoot.transform).gameObject;
+		coNews._NewsBossAvatar = Quad("BossAvatar", coNews._NewsRoot.transform).gameObject;
+		coNews._NewsAlias = Text("Alias", coNews._NewsRoot.transform);
+		coNews._NewsText_Stage = Text("Stage", coNews._NewsRoot.transform);
+		coNews._NewsText_ShipLost = Text("ShipLost", coNews._NewsRoot.transform);
+		coNews._ExtraPlaneRoot = Child("ExtraPlane", coRoot);
+		coNews._ExtraPlaneAvatar = Quad("Avatar", coNews._ExtraPlaneRoot.transform).gameObject;
+		coNews._ExtraPlaneAlias = Text("Alias", coNews._ExtraPlaneRoot.transform);
+		coNews._HintsRoot = Child("Hints", coRoot);
+		coNews._HintTexts = Text("Text", coNews._HintsRoot.transform);
+		coNews._TutorialoweHintsy = new string[] { "ID_HINT_01", "ID_HINT_02", "ID_HINT_03", "ID_HINT_04" };
+		coNews._PozostaleHintsy = new string[] { "ID_HINT_05", "ID_HINT_06", "ID_HINT_07", "ID_HINT_08", "ID_HINT_09", "ID_HINT_10", "ID_HINT_11", "ID_HINT_12" };
+		return coNews;
+	}
+
+	// The main menu: its camera, music, the cards and the dialog manager with the PC main menu dialog and the dialogs
+	// that it opens.
 	public static void BuildMainMenu()
 	{
-		GUICamera coGUICamera = BuildGUICamera();
-
 		GameObject goMusic = Inactive("MainMenuMusicManager", null);
 		MainMenuMusicManager coMusic = goMusic.AddComponent<MainMenuMusicManager>();
 		coMusic._Songs = new MusicData[] { new MusicData() };
 		coMusic._Songs[0]._Clip = new AudioClip();
 		goMusic.SetActive(true);
 
+		BuildCardsManager();
+
 		// The dialogs' prefabs are kept out of the level, under an inactive holder.
-		GameObject goPrefabs = Inactive("Prefabs", null);
-		GameObject goDialog = Child("DialogMainMenu", goPrefabs.transform);
-		goDialog.layer = DialogLayer;
-		goDialog.AddComponent<BoxCollider>().size = new Vector3(100.0f, 100.0f, 0.1f);
-		DialogMainMenuConsole coMenu = goDialog.AddComponent<DialogMainMenuConsole>();
-		coMenu._ButtonsMover = Mover("Buttons", goDialog.transform);
-		coMenu._ButtonsMoverConfirm = Mover("Confirm", goDialog.transform);
-		Fade(coMenu._ButtonsMoverConfirm.gameObject)._HideOnAction = DialogInOut.EHideType.ON_AWAKE;
+		Transform coPrefabs = Inactive("Prefabs", null).transform;
+		DialogMainMenuConsole coMenu = Dialog<DialogMainMenuConsole>("DialogMainMenu", coPrefabs);
+		coMenu._ButtonsMover = Mover("Buttons", coMenu.transform);
+		coMenu._ButtonsMoverConfirm = Mover("Confirm", coMenu.transform);
+		Hidden(coMenu._ButtonsMoverConfirm.gameObject);
 		string[] vNames = { "Btn_MainMenu_ExitGame", "Btn_MainMenu_Options", "Btn_MainMenu_Leaderboard", "Btn_MainMenu_Start", "Btn_MainMenu_Gplus", "Btn_MainMenu_Cards", "Btn_MainMenu_Stats", "Btn_MainMenu_Help", "Btn_MainMenu_No", "Btn_MainMenu_Yes" };
 		coMenu._Components = new TDialogComponent[vNames.Length];
 		for (int i = 0; i < vNames.Length; ++i)
 		{
-			coMenu._Components[i] = Button(vNames[i], (i < 8 ? coMenu._ButtonsMover : coMenu._ButtonsMoverConfirm).transform);
+			coMenu._Components[i] = Button<BtnSelectOption>(vNames[i], (i < 8 ? coMenu._ButtonsMover : coMenu._ButtonsMoverConfirm).transform);
 		}
-		goDialog.transform.position = new Vector3(0.0f, 0.0f, 10.0f);
+		coMenu.gameObject.SetActive(true);
+
+		DialogHelp coHelp = Dialog<DialogHelp>("DialogHelp", coPrefabs);
+		coHelp._Components = new TDialogComponent[] { BackButton(coHelp.transform) };
+		coHelp.gameObject.SetActive(true);
+
+		DialogManager coManager = BuildDialogManager(coMenu, BuildOptionsDialog(coPrefabs), coHelp, BuildStatsDialog(coPrefabs), BuildLeaderboardsDialog(coPrefabs), BuildBestiaryDialog(coPrefabs));
+		coManager._Camera3D = Child("Camera3D", coManager.transform).AddComponent<Camera>();
+	}
+
+	// The options dialog as the main menu holds it: its options on one mover, "no" and "yes" on the other.
+	public static DialogOptionsConsole BuildOptionsDialog(Transform coParent)
+	{
+		DialogOptionsConsole coOptions = Dialog<DialogOptionsConsole>("DialogOptions", coParent);
+		Transform coRoot = coOptions.transform;
+		coOptions._ButtonsMover = Mover("Buttons", coRoot);
+		coOptions._ButtonsMoverConfirm = Mover("Confirm", coRoot);
+		Hidden(coOptions._ButtonsMoverConfirm.gameObject);
+		coOptions._ProgressRingYesNo = Child("ProgressRing", coRoot).AddComponent<ProgressRingCounter>();
+		coOptions._BtnYesNoQuestion = Text("Question", coRoot);
+		coOptions._BtnCloud = Button<BtnSelectOptionCloud>("Btn_Options_Cloud", coRoot);
+		coOptions._BtnCloud._EnabledSlider = ItemsSlider(coOptions._BtnCloud.transform);
+		coOptions._BtnResolutions = Button<BtnSelectOptionResolution>("Btn_Options_Resolution", coRoot);
+		coOptions._BtnResolutions._ItemSlider = ItemsSlider(coOptions._BtnResolutions.transform);
+		BtnSelectOptionMusic coMusic = Button<BtnSelectOptionMusic>("Btn_Options_Music", coRoot);
+		coMusic._VolumeSlider = Child("VolumeSlider", coMusic.transform).AddComponent<VerticalSliderConsole>();
+		coMusic._VolumeSlider._Indicator = Child("Indicator", coMusic._VolumeSlider.transform).transform;
+		coMusic._VolumeSlider._RendererValueBar = coMusic._VolumeSlider.gameObject.AddComponent<MeshRenderer>();
+		coOptions._Components = new TDialogComponent[]
+		{
+			coOptions._BtnCloud,
+			Button<BtnSelectOption>("Btn_Options_Mouse", coRoot),
+			coOptions._BtnResolutions,
+			Button<BtnSelectOption>("Btn_Options_Quality", coRoot),
+			Button<BtnSelectOption>("Btn_Options_Language", coRoot),
+			Button<BtnSelectOption>("Btn_Options_Sfx", coRoot),
+			coMusic,
+			Button<BtnSelectOption>("Btn_Options_Credits", coRoot),
+			Button<BtnSelectOption>("Btn_Options_Reset_Progress", coRoot),
+			Button<BtnSelectOption>("Btn_Options_No", coRoot),
+			Button<BtnSelectOption>("Btn_Options_Yes", coRoot),
+		};
+		coOptions.gameObject.SetActive(true);
+		return coOptions;
+	}
+
+	// A list of items to pick from (cloud on/off, resolutions), fading in while its option is selected.
+	static VerticalSliderStringsConsole ItemsSlider(Transform coParent)
+	{
+		GameObject go = Child("Items", coParent);
+		VerticalSliderStringsConsole coSlider = go.AddComponent<VerticalSliderStringsConsole>();
+		coSlider._FadeInOut = Fade(go);
+		coSlider._Root = go.transform;
+		coSlider._Items = new TextMesh[0];
+		return coSlider;
+	}
+
+	// The player's statistics, each figure a text.
+	static DialogStats BuildStatsDialog(Transform coParent)
+	{
+		DialogStats coStats = Dialog<DialogStats>("DialogStats", coParent);
+		Transform coRoot = coStats.transform;
+		coStats._CurrentDate = Text("CurrentDate", coRoot);
+		coStats._UnitsDestroyed = Text("UnitsDestroyed", coRoot);
+		coStats._ChainRecord = Text("ChainRecord", coRoot);
+		coStats._BulletsFired = Text("BulletsFired", coRoot);
+		coStats._Efficiency = Text("Efficiency", coRoot);
+		coStats._PlanesLost = Text("PlanesLost", coRoot);
+		coStats._TotalDistance = Text("TotalDistance", coRoot);
+		coStats._TournamentMaxDistance = Text("TournamentMaxDistance", coRoot);
+		coStats._StarsCollected = Text("StarsCollected", coRoot);
+		coStats._SurvivorsRescued = Text("SurvivorsRescued", coRoot);
+		coStats._SurvivorsleftBehind = Text("SurvivorsleftBehind", coRoot);
+		coStats._VipsRescued = Text("VipsRescued", coRoot);
+		coStats._FriendsRescued = Text("FriendsRescued", coRoot);
+		coStats._Components = new TDialogComponent[] { BackButton(coRoot) };
+		coStats.gameObject.SetActive(true);
+		return coStats;
+	}
+
+	// The leaderboards: the global one and the tournament's global, local and friends' ones, each on its button.
+	static DialogLeaderboards BuildLeaderboardsDialog(Transform coParent)
+	{
+		DialogLeaderboards coDialog = Dialog<DialogLeaderboards>("DialogLeaderboards", coParent);
+		Transform coRoot = coDialog.transform;
+		coDialog._BtnLogIn = Child("BtnLogIn", coRoot);
+		coDialog._BtnLogOut = Child("BtnLogOut", coRoot);
+		coDialog._DialogSocials = Fade(Child("Socials", coRoot));
+		coDialog._ButtonsMover = Mover("Buttons", coRoot);
+		LeaderboardControlerGlobal coGlobal = Leaderboard<LeaderboardControlerGlobal>("LeaderboardGlobal", coRoot);
+		coGlobal._SocialGlobalScore = Text("GlobalScore", coGlobal.transform);
+		coGlobal._FriendPrefab = FriendSlot(coParent);
+		coGlobal._AllItems = coGlobal._Scroll.transform;
+		LeaderboardControlerTGlobal coTGlobal = Leaderboard<LeaderboardControlerTGlobal>("LeaderboardTournamentGlobal", coRoot);
+		coTGlobal._FriendPrefab = coGlobal._FriendPrefab;
+		coTGlobal._AllItems = coTGlobal._Scroll.transform;
+		LeaderboardControlerTLocal coTLocal = Leaderboard<LeaderboardControlerTLocal>("LeaderboardTournamentLocal", coRoot);
+		coTLocal._FriendPrefab = coGlobal._FriendPrefab;
+		coTLocal._AllItems = coTLocal._Scroll.transform;
+		LeaderboardControlerTFriends coTFriends = Leaderboard<LeaderboardControlerTFriends>("LeaderboardTournamentFriends", coRoot);
+		coTFriends._FriendPrefab = coGlobal._FriendPrefab;
+		coTFriends._AllItems = coTFriends._Scroll.transform;
+		coDialog._LeaderboardGlobal = coGlobal;
+		coDialog._LeaderboardGlobalTournament = coTGlobal;
+		coDialog._LeaderboardLocalTournament = coTLocal;
+		coDialog._LeaderboardFriendsTournament = coTFriends;
+		LeaderboardControler[] vBoards = { coGlobal, coTGlobal, coTLocal, coTFriends };
+		string[] vNames = { "Btn_Global", "Btn_Tournament_Global", "Btn_Tournament_Local", "Btn_Tournament_Friends" };
+		coDialog._Components = new TDialogComponent[vNames.Length];
+		for (int i = 0; i < vNames.Length; ++i)
+		{
+			BtnSelectLeaderboard coButton = Button<BtnSelectLeaderboard>(vNames[i], coDialog._ButtonsMover.transform);
+			coButton._LeaderboardControler = vBoards[i];
+			coDialog._Components[i] = coButton;
+		}
+		coDialog.gameObject.SetActive(true);
+		return coDialog;
+	}
+
+	// A leaderboard: its status text, fade and the scroller of its entries.
+	public static T Leaderboard<T>(string strName, Transform coParent) where T : LeaderboardControler
+	{
+		GameObject go = Child(strName, coParent);
+		T coBoard = go.AddComponent<T>();
+		coBoard._Status = Text("Status", go.transform);
+		coBoard._Fade = Fade(Child("Fade", go.transform));
+		coBoard._Scroll = Child("Scroll", go.transform).AddComponent<DialogCOScrollerOpt>();
+		coBoard._Scroll._Slider = new DialogCOScrollerOpt.SliderData();
+		coBoard._Scroll._Items = new Transform[0];
+		return coBoard;
+	}
+
+	// A leaderboard's entry: a friend's avatar, name, score and place.
+	public static GameObject FriendSlot(Transform coParent)
+	{
+		GameObject goSlot = Child("FriendSlot", coParent);
+		GUIFriend coSlot = goSlot.AddComponent<GUIFriend>();
+		coSlot._BgrColors = new Color[0];
+		coSlot._AvatarBgr = Child("AvatarBgr", goSlot.transform);
+		coSlot._FriendName = Text("Name", goSlot.transform);
+		coSlot._FriendScore = Text("Score", goSlot.transform);
+		coSlot._FriendIndex = Text("Index", goSlot.transform);
+		return goSlot;
+	}
+
+	// The bestiary: the cards in a grid and in a row of the collected ones, a button for each collected card.
+	static DialogBestiary BuildBestiaryDialog(Transform coParent)
+	{
+		DialogBestiary coDialog = Dialog<DialogBestiary>("DialogBestiary", coParent);
+		Transform coRoot = coDialog.transform;
+		coDialog._ButtonsMover = Mover("Buttons", coRoot);
+		coDialog._CardsGridPivot = Child("CardsGrid", coRoot);
+		coDialog._CardsCollectedPivot = Child("CardsCollected", coRoot);
+		coDialog._CardsCollectedMask = Child("CardsCollectedMask", coRoot);
+		coDialog._CardPrefab = BuildBestiaryCard(coParent).gameObject;
+		coDialog._ButtonCardPrefab = CardButton<BtnSelectCard>("BtnCard", coParent).gameObject;
+		coDialog._FaderPlane = Quad("FaderPlane", coRoot);
+		coDialog._VignetteMask = Quad("VignetteMask", coRoot);
+		coDialog._CardsOrder = new int[22];
+		for (int i = 0; i < coDialog._CardsOrder.Length; ++i)
+		{
+			coDialog._CardsOrder[i] = i + 1;
+		}
+		coDialog._BtnSelectAllCards = CardButton<BtnSelectCardAll>("Btn_Card_All", coDialog._ButtonsMover.transform);
+		coDialog._Components = new TDialogComponent[] { coDialog._BtnSelectAllCards };
+		coDialog.gameObject.SetActive(true);
+		return coDialog;
+	}
+
+	// A card's button in the bestiary's row of buttons: its number and bordered background.
+	public static T CardButton<T>(string strName, Transform coParent) where T : BtnSelectCard
+	{
+		GameObject go = Child(strName, coParent);
+		T coButton = go.AddComponent<T>();
+		coButton._Name = go.AddComponent<TextMesh>();
+		coButton._BorderGUI = Child("Border", go.transform).AddComponent<BorderedGUI>();
+		coButton._WidthFrom = 1.0f;
+		coButton._WidthTo = 2.0f;
+		return coButton;
+	}
+
+	// A bestiary card with its parts (blank art), face up.
+	public static BestiaryCard BuildBestiaryCard(Transform coParent)
+	{
+		GameObject go = Inactive("BestiaryCard", coParent);
+		BestiaryCard coCard = go.AddComponent<BestiaryCard>();
+		coCard._Root = Child("Root", go.transform);
+		coCard._Number = Text("Number", go.transform);
+		coCard._Label = Text("Label", go.transform);
+		coCard._Label.font = new Font();
+		coCard._Label.gameObject.AddComponent<LocalizationTextMesh>();
+		coCard._CardID = Text("CardID", go.transform);
+		coCard._Rewers = Child("Rewers", go.transform);
+		coCard._Rewers.SetActive(false);
+		coCard._EmptyCard = Child("Empty", go.transform).AddComponent<SpriteRenderer>();
+		coCard._Background = Child("Background", go.transform).AddComponent<SpriteRenderer>();
+		coCard._Card = Child("Card", go.transform).AddComponent<SpriteRenderer>();
+		coCard._CardRewers = Child("CardRewers", go.transform).AddComponent<SpriteRenderer>();
+		coCard._Icon = Child("Icon", go.transform).AddComponent<SpriteRenderer>();
+		coCard._Trails = new Renderer[] { Quad("Trail", go.transform) };
+		go.SetActive(true);
+		return coCard;
+	}
+
+	// The stage selector: the stage select dialog (the home base and the nine stages), the difficulty of the stage
+	// chosen and the hangar.
+	public static void BuildStageSelector()
+	{
+		BuildCardsManager();
+		BuildGlobalGameData();
+		new GameObject("UpgradeManager").AddComponent<UpgradeManager>();
+
+		Transform coPrefabs = Inactive("Prefabs", null).transform;
+		DialogSelectStageConsole coSelect = Dialog<DialogSelectStageConsole>("DialogSelectStageConsole", coPrefabs);
+		GameObject goHomeBase = Child("HomeBase", coSelect.transform);
+		coSelect._BtnHomeBase = goHomeBase.AddComponent<BtnSelectHomeBase>();
+		StageButton(coSelect._BtnHomeBase);
+		coSelect._BtnHomeBase._StageIcon = Child("Icon", goHomeBase.transform).AddComponent<StageIconHomeBase>();
+		coSelect._BtnHomeBase._TextCurrentNumStarts = Text("Stars", goHomeBase.transform);
+		coSelect._BtnHomeBase._IconStar = Quad("Star", goHomeBase.transform).transform;
+		coSelect._BtnHomeBase._TutFxPressBtnX = Child("TutFxPressBtnX", goHomeBase.transform);
+		coSelect._BtnHomeBase._TutFxPressBtnA = Child("TutFxPressBtnA", goHomeBase.transform);
+		coSelect._BtnStages = new BtnSelectStage[GlobalGameData.TOTAL_NUM_STAGES];
+		for (int i = 0; i < coSelect._BtnStages.Length; ++i)
+		{
+			coSelect._BtnStages[i] = BuildStageButton(i + 1, coSelect.transform);
+		}
+		coSelect._Components = new TDialogComponent[coSelect._BtnStages.Length + 1];
+		coSelect._Components[0] = coSelect._BtnHomeBase;
+		coSelect._BtnStages.CopyTo(coSelect._Components, 1);
+		coSelect.gameObject.SetActive(true);
+
+		BuildDialogManager(coSelect, BuildDifficultyDialog(coPrefabs), BuildUpgradeShopDialog(coPrefabs));
+	}
+
+	// A stage's button in the stage selector: its name, hi-score, icon and the gamepad's hints.
+	public static BtnSelectStageNormal BuildStageButton(int nStageNr, Transform coParent)
+	{
+		GameObject go = Inactive("Stage" + nStageNr, coParent);
+		BtnSelectStageNormal coBtn = go.AddComponent<BtnSelectStageNormal>();
+		StageButton(coBtn);
+		coBtn._HiScore = Text("HiScore", go.transform);
+		coBtn._StageData = Child("Data", go.transform).AddComponent<StageDataNormalConsole>();
+		coBtn._StageIcon = Child("Icon", go.transform).AddComponent<StageIconNormal>();
+		coBtn._StageIcon._IconLocked = Child("Locked", coBtn._StageIcon.transform);
+		coBtn._StageIcon._IconUnlocked = Child("Unlocked", coBtn._StageIcon.transform);
+		go.SetActive(true);
+		return coBtn;
+	}
+
+	// What every button of the stage selector has: its collider, name and the gamepad's hints, aligned.
+	static void StageButton(BtnSelectStage coBtn)
+	{
+		Transform coRoot = coBtn.transform;
+		coBtn.gameObject.AddComponent<BoxCollider>();
+		coBtn._Name = Text("Name", coRoot);
+		coBtn._BorderGUI = Child("Border", coRoot).AddComponent<BorderedGUI>();
+		coBtn._BtnA = Child("BtnA", coRoot).AddComponent<DialogGamePadButton>();
+		coBtn._BtnA._Text = Text("TextA", coBtn._BtnA.transform);
+		coBtn._BtnX = Child("BtnX", coRoot).AddComponent<DialogGamePadButton>();
+		coBtn._AlignConsoleButtons = Child("Align", coRoot).AddComponent<AlignConsoleButtons>();
+		coBtn._AlignConsoleButtons._Items = new AlignConsoleButtons.TextMeshData[0];
+	}
+
+	// The difficulty dialog: Default, Hard, Insane and Nightmare, and the selected stage's data.
+	public static DialogSelectDifficultyConsole BuildDifficultyDialog(Transform coParent)
+	{
+		DialogSelectDifficultyConsole coDialog = Dialog<DialogSelectDifficultyConsole>("DialogSelectDifficultyConsole", coParent);
+		coDialog._StageData = Child("StageData", coDialog.transform).AddComponent<StageDataNormalConsole>();
+		string[] vNames = { "Btn_Default", "Btn_Hard", "Btn_Insane", "Btn_Nightmare" };
+		coDialog._BtnDifficulties = new BtnSelectDifficulty[vNames.Length];
+		for (int i = 0; i < vNames.Length; ++i)
+		{
+			BtnSelectDifficulty coBtn = Child(vNames[i], coDialog.transform).AddComponent<BtnSelectDifficulty>();
+			coBtn._Name = coBtn.gameObject.AddComponent<TextMesh>();
+			coBtn._FadeMedalsDots = Fade(Child("Medals", coBtn.transform));
+			coBtn._DotsMedals = new BtnSelectDifficulty.MedalDotsData[0];
+			coDialog._BtnDifficulties[i] = coBtn;
+		}
+		coDialog._Components = coDialog._BtnDifficulties;
+		coDialog.gameObject.SetActive(true);
+		return coDialog;
+	}
+
+	// The hangar: the eight upgrades on its mover, the price of the selected one and the stars.
+	static DialogUpgradeShopConsole BuildUpgradeShopDialog(Transform coParent)
+	{
+		DialogUpgradeShopConsole coShop = Dialog<DialogUpgradeShopConsole>("DialogUpgradeShopConsole", coParent);
+		Transform coRoot = coShop.transform;
+		coShop._ButtonsMover = Mover("Buttons", coRoot);
+		string[] vNames = { "1_shield", "2_single_shot", "3_double_shot", "4_magnet", "5_missile", "6_laser", "7_energy_shield", "8_mega_bomb" };
+		BtnBuyUpgrade[] vButtons = new BtnBuyUpgrade[vNames.Length];
+		for (int i = 0; i < vNames.Length; ++i)
+		{
+			vButtons[i] = UpgradeButton(vNames[i], coShop._ButtonsMover.transform);
+		}
+		coShop._BtnUpgradeShield = vButtons[0];
+		coShop._BtnUpgradeSingleShot = vButtons[1];
+		coShop._BtnUpgradeDoubleShot = vButtons[2];
+		coShop._BtnUpgradeMagnet = vButtons[3];
+		coShop._BtnUpgradeMissile = vButtons[4];
+		coShop._BtnUpgradeLaser = vButtons[5];
+		coShop._BtnUpgradeEnergyShield = vButtons[6];
+		coShop._BtnUpgradeMegaBomb = vButtons[7];
+		coShop._TextPrice = Text("Price", coRoot);
+		coShop._PriceStatesColor = coShop._TextPrice.gameObject.AddComponent<UpgradeStatesColor>();
+		coShop._RendererPriceStar = Quad("PriceStar", coRoot);
+		coShop._TextUpradeMax = Child("Max", coRoot);
+		coShop._TextCurrentStars = Text("Stars", coRoot);
+		coShop._BlinkBtnA = Child("BlinkBtnA", coRoot);
+		coShop._Tutorial = Child("Tutorial", coRoot).AddComponent<DialogUpgradeShopConsoleTutorial>();
+		coShop._Tutorial._FadeInOut = Fade(coShop._Tutorial.gameObject);
+		TButton coBtnB = Child("Btn_B", coRoot).AddComponent<TButton>();
+		coShop._Tutorial._BtnA = coBtnB;
+		coShop._Components = new TDialogComponent[vButtons.Length + 1];
+		vButtons.CopyTo(coShop._Components, 0);
+		coShop._Components[vButtons.Length] = coBtnB;
+		coShop.gameObject.SetActive(true);
+		return coShop;
+	}
+
+	// An upgrade's button in the hangar: its price, name, background, slots and the ship's part that it upgrades.
+	static BtnBuyUpgrade UpgradeButton(string strName, Transform coParent)
+	{
+		GameObject go = Child(strName, coParent);
+		BtnBuyUpgrade coBtn = go.AddComponent<BtnBuyUpgrade>();
+		coBtn._UpgradeData = go.AddComponent<UpgradeData>();
+		coBtn._UpgradeData._EquipmentPrice = go.AddComponent<ShipEqipmentPrice>();
+		coBtn._UpgradeData._EquipmentPrice._LvlUpgradePrice = new int[] { 100, 200, 300 };
+		coBtn._Name = go.AddComponent<TextMesh>();
+		coBtn._NameStatesColor = go.AddComponent<UpgradeStatesColor>();
+		coBtn._Bgr = Quad("Bgr", go.transform);
+		coBtn._BgrStatesColor = coBtn._NameStatesColor;
+		coBtn._ShipEquipment = Child("ShipEquipment", go.transform).AddComponent<GEShipEquipment>();
+		coBtn._ShipEquipment._Blinker = coBtn._ShipEquipment.gameObject.AddComponent<BlinkGameObject>();
+		coBtn._ShipEquipment._Blinker._GameObjects = new GameObject[0];
+		coBtn._UpgradeDetails = Child("Details", go.transform).AddComponent<UpgradeShopDetails>();
+		coBtn._UpgradeDetails._Slots = new Renderer[0];
+		coBtn._SfxEquip = go.AddComponent<AudioSource>();
+		coBtn._SfxBuy = coBtn._SfxEquip;
+		coBtn._BarSelectMover = Child("Bar", go.transform).AddComponent<DialogMoveFromTo>();
+		coBtn._BtnConfirm = Text("Confirm", go.transform);
+		coBtn._BtnConfirmRoot = coBtn._BtnConfirm.gameObject;
+		coBtn._AlignButtons = coBtn._BtnConfirmRoot.AddComponent<AlignConsoleButtons>();
+		coBtn._AlignButtons._Items = new AlignConsoleButtons.TextMeshData[0];
+		coBtn._BorderGUI = Child("Border", go.transform).AddComponent<BorderedGUI>();
+		coBtn._WidthFrom = 1.0f;
+		coBtn._WidthTo = 2.0f;
+		coBtn._UpgradeSlots = new BtnBuyUpgrade.UpgradeSlot[3];
+		for (int i = 0; i < coBtn._UpgradeSlots.Length; i++)
+		{
+			coBtn._UpgradeSlots[i] = new BtnBuyUpgrade.UpgradeSlot();
+			coBtn._UpgradeSlots[i]._Renderer = Quad("Slot" + i, go.transform);
+			coBtn._UpgradeSlots[i]._Root = coBtn._UpgradeSlots[i]._Renderer.gameObject;
+		}
+		return coBtn;
+	}
+
+	// A stage (one level for every stage; art is blank): the stage, its camera and the ship under it, a wave of units
+	// and the dialogs: the equip dialog that the fade screen's Next opens, the in-game panel and the pause menu.
+	public static void BuildStageLevel()
+	{
+		BuildCardsManager();
+		Stage coStage = BuildStage();
+		BuildShip<Player>(BuildGameCamera(), BuildBulletPrefab(), 1.0f);
+
+		GameObject goMissions = Inactive("MissionsManager", null);
+		MissionsManager coMissions = goMissions.AddComponent<MissionsManager>();
+		coMissions._GameMissions = new MissionsManager.LevelMissionsContainer[GlobalGameData.TOTAL_NUM_STAGES];
+		for (int i = 0; i < coMissions._GameMissions.Length; ++i)
+		{
+			coMissions._GameMissions[i] = new MissionsManager.LevelMissionsContainer { _Missions = new TMission[0] };
+		}
+		goMissions.SetActive(true);
+
+		Transform coPrefabs = Inactive("Prefabs", null).transform;
+		Wave coWave = BuildWave(5, 100);
+		coWave.EnemyPrefab = Child("Enemy", coPrefabs);
+		coWave.EnemyPrefab.AddComponent<Enemy>();
+		coWave.transform.position = new Vector3(0.0f, 0.0f, 20.0f);
+		coWave.gameObject.SetActive(true);
+
+		BuildDialogManager(BuildGamePanel(coPrefabs), BuildEquipDialog(coPrefabs), BuildPauseMenu(coPrefabs));
+	}
+
+	public static Stage BuildStage()
+	{
+		GameObject go = Inactive("Stage", null);
+		Stage coStage = go.AddComponent<Stage>();
+		go.SetActive(true);
+		return coStage;
+	}
+
+	// The game camera with its three cameras, looking down on the main plane, and the game's data.
+	public static GameCamera BuildGameCamera()
+	{
+		BuildGlobalGameData();
+
+		GameObject go = Inactive("GameCamera", null);
+		GameCamera coCamera = go.AddComponent<GameCamera>();
+
+		GameObject goMain = Child("Main Camera", go.transform);
+		goMain.tag = "MainCamera";
+		goMain.AddComponent<Camera>();
+		goMain.transform.localPosition = new Vector3(0.0f, 14.0f, -6.0f);
+		goMain.transform.localRotation = Quaternion.Euler(65.0f, 0.0f, 0.0f);
+
+		coCamera._BulletsCamera = new GameObject("BulletsCamera").AddComponent<Camera>();
+		coCamera._CubeFontsCamera = new GameObject("CubeFontsCamera").AddComponent<Camera>();
+		go.SetActive(true);
+		return coCamera;
+	}
+
+	// A wave of units (inactive until its units are given).
+	public static Wave BuildWave(int nEnemies, int nPoints)
+	{
+		Wave coWave = Inactive("Wave", null).AddComponent<Wave>();
+		coWave.EnemiesNo = nEnemies;
+		coWave.points = nPoints;
+		return coWave;
+	}
+
+	// A player bullet: a BulletSimple with a small sphere collider.
+	public static BulletSimple BuildBulletPrefab()
+	{
+		GameObject go = Inactive("PlayerBullet", null);
+		go.AddComponent<SphereCollider>().radius = 0.1f;
+		BulletSimple coBullet = go.AddComponent<BulletSimple>();
+		coBullet.ttl = 0.0f;
+		return coBullet;
+	}
+
+	// The player's ship as its prefab holds it: the ship's collider and body, the flash, the model, the engine's
+	// particles and the five weapon slots. It flies under the game camera (the stage's pivot); its single shot fires
+	// coBullet. As a prefab (coCamera null) it stays out of the scene until the game instantiates it.
+	public static T BuildShip<T>(GameCamera coCamera, BulletSimple coBullet, float fDamage) where T : Player
+	{
+		bool bPrefab = coCamera == null;
+		if (!TSingleton<CardsManager>.IsSingletonCreated)
+		{
+			BuildCardsManager();
+		}
+
+		GameObject go = NewObject("PlayerShip", bPrefab);
+		go.tag = "Player";
+		if (!bPrefab)
+		{
+			go.SetActive(false);
+			go.transform.parent = coCamera.transform;
+			go.transform.localPosition = new Vector3(0.0f, 5.0f, -0.25f);
+		}
+
+		SphereCollider coCollider = go.AddComponent<SphereCollider>();
+		coCollider.radius = 0.32f;
+		go.AddComponent<Rigidbody>();
+		FlashHit coFlash = go.AddComponent<FlashHit>();
+		coFlash.target_renderers = new Renderer[0];
+		coFlash.animated_renderers = new Renderer[0];
+
+		T coShip = go.AddComponent<T>();
+		coShip._ShipCollider = coCollider;
+		coShip._BaseSpeed = 6.0f;
+		coShip.ShipModel = ShipPart(go, "Model", Vector3.zero, bPrefab);
+		coShip.EngineFx = ShipPart(go, "EngineFx", Vector3.zero, bPrefab).gameObject.AddComponent<ParticleSystem>();
+		coShip.KillPrefab = Inactive("Kill", null);
+
+		Weapon_SingleShot coSingle = WeaponPrefab<Weapon_SingleShot>(eWeaponType.SingleShot);
+		coSingle._UpgradeProbabilityCurve = new AnimationCurve();
+		coSingle._WeaponLevels = new Weapon_SingleShot.WeaponLevel_SingleShot[]
+		{
+			new Weapon_SingleShot.WeaponLevel_SingleShot
+			{
+				_Prefabs = new WeaponPlayer.WeaponBullet[] { new WeaponPlayer.WeaponBullet { _Prefab = coBullet } },
+				_Damage = fDamage,
+				_FireRate = 0.25f,
+				_Speed = 10.0f
+			}
+		};
+		Weapon_Laser coLaser = WeaponPrefab<Weapon_Laser>(eWeaponType.Laser);
+		coLaser._WeaponLevels = new Weapon_Laser.WeaponLevel_Laser[]
+		{
+			new Weapon_Laser.WeaponLevel_Laser { _Prefabs = new WeaponPlayer.WeaponBullet[] { new WeaponPlayer.WeaponBullet() } }
+		};
+		Weapon_DoubleShot coDouble = WeaponPrefab<Weapon_DoubleShot>(eWeaponType.DoubleShot);
+		coDouble._WeaponLevels = new Weapon_DoubleShot.WeaponLevel_DobleShot[0];
+		Weapon_Missile coMissile = WeaponPrefab<Weapon_Missile>(eWeaponType.Missile);
+		coMissile._WeaponLevels = new Weapon_Missile.WeaponLevel_Missile[0];
+		Weapon_MegaBomb coBomb = WeaponPrefab<Weapon_MegaBomb>(eWeaponType.MegaBomb);
+		coBomb._WeaponLevels = new Weapon_MegaBomb.WeaponLevel_MegaBomb[0];
+
+		// the gun's muzzle is at the ship's nose, ahead of its collider
+		WeaponPlayer[] weapons = { coSingle, coLaser, coDouble, coMissile, coBomb };
+		coShip.WeaponSlots = new Player.PlayerWeaponSlot[weapons.Length];
+		for (int i = 0; i < weapons.Length; i++)
+		{
+			coShip.WeaponSlots[i] = new Player.PlayerWeaponSlot { _WeaponPrefab = weapons[i], _Pivot = ShipPart(go, "Pivot" + i, new Vector3(0.0f, 0.0f, 0.6f), bPrefab) };
+		}
+
+		if (!bPrefab)
+		{
+			go.SetActive(true);
+		}
+		return coShip;
+	}
+
+	static T WeaponPrefab<T>(eWeaponType eType) where T : WeaponPlayer
+	{
+		T coWeapon = Inactive(typeof(T).Name, null).AddComponent<T>();
+		coWeapon.type = eType;
+		return coWeapon;
+	}
+
+	static int s_nAssets;
+
+	// A scene object, or an asset outside the scene (a prefab's part).
+	static GameObject NewObject(string strName, bool bPrefab)
+	{
+		return bPrefab ? Resources.Load<GameObject>("G5b/" + strName + (++s_nAssets)) : new GameObject(strName);
+	}
+
+	static Transform ShipPart(GameObject goParent, string strName, Vector3 vLocalPosition, bool bPrefab)
+	{
+		GameObject go = NewObject(strName, bPrefab);
+		go.transform.parent = goParent.transform;
+		go.transform.localPosition = vLocalPosition;
+		return go.transform;
+	}
+
+	// The in-game panel: the multiplier and time bomb bars, the stars, a set of power-up buttons on each side of the
+	// ship, the fire rate, the missions' icons and the pause and next buttons.
+	static DialogGamePanel BuildGamePanel(Transform coParent)
+	{
+		DialogGamePanel coPanel = Dialog<DialogGamePanel>("DialogGamePanel", coParent);
+		Transform coRoot = coPanel.transform;
+		coPanel._BtnNext = Child("BtnNext", coRoot).AddComponent<TButton>();
+		coPanel._BtnPause = Child("BtnPause", coRoot).AddComponent<TButton>();
+		coPanel._IconBtnNext = Hidden(Child("IconBtnNext", coRoot));
+		GameObject goCollect = Child("AnimBtnCollect", coRoot);
+		goCollect.AddComponent<Animation>();
+		coPanel._AnimBtnCollect = goCollect.AddComponent<AnimControl>();
+		coPanel._CoinsMultiplierX2 = Child("CoinsMultiplierX2", coRoot);
+		coPanel._RootCollectedStars = Child("CollectedStars", coRoot);
+		coPanel._TextNumStarsCollected = Text("NumStarsCollected", coPanel._RootCollectedStars.transform);
+		coPanel._CollectedStars = Text("Stars", coPanel._RootCollectedStars.transform);
+		coPanel._StarCollectedPivot = coPanel._CollectedStars.transform;
+		coPanel._PornoBar = Child("PornoBar", coRoot);
+		coPanel._PornoLevel = Text("Level", coPanel._PornoBar.transform);
+		coPanel._PornoPointsProgressBar = Child("Progress", coPanel._PornoBar.transform).AddComponent<IDT_MeshQuad>();
+		coPanel._PornoPointsCompleted = coPanel._PornoBar.AddComponent<Animation>();
+		coPanel._TimeBombBar = Child("TimeBombBar", coRoot);
+		coPanel._TimeBombProgressBar = Child("Progress", coPanel._TimeBombBar.transform).AddComponent<IDT_MeshQuad>();
+		coPanel._TimeBombCounter = Text("Counter", coPanel._TimeBombBar.transform);
+		coPanel._LaserSlotActive = Quad("Slot", coRoot).material;
+		coPanel._LaserSlotNotActive = coPanel._LaserSlotActive;
+		coPanel._EnergyShieldSlotActive = coPanel._LaserSlotActive;
+		coPanel._EnergyShieldSlotNotActive = coPanel._LaserSlotActive;
+		coPanel._MegaBombSlotActive = coPanel._LaserSlotActive;
+		coPanel._MegaBombSlotNotActive = coPanel._LaserSlotActive;
+		coPanel._FadePause = Hidden(Child("FadePause", coRoot));
+		coPanel._FadeFirerate = Hidden(Child("FadeFirerate", coRoot));
+		coPanel._FireRateSlots = new DialogGamePanel.FirerateData[0];
+		coPanel._PowerUpBtnsSet = new DialogGamePanel.PowerUpBtnsSet[] { PowerUpButtons("PowerUpsRight", coRoot), PowerUpButtons("PowerUpsLeft", coRoot) };
+		coPanel._IconsRoot = Child("StatusIcons", coRoot);
+		coPanel._StatusIconsFadeIn = Hidden(coPanel._IconsRoot);
+		coPanel._StatusIcon70Stars = StatusIcon("70Stars", coPanel._IconsRoot.transform);
+		coPanel._StatusIconPerfectStars = StatusIcon("PerfectStars", coPanel._IconsRoot.transform);
+		coPanel._StatusIcon70Kills = StatusIcon("70Kills", coPanel._IconsRoot.transform);
+		coPanel._StatusIconPerfectKills = StatusIcon("PerfectKills", coPanel._IconsRoot.transform);
+		coPanel._StatusIconPerfectRescue = StatusIcon("PerfectRescue", coPanel._IconsRoot.transform);
+		coPanel._StatusIconUntouch = StatusIcon("Untouch", coPanel._IconsRoot.transform);
+		coPanel._RemoteIcons = Child("RemoteIcons", coRoot);
+		coPanel._RemoteIconsFade = Hidden(coPanel._RemoteIcons);
+		coPanel._RemoteIconLaser = Child("Laser", coPanel._RemoteIcons.transform);
+		coPanel._RemoteIconMegaBomb = Child("MegaBomb", coPanel._RemoteIcons.transform);
+		coPanel._RemoteIconEnergyShield = Child("EnergyShield", coPanel._RemoteIcons.transform);
+		coPanel._Components = new TDialogComponent[] { coPanel._BtnNext, coPanel._BtnPause };
+		coPanel.gameObject.SetActive(true);
+		return coPanel;
+	}
+
+	// The power-ups' buttons beside the ship (laser, mega bomb, energy shield) with the ship's health.
+	static DialogGamePanel.PowerUpBtnsSet PowerUpButtons(string strName, Transform coParent)
+	{
+		DialogGamePanel.PowerUpBtnsSet coSet = new DialogGamePanel.PowerUpBtnsSet();
+		coSet._PowerUpBtnsRoot = Child(strName, coParent).transform;
+		coSet._BtnLaser = PowerUpButton("BtnLaser", coSet._PowerUpBtnsRoot, out coSet._RendererBtnLaser, out coSet._RendererBtnLaserCircle, out coSet._FadeLaser);
+		coSet._BtnMegaBomb = PowerUpButton("BtnMagaBomb", coSet._PowerUpBtnsRoot, out coSet._RendererBtnMegaBomb, out coSet._RendererBtnMegaBombCircle, out coSet._FadeMegaBomb);
+		coSet._BtnEnergyShield = PowerUpButton("BtnEnergyShield", coSet._PowerUpBtnsRoot, out coSet._RendererBtnEnergyShield, out coSet._RendererBtnEnergyShieldCircle, out coSet._FadeEnergyShield);
+		coSet._ShipInfo = Hidden(Child("ShipInfo", coSet._PowerUpBtnsRoot));
+		coSet._ShipInfoHealthPercent = Text("HealthPercent", coSet._ShipInfo.transform);
+		coSet._LaserSlots = new Renderer[0];
+		coSet._EnergyShieldSlots = new Renderer[0];
+		coSet._MegaBombSlots = new Renderer[0];
+		return coSet;
+	}
+
+	static TButton PowerUpButton(string strName, Transform coParent, out Renderer coIcon, out Renderer coCircle, out DialogFadeInOut coFade)
+	{
+		GameObject go = Child(strName, coParent);
+		coIcon = Quad("Icon", go.transform);
+		coCircle = Quad("Circle", go.transform);
+		coFade = Hidden(go);
+		return go.AddComponent<TButton>();
+	}
+
+	static DialogGamePanel.StatusIcon StatusIcon(string strName, Transform coParent)
+	{
+		DialogGamePanel.StatusIcon coIcon = new DialogGamePanel.StatusIcon();
+		coIcon._Root = Child(strName, coParent);
+		coIcon._Failed = Child("Failed", coIcon._Root.transform);
+		return coIcon;
+	}
+
+	// The equip dialog: the start button and the three power-ups (shield, laser, megabomb, 30/40/50 stars each) on its
+	// mover, and the power-ups' demos.
+	public static DialogEquipShip BuildEquipDialog(Transform coParent)
+	{
+		DialogEquipShip coDialog = Dialog<DialogEquipShip>("DialogEquipShip", coParent);
+		Transform coRoot = coDialog.transform;
+		coDialog.gameObject.AddComponent<AudioSource>();
+		coDialog._ButtonsMover = Mover("Buttons", coRoot);
+		GameObject goStart = Child("Btn_Start", coRoot);
+		coDialog._BtnStart = goStart.AddComponent<BtnSelectEquipStart>();
+		coDialog._BtnStart._Name = goStart.AddComponent<TextMesh>();
+		coDialog._BtnStart._BorderGUI = Child("Border", goStart.transform).AddComponent<BorderedGUI>();
+		coDialog._BtnStart._BtnConfirm = Child("Confirm", goStart.transform);
+		coDialog._BtnStart._WidthFrom = 1.0f;
+		coDialog._BtnStart._WidthTo = 2.0f;
+		coDialog._BtnBuyEnergyShield = PowerUp("Btn_EShield", coRoot);
+		coDialog._BtnBuyLaser = PowerUp("Btn_Laser", coRoot);
+		coDialog._BtnBuyMegaBomb = PowerUp("Btn_Mega_Bomb", coRoot);
+		coDialog._Components = new TDialogComponent[] { coDialog._BtnStart, coDialog._BtnBuyEnergyShield, coDialog._BtnBuyLaser, coDialog._BtnBuyMegaBomb };
+
+		GameObject goDemo = Inactive("Demo", coRoot);
+		coDialog._EnergyShieldDemo = goDemo.AddComponent<DialogScaleInOut>();
+		coDialog._LaserDemo = goDemo.AddComponent<BulletLaserDemo>();
+		coDialog._LaserDemo.emitters = new ParticleSystem[0];
+		coDialog._LaserDemo._SfxBeam = goDemo.AddComponent<SfxStage>();
+		coDialog._LaserDemo._SfxSTurnOn = coDialog._LaserDemo._SfxBeam;
+		goDemo.AddComponent<Animation>();
+		coDialog._SfxStartStage = Inactive("SfxStartStage", null);
+		coDialog._SfxMenuSelect = Inactive("SfxMenuSelect", null);
+		coDialog.gameObject.SetActive(true);
+		return coDialog;
+	}
+
+	// A power-up's button: its slots, name, price with its star, "MAX", lock, the bar under it and the confirm hint.
+	public static BtnBuyPowerUp PowerUp(string strName, Transform coParent)
+	{
+		GameObject go = Inactive(strName, coParent);
+		BtnBuyPowerUp coBtn = go.AddComponent<BtnBuyPowerUp>();
+		coBtn._PriceData = go.AddComponent<ShipEqipmentPrice>();
+		coBtn._PriceData._InterpolateValues = false;
+		coBtn._PriceData._LvlUpgradePrice = new int[] { 30, 40, 50 };
+		coBtn._MaterialUpgradeSlotNotSelectedOn = go.AddComponent<MeshRenderer>().material;
+		coBtn._MaterialUpgradeSlotNotSelectedOff = coBtn._MaterialUpgradeSlotNotSelectedOn;
+		coBtn._MaterialUpgradeSlotSelectedOn = coBtn._MaterialUpgradeSlotNotSelectedOn;
+		coBtn._MaterialUpgradeSlotSelectedOff = coBtn._MaterialUpgradeSlotNotSelectedOn;
+		coBtn._ParentFadeInOut = Fade(go);
+		coBtn._UpgradeSlots = new BtnBuyPowerUp.UpgradeSlot[3];
+		for (int i = 0; i < coBtn._UpgradeSlots.Length; i++)
+		{
+			coBtn._UpgradeSlots[i] = new BtnBuyPowerUp.UpgradeSlot();
+			coBtn._UpgradeSlots[i]._Root = Child("Slot" + i, go.transform);
+			coBtn._UpgradeSlots[i]._Renderer = coBtn._UpgradeSlots[i]._Root.AddComponent<MeshRenderer>();
+		}
+		coBtn._Name = go.AddComponent<TextMesh>();
+		coBtn._NameStatesColor = go.AddComponent<UpgradeStatesColor>();
+		coBtn._Bgr = Quad("Bgr", go.transform);
+		coBtn._BgrStatesColor = coBtn._NameStatesColor;
+		coBtn._TextPrice = Text("Price", go.transform);
+		Quad("Star", coBtn._TextPrice.transform);
+		coBtn._TextPriceColor = coBtn._NameStatesColor;
+		coBtn._TextMax = Child("Max", go.transform);
+		coBtn._IconLocked = Child("Locked", go.transform);
+		coBtn._BorderGUI = Child("Border", go.transform).AddComponent<BorderedGUI>();
+		coBtn._WidthFrom = 1.0f;
+		coBtn._WidthTo = 2.0f;
+		coBtn._BarSelectMover = Child("Bar", go.transform).AddComponent<DialogMoveFromTo>();
+		coBtn._BtnConfirmRoot = Child("Confirm", go.transform);
+		coBtn._AlignButtons = coBtn._BtnConfirmRoot.AddComponent<AlignConsoleButtons>();
+		coBtn._AlignButtons._Items = new AlignConsoleButtons.TextMeshData[0];
+		go.SetActive(true);
+		return coBtn;
+	}
+
+	// The stage level's pause menu ("DialogQuitGame") with its option buttons and the exit's yes/no, and the stage's details.
+	public static DialogPauseMenu BuildPauseMenu(Transform coParent)
+	{
+		DialogPauseMenu coPause = Dialog<DialogPauseMenu>("DialogQuitGame", coParent);
+		Transform coRoot = coPause.transform;
+		coPause._ButtonsMover = Mover("Buttons", coRoot);
+		coPause._ButtonsMoverConfirm = Mover("Confirm", coRoot);
+		Hidden(coPause._ButtonsMoverConfirm.gameObject);
+		coPause._MissionsDetails = new DialogPauseMenu.MissionData[0];
+		coPause._DetailsStageName = Text("StageName", coRoot);
+		coPause._DetailsDifficultyMultiplier = Text("DifficultyMultiplier", coRoot);
+		coPause._DifficultyData_Default = Child("Default", coRoot);
+		coPause._DifficultyData_Hard = Child("Hard", coRoot);
+		coPause._DifficultyData_Insine = Child("Insane", coRoot);
+		coPause._DifficultyData_Nightmare = Child("Nightmare", coRoot);
+		coPause._HiScore = Text("HiScore", coRoot);
+		string[] vNames = { "Btn_Pause_Sfx", "Btn_Pause_Music", "Btn_Pause_Exit", "Btn_Pause_No", "Btn_Pause_Yes" };
+		coPause._Components = new TDialogComponent[vNames.Length];
+		for (int a = 0; a < vNames.Length; ++a)
+		{
+			coPause._Components[a] = Button<BtnSelectOption>(vNames[a], (a < 3 ? coPause._ButtonsMover : coPause._ButtonsMoverConfirm).transform);
+		}
+		coPause.gameObject.SetActive(true);
+		return coPause;
+	}
+
+	// The game's data: the difficulty levels and the stages' settings.
+	public static GlobalGameData BuildGlobalGameData()
+	{
+		GlobalGameData coData = new GameObject("GlobalGameData").AddComponent<GlobalGameData>();
+		coData.difficultyNormal = new DifficultyLevel();
+		coData.difficultyHard = new DifficultyLevel();
+		coData.difficultyInsane = new DifficultyLevel();
+		coData.difficultyNightmare = new DifficultyLevel();
+		return coData;
+	}
+
+	// The cards manager with the game's 24 cards, none collected.
+	public static CardsManager BuildCardsManager()
+	{
+		GameObject go = Inactive("CardsManager", null);
+		CardsManager coManager = go.AddComponent<CardsManager>();
+		coManager._AllCards = new TCard[24];
+		for (int i = 0; i < 24; i++)
+		{
+			coManager._AllCards[i] = Child("CCard" + (i + 1), go.transform).AddComponent<TCard>();
+			coManager._AllCards[i]._CardID = "CCard" + (i + 1);
+			coManager._AllCards[i]._AvailableAtStage = new bool[0];
+			coManager._AllCards[i]._AvailableAtTournament = new bool[0];
+		}
+		go.SetActive(true);
+		return coManager;
+	}
+
+	// A level's GUI camera and the dialog manager over it, which makes the level's dialogs from their prefabs, 10 units
+	// in front of the camera.
+	public static DialogManager BuildDialogManager(params TDialog[] vPrefabs)
+	{
+		GUICamera coGUICamera = BuildGUICamera();
 
 		GameObject goManager = Inactive("DialogManager", null);
 		DialogManager coManager = goManager.AddComponent<DialogManager>();
 		coManager._Camera = coGUICamera._GUICamera;
 		coManager._DialogLayer = DialogLayer;
 		coManager._DefaultAudioSource = goManager.AddComponent<AudioSource>();
-		coManager._DialogPrefab = new GameObject[] { goDialog };
+		coManager._DialogPrefab = new GameObject[vPrefabs.Length];
+		for (int i = 0; i < vPrefabs.Length; ++i)
+		{
+			coManager._DialogPrefab[i] = vPrefabs[i].gameObject;
+			vPrefabs[i].transform.position = new Vector3(0.0f, 0.0f, 10.0f);
+		}
 		goManager.SetActive(true);
+		return coManager;
 	}
 
 	// A level's GUI camera, at the origin looking along +z.
@@ -112,6 +914,15 @@ public static class Levels
 		return coGUICamera;
 	}
 
+	// A dialog's root (inactive until its fields are set) on the dialogs' layer, with the background that takes its clicks.
+	public static T Dialog<T>(string strName, Transform coParent) where T : TDialog
+	{
+		GameObject go = Inactive(strName, coParent);
+		go.layer = DialogLayer;
+		go.AddComponent<BoxCollider>().size = new Vector3(100.0f, 100.0f, 0.1f);
+		return go.AddComponent<T>();
+	}
+
 	public static TButtonsMover Mover(string strName, Transform coParent)
 	{
 		TButtonsMover coMover = Child(strName, coParent).AddComponent<TButtonsMover>();
@@ -119,17 +930,27 @@ public static class Levels
 		return coMover;
 	}
 
-	// A menu button: its collider, name text and bordered background.
-	static BtnSelectOption Button(string strName, Transform coParent)
+	// A menu button: its collider (as wide as the button, not the selected one), name text, bordered background and
+	// the confirm hint beside it.
+	public static T Button<T>(string strName, Transform coParent) where T : BtnSelectOption
 	{
 		GameObject goButton = Child(strName, coParent);
-		goButton.AddComponent<BoxCollider>().size = new Vector3(2.0f, 1.0f, 0.1f);
-		BtnSelectOption coButton = goButton.AddComponent<BtnSelectOption>();
+		goButton.AddComponent<BoxCollider>().size = new Vector3(1.0f, 1.0f, 0.1f);
+		T coButton = goButton.AddComponent<T>();
 		coButton._Name = goButton.AddComponent<TextMesh>();
 		coButton._BorderGUI = Child("Border", goButton.transform).AddComponent<BorderedGUI>();
+		coButton._BtnConfirm = Child("Confirm", goButton.transform);
 		coButton._WidthFrom = 1.0f;
 		coButton._WidthTo = 2.0f;
 		return coButton;
+	}
+
+	// A dialog's back button.
+	static TButton BackButton(Transform coParent)
+	{
+		GameObject go = Child("BtnBack", coParent);
+		go.AddComponent<BoxCollider>();
+		return go.AddComponent<TButton>();
 	}
 
 	public static DialogFadeInOut Fade(GameObject go)
@@ -142,6 +963,14 @@ public static class Levels
 		return coFade;
 	}
 
+	// A fade that starts hidden, until the game shows it.
+	static DialogFadeInOut Hidden(GameObject go)
+	{
+		DialogFadeInOut coFade = Fade(go);
+		coFade._HideOnAction = DialogInOut.EHideType.ON_START;
+		return coFade;
+	}
+
 	public static AnimationCurve Curve()
 	{
 		AnimationCurve coCurve = new AnimationCurve();
@@ -150,7 +979,7 @@ public static class Levels
 		return coCurve;
 	}
 
-	static GameObject Inactive(string strName, Transform coParent)
+	public static GameObject Inactive(string strName, Transform coParent)
 	{
 		GameObject go = Child(strName, coParent);
 		go.SetActive(false);
@@ -162,5 +991,16 @@ public static class Levels
 		GameObject go = new GameObject(strName);
 		go.transform.parent = coParent;
 		return go;
+	}
+
+	public static TextMesh Text(string strName, Transform coParent)
+	{
+		return Child(strName, coParent).AddComponent<TextMesh>();
+	}
+
+	// A part drawn by a renderer (blank).
+	public static Renderer Quad(string strName, Transform coParent)
+	{
+		return Child(strName, coParent).AddComponent<MeshRenderer>();
 	}
 }

@@ -11,9 +11,7 @@ public static class Program
 	{
 		float fSeconds = args.Length > 0 ? float.Parse(args[0], CultureInfo.InvariantCulture) : 20.0f;
 
-		Engine.RegisterLevel("Start", Levels.BuildStart);
-		Engine.RegisterLevel("MainMenu", BuildMainMenu);
-		DialogManager.EventDialogOpened += EvDialogShown;
+		RegisterLevels();
 
 		// The intro stage (Stage_0) goes on only through the animation events of its art, which is not here:
 		// the start counts it as seen, as the intro does when it ends, so that the splash opens the main menu.
@@ -24,19 +22,26 @@ public static class Program
 		return 0;
 	}
 
-	static void BuildMainMenu()
+	// The levels that the game loads, the start first: the main menu, the stage selector and the stages that it loads.
+	public static void RegisterLevels()
 	{
-		Levels.BuildMainMenu();
+		Engine.RegisterLevel("Start", Levels.BuildStart);
+		Engine.RegisterLevel("MainMenu", () => Build(Levels.BuildMainMenu));
+		Engine.RegisterLevel("StageSelector", () => Build(Levels.BuildStageSelector));
+		for (int i = 1; i <= GlobalGameData.TOTAL_NUM_STAGES; ++i)
+		{
+			Engine.RegisterLevel("Stage_" + i, () => Build(Levels.BuildStageLevel));
+		}
+	}
+
+	static void Build(System.Action build)
+	{
+		build();
 
 		foreach (TDialog coDialog in UnityEngine.Object.FindObjectsOfType<TDialog>())
 		{
 			coDialog.EvDialogEndShowing += EvDialogEndShowing;
 		}
-	}
-
-	static void EvDialogShown(TDialog coDialog)
-	{
-		System.Console.WriteLine("Dialog shown: " + coDialog.name);
 	}
 
 	static void EvDialogEndShowing(string strName)

@@ -208,17 +208,27 @@ namespace UnityEngine
 		const int DefaultWidth = 1280;
 		const int DefaultHeight = 720;
 
-		static int s_width = DefaultWidth;
-		static int s_height = DefaultHeight;
+		static int s_width = -1;
+		static int s_height;
 
 		public static int width
 		{
-			get { return s_width; }
+			get { Load(); return s_width; }
 		}
 
 		public static int height
 		{
-			get { return s_height; }
+			get { Load(); return s_height; }
+		}
+
+		// The player starts at the size kept in "Screenmanager Resolution Width/Height", as the standalone player does.
+		static void Load()
+		{
+			if (s_width < 0)
+			{
+				s_width = PlayerPrefs.GetInt("Screenmanager Resolution Width", DefaultWidth);
+				s_height = PlayerPrefs.GetInt("Screenmanager Resolution Height", DefaultHeight);
+			}
 		}
 
 		public static float dpi
@@ -240,6 +250,7 @@ namespace UnityEngine
 				int[,] sizes = { { 640, 480 }, { 800, 600 }, { 1024, 768 }, { 1280, 720 }, { 1280, 800 }, { 1366, 768 }, { 1600, 900 }, { 1920, 1080 } };
 				List<Resolution> list = new List<Resolution>();
 				bool hasCurrent = false;
+				Load();
 				for (int i = 0; i < sizes.GetLength(0); i++)
 				{
 					list.Add(new Resolution { width = sizes[i, 0], height = sizes[i, 1], refreshRate = 60 });
@@ -266,8 +277,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			s_width = DefaultWidth;
-			s_height = DefaultHeight;
+			s_width = -1;
 			lockCursor = false;
 			showCursor = true;
 			sleepTimeout = SleepTimeout.SystemSetting;

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -12,8 +13,7 @@ public class StartTests
 		Engine.Reset();
 		m_strDataPath = Path.Combine(TestRun.Folder, "start-tests-" + System.Guid.NewGuid().ToString("N"));
 		Engine.PersistentDataPath = m_strDataPath;
-		Engine.RegisterLevel("Start", Levels.BuildStart);
-		Engine.RegisterLevel("MainMenu", Levels.BuildMainMenu);
+		Program.RegisterLevels();
 	}
 
 	// J01: the splash loads the main menu once the intro was played, else the intro stage.
@@ -31,27 +31,76 @@ public class StartTests
 		Assert.Equal(strLevel, Application.loadedLevelName);
 	}
 
-	// J03: the main menu is shown; a click on its start button fades to the stage selector.
+	// J03: a player's run of the start's levels, as the start registers them: from the main menu each of its dialogs and
+	// back (the mouse, then Escape), Exit's question and Escape's no; Start; stage 1 and its difficulty (Enter, Enter);
+	// the fade's Next and the equip dialog's start; the flight; then Escape's pause menu quits (Enter on its exit,
+	// right to yes, Enter) back to the stage selector. Each level and dialog is printed, and nothing throws.
 	[Fact]
-	public void J03_MainMenuStartButtonLoadsTheStageSelector()
+	public void J03_AStartRunGoesThroughTheMainMenuAndAStageBackToTheSelector()
 	{
 		SaveGame.IsIntroPlayed = true;
-		Engine.RegisterLevel("StageSelector", () => { });
-		Levels.BuildStart();
-		Engine.Run(8.0f);
+		GameSettings.SelectedStage = 1;
+		StringWriter coOut = new StringWriter();
+		TextWriter coConsole = System.Console.Out;
+		System.Console.SetOut(coOut);
+		try
+		{
+			Application.LoadLevel(0);
+			Engine.Run(8.0f);
+			string[] vButtons = { "Options", "Leaderboard", "Cards", "Stats", "Help" };
+			foreach (string strButton in vButtons)
+			{
+				Click(DialogManager.singleton.GetDialog("DialogMainMenu").GetDialogComponent("Btn_MainMenu_" + strButton));
+				Engine.Run(3.0f);
+				PressKey(KeyCode.Escape, 3.0f);
+			}
+			DialogMainMenuConsole coMenu = (DialogMainMenuConsole)DialogManager.singleton.GetDialog("DialogMainMenu");
+			PressKey(KeyCode.Escape, 1.0f);
+			Assert.True(coMenu._ButtonsMoverConfirm.Visible);
+			PressKey(KeyCode.Escape, 1.0f);
+			Assert.False(coMenu._ButtonsMoverConfirm.Visible);
+			Click(coMenu.GetDialogComponent("Btn_MainMenu_Start"));
+			Engine.Run(4.0f);
 
-		DialogManager coManager = DialogManager.singleton;
-		TDialog coMenu = coManager.GetDialog("DialogMainMenu");
-		Assert.True(coMenu.Visible);
+			PressKey(KeyCode.Return, 0.5f);
+			PressKey(KeyCode.Return, 6.0f);
+			PressKey(KeyCode.Return, 2.0f);
+			PressKey(KeyCode.Return, 5.0f);
+			Assert.True(Player.singleton.IsFlying);
 
-		Vector3 vButton = coMenu.GetDialogComponent("Btn_MainMenu_Start").transform.position;
-		Engine.SetMousePosition(coManager._Camera.WorldToScreenPoint(vButton));
+			PressKey(KeyCode.Escape, 0.5f);
+			PressKey(KeyCode.Return, 0.5f);
+			ConsoleDialogBuilder.PushAxis("<Keyboard> Horizontal", 1.0f);
+			PressKey(KeyCode.Return, 4.0f);
+		}
+		finally
+		{
+			System.Console.SetOut(coConsole);
+		}
+
+		string strOut = coOut.ToString();
+		Assert.DoesNotContain("Exception", strOut);
+		Assert.Equal("Loading level: Start|Loading level: MainMenu|Dialog shown: DialogMainMenu|" +
+			"Dialog shown: DialogOptions|Dialog shown: DialogMainMenu|Dialog shown: DialogLeaderboards|Dialog shown: DialogMainMenu|" +
+			"Dialog shown: DialogBestiary|Dialog shown: DialogMainMenu|Dialog shown: DialogStats|Dialog shown: DialogMainMenu|" +
+			"Dialog shown: DialogHelp|Dialog shown: DialogMainMenu|Loading level: StageSelector|Dialog shown: DialogSelectDifficultyConsole|" +
+			"Loading level: Stage_1|Dialog shown: DialogEquipShip|Dialog shown: DialogQuitGame|Loading level: StageSelector",
+			string.Join("|", strOut.Split('\n').Where(strLine => strLine.StartsWith("Loading level") || strLine.StartsWith("Dialog shown"))));
+	}
+
+	private static void Click(TDialogComponent coButton)
+	{
+		Engine.SetMousePosition(DialogManager.singleton._Camera.WorldToScreenPoint(coButton.transform.position));
 		Engine.SetMouseButton(0, true);
 		Engine.Step(1.0f / 60.0f);
 		Engine.SetMouseButton(0, false);
-		Engine.Run(3.0f);
+		Engine.Step(1.0f / 60.0f);
+	}
 
-		Assert.Equal("StageSelector", Application.loadedLevelName);
+	private static void PressKey(KeyCode eKey, float fSeconds)
+	{
+		ConsoleDialogBuilder.PressKey(eKey);
+		Engine.Run(fSeconds);
 	}
 
 	// J30: the screenshot key writes a PNG file.

@@ -131,6 +131,6 @@ public class DialogSelectDifficultyConsole : TDialog
 			EventBtnStartStagePressed();
 		}
 
-		TSingleton<FadeScreen>.singleton.LoadLevel(GameSettings.SelectedStageFileName);
+		TSingleton<FadeScreen>.singleton.LoadLevel(GameSettings.SelectedStageFileName, true, true, true);
 	}
 }

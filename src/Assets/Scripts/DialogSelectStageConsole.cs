@@ -176,6 +176,6 @@ public class DialogSelectStageConsole : TDialog
 			EventBtnStartTournamentPressed();
 		}
 
-		TSingleton<FadeScreen>.singleton.LoadLevel(GameSettings.SelectedStageFileName);
+		TSingleton<FadeScreen>.singleton.LoadLevel(GameSettings.SelectedStageFileName, true, true, true);
 	}
 }
