@@ -234,7 +234,7 @@ public static class Levels
 		coDialog._ButtonsMover = Mover("Buttons", coRoot);
 		LeaderboardControlerGlobal coGlobal = Leaderboard<LeaderboardControlerGlobal>("LeaderboardGlobal", coRoot);
 		coGlobal._SocialGlobalScore = Text("GlobalScore", coGlobal.transform);
-		coGlobal._FriendPrefab = FriendSlot(coParent);
+		coGlobal._FriendPrefab = FriendSlot(Inactive("Prefabs", coRoot).transform);
 		coGlobal._AllItems = coGlobal._Scroll.transform;
 		LeaderboardControlerTGlobal coTGlobal = Leaderboard<LeaderboardControlerTGlobal>("LeaderboardTournamentGlobal", coRoot);
 		coTGlobal._FriendPrefab = coGlobal._FriendPrefab;
@@ -288,8 +288,9 @@ public static class Levels
 		return goSlot;
 	}
 
-	// The bestiary: the cards in a grid and in a row of the collected ones, a button for each collected card.
-	static DialogBestiary BuildBestiaryDialog(Transform coParent)
+	// The bestiary: the cards in a grid and in a row of the collected ones, a button for each collected card (the
+	// prefabs of a card and of its button are kept in the dialog, inactive).
+	public static DialogBestiary BuildBestiaryDialog(Transform coParent)
 	{
 		DialogBestiary coDialog = Dialog<DialogBestiary>("DialogBestiary", coParent);
 		Transform coRoot = coDialog.transform;
@@ -297,8 +298,9 @@ public static class Levels
 		coDialog._CardsGridPivot = Child("CardsGrid", coRoot);
 		coDialog._CardsCollectedPivot = Child("CardsCollected", coRoot);
 		coDialog._CardsCollectedMask = Child("CardsCollectedMask", coRoot);
-		coDialog._CardPrefab = BuildBestiaryCard(coParent).gameObject;
-		coDialog._ButtonCardPrefab = CardButton<BtnSelectCard>("BtnCard", coParent).gameObject;
+		Transform coPrefabs = Inactive("Prefabs", coRoot).transform;
+		coDialog._CardPrefab = BuildBestiaryCard(coPrefabs).gameObject;
+		coDialog._ButtonCardPrefab = CardButton<BtnSelectCard>("BtnCard", coPrefabs).gameObject;
 		coDialog._FaderPlane = Quad("FaderPlane", coRoot);
 		coDialog._VignetteMask = Quad("VignetteMask", coRoot);
 		coDialog._CardsOrder = new int[22];
@@ -313,7 +315,7 @@ public static class Levels
 	}
 
 	// A card's button in the bestiary's row of buttons: its number and bordered background.
-	public static T CardButton<T>(string strName, Transform coParent) where T : BtnSelectCard
+	static T CardButton<T>(string strName, Transform coParent) where T : BtnSelectCard
 	{
 		GameObject go = Child(strName, coParent);
 		T coButton = go.AddComponent<T>();
@@ -528,10 +530,12 @@ public static class Levels
 		BuildDialogManager(BuildGamePanel(coPrefabs), BuildEquipDialog(coPrefabs), BuildPauseMenu(coPrefabs));
 	}
 
+	// The stage, completed a second after its boss is killed.
 	public static Stage BuildStage()
 	{
 		GameObject go = Inactive("Stage", null);
 		Stage coStage = go.AddComponent<Stage>();
+		coStage._GameCompletedDelay = 1.0f;
 		go.SetActive(true);
 		return coStage;
 	}

@@ -11,49 +11,6 @@ public class BestiaryTests
 		SaveGame.ResetSave();
 	}
 
-	// A part of the card: a scene object, or a part of the card's prefab (an asset out of the scene).
-	private static GameObject Part(string strName, Transform coParent, bool bPrefab)
-	{
-		GameObject go = bPrefab ? Resources.Load<GameObject>("G5b/BestiaryPart" + strName) : new GameObject(strName);
-		go.transform.parent = coParent;
-		return go;
-	}
-
-	// A card's button in the bestiary's row of buttons: its number and bordered background.
-	private static BtnSelectCard MakeButton(GameObject go)
-	{
-		BtnSelectCard coButton = go.AddComponent<BtnSelectCard>();
-		coButton._Name = go.AddComponent<TextMesh>();
-		coButton._BorderGUI = Levels.Child("Border", go.transform).AddComponent<BorderedGUI>();
-		coButton._WidthFrom = 1.0f;
-		coButton._WidthTo = 2.0f;
-		return coButton;
-	}
-
-	// A bestiary card with its parts (blank art), face up.
-	private static BestiaryCard MakeCard(bool bPrefab)
-	{
-		GameObject go = bPrefab ? Resources.Load<GameObject>("G5b/BestiaryCard") : new GameObject("BestiaryCard");
-		go.SetActive(false);
-		BestiaryCard coCard = go.AddComponent<BestiaryCard>();
-		coCard._Root = Part("Root", go.transform, bPrefab);
-		coCard._Number = Part("Number", go.transform, bPrefab).AddComponent<TextMesh>();
-		coCard._Label = Part("Label", go.transform, bPrefab).AddComponent<TextMesh>();
-		coCard._Label.font = new Font();
-		coCard._Label.gameObject.AddComponent<LocalizationTextMesh>();
-		coCard._CardID = Part("CardID", go.transform, bPrefab).AddComponent<TextMesh>();
-		coCard._Rewers = Part("Rewers", go.transform, bPrefab);
-		coCard._Rewers.SetActive(false);
-		coCard._EmptyCard = Part("Empty", go.transform, bPrefab).AddComponent<SpriteRenderer>();
-		coCard._Background = Part("Background", go.transform, bPrefab).AddComponent<SpriteRenderer>();
-		coCard._Card = Part("Card", go.transform, bPrefab).AddComponent<SpriteRenderer>();
-		coCard._CardRewers = Part("CardRewers", go.transform, bPrefab).AddComponent<SpriteRenderer>();
-		coCard._Icon = Part("Icon", go.transform, bPrefab).AddComponent<SpriteRenderer>();
-		coCard._Trails = new Renderer[] { Part("Trail", go.transform, bPrefab).AddComponent<MeshRenderer>() };
-		go.SetActive(true);
-		return coCard;
-	}
-
 	// J27
 	[Fact]
 	public void ACollectedCardFlipsToItsBack()
@@ -63,7 +20,7 @@ public class BestiaryTests
 		coManager._AllCards[0]._IconID = 1;
 		coManager._CardIconss = new Sprite[1];
 
-		BestiaryCard coCard = MakeCard(false);
+		BestiaryCard coCard = Levels.BuildBestiaryCard(null);
 
 		Transform coCamera = new GameObject("Camera").transform;
 		coCamera.position = new Vector3(0.0f, 0.0f, -10.0f);
@@ -87,7 +44,7 @@ public class BestiaryTests
 		new GameObject("Localization").AddComponent<LocalizationManager>();
 		PlayerPrefsWrapper.SetIntSecure("CCard3", 1);
 		PlayerPrefsWrapper.SetIntSecure("CCard5", 2);
-		CardsManager coCards = ShipBuilder.MakeCardsManager();
+		CardsManager coCards = Levels.BuildCardsManager();
 		coCards._CardIconss = new Sprite[1];
 		foreach (TCard coCard in coCards._AllCards)
 		{
@@ -97,20 +54,7 @@ public class BestiaryTests
 		coManager._Camera3D = new GameObject("Camera3D").AddComponent<Camera>();
 		coManager._Camera3D.transform.position = new Vector3(0.0f, 0.0f, -10.0f);
 
-		GameObject go = new GameObject("DialogBestiary");
-		go.SetActive(false);
-		DialogBestiary coDialog = go.AddComponent<DialogBestiary>();
-		coDialog._ButtonsMover = Levels.Mover("Buttons", go.transform);
-		coDialog._CardsGridPivot = Levels.Child("Grid", go.transform);
-		coDialog._CardsCollectedPivot = Levels.Child("Collected", go.transform);
-		coDialog._CardsCollectedMask = Levels.Child("Mask", go.transform);
-		coDialog._FaderPlane = Levels.Child("Fader", go.transform).AddComponent<MeshRenderer>();
-		coDialog._VignetteMask = Levels.Child("Vignette", go.transform).AddComponent<MeshRenderer>();
-		coDialog._CardsOrder = Enumerable.Range(1, 22).ToArray();
-		coDialog._CardPrefab = MakeCard(true).gameObject;
-		coDialog._ButtonCardPrefab = MakeButton(Resources.Load<GameObject>("G5b/BestiaryButton")).gameObject;
-		coDialog._Components = new TDialogComponent[] { MakeButton(Levels.Child("Btn_Card_All", go.transform)) };
-		go.SetActive(true);
+		DialogBestiary coDialog = Levels.BuildBestiaryDialog(null);
 		coManager.AddDialog(coDialog);
 		Engine.Step(0.05f);
 		coManager.ShowDialog("DialogBestiary");

@@ -12,11 +12,20 @@ public class CardsTests : System.IDisposable
 		SaveGame.ResetSave();
 	}
 
-	// A stage started on the difficulty dialog leaves the fade screen waiting, on its static event, to load the
-	// stage: the fade ends here, so the wait does not outlive the test.
+	// A stage started on the difficulty dialog leaves the fade screen waiting, on a static event, to load the stage, or
+	// for the game's input to press its Next: the fade ends here, or Next is pressed, so the wait does not outlive the test.
 	public void Dispose()
 	{
-		if (TSingleton<FadeScreen>.IsSingletonCreated)
+		if (!TSingleton<FadeScreen>.IsSingletonCreated)
+		{
+			return;
+		}
+		if (TSingleton<FadeScreen>.singleton._ButtonNext.Visible)
+		{
+			new GameObject("GameInput").AddComponent<GameInput>();
+			ConsoleDialogBuilder.PressKey(KeyCode.Return);
+		}
+		else
 		{
 			TSingleton<FadeScreen>.singleton._DialogInOut._EvEndShowing();
 		}
@@ -42,7 +51,7 @@ public class CardsTests : System.IDisposable
 	{
 		// CCard1 has no chance on Default, CCard4 is not on stage 1, CCard3 and CCard5..23 are at their maximum:
 		// CCard2 is the one to win, CCard24 waits for the others.
-		CardsManager coManager = ShipBuilder.MakeCardsManager();
+		CardsManager coManager = Levels.BuildCardsManager();
 		foreach (TCard coCard in coManager._AllCards)
 		{
 			coCard._AvailableAtStage = new bool[] { coCard._CardID != "CCard4" };
@@ -84,9 +93,9 @@ public class CardsTests : System.IDisposable
 		GameSettings.ControlType = GameSettings.EControlType.TOUCH;
 		PlayerPrefsWrapper.SetInt("Stage1Status", (int)StageDataConsole.EStageStatus.COMPLETED);
 		CardsManager coManager = MakeCardsManagerShowingCards();
-		Stage coStage = StageBuilder.MakeStage();
+		Stage coStage = Levels.BuildStage();
 		coStage._EnableWeapons = false;
-		GameCamera coCamera = StageBuilder.MakeCamera();
+		GameCamera coCamera = Levels.BuildGameCamera();
 		GameObject goCard = Resources.Load<GameObject>("G5b/BonusCard");
 		goCard.AddComponent<SphereCollider>().radius = 0.3f;
 		BonusCard coBonusCard = goCard.AddComponent<BonusCard>();
@@ -96,7 +105,7 @@ public class CardsTests : System.IDisposable
 		go.SetActive(false);
 		go.AddComponent<BonusManager>().Card = goCard;
 		go.SetActive(true);
-		Player coShip = ShipBuilder.MakeShip<Player>(coCamera, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		Player coShip = Levels.BuildShip<Player>(coCamera, Levels.BuildBulletPrefab(), 1.0f);
 		MakeDifficultyDialog().EvGamePadButtonPressed(GamePad.EGamePadButton.ButtonEnter, 0);
 		Engine.SetMousePosition(new Vector3(Screen.width * 0.5f, Screen.height * 0.2f, 0.0f));
 		StageBuilder.SendShipIn();
@@ -142,10 +151,7 @@ public class CardsTests : System.IDisposable
 		go.SetActive(false);
 		go.AddComponent<SfxManager>()._SfxPrefabs = new SfxManager.SfxData[0];
 		go.SetActive(true);
-		go = new GameObject("GUICamera");
-		go.SetActive(false);
-		go.AddComponent<GUICamera>()._GUICamera = go.AddComponent<Camera>();
-		go.SetActive(true);
+		Levels.BuildGUICamera();
 
 		GameObject goShowing = Resources.Load<GameObject>("G5b/ShowingCollectedCard");
 		CollectedCardIntro coIntro = goShowing.AddComponent<CollectedCardIntro>();
@@ -161,7 +167,7 @@ public class CardsTests : System.IDisposable
 		coRotator._Label.gameObject.AddComponent<LocalizationTextMesh>();
 		coRotator._Trails = new Renderer[] { Part("Trail", coRotator.transform).renderer };
 
-		CardsManager coManager = ShipBuilder.MakeCardsManager();
+		CardsManager coManager = Levels.BuildCardsManager();
 		coManager._PrefabMovingCollectedCard = Resources.Load<GameObject>("G5b/MovingCollectedCard");
 		coManager._PrefabShowingCollectedCard = goShowing;
 		coManager._CardIconss = new Sprite[] { new Sprite() };
@@ -188,18 +194,7 @@ public class CardsTests : System.IDisposable
 	private static DialogSelectDifficultyConsole MakeDifficultyDialog()
 	{
 		StageTests.MakeFadeScreen();
-
-		GameObject go = new GameObject("DialogSelectDifficultyConsole");
-		go.SetActive(false);
-		DialogSelectDifficultyConsole coDialog = go.AddComponent<DialogSelectDifficultyConsole>();
-		coDialog._StageData = Levels.Child("StageData", go.transform).AddComponent<StageDataNormalConsole>();
-		BtnSelectDifficulty coBtn = Levels.Child("Btn_Default", go.transform).AddComponent<BtnSelectDifficulty>();
-		coBtn._Name = coBtn.gameObject.AddComponent<TextMesh>();
-		coBtn._FadeMedalsDots = Levels.Fade(Levels.Child("Medals", coBtn.transform));
-		coBtn._DotsMedals = new BtnSelectDifficulty.MedalDotsData[0];
-		coDialog._BtnDifficulties = new BtnSelectDifficulty[] { coBtn };
-		coDialog._Components = coDialog._BtnDifficulties;
-		go.SetActive(true);
+		DialogSelectDifficultyConsole coDialog = Levels.BuildDifficultyDialog(null);
 		coDialog.Visible = true;
 		return coDialog;
 	}

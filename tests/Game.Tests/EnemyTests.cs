@@ -14,7 +14,7 @@ public class EnemyTests
 	[Fact]
 	public void AnEnemyTakesDamageWithTheStagesDurabilityAndGivesItsPointsWhenDestroyed()
 	{
-		Stage coStage = StageBuilder.MakeStage();
+		Stage coStage = Levels.BuildStage();
 		coStage._DurabilityMultiplierNormal = 2.0f;
 		StageBuilder.SendShipIn();
 
@@ -60,9 +60,9 @@ public class EnemyTests
 	[Fact]
 	public void AWaveDestroyedByTheEnergyShieldGivesItsPointsAndTellsIt()
 	{
-		Stage coStage = StageBuilder.MakeStage();
+		Stage coStage = Levels.BuildStage();
 		StageBuilder.SendShipIn();
-		Wave coWave = StageBuilder.MakeWave(2, 1000);
+		Wave coWave = Levels.BuildWave(2, 1000);
 
 		Enemy[] units = new Enemy[2];
 		for (int i = 0; i < units.Length; i++)
@@ -102,10 +102,10 @@ public class EnemyTests
 	[Fact]
 	public void AUnitThatFliesItsTrajectoryOutEscapesAndBreaksTheChain()
 	{
-		Stage coStage = StageBuilder.MakeStage();
-		StageBuilder.MakeCamera();
+		Stage coStage = Levels.BuildStage();
+		Levels.BuildGameCamera();
 		StageBuilder.SendShipIn();
-		Wave coWave = StageBuilder.MakeWave(2, 1000);
+		Wave coWave = Levels.BuildWave(2, 1000);
 		coWave.PrzyklejonaDoEkranu = false;		// the path does not scroll with the camera
 
 		Enemy coEnemy = StageBuilder.MakeEnemy<Enemy>(1.0f, 10);
@@ -148,8 +148,8 @@ public class EnemyTests
 	[Fact]
 	public void AnEnemysWeaponFiresBulletsDownTheScreenUntilTheGameIsOver()
 	{
-		Stage coStage = StageBuilder.MakeStage();
-		GameCamera coCamera = StageBuilder.MakeCamera();
+		Stage coStage = Levels.BuildStage();
+		GameCamera coCamera = Levels.BuildGameCamera();
 
 		GameObject goBullet = new GameObject("Bullet");
 		goBullet.SetActive(false);

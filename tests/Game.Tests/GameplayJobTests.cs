@@ -2,140 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The player's ship as its prefab holds it (blank art): the ship's collider and body, the flash, the model,
-// the engine's particles and the five weapon slots. Shared by the gameplay job tests.
-public static class ShipBuilder
-{
-	// A player bullet: a BulletSimple with a small sphere collider.
-	public static BulletSimple MakeBulletPrefab()
-	{
-		GameObject go = new GameObject("PlayerBullet");
-		go.SetActive(false);
-		go.AddComponent<SphereCollider>().radius = 0.1f;
-		BulletSimple coBullet = go.AddComponent<BulletSimple>();
-		coBullet.ttl = 0.0f;
-		return coBullet;
-	}
-
-	// The ship flies under the game camera (the stage's pivot); its single shot fires coBullet.
-	// As a prefab (coCamera null) it stays out of the scene until the game instantiates it.
-	public static T MakeShip<T>(GameCamera coCamera, BulletSimple coBullet, float fDamage) where T : Player
-	{
-		bool bPrefab = coCamera == null;
-		if (!TSingleton<CardsManager>.IsSingletonCreated)
-		{
-			MakeCardsManager();
-		}
-
-		GameObject go = NewObject("PlayerShip", bPrefab);
-		go.tag = "Player";
-		if (!bPrefab)
-		{
-			go.SetActive(false);
-			go.transform.parent = coCamera.transform;
-			go.transform.localPosition = new Vector3(0.0f, 5.0f, -0.25f);
-		}
-
-		SphereCollider coCollider = go.AddComponent<SphereCollider>();
-		coCollider.radius = 0.32f;
-		go.AddComponent<Rigidbody>();
-		FlashHit coFlash = go.AddComponent<FlashHit>();
-		coFlash.target_renderers = new Renderer[0];
-		coFlash.animated_renderers = new Renderer[0];
-
-		T coShip = go.AddComponent<T>();
-		coShip._ShipCollider = coCollider;
-		coShip._BaseSpeed = 6.0f;
-		coShip.ShipModel = Child(go, "Model", Vector3.zero, bPrefab);
-		coShip.EngineFx = Child(go, "EngineFx", Vector3.zero, bPrefab).gameObject.AddComponent<ParticleSystem>();
-		coShip.KillPrefab = Prefab("Kill");
-
-		Weapon_SingleShot coSingle = WeaponPrefab<Weapon_SingleShot>(eWeaponType.SingleShot);
-		coSingle._UpgradeProbabilityCurve = new AnimationCurve();
-		coSingle._WeaponLevels = new Weapon_SingleShot.WeaponLevel_SingleShot[]
-		{
-			new Weapon_SingleShot.WeaponLevel_SingleShot
-			{
-				_Prefabs = new WeaponPlayer.WeaponBullet[] { new WeaponPlayer.WeaponBullet { _Prefab = coBullet } },
-				_Damage = fDamage,
-				_FireRate = 0.25f,
-				_Speed = 10.0f
-			}
-		};
-		Weapon_Laser coLaser = WeaponPrefab<Weapon_Laser>(eWeaponType.Laser);
-		coLaser._WeaponLevels = new Weapon_Laser.WeaponLevel_Laser[]
-		{
-			new Weapon_Laser.WeaponLevel_Laser { _Prefabs = new WeaponPlayer.WeaponBullet[] { new WeaponPlayer.WeaponBullet() } }
-		};
-		Weapon_DoubleShot coDouble = WeaponPrefab<Weapon_DoubleShot>(eWeaponType.DoubleShot);
-		coDouble._WeaponLevels = new Weapon_DoubleShot.WeaponLevel_DobleShot[0];
-		Weapon_Missile coMissile = WeaponPrefab<Weapon_Missile>(eWeaponType.Missile);
-		coMissile._WeaponLevels = new Weapon_Missile.WeaponLevel_Missile[0];
-		Weapon_MegaBomb coBomb = WeaponPrefab<Weapon_MegaBomb>(eWeaponType.MegaBomb);
-		coBomb._WeaponLevels = new Weapon_MegaBomb.WeaponLevel_MegaBomb[0];
-
-		// the gun's muzzle is at the ship's nose, ahead of its collider
-		WeaponPlayer[] weapons = { coSingle, coLaser, coDouble, coMissile, coBomb };
-		coShip.WeaponSlots = new Player.PlayerWeaponSlot[weapons.Length];
-		for (int i = 0; i < weapons.Length; i++)
-		{
-			coShip.WeaponSlots[i] = new Player.PlayerWeaponSlot { _WeaponPrefab = weapons[i], _Pivot = Child(go, "Pivot" + i, new Vector3(0.0f, 0.0f, 0.6f), bPrefab) };
-		}
-
-		if (!bPrefab)
-		{
-			go.SetActive(true);
-		}
-		return coShip;
-	}
-
-	// The cards manager with the game's 24 cards, none collected.
-	public static CardsManager MakeCardsManager()
-	{
-		GameObject go = new GameObject("CardsManager");
-		go.SetActive(false);
-		CardsManager coManager = go.AddComponent<CardsManager>();
-		coManager._AllCards = new TCard[24];
-		for (int i = 0; i < 24; i++)
-		{
-			coManager._AllCards[i] = new GameObject("CCard" + (i + 1)).AddComponent<TCard>();
-			coManager._AllCards[i]._CardID = "CCard" + (i + 1);
-		}
-		go.SetActive(true);
-		return coManager;
-	}
-
-	public static GameObject Prefab(string strName)
-	{
-		GameObject go = new GameObject(strName);
-		go.SetActive(false);
-		return go;
-	}
-
-	static T WeaponPrefab<T>(eWeaponType eType) where T : WeaponPlayer
-	{
-		T coWeapon = Prefab(typeof(T).Name).AddComponent<T>();
-		coWeapon.type = eType;
-		return coWeapon;
-	}
-
-	static int s_nAssets;
-
-	// A scene object, or an asset outside the scene (a prefab's part).
-	static GameObject NewObject(string strName, bool bPrefab)
-	{
-		return bPrefab ? Resources.Load<GameObject>("G5b/" + strName + (++s_nAssets)) : new GameObject(strName);
-	}
-
-	static Transform Child(GameObject goParent, string strName, Vector3 vLocalPosition, bool bPrefab)
-	{
-		GameObject go = NewObject(strName, bPrefab);
-		go.transform.parent = goParent.transform;
-		go.transform.localPosition = vLocalPosition;
-		return go.transform;
-	}
-}
-
 // J12, J13: flying the ship and its weapons.
 public class ShipTests
 {
@@ -152,11 +18,11 @@ public class ShipTests
 	[Fact]
 	public void TheShipFollowsTheMouseBanksAndTheCameraFollows()
 	{
-		StageBuilder.MakeStage();
-		GameCamera coCamera = StageBuilder.MakeCamera();
+		Levels.BuildStage();
+		GameCamera coCamera = Levels.BuildGameCamera();
 		coCamera.LevelWidth = 2.0f;
 		new GameObject("GameInput").AddComponent<GameInput>();
-		Player coShip = ShipBuilder.MakeShip<Player>(coCamera, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		Player coShip = Levels.BuildShip<Player>(coCamera, Levels.BuildBulletPrefab(), 1.0f);
 		Engine.SetMousePosition(new Vector3(Screen.width * 0.5f, Screen.height * 0.3f, 0.0f));
 
 		StageBuilder.SendShipIn();
@@ -190,9 +56,9 @@ public class ShipTests
 	[Fact]
 	public void TheShipsBulletsHitAnEnemyAheadAndDestroyIt()
 	{
-		Stage coStage = StageBuilder.MakeStage();
-		GameCamera coCamera = StageBuilder.MakeCamera();
-		ShipBuilder.MakeShip<Player>(coCamera, ShipBuilder.MakeBulletPrefab(), 3.0f);
+		Stage coStage = Levels.BuildStage();
+		GameCamera coCamera = Levels.BuildGameCamera();
+		Levels.BuildShip<Player>(coCamera, Levels.BuildBulletPrefab(), 3.0f);
 		Engine.SetMousePosition(new Vector3(Screen.width * 0.5f, Screen.height * 0.2f, 0.0f));
 		StageBuilder.SendShipIn();
 		Engine.Run(1.5f, 0.05f);
@@ -242,9 +108,9 @@ public class BonusTests
 	[Fact]
 	public void TheMagnetPullsTheStarsOfAKilledEnemyToTheShipWhichCollectsThem()
 	{
-		Stage coStage = StageBuilder.MakeStage();
+		Stage coStage = Levels.BuildStage();
 		coStage._EnableWeapons = false;
-		GameCamera coCamera = StageBuilder.MakeCamera();
+		GameCamera coCamera = Levels.BuildGameCamera();
 
 		GameObject goStar = Resources.Load<GameObject>("G5b/Star");
 		goStar.AddComponent<SphereCollider>().radius = 0.2f;
@@ -257,7 +123,7 @@ public class BonusTests
 		GameObject goMagnet = Resources.Load<GameObject>("G5b/Magnet");
 		goMagnet.AddComponent<ShipEquipment_Magnet>()._RadiusMinMax = new Vector2(3.0f, 3.0f);
 		SaveGame.UpgradeLevelMagnet = 0;
-		Player coShip = ShipBuilder.MakeShip<Player>(coCamera, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		Player coShip = Levels.BuildShip<Player>(coCamera, Levels.BuildBulletPrefab(), 1.0f);
 		coShip._MagnetPrefab = goMagnet;
 		Engine.SetMousePosition(new Vector3(Screen.width * 0.5f, Screen.height * 0.2f, 0.0f));
 		StageBuilder.SendShipIn();
@@ -299,8 +165,8 @@ public class MissionTests
 	[Fact]
 	public void TheDestroyMissionIsCompletedWhenTheStageEndsWithItsUnitsDestroyed()
 	{
-		Stage coStage = StageBuilder.MakeStage();
-		GameObject goMission = ShipBuilder.Prefab("MissionDestroy");
+		Stage coStage = Levels.BuildStage();
+		GameObject goMission = Levels.Inactive("MissionDestroy", null);
 		goMission.AddComponent<MissionDestroyObjectsPercent>()._PercentToComplete = 90;
 		GameObject go = new GameObject("MissionsManager");
 		go.SetActive(false);
@@ -354,7 +220,7 @@ public class PanelTests
 	[Fact]
 	public void TheEnemyPanelShowsTheEnemysHealthAndGoesWithIt()
 	{
-		StageBuilder.MakeStage();
+		Levels.BuildStage();
 		StageBuilder.SendShipIn();
 		Enemy coEnemy = StageBuilder.MakeEnemy<Enemy>(10.0f, 100);
 
@@ -413,9 +279,9 @@ public class FxTests
 	[Fact]
 	public void AnEnemysExplosionThrowsTrailsAndShakesTheCameraForAWhile()
 	{
-		StageBuilder.MakeStage();
-		GameCamera coCamera = StageBuilder.MakeCamera();
-		ShipBuilder.MakeShip<Player>(coCamera, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		Levels.BuildStage();
+		GameCamera coCamera = Levels.BuildGameCamera();
+		Levels.BuildShip<Player>(coCamera, Levels.BuildBulletPrefab(), 1.0f);
 		GameObject go = new GameObject("CameraFX");
 		go.SetActive(false);
 		go.AddComponent<CameraFX>().shakeDefinitions = new CameraFX.CameraFX_ShakeDef[]
@@ -474,9 +340,9 @@ public class CoopTests
 	[Fact]
 	public void ASecondPlayerJoinsInFlightWithItsOwnGamepad()
 	{
-		Stage coStage = StageBuilder.MakeStage();
-		Player coFirst = ShipBuilder.MakeShip<Player>(StageBuilder.MakeCamera(), ShipBuilder.MakeBulletPrefab(), 1.0f);
-		coStage._SecondPlayerPrefab = ShipBuilder.MakeShip<PlayerCoop>(null, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		Stage coStage = Levels.BuildStage();
+		Player coFirst = Levels.BuildShip<Player>(Levels.BuildGameCamera(), Levels.BuildBulletPrefab(), 1.0f);
+		coStage._SecondPlayerPrefab = Levels.BuildShip<PlayerCoop>(null, Levels.BuildBulletPrefab(), 1.0f);
 		DialogManager coManager = ConsoleDialogBuilder.MakeManager();		// its input on, as the fade screen leaves it
 		GameObject goDialog = new GameObject("DialogStartCoop");
 		goDialog.SetActive(false);
@@ -545,15 +411,15 @@ public class IntroTests
 		goStage.SetActive(false);
 		StageIntro coStage = goStage.AddComponent<StageIntro>();
 		goStage.SetActive(true);
-		GameCamera coCamera = StageBuilder.MakeCamera();
-		PlayerIntro coShip = ShipBuilder.MakeShip<PlayerIntro>(coCamera, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		GameCamera coCamera = Levels.BuildGameCamera();
+		PlayerIntro coShip = Levels.BuildShip<PlayerIntro>(coCamera, Levels.BuildBulletPrefab(), 1.0f);
 
 		GameObject goIntro = new GameObject("Intro");
 		goIntro.SetActive(false);
 		goIntro.AddComponent<Animator>();
 		Intro coIntro = goIntro.AddComponent<Intro>();
 		coIntro._FadeAnimator = new GameObject("Fade").AddComponent<Animator>();
-		coIntro._Activate = ShipBuilder.Prefab("AfterIntro");
+		coIntro._Activate = Levels.Inactive("AfterIntro", null);
 		goIntro.SetActive(true);
 		Assert.True(Stage._IntroStage);
 		int nStarted = 0;
@@ -653,14 +519,14 @@ public class HumanTests
 	[Fact]
 	public void AHumanInTheShipsRangeIsRescuedAsTheRingFills()
 	{
-		Stage coStage = StageBuilder.MakeStage();
+		Stage coStage = Levels.BuildStage();
 		coStage._EnableWeapons = false;
-		GameCamera coCamera = StageBuilder.MakeCamera();
+		GameCamera coCamera = Levels.BuildGameCamera();
 		GameObject goBonus = new GameObject("BonusManager");
 		goBonus.SetActive(false);
 		goBonus.AddComponent<BonusManager>().PointsPopupPrefab = Resources.Load<GameObject>("G5b/PointsPopup");
 		goBonus.SetActive(true);
-		Player coShip = ShipBuilder.MakeShip<Player>(coCamera, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		Player coShip = Levels.BuildShip<Player>(coCamera, Levels.BuildBulletPrefab(), 1.0f);
 		Engine.SetMousePosition(new Vector3(Screen.width * 0.5f, Screen.height * 0.2f, 0.0f));
 		StageBuilder.SendShipIn();
 		Engine.Run(3.0f, 0.05f);

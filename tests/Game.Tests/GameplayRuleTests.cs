@@ -21,8 +21,8 @@ public class GameplayRuleTests
 	// the points popup and the single-shot bonus that a lost ship drops.
 	static Stage MakeLevel()
 	{
-		Stage coStage = StageBuilder.MakeStage();
-		StageBuilder.MakeCamera();
+		Stage coStage = Levels.BuildStage();
+		Levels.BuildGameCamera();
 		GameObject go = new GameObject("CameraFX");
 		go.SetActive(false);
 		go.AddComponent<CameraFX>().shakeDefinitions = new CameraFX.CameraFX_ShakeDef[0];
@@ -88,7 +88,7 @@ public class GameplayRuleTests
 		goEnergyShield.AddComponent<ShipEquipment_EnergyShield>()._ActiveTimeMinMax = new Vector2(1.0f, 1.0f);
 		SaveGame.UpgradeLevelShield = 4;		// half the way to twice the base
 		SaveGame.UpgradeLevelEnergyShield = 0;
-		Player coShip = ShipBuilder.MakeShip<Player>(GameCamera.singleton, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		Player coShip = Levels.BuildShip<Player>(GameCamera.singleton, Levels.BuildBulletPrefab(), 1.0f);
 		coShip._ShieldPrefab = goShield;
 		coShip._EnergyShieldPrefab = goEnergyShield;
 		int nTookDamage = 0;
@@ -135,7 +135,7 @@ public class GameplayRuleTests
 	{
 		Stage coStage = MakeLevel();
 		coStage._EnableWeapons = false;
-		Player coShip = FlyShipIn(ShipBuilder.MakeShip<Player>(GameCamera.singleton, ShipBuilder.MakeBulletPrefab(), 1.0f));
+		Player coShip = FlyShipIn(Levels.BuildShip<Player>(GameCamera.singleton, Levels.BuildBulletPrefab(), 1.0f));
 		coShip.TakeDamage(6.0f, coShip.Position);
 		Assert.Equal(5.0f, coShip.Shield);
 
@@ -160,11 +160,11 @@ public class GameplayRuleTests
 	public void TheSingleShotsLevelPicksItsBulletAndItsBonusesRaiseTheRateUntilTheShipIsLost()
 	{
 		Stage coStage = MakeLevel();
-		BulletSimple coBulletA = ShipBuilder.MakeBulletPrefab();
-		BulletSimple coBulletB = ShipBuilder.MakeBulletPrefab();
+		BulletSimple coBulletA = Levels.BuildBulletPrefab();
+		BulletSimple coBulletB = Levels.BuildBulletPrefab();
 		coBulletB.name = "PlayerBulletB";
 		SaveGame.UpgradeLevelSingleShot = 1;
-		Player coShip = ShipBuilder.MakeShip<Player>(GameCamera.singleton, coBulletA, 1.0f);
+		Player coShip = Levels.BuildShip<Player>(GameCamera.singleton, coBulletA, 1.0f);
 		((Weapon_SingleShot)coShip.GetWeaponOfType(eWeaponType.SingleShot))._WeaponLevels = new Weapon_SingleShot.WeaponLevel_SingleShot[]
 		{
 			new Weapon_SingleShot.WeaponLevel_SingleShot
@@ -217,11 +217,11 @@ public class GameplayRuleTests
 		MissionsManager coMissions = go.AddComponent<MissionsManager>();
 		TMission[] missions =
 		{
-			ShipBuilder.Prefab("NoDamageDone").AddComponent<MissionTakeNoDamage>(),
-			ShipBuilder.Prefab("NoDamage").AddComponent<MissionTakeNoDamage>(),
-			ShipBuilder.Prefab("SaveHumans").AddComponent<MissionSaveAllHumans>(),
-			ShipBuilder.Prefab("Stars30").AddComponent<MissionCollectStarsPercent>(),
-			ShipBuilder.Prefab("Stars50").AddComponent<MissionCollectStarsPercent>()
+			Levels.Inactive("NoDamageDone", null).AddComponent<MissionTakeNoDamage>(),
+			Levels.Inactive("NoDamage", null).AddComponent<MissionTakeNoDamage>(),
+			Levels.Inactive("SaveHumans", null).AddComponent<MissionSaveAllHumans>(),
+			Levels.Inactive("Stars30", null).AddComponent<MissionCollectStarsPercent>(),
+			Levels.Inactive("Stars50", null).AddComponent<MissionCollectStarsPercent>()
 		};
 		((MissionCollectStarsPercent)missions[3])._PercentStarsToComplete = 30;
 		((MissionCollectStarsPercent)missions[4])._PercentStarsToComplete = 50;
@@ -230,7 +230,7 @@ public class GameplayRuleTests
 		string strDone = MissionsManager.GetNameForMission(1, 0, EGameDifficulty.Default, GameSettings.EStageType.NORMAL);
 		PlayerPrefsWrapper.SetInt(strDone, 1);
 
-		Player coShip = ShipBuilder.MakeShip<Player>(GameCamera.singleton, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		Player coShip = Levels.BuildShip<Player>(GameCamera.singleton, Levels.BuildBulletPrefab(), 1.0f);
 		Engine.SetMousePosition(new Vector3(Screen.width * 0.5f, Screen.height * 0.2f, 0.0f));
 		Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 		Vector3 vPointer = ray.origin + ray.direction * (-ray.origin.y / ray.direction.y);
@@ -264,8 +264,8 @@ public class GameplayRuleTests
 		Stage coStage = MakeLevel();
 		coStage._ReviveDelay = 1.0f;
 		coStage._ReviveTime = 1.0f;
-		Player coFirst = ShipBuilder.MakeShip<Player>(GameCamera.singleton, ShipBuilder.MakeBulletPrefab(), 1.0f);
-		coStage._SecondPlayerPrefab = ShipBuilder.MakeShip<PlayerCoop>(null, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		Player coFirst = Levels.BuildShip<Player>(GameCamera.singleton, Levels.BuildBulletPrefab(), 1.0f);
+		coStage._SecondPlayerPrefab = Levels.BuildShip<PlayerCoop>(null, Levels.BuildBulletPrefab(), 1.0f);
 		try
 		{
 			FlyShipIn(coFirst);
@@ -307,8 +307,8 @@ public class GameplayRuleTests
 	[Fact]
 	public void ThePauseMenusNoAndBackKeyCancelTheExitAndTheBackKeyResumes()
 	{
-		Stage coStage = StageBuilder.MakeStage();
-		ShipBuilder.MakeShip<Player>(StageBuilder.MakeCamera(), ShipBuilder.MakeBulletPrefab(), 1.0f);
+		Stage coStage = Levels.BuildStage();
+		Levels.BuildShip<Player>(Levels.BuildGameCamera(), Levels.BuildBulletPrefab(), 1.0f);
 		int nQuit = 0, nResumed = 0;
 		System.Action quit = () => nQuit++;
 		System.Action resumed = () => nResumed++;

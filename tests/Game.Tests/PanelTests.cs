@@ -41,8 +41,8 @@ public class GamePanelTests
 	[Fact]
 	public void TheShipPanelHidesWhileHealthyAndStaysAndWarnsWhenLow()
 	{
-		StageBuilder.MakeStage();
-		Player coShip = ShipBuilder.MakeShip<Player>(StageBuilder.MakeCamera(), ShipBuilder.MakeBulletPrefab(), 1.0f);
+		Levels.BuildStage();
+		Player coShip = Levels.BuildShip<Player>(Levels.BuildGameCamera(), Levels.BuildBulletPrefab(), 1.0f);
 		GameObject goSfx = new GameObject("SfxManager");
 		goSfx.SetActive(false);
 		goSfx.AddComponent<SfxManager>()._SfxPrefabs = new SfxManager.SfxData[0];

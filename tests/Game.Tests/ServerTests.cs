@@ -315,7 +315,7 @@ public class ServerTests : IDisposable
 	// One run of the selected stage, lost or won (the boss killed), until all that it sent has reached the server.
 	private static void PlayStage(bool bWon)
 	{
-		Stage coStage = StageBuilder.MakeStage();
+		Stage coStage = Levels.BuildStage();
 		StageBuilder.SendShipIn();
 		if (bWon)
 		{

@@ -19,7 +19,8 @@ public class SettingsTests
 	{
 		GameSettings.MusicVolume = 0.5f;
 		DialogManager coManager = ConsoleDialogBuilder.MakeManager();
-		DialogOptionsConsole coOptions = MakeOptionsDialog(coManager);
+		DialogOptionsConsole coOptions = Levels.BuildOptionsDialog(null);
+		coManager.AddDialog(coOptions);
 		BtnSelectOptionMusic coMusic = (BtnSelectOptionMusic)coOptions._Components[6];
 		Engine.Step(0.02f);
 
@@ -43,55 +44,6 @@ public class SettingsTests
 		{
 			GameSettings.MusicVolume = 1.0f;
 		}
-	}
-
-	// The options dialog as the main menu holds it: its options on one mover, "no" and "yes" on the other.
-	private static DialogOptionsConsole MakeOptionsDialog(DialogManager coManager)
-	{
-		GameObject goDialog = new GameObject("DialogOptions");
-		goDialog.SetActive(false);
-		Transform coRoot = goDialog.transform;
-		DialogOptionsConsole coOptions = goDialog.AddComponent<DialogOptionsConsole>();
-		coOptions._ButtonsMover = Levels.Mover("Buttons", coRoot);
-		coOptions._ButtonsMoverConfirm = Levels.Mover("Confirm", coRoot);
-		coOptions._ProgressRingYesNo = Levels.Child("ProgressRing", coRoot).AddComponent<ProgressRingCounter>();
-		coOptions._BtnYesNoQuestion = Levels.Child("Question", coRoot).AddComponent<TextMesh>();
-		coOptions._BtnCloud = ConsoleDialogBuilder.Button<BtnSelectOptionCloud>("Btn_Options_Cloud", coRoot);
-		coOptions._BtnCloud._EnabledSlider = ItemsSlider(coOptions._BtnCloud.transform);
-		coOptions._BtnResolutions = ConsoleDialogBuilder.Button<BtnSelectOptionResolution>("Btn_Options_Resolution", coRoot);
-		coOptions._BtnResolutions._ItemSlider = ItemsSlider(coOptions._BtnResolutions.transform);
-		BtnSelectOptionMusic coMusic = ConsoleDialogBuilder.Button<BtnSelectOptionMusic>("Btn_Options_Music", coRoot);
-		coMusic._VolumeSlider = Levels.Child("VolumeSlider", coMusic.transform).AddComponent<VerticalSliderConsole>();
-		coMusic._VolumeSlider._Indicator = Levels.Child("Indicator", coMusic._VolumeSlider.transform).transform;
-		coMusic._VolumeSlider._RendererValueBar = coMusic._VolumeSlider.gameObject.AddComponent<MeshRenderer>();
-		coOptions._Components = new TDialogComponent[]
-		{
-			coOptions._BtnCloud,
-			ConsoleDialogBuilder.Button<BtnSelectOption>("Btn_Options_Mouse", coRoot),
-			coOptions._BtnResolutions,
-			ConsoleDialogBuilder.Button<BtnSelectOption>("Btn_Options_Quality", coRoot),
-			ConsoleDialogBuilder.Button<BtnSelectOption>("Btn_Options_Language", coRoot),
-			ConsoleDialogBuilder.Button<BtnSelectOption>("Btn_Options_Sfx", coRoot),
-			coMusic,
-			ConsoleDialogBuilder.Button<BtnSelectOption>("Btn_Options_Credits", coRoot),
-			ConsoleDialogBuilder.Button<BtnSelectOption>("Btn_Options_Reset_Progress", coRoot),
-			ConsoleDialogBuilder.Button<BtnSelectOption>("Btn_Options_No", coRoot),
-			ConsoleDialogBuilder.Button<BtnSelectOption>("Btn_Options_Yes", coRoot),
-		};
-		goDialog.SetActive(true);
-		coManager.AddDialog(coOptions);
-		return coOptions;
-	}
-
-	// A list of items to pick from (cloud on/off, resolutions), fading in while its option is selected.
-	private static VerticalSliderStringsConsole ItemsSlider(Transform coParent)
-	{
-		GameObject go = Levels.Child("Items", coParent);
-		VerticalSliderStringsConsole coSlider = go.AddComponent<VerticalSliderStringsConsole>();
-		coSlider._FadeInOut = Levels.Fade(go);
-		coSlider._Root = go.transform;
-		coSlider._Items = new TextMesh[0];
-		return coSlider;
 	}
 
 	// J07
@@ -125,12 +77,12 @@ public class SettingsTests
 		SaveGame.CurrentNumCollectedStars = 500;
 		PlayerPrefsWrapper.SetInt("Stage2Status", (int)StageDataConsole.EStageStatus.COMPLETED);
 		PlayerPrefsWrapper.SetIntSecure("CCard5", 1);
-		CardsManager coCards = ShipBuilder.MakeCardsManager();
+		CardsManager coCards = Levels.BuildCardsManager();
 		new GameObject("AchievementsManager").AddComponent<AchievementsManager>();
 		new GameObject("UpgradeManager").AddComponent<UpgradeManager>();
 		new GameObject("IDCloudManager").AddComponent<IDCloudManager>();
 		DialogManager coManager = ConsoleDialogBuilder.MakeManager();
-		MakeOptionsDialog(coManager);
+		coManager.AddDialog(Levels.BuildOptionsDialog(null));
 		Engine.Step(0.02f);
 
 		try
@@ -244,39 +196,17 @@ public class SettingsTests
 	}
 }
 
-// The console menus' dialogs as a level lays them out (blank art, the start's own pieces from Levels): the GUI
-// camera, the dialog manager over it and the game's input, and the dialogs' buttons. Shared by the options and
-// the pause menu tests.
+// The console menus' dialogs as a level lays them out (the start's own pieces from Levels): the GUI camera and
+// the dialog manager over it, the game's input, and the keys. Shared by the options and the pause menu tests.
 public static class ConsoleDialogBuilder
 {
 	public static DialogManager MakeManager()
 	{
-		GUICamera coGUICamera = Levels.BuildGUICamera();
-
-		GameObject goManager = new GameObject("DialogManager");
-		goManager.SetActive(false);
-		DialogManager coManager = goManager.AddComponent<DialogManager>();
-		coManager._Camera = coGUICamera._GUICamera;
-		coManager._DialogPrefab = new GameObject[0];
-		goManager.SetActive(true);
-
+		DialogManager coManager = Levels.BuildDialogManager();
 		new GameObject("GameInput").AddComponent<GameInput>();
 		GameInput.IsActive = true;
 		GameInput.LockDialogManagerInput = false;
 		return coManager;
-	}
-
-	// A menu button: its name text, bordered background and the confirm hint beside it.
-	public static T Button<T>(string strName, Transform coParent) where T : BtnSelectOption
-	{
-		GameObject go = Levels.Child(strName, coParent);
-		T coButton = go.AddComponent<T>();
-		coButton._Name = go.AddComponent<TextMesh>();
-		coButton._BorderGUI = Levels.Child("Border", go.transform).AddComponent<BorderedGUI>();
-		coButton._BtnConfirm = Levels.Child("Confirm", go.transform);
-		coButton._WidthFrom = 1.0f;
-		coButton._WidthTo = 2.0f;
-		return coButton;
 	}
 
 	// A key of the keyboard (gamepad 1) pressed for a frame and released.

@@ -29,27 +29,6 @@ public class StageSelectTests
 		return coData;
 	}
 
-	private static BtnSelectStageNormal MakeStageButton(int nStageNr)
-	{
-		GameObject go = new GameObject("Stage" + nStageNr);
-		go.SetActive(false);
-		go.AddComponent<BoxCollider>();
-		BtnSelectStageNormal coBtn = go.AddComponent<BtnSelectStageNormal>();
-		coBtn._Name = new GameObject("Name").AddComponent<TextMesh>();
-		coBtn._HiScore = new GameObject("HiScore").AddComponent<TextMesh>();
-		coBtn._StageData = new GameObject("Data").AddComponent<StageDataNormalConsole>();
-		coBtn._StageIcon = new GameObject("Icon").AddComponent<StageIconNormal>();
-		coBtn._StageIcon._IconLocked = new GameObject("Locked");
-		coBtn._StageIcon._IconUnlocked = new GameObject("Unlocked");
-		coBtn._BtnA = new GameObject("BtnA").AddComponent<DialogGamePadButton>();
-		coBtn._BtnA._Text = new GameObject("TextA").AddComponent<TextMesh>();
-		coBtn._BtnX = new GameObject("BtnX").AddComponent<DialogGamePadButton>();
-		coBtn._AlignConsoleButtons = new GameObject("Align").AddComponent<AlignConsoleButtons>();
-		coBtn._AlignConsoleButtons._Items = new AlignConsoleButtons.TextMeshData[0];
-		go.SetActive(true);
-		return coBtn;
-	}
-
 	// J11
 	[Fact]
 	public void CompletingAStageUnlocksTheNextOneInTheSelectorAndPressingItSelectsIt()
@@ -68,7 +47,7 @@ public class StageSelectTests
 		GameObject goDialog = new GameObject("DialogSelectStageConsole");
 		goDialog.SetActive(false);
 		DialogSelectStageConsole coDialog = goDialog.AddComponent<DialogSelectStageConsole>();
-		coDialog._BtnStages = new BtnSelectStage[] { MakeStageButton(1), MakeStageButton(2) };
+		coDialog._BtnStages = new BtnSelectStage[] { Levels.BuildStageButton(1, null), Levels.BuildStageButton(2, null) };
 		coDialog._Components = coDialog._BtnStages;
 		goDialog.SetActive(true);
 

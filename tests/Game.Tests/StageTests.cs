@@ -2,20 +2,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// A stage as a level builder lays it out (blank art): the Stage, the equip dialog that sends the ship in,
-// and the units of the stage. Shared by the gameplay tests.
+// A stage's scenes for the gameplay tests, on the pieces of the start's stage level: what the equip dialog does
+// when the ship is sent in, and the units of the stage.
 public static class StageBuilder
 {
-	public static Stage MakeStage()
-	{
-		GameObject go = new GameObject("Stage");
-		go.SetActive(false);
-		Stage coStage = go.AddComponent<Stage>();
-		coStage._GameCompletedDelay = 1.0f;
-		go.SetActive(true);
-		return coStage;
-	}
-
 	// What the equip dialog does when the ship is sent in (DialogEquipShip.EvEndFadingToGame).
 	public static void SendShipIn()
 	{
@@ -29,32 +19,6 @@ public static class StageBuilder
 		coDialog._SfxStartStage = new GameObject("SfxStartStage");
 		coDialog._SfxMenuSelect = new GameObject("SfxMenuSelect");
 		coDialog.EvEndFadingToGame();
-	}
-
-	// The game camera with its three cameras, looking down on the main plane.
-	public static GameCamera MakeCamera()
-	{
-		GlobalGameData coData = new GameObject("GlobalGameData").AddComponent<GlobalGameData>();
-		coData.difficultyNormal = new DifficultyLevel();
-		coData.difficultyHard = new DifficultyLevel();
-		coData.difficultyInsane = new DifficultyLevel();
-		coData.difficultyNightmare = new DifficultyLevel();
-
-		GameObject go = new GameObject("GameCamera");
-		go.SetActive(false);
-		GameCamera coCamera = go.AddComponent<GameCamera>();
-
-		GameObject goMain = new GameObject("Main Camera");
-		goMain.tag = "MainCamera";
-		goMain.AddComponent<Camera>();
-		goMain.transform.parent = go.transform;
-		goMain.transform.localPosition = new Vector3(0.0f, 14.0f, -6.0f);
-		goMain.transform.localRotation = Quaternion.Euler(65.0f, 0.0f, 0.0f);
-
-		coCamera._BulletsCamera = new GameObject("BulletsCamera").AddComponent<Camera>();
-		coCamera._CubeFontsCamera = new GameObject("CubeFontsCamera").AddComponent<Camera>();
-		go.SetActive(true);
-		return coCamera;
 	}
 
 	public static T MakeEnemy<T>(float fHealth, int nPoints) where T : Enemy
@@ -77,17 +41,6 @@ public static class StageBuilder
 		coBoss.towerSlots = new Boss.TowerSlot[0];
 		return coBoss;
 	}
-
-	// A wave whose units are already out (its own spawning needs the camera).
-	public static Wave MakeWave(int nEnemies, int nPoints)
-	{
-		GameObject go = new GameObject("Wave");
-		go.SetActive(false);
-		Wave coWave = go.AddComponent<Wave>();
-		coWave.EnemiesNo = nEnemies;
-		coWave.points = nPoints;
-		return coWave;
-	}
 }
 
 // The stage's flow (J19): start, completion after the boss, game over, quit; and its score, multiplier and summary rules.
@@ -104,7 +57,7 @@ public class StageTests
 	{
 		GameSettings.SelectedStageType = GameSettings.EStageType.NORMAL;
 		GameSettings.SelectedStage = 2;
-		Stage coStage = StageBuilder.MakeStage();
+		Stage coStage = Levels.BuildStage();
 		List<string> events = new List<string>();
 		System.Action start = () => events.Add("start");
 		System.Action boss = () => events.Add("boss");
@@ -149,7 +102,7 @@ public class StageTests
 	[Fact]
 	public void AGameOverCannotBeCompleted()
 	{
-		Stage coStage = StageBuilder.MakeStage();
+		Stage coStage = Levels.BuildStage();
 		int nGameOver = 0, nCompleted = 0;
 		System.Action over = () => nGameOver++;
 		System.Action completed = () => nCompleted++;
@@ -187,8 +140,8 @@ public class StageTests
 	public void ThePauseMenusYesQuitsTheStageAndTheFadeScreenLoadsTheStageSelector()
 	{
 		Engine.RegisterLevel("StageSelector", () => { });
-		Stage coStage = StageBuilder.MakeStage();
-		ShipBuilder.MakeShip<Player>(StageBuilder.MakeCamera(), ShipBuilder.MakeBulletPrefab(), 1.0f);
+		Stage coStage = Levels.BuildStage();
+		Levels.BuildShip<Player>(Levels.BuildGameCamera(), Levels.BuildBulletPrefab(), 1.0f);
 		MakeFadeScreen();
 		int nQuit = 0;
 		System.Action quit = () => nQuit++;
@@ -219,52 +172,27 @@ public class StageTests
 		}
 	}
 
-	// The stage level's pause menu ("DialogQuitGame") with its option buttons and the exit's yes/no.
+	// The stage level's pause menu ("DialogQuitGame") under its dialog manager.
 	internal static DialogManager MakePauseMenu()
 	{
 		DialogManager coManager = ConsoleDialogBuilder.MakeManager();
-		GameObject goDialog = new GameObject("DialogQuitGame");
-		goDialog.SetActive(false);
-		DialogPauseMenu coPause = goDialog.AddComponent<DialogPauseMenu>();
-		coPause._ButtonsMover = Levels.Mover("Buttons", goDialog.transform);
-		coPause._ButtonsMoverConfirm = Levels.Mover("Confirm", goDialog.transform);
-		coPause._MissionsDetails = new DialogPauseMenu.MissionData[0];
-		string[] vNames = { "Btn_Pause_Sfx", "Btn_Pause_Music", "Btn_Pause_Exit", "Btn_Pause_No", "Btn_Pause_Yes" };
-		coPause._Components = new TDialogComponent[vNames.Length];
-		for (int a = 0; a < vNames.Length; ++a)
-		{
-			coPause._Components[a] = ConsoleDialogBuilder.Button<BtnSelectOption>(vNames[a], goDialog.transform);
-		}
-		goDialog.SetActive(true);
-		coManager.AddDialog(coPause);
+		coManager.AddDialog(Levels.BuildPauseMenu(null));
 		return coManager;
 	}
 
-	// The fade screen of the start level (kept across levels), with its loading text, and the cloud manager
-	// whose downloaded data it hands over before the menus' levels.
+	// The fade screen of the start level (kept across levels), the texts of its news, and the cloud manager whose
+	// downloaded data it hands over before the menus' levels.
 	internal static void MakeFadeScreen()
 	{
-		GameObject goFade = new GameObject("FadeScreen");
-		goFade.SetActive(false);
-		FadeScreen coFade = goFade.AddComponent<FadeScreen>();
-		coFade._Camera = goFade.AddComponent<Camera>();
-		coFade._DialogInOut = Levels.Fade(Levels.Child("FadeInOut", goFade.transform));
-		coFade._TextLoadingFade = Levels.Fade(Levels.Child("TextLoading", goFade.transform));
-		coFade._TextLoadingFade._HideOnAction = DialogInOut.EHideType.ON_AWAKE;
-		GameObject goNews = Levels.Child("DialogNews", goFade.transform);
-		goNews.SetActive(false);
-		coFade._DialogNews = goNews.AddComponent<DialogNews>();
-		coFade._DialogNews._Components = new TDialogComponent[0];
-		goFade.SetActive(true);
-		coFade.Visible = false;		// it fades out once the stage's level is loaded
-
+		Levels.BuildFadeScreen().Visible = false;		// it fades out once the stage's level is loaded
+		new GameObject("LocalizationManager").AddComponent<LocalizationManager>();
 		new GameObject("IDCloudManager").AddComponent<IDCloudManager>();
 	}
 
 	[Fact]
 	public void MultiplierPointsCountOnlyForWholeWavesAndAnEscapeLosesThem()
 	{
-		Stage coStage = StageBuilder.MakeStage();
+		Stage coStage = Levels.BuildStage();
 		coStage._PornoPointsLevels = new int[] { 0, 2, 4 };
 		List<int[]> changes = new List<int[]>();
 		System.Action<int, int, int, int> changed = (a, b, c, d) => changes.Add(new[] { a, b, c, d });
@@ -311,18 +239,18 @@ public class StageTests
 	[Fact]
 	public void TheSummaryReadsTheStagesTotalsAndWhatWasDestroyed()
 	{
-		Stage coStage = StageBuilder.MakeStage();
+		Stage coStage = Levels.BuildStage();
 		Enemy coTower = StageBuilder.MakeEnemy<Enemy>(5.0f, 100);
 		coTower.stars = 3;
 		Enemy coBossPart = StageBuilder.MakeEnemy<Enemy>(5.0f, 100);
 		coBossPart.ignoreStats = true;
-		Wave coWave = StageBuilder.MakeWave(4, 500);
+		Wave coWave = Levels.BuildWave(4, 500);
 		GameObject goPrefab = new GameObject("UnitPrefab");
 		goPrefab.SetActive(false);
 		goPrefab.AddComponent<Enemy>().stars = 2;
 		coWave.EnemyPrefab = goPrefab;
 		coWave.gameObject.SetActive(true);
-		Wave coBossWave = StageBuilder.MakeWave(1, 0);
+		Wave coBossWave = Levels.BuildWave(1, 0);
 		GameObject goBoss = new GameObject("BossPrefab");
 		goBoss.SetActive(false);
 		goBoss.AddComponent<Boss>().health = 20.0f;		// drops a quarter of its health in stars as it is hit

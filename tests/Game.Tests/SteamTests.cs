@@ -234,26 +234,11 @@ public class SteamTests : IDisposable
 	// The local tournament leaderboard as the leaderboards dialog holds it, with a slot prefab for each entry.
 	private static LeaderboardControlerTLocal LocalLeaderboard(int nMaxNumFriendsToShow)
 	{
-		GameObject goBoard = new GameObject("LeaderboardLocal");
-		goBoard.SetActive(false);
-		LeaderboardControlerTLocal coBoard = goBoard.AddComponent<LeaderboardControlerTLocal>();
+		GameObject goBoard = Levels.Inactive("Leaderboards", null);
+		LeaderboardControlerTLocal coBoard = Levels.Leaderboard<LeaderboardControlerTLocal>("LeaderboardLocal", goBoard.transform);
 		coBoard._MaxNumFriendsToShow = nMaxNumFriendsToShow;
-		coBoard._Status = Levels.Child("Status", goBoard.transform).AddComponent<TextMesh>();
-		coBoard._Fade = Levels.Fade(Levels.Child("Fade", goBoard.transform));
-		coBoard._Scroll = Levels.Child("Scroll", goBoard.transform).AddComponent<DialogCOScrollerOpt>();
-		coBoard._Scroll._Slider = new DialogCOScrollerOpt.SliderData();
-		coBoard._Scroll._Items = new Transform[0];
-		coBoard._AllItems = Levels.Child("Items", goBoard.transform).transform;
-
-		GameObject goSlot = new GameObject("FriendSlot");
-		GUIFriend coSlot = goSlot.AddComponent<GUIFriend>();
-		coSlot._BgrColors = new Color[0];
-		coSlot._AvatarBgr = Levels.Child("AvatarBgr", goSlot.transform);
-		coSlot._FriendName = Levels.Child("Name", goSlot.transform).AddComponent<TextMesh>();
-		coSlot._FriendScore = Levels.Child("Score", goSlot.transform).AddComponent<TextMesh>();
-		coSlot._FriendIndex = Levels.Child("Index", goSlot.transform).AddComponent<TextMesh>();
-		coBoard._FriendPrefab = goSlot;
-
+		coBoard._AllItems = coBoard._Scroll.transform;
+		coBoard._FriendPrefab = Levels.FriendSlot(null);
 		goBoard.SetActive(true);
 		coBoard.Init();
 		return coBoard;
@@ -324,7 +309,7 @@ public class SteamTests : IDisposable
 	{
 		GameObject goDialog = new GameObject("DialogOptions");
 		goDialog.SetActive(false);
-		BtnSelectOptionCloud coCloud = ConsoleDialogBuilder.Button<BtnSelectOptionCloud>("Btn_Options_Cloud", goDialog.transform);
+		BtnSelectOptionCloud coCloud = Levels.Button<BtnSelectOptionCloud>("Btn_Options_Cloud", goDialog.transform);
 		GameObject goItems = Levels.Child("Items", coCloud.transform);
 		coCloud._EnabledSlider = goItems.AddComponent<VerticalSliderStringsConsole>();
 		coCloud._EnabledSlider._FadeInOut = Levels.Fade(goItems);
