@@ -162,6 +162,8 @@ public static class Levels
 		coOptions._ButtonsMoverConfirm = Mover("Confirm", coRoot);
 		Hidden(coOptions._ButtonsMoverConfirm.gameObject);
 		coOptions._ProgressRingYesNo = Child("ProgressRing", coRoot).AddComponent<ProgressRingCounter>();
+		coOptions._ProgressRingYesNo._ProgressRing = Quad("Ring", coOptions._ProgressRingYesNo.transform);
+		coOptions._ProgressRingYesNo._Counter = Text("Counter", coOptions._ProgressRingYesNo.transform);
 		coOptions._BtnYesNoQuestion = Text("Question", coRoot);
 		coOptions._BtnCloud = Button<BtnSelectOptionCloud>("Btn_Options_Cloud", coRoot);
 		coOptions._BtnCloud._EnabledSlider = ItemsSlider(coOptions._BtnCloud.transform);
@@ -375,6 +377,7 @@ public static class Levels
 		coSelect._Components = new TDialogComponent[coSelect._BtnStages.Length + 1];
 		coSelect._Components[0] = coSelect._BtnHomeBase;
 		coSelect._BtnStages.CopyTo(coSelect._Components, 1);
+		PadRow(coSelect._Components);
 		coSelect.gameObject.SetActive(true);
 
 		BuildDialogManager(coSelect, BuildDifficultyDialog(coPrefabs), BuildUpgradeShopDialog(coPrefabs));
@@ -409,6 +412,16 @@ public static class Levels
 		coBtn._AlignConsoleButtons._Items = new AlignConsoleButtons.TextMeshData[0];
 	}
 
+	// The gamepad's left and right go along the buttons, in their order.
+	static void PadRow(TDialogComponent[] vButtons)
+	{
+		for (int i = 1; i < vButtons.Length; ++i)
+		{
+			vButtons[i - 1]._PadData._OnPressedRight = new TDialogComponent[] { vButtons[i] };
+			vButtons[i]._PadData._OnPressedLeft = new TDialogComponent[] { vButtons[i - 1] };
+		}
+	}
+
 	// The difficulty dialog: Default, Hard, Insane and Nightmare, and the selected stage's data.
 	public static DialogSelectDifficultyConsole BuildDifficultyDialog(Transform coParent)
 	{
@@ -425,6 +438,7 @@ public static class Levels
 			coDialog._BtnDifficulties[i] = coBtn;
 		}
 		coDialog._Components = coDialog._BtnDifficulties;
+		PadRow(coDialog._Components);
 		coDialog.gameObject.SetActive(true);
 		return coDialog;
 	}
@@ -508,7 +522,7 @@ public static class Levels
 	public static void BuildStageLevel()
 	{
 		BuildCardsManager();
-		Stage coStage = BuildStage();
+		BuildStage();
 		BuildShip<Player>(BuildGameCamera(), BuildBulletPrefab(), 1.0f);
 
 		GameObject goMissions = Inactive("MissionsManager", null);
