@@ -49,6 +49,7 @@ public class StageTests
 	public StageTests()
 	{
 		Engine.Reset();
+		SaveGame.ResetSave();
 	}
 
 	// J19
@@ -149,7 +150,7 @@ public class StageTests
 		try
 		{
 			StageBuilder.SendShipIn();
-			// made after the start: at the start it would fill in the stage's details (missions, texts), not built here
+			// made after the start: at the start it would fill in the stage's missions, whose manager is not built here
 			DialogManager coManager = MakePauseMenu();
 			Engine.Run(1.0f);
 			coManager.ShowDialog("DialogQuitGame");

@@ -47,8 +47,7 @@ public class StartTests
 		{
 			Application.LoadLevel(0);
 			Engine.Run(8.0f);
-			string[] vButtons = { "Options", "Leaderboard", "Cards", "Stats", "Help" };
-			foreach (string strButton in vButtons)
+			foreach (string strButton in new[] { "Options", "Leaderboard", "Cards", "Stats", "Help" })
 			{
 				Click(DialogManager.singleton.GetDialog("DialogMainMenu").GetDialogComponent("Btn_MainMenu_" + strButton));
 				Engine.Run(3.0f);
