@@ -874,7 +874,7 @@ public static class Levels
 	}
 
 	// The game's data: the difficulty levels and the stages' settings.
-	public static GlobalGameData BuildGlobalGameData()
+	static GlobalGameData BuildGlobalGameData()
 	{
 		GlobalGameData coData = new GameObject("GlobalGameData").AddComponent<GlobalGameData>();
 		coData.difficultyNormal = new DifficultyLevel();
@@ -933,7 +933,7 @@ public static class Levels
 	}
 
 	// A dialog's root (inactive until its fields are set) on the dialogs' layer, with the background that takes its clicks.
-	public static T Dialog<T>(string strName, Transform coParent) where T : TDialog
+	static T Dialog<T>(string strName, Transform coParent) where T : TDialog
 	{
 		GameObject go = Inactive(strName, coParent);
 		go.layer = DialogLayer;
@@ -1011,13 +1011,13 @@ public static class Levels
 		return go;
 	}
 
-	public static TextMesh Text(string strName, Transform coParent)
+	static TextMesh Text(string strName, Transform coParent)
 	{
 		return Child(strName, coParent).AddComponent<TextMesh>();
 	}
 
 	// A part drawn by a renderer (blank).
-	public static Renderer Quad(string strName, Transform coParent)
+	static Renderer Quad(string strName, Transform coParent)
 	{
 		return Child(strName, coParent).AddComponent<MeshRenderer>();
 	}
