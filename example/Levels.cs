@@ -322,9 +322,7 @@ public static class Levels
 		GameObject go = Child(strName, coParent);
 		T coButton = go.AddComponent<T>();
 		coButton._Name = go.AddComponent<TextMesh>();
-		coButton._BorderGUI = Child("Border", go.transform).AddComponent<BorderedGUI>();
-		coButton._WidthFrom = 1.0f;
-		coButton._WidthTo = 2.0f;
+		Border(coButton);
 		return coButton;
 	}
 
@@ -404,7 +402,7 @@ public static class Levels
 		Transform coRoot = coBtn.transform;
 		coBtn.gameObject.AddComponent<BoxCollider>();
 		coBtn._Name = Text("Name", coRoot);
-		coBtn._BorderGUI = Child("Border", coRoot).AddComponent<BorderedGUI>();
+		Border(coBtn);
 		coBtn._BtnA = Child("BtnA", coRoot).AddComponent<DialogGamePadButton>();
 		coBtn._BtnA._Text = Text("TextA", coBtn._BtnA.transform);
 		coBtn._BtnX = Child("BtnX", coRoot).AddComponent<DialogGamePadButton>();
@@ -504,9 +502,7 @@ public static class Levels
 		coBtn._BtnConfirmRoot = coBtn._BtnConfirm.gameObject;
 		coBtn._AlignButtons = coBtn._BtnConfirmRoot.AddComponent<AlignConsoleButtons>();
 		coBtn._AlignButtons._Items = new AlignConsoleButtons.TextMeshData[0];
-		coBtn._BorderGUI = Child("Border", go.transform).AddComponent<BorderedGUI>();
-		coBtn._WidthFrom = 1.0f;
-		coBtn._WidthTo = 2.0f;
+		Border(coBtn);
 		coBtn._UpgradeSlots = new BtnBuyUpgrade.UpgradeSlot[3];
 		for (int i = 0; i < coBtn._UpgradeSlots.Length; i++)
 		{
@@ -785,10 +781,8 @@ public static class Levels
 		GameObject goStart = Child("Btn_Start", coRoot);
 		coDialog._BtnStart = goStart.AddComponent<BtnSelectEquipStart>();
 		coDialog._BtnStart._Name = goStart.AddComponent<TextMesh>();
-		coDialog._BtnStart._BorderGUI = Child("Border", goStart.transform).AddComponent<BorderedGUI>();
+		Border(coDialog._BtnStart);
 		coDialog._BtnStart._BtnConfirm = Child("Confirm", goStart.transform);
-		coDialog._BtnStart._WidthFrom = 1.0f;
-		coDialog._BtnStart._WidthTo = 2.0f;
 		coDialog._BtnBuyEnergyShield = PowerUp("Btn_EShield", coRoot);
 		coDialog._BtnBuyLaser = PowerUp("Btn_Laser", coRoot);
 		coDialog._BtnBuyMegaBomb = PowerUp("Btn_Mega_Bomb", coRoot);
@@ -836,9 +830,7 @@ public static class Levels
 		coBtn._TextPriceColor = coBtn._NameStatesColor;
 		coBtn._TextMax = Child("Max", go.transform);
 		coBtn._IconLocked = Child("Locked", go.transform);
-		coBtn._BorderGUI = Child("Border", go.transform).AddComponent<BorderedGUI>();
-		coBtn._WidthFrom = 1.0f;
-		coBtn._WidthTo = 2.0f;
+		Border(coBtn);
 		coBtn._BarSelectMover = Child("Bar", go.transform).AddComponent<DialogMoveFromTo>();
 		coBtn._BtnConfirmRoot = Child("Confirm", go.transform);
 		coBtn._AlignButtons = coBtn._BtnConfirmRoot.AddComponent<AlignConsoleButtons>();
@@ -956,11 +948,17 @@ public static class Levels
 		goButton.AddComponent<BoxCollider>().size = new Vector3(1.0f, 1.0f, 0.1f);
 		T coButton = goButton.AddComponent<T>();
 		coButton._Name = goButton.AddComponent<TextMesh>();
-		coButton._BorderGUI = Child("Border", goButton.transform).AddComponent<BorderedGUI>();
+		Border(coButton);
 		coButton._BtnConfirm = Child("Confirm", goButton.transform);
+		return coButton;
+	}
+
+	// A moving button's bordered background: as wide as the button, twice when it is selected.
+	static void Border(MovingMenuButton coButton)
+	{
+		coButton._BorderGUI = Child("Border", coButton.transform).AddComponent<BorderedGUI>();
 		coButton._WidthFrom = 1.0f;
 		coButton._WidthTo = 2.0f;
-		return coButton;
 	}
 
 	// A dialog's back button.
