@@ -297,7 +297,7 @@ public class ServerTests : IDisposable
 	// One run of the selected stage, lost or won (the boss killed), until all that it sent has reached the server.
 	private static void PlayStage(bool bWon)
 	{
-		Stage coStage = StageBuilder.MakeStage();
+		Stage coStage = Levels.BuildStage();
 		StageBuilder.SendShipIn();
 		if (bWon)
 		{
@@ -395,7 +395,7 @@ public class ServerTests : IDisposable
 		go.AddComponent<WrecksManager>()._FriendWreckPrefab = coPrefab;
 		go.SetActive(true);
 
-		Player coShip = ShipBuilder.MakeShip<Player>(GameCamera.singleton, ShipBuilder.MakeBulletPrefab(), 1.0f);
+		Player coShip = Levels.BuildShip<Player>(GameCamera.singleton, Levels.BuildBulletPrefab(), 1.0f);
 		Engine.SetMousePosition(new Vector3(Screen.width * 0.5f, Screen.height * 0.2f, 0.0f));
 		StageBuilder.SendShipIn();
 		return coShip;
