@@ -10,6 +10,7 @@ public class CardsTests : System.IDisposable
 	{
 		Engine.Reset();
 		SaveGame.ResetSave();
+		GameSettings.SelectedStage = 1;
 	}
 
 	// A stage started on the difficulty dialog leaves the fade screen waiting, on its static event, to load the

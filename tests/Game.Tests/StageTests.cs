@@ -6,8 +6,13 @@ using Xunit;
 // and the units of the stage. Shared by the gameplay tests.
 public static class StageBuilder
 {
+	// The input is as a fresh start has it, whatever an earlier game left in GameInput's and GameSettings' static
+	// state: the mouse steers the ship, and the keyboard is the default gamepad, not locked.
 	public static Stage MakeStage()
 	{
+		GameSettings.ControlType = GameSettings.EControlType.TOUCH;
+		GameInput.ForceGamepad(1);
+		GameInput.LockDefaultGamePad(false);
 		GameObject go = new GameObject("Stage");
 		go.SetActive(false);
 		Stage coStage = go.AddComponent<Stage>();
@@ -96,6 +101,7 @@ public class StageTests
 	public StageTests()
 	{
 		Engine.Reset();
+		SaveGame.ResetSave();
 	}
 
 	// J19
