@@ -12,6 +12,16 @@ internal static class TestRun
 	// so that nothing an earlier run saved changes this one.
 	internal static readonly string Folder = Path.Combine(Path.GetTempPath(), "GameTests-" + Guid.NewGuid().ToString("N"));
 
+	// A new world, and the game's static input as a fresh start has it, whatever an earlier test's keyboard or gamepad
+	// left there: the mouse steers the ship, and the keyboard is the default gamepad, not locked.
+	internal static void Reset()
+	{
+		Engine.Reset();
+		GameSettings.ControlType = GameSettings.EControlType.TOUCH;
+		GameInput.ForceGamepad(1);
+		GameInput.LockDefaultGamePad(false);
+	}
+
 	[System.Runtime.CompilerServices.ModuleInitializer]
 	internal static void Init()
 	{

@@ -7,7 +7,7 @@ public class BestiaryTests
 {
 	public BestiaryTests()
 	{
-		Engine.Reset();
+		TestRun.Reset();
 		SaveGame.ResetSave();
 	}
 

@@ -8,8 +8,9 @@ public class CardsTests : System.IDisposable
 {
 	public CardsTests()
 	{
-		Engine.Reset();
+		TestRun.Reset();
 		SaveGame.ResetSave();
+		GameSettings.SelectedStage = 1;
 	}
 
 	// A stage started on the difficulty dialog leaves the fade screen waiting, on a static event, to load the stage, or

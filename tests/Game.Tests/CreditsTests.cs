@@ -6,7 +6,7 @@ public class CreditsTests
 {
 	public CreditsTests()
 	{
-		Engine.Reset();
+		TestRun.Reset();
 	}
 
 	// J28

@@ -11,7 +11,7 @@ public class DialogTests
 
 	public DialogTests()
 	{
-		Engine.Reset();
+		TestRun.Reset();
 		Engine.PersistentDataPath = Path.Combine(TestRun.Folder, "g4-dialog-tests-" + System.Guid.NewGuid().ToString("N"));
 		GameInput.IsActive = true;
 		GameInput.LockDialogManagerInput = false;

@@ -7,7 +7,7 @@ public class EnemyTests
 {
 	public EnemyTests()
 	{
-		Engine.Reset();
+		TestRun.Reset();
 	}
 
 	// J14

@@ -7,7 +7,7 @@ public class EquipShipTests
 {
 	public EquipShipTests()
 	{
-		Engine.Reset();
+		TestRun.Reset();
 		SaveGame.ResetSave();
 		GameSettings.SelectedStage = 1;
 	}
@@ -78,7 +78,7 @@ public class EquipShipTests
 		Assert.Equal(100, SaveGame.CurrentNumCollectedStars);
 
 		// Stage 5's level.
-		Engine.Reset();
+		TestRun.Reset();
 		GameSettings.SelectedStage = 5;
 		OpenStageEquipDialog();
 		Assert.Equal(0, SaveGame.CollectedNumLaser);

@@ -7,7 +7,7 @@ public class ShipTests
 {
 	public ShipTests()
 	{
-		Engine.Reset();
+		TestRun.Reset();
 		SaveGame.ResetSave();
 		GameSettings.SelectedStage = 1;
 		GameSettings.ControlType = GameSettings.EControlType.TOUCH;
@@ -103,7 +103,7 @@ public class BonusTests
 {
 	public BonusTests()
 	{
-		Engine.Reset();
+		TestRun.Reset();
 		SaveGame.ResetSave();
 		GameSettings.SelectedStage = 1;
 		GameSettings.ControlType = GameSettings.EControlType.TOUCH;
@@ -159,7 +159,7 @@ public class MissionTests
 {
 	public MissionTests()
 	{
-		Engine.Reset();
+		TestRun.Reset();
 		SaveGame.ResetSave();
 		GameSettings.SelectedStage = 1;
 		GameSettings.SelectedStageType = GameSettings.EStageType.NORMAL;
@@ -217,7 +217,7 @@ public class PanelTests
 {
 	public PanelTests()
 	{
-		Engine.Reset();
+		TestRun.Reset();
 		SaveGame.ResetSave();
 	}
 
@@ -274,7 +274,7 @@ public class FxTests
 {
 	public FxTests()
 	{
-		Engine.Reset();
+		TestRun.Reset();
 		SaveGame.ResetSave();
 		GameSettings.SelectedStage = 1;
 		GameSettings.ControlType = GameSettings.EControlType.TOUCH;
@@ -332,7 +332,7 @@ public class CoopTests
 {
 	public CoopTests()
 	{
-		Engine.Reset();
+		TestRun.Reset();
 		SaveGame.ResetSave();
 		GameSettings.SelectedStage = 1;
 		GameSettings.SelectedStageType = GameSettings.EStageType.NORMAL;
@@ -410,7 +410,7 @@ public class IntroTests
 {
 	public IntroTests()
 	{
-		Engine.Reset();
+		TestRun.Reset();
 		SaveGame.ResetSave();
 		SaveGame.IsIntroPlayed = false;
 		GameSettings.SelectedStage = 0;
@@ -482,7 +482,7 @@ public class HumanTests
 {
 	public HumanTests()
 	{
-		Engine.Reset();
+		TestRun.Reset();
 		SaveGame.ResetSave();
 		GameSettings.SelectedStage = 1;
 		GameSettings.ControlType = GameSettings.EControlType.TOUCH;

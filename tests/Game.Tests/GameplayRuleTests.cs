@@ -8,7 +8,7 @@ public class GameplayRuleTests
 {
 	public GameplayRuleTests()
 	{
-		Engine.Reset();
+		TestRun.Reset();
 		SaveGame.ResetSave();
 		GameSettings.SelectedStage = 1;
 		GameSettings.SelectedStageType = GameSettings.EStageType.NORMAL;

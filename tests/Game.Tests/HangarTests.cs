@@ -6,7 +6,7 @@ public class HangarTests
 {
 	public HangarTests()
 	{
-		Engine.Reset();
+		TestRun.Reset();
 		SaveGame.ResetSave();
 	}
 

@@ -8,7 +8,7 @@ public class LocalizationTests
 {
 	public LocalizationTests()
 	{
-		Engine.Reset();
+		TestRun.Reset();
 		Engine.PersistentDataPath = Path.Combine(TestRun.Folder, "g4-localization-tests-" + System.Guid.NewGuid().ToString("N"));
 	}
 

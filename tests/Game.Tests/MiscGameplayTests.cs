@@ -7,7 +7,7 @@ public class MiscGameplayTests
 {
 	public MiscGameplayTests()
 	{
-		Engine.Reset();
+		TestRun.Reset();
 	}
 
 	[Fact]

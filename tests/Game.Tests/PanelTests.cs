@@ -6,7 +6,7 @@ public class GamePanelTests
 {
 	public GamePanelTests()
 	{
-		Engine.Reset();
+		TestRun.Reset();
 		SaveGame.ResetSave();
 		GameSettings.SelectedStage = 1;
 		GameSettings.ControlType = GameSettings.EControlType.TOUCH;

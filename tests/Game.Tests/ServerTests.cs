@@ -16,7 +16,7 @@ public class ServerTests : IDisposable
 
 	public ServerTests()
 	{
-		Engine.Reset();
+		TestRun.Reset();
 		SaveGame.ResetSave();
 		SteamStandIn.Reset();
 		m_Server = new StatsServer.Server();
@@ -348,7 +348,7 @@ public class ServerTests : IDisposable
 		Net.RunUntil(() => m_Server.Store.Wrecks.Count > 0);
 
 		// the player's game
-		Engine.Reset();
+		TestRun.Reset();
 		SteamStandIn.UserId = nPlayer;
 		SteamStandIn.Friends.Add(new SteamStandIn.Friend(76561197960287931UL, "Wingman"));
 		Net.SignInToSteam();

@@ -8,7 +8,7 @@ public class SettingsTests
 {
 	public SettingsTests()
 	{
-		Engine.Reset();
+		TestRun.Reset();
 		Engine.PersistentDataPath = Path.Combine(TestRun.Folder, "g4-settings-tests-" + System.Guid.NewGuid().ToString("N"));
 	}
 
@@ -37,7 +37,7 @@ public class SettingsTests
 
 			Assert.Equal(0.4f, GameSettings.MusicVolume, 3);
 			Assert.Equal(0.4f, coMusic._VolumeSlider.Value, 3);
-			Engine.Reset();
+			TestRun.Reset();
 			Assert.Equal(0.4f, PlayerPrefs.GetFloat("MusicVolume", -1.0f), 3);
 		}
 		finally
@@ -57,7 +57,7 @@ public class SettingsTests
 		SaveGame.CurrentNumCollectedStars = 1234;
 
 		// The engine reads the PlayerPrefs file again.
-		Engine.Reset();
+		TestRun.Reset();
 
 		Assert.Equal(0.25f, PlayerPrefs.GetFloat("MusicVolume", -1.0f));
 		Assert.Equal(0.75f, PlayerPrefs.GetFloat("SfxVolume", -1.0f));
@@ -108,7 +108,7 @@ public class SettingsTests
 			Assert.Equal(0, PlayerPrefsWrapper.GetInt("Stage2Status", 0));
 			Assert.Equal(-1, PlayerPrefsWrapper.GetIntSecure("PlayerXP", -1));
 
-			Engine.Reset();
+			TestRun.Reset();
 			Assert.Equal((int)LocalizationManager.ELanguageID.RUSSIAN, PlayerPrefs.GetInt("SelectedLanguage", -1));
 			Assert.Equal(0.3f, PlayerPrefs.GetFloat("MusicVolume", -1.0f), 3);
 			Assert.Equal((int)StageDataConsole.EStageStatus.UNLOCKED, PlayerPrefs.GetInt("Stage1Status", 0));

@@ -9,7 +9,7 @@ public class StageSelectTests
 {
 	public StageSelectTests()
 	{
-		Engine.Reset();
+		TestRun.Reset();
 		SaveGame.ResetSave();
 		GameSettings.SelectedStage = 1;
 	}

@@ -48,7 +48,7 @@ public class StageTests
 {
 	public StageTests()
 	{
-		Engine.Reset();
+		TestRun.Reset();
 		SaveGame.ResetSave();
 	}
 

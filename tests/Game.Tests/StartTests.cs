@@ -10,7 +10,7 @@ public class StartTests
 
 	public StartTests()
 	{
-		Engine.Reset();
+		TestRun.Reset();
 		m_strDataPath = Path.Combine(TestRun.Folder, "start-tests-" + System.Guid.NewGuid().ToString("N"));
 		Engine.PersistentDataPath = m_strDataPath;
 		Program.RegisterLevels();

@@ -19,7 +19,7 @@ public class SteamTests : IDisposable
 		m_strDataPath = Engine.PersistentDataPath;
 		m_strPrefs = Path.Combine(TestRun.Folder, "steam-prefs-" + Guid.NewGuid().ToString("N"));
 		Engine.PersistentDataPath = m_strPrefs;
-		Engine.Reset();
+		TestRun.Reset();
 		SteamStandIn.Reset();
 		m_strCloud = Path.Combine(TestRun.Folder, "steam-cloud-" + Guid.NewGuid().ToString("N"));
 		SteamStandIn.RemoteStorageFolder = m_strCloud;
@@ -165,7 +165,7 @@ public class SteamTests : IDisposable
 			Engine.SetPaused(true);
 
 			// the next session, with Steam running
-			Engine.Reset();
+			TestRun.Reset();
 			SteamStandIn.Running = true;
 			steam = Net.SignInToSteam();
 			steam.SubmitCachedScores();
@@ -285,7 +285,7 @@ public class SteamTests : IDisposable
 		Assert.True(IDCloudWrapper.CloudEnabled);
 
 		// the next start, Steam not yet running: the player switches the cloud off
-		Engine.Reset();
+		TestRun.Reset();
 		SteamStandIn.Running = false;
 		Net.SignInToSteam();
 		BtnSelectOptionCloud coCloud = CloudOption();
