@@ -1,5 +1,7 @@
 using UnityEngine;
 using System;
+using System.Collections;
+using System.Collections.Generic;
 
 public class WrecksManager : TSingleton<WrecksManager>
 {
@@ -25,7 +27,7 @@ public class WrecksManager : TSingleton<WrecksManager>
 
 	private int m_nSubStage;
 	private float m_fDistance;
-	private System.Collections.Generic.List<Wreck> m_vWrecks = new System.Collections.Generic.List<Wreck>();
+	private List<Wreck> m_vWrecks = new List<Wreck>();
 
 	protected override void Awake()
 	{
@@ -45,13 +47,13 @@ public class WrecksManager : TSingleton<WrecksManager>
 		if (!NetConfig.Wrecks)
 			return;
 
-		System.Collections.Generic.List<string> vFriends = new System.Collections.Generic.List<string>();
+		List<string> vFriends = new List<string>();
 		foreach (IDGameCenterWrapper.GCFriend friend in TSingleton<FriendsManager>.singleton.GetAllAppFriends())
 		{
 			if (friend._Id != IDSocial.singleton.ID())
 				vFriends.Add(friend._Id);
 		}
-		System.Collections.Hashtable h = new System.Collections.Hashtable();
+		Hashtable h = new Hashtable();
 		h.Add("uids", vFriends);
 		h.Add("s", GameSettings.SelectedStage);
 		NetTransporter.SendData("get_wrecks", Prime31.Json.encode(h), EvGetWrecksComplete);
@@ -64,7 +66,7 @@ public class WrecksManager : TSingleton<WrecksManager>
 
 		try
 		{
-			foreach (Wreck wreck in Prime31.Json.decode<System.Collections.Generic.List<Wreck>>(data))
+			foreach (Wreck wreck in Prime31.Json.decode<List<Wreck>>(data))
 			{
 				if (!PlayerPrefsWrapper.HasKey("WreckPickup_" + wreck.GUID))
 					m_vWrecks.Add(wreck);
