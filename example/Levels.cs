@@ -6,12 +6,21 @@ public static class Levels
 {
 	public const int DialogLayer = 8;
 
-	// The first level: the splash (TitleScreen) and the managers that it and the next levels use.
+	// The first level: the splash (TitleScreen) and the managers that it and the next levels use. The sign-in, statistics,
+	// server's features and news are on the system manager's object, which is kept across levels.
 	public static void BuildStart()
 	{
 		GameObject goSystem = new GameObject("SystemManager");
 		goSystem.AddComponent<SystemManager>();
 		goSystem.AddComponent<SystemVersion>();
+		goSystem.AddComponent<IDSocial>();
+		goSystem.AddComponent<GameStatistics>();
+		goSystem.AddComponent<NetConfig>();
+		goSystem.AddComponent<GameNews>();
+		HerokuStatistics coStatistics = new GameObject("HerokuStatistics").AddComponent<HerokuStatistics>();
+		coStatistics.AliasL = coStatistics.AliasR = coStatistics.Title = string.Empty;		// a scene keeps its strings empty, not null
+		new GameObject("Tournament").AddComponent<Tournament>();
+		new GameObject("PushNotifications").AddComponent<PushNotifications>();
 
 		new GameObject("GameInput").AddComponent<GameInput>();
 		new GameObject("LocalizationManager").AddComponent<LocalizationManager>();
@@ -513,13 +522,16 @@ public static class Levels
 		return coBtn;
 	}
 
-	// A stage (one level for every stage; art is blank): the stage, its camera and the ship under it, a wave of units
-	// and the dialogs: the equip dialog that the fade screen's Next opens, the in-game panel and the pause menu.
+	// A stage (one level for every stage; art is blank): the stage with its other ships, its camera and the ship under
+	// it, the friends' wrecks, a wave of units and the dialogs: the equip dialog that the fade screen's Next opens, the
+	// in-game panel and the pause menu.
 	public static void BuildStageLevel()
 	{
 		BuildCardsManager();
-		BuildStage();
+		Stage coStage = BuildStage();
 		BuildShip<Player>(BuildGameCamera(), BuildBulletPrefab(), 1.0f);
+		BuildStageShips(coStage);
+		BuildWrecksManager();
 
 		GameObject goMissions = Inactive("MissionsManager", null);
 		MissionsManager coMissions = goMissions.AddComponent<MissionsManager>();
@@ -548,6 +560,30 @@ public static class Levels
 		coStage._GameCompletedDelay = 1.0f;
 		go.SetActive(true);
 		return coStage;
+	}
+
+	// The stage's other ships, as prefabs: the co-op player's, the wingmen's (cards) and the ghost's (card).
+	public static void BuildStageShips(Stage coStage)
+	{
+		coStage._SecondPlayerPrefab = BuildShip<PlayerCoop>(null, BuildBulletPrefab(), 1.0f);
+		coStage._WingmanPrefab = BuildShip<PlayerWingman>(null, BuildBulletPrefab(), 1.0f);
+		coStage._GhostPrefab = BuildShip<PlayerGhost>(null, BuildBulletPrefab(), 1.0f);
+	}
+
+	// The wrecks manager with its FriendWreck prefab: a friend's lost ship, picked up by flying over it for half a second.
+	public static WrecksManager BuildWrecksManager()
+	{
+		GameObject goWreck = NewObject("FriendWreck", true);
+		goWreck.AddComponent<AudioSource>().clip = new AudioClip();
+		FriendWreck coPrefab = goWreck.AddComponent<FriendWreck>();
+		coPrefab._RendererAvatar = goWreck.AddComponent<MeshRenderer>();
+		coPrefab._Ring = goWreck;
+		coPrefab.progressRing = goWreck.AddComponent<ProgressRing>();
+		coPrefab.collectTime = 0.5f;
+
+		WrecksManager coManager = new GameObject("WrecksManager").AddComponent<WrecksManager>();
+		coManager._FriendWreckPrefab = coPrefab;
+		return coManager;
 	}
 
 	// The game camera with its three cameras, looking down on the main plane, and the game's data.

@@ -352,8 +352,7 @@ public class CoopTests
 		PlayerPrefsWrapper.SetIntSecure("CCard3", 1);
 		Stage coStage = Levels.BuildStage();
 		Player coFirst = Levels.BuildShip<Player>(Levels.BuildGameCamera(), Levels.BuildBulletPrefab(), 1.0f);
-		coStage._SecondPlayerPrefab = Levels.BuildShip<PlayerCoop>(null, Levels.BuildBulletPrefab(), 1.0f);
-		coStage._WingmanPrefab = Levels.BuildShip<PlayerWingman>(null, Levels.BuildBulletPrefab(), 1.0f);
+		Levels.BuildStageShips(coStage);
 		DialogManager coManager = ConsoleDialogBuilder.MakeManager();		// its input on, as the fade screen leaves it
 		GameObject goDialog = new GameObject("DialogStartCoop");
 		goDialog.SetActive(false);

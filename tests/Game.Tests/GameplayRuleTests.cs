@@ -287,8 +287,7 @@ public class GameplayRuleTests
 		coStage._ReviveDelay = 1.0f;
 		coStage._ReviveTime = 1.0f;
 		Player coFirst = Levels.BuildShip<Player>(GameCamera.singleton, Levels.BuildBulletPrefab(), 1.0f);
-		coStage._SecondPlayerPrefab = Levels.BuildShip<PlayerCoop>(null, Levels.BuildBulletPrefab(), 1.0f);
-		coStage._GhostPrefab = Levels.BuildShip<PlayerGhost>(null, Levels.BuildBulletPrefab(), 1.0f);
+		Levels.BuildStageShips(coStage);
 		try
 		{
 			FlyShipIn(coFirst);

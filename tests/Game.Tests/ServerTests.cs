@@ -382,18 +382,7 @@ public class ServerTests : IDisposable
 		GameplayRuleTests.MakeLevel()._EnableWeapons = false;
 		GameCamera.singleton.ScrollSpeedUp = 5.0f;
 		BonusManager.singleton.StarNoPointsPrefab = BonusManager.singleton.Star2NoPointsPrefab = Resources.Load<GameObject>("G5b/Star");
-
-		GameObject goWreck = Resources.Load<GameObject>("G5b/FriendWreck");
-		goWreck.AddComponent<AudioSource>().clip = new AudioClip();
-		FriendWreck coPrefab = goWreck.AddComponent<FriendWreck>();
-		coPrefab._RendererAvatar = goWreck.AddComponent<MeshRenderer>();
-		coPrefab._Ring = goWreck;
-		coPrefab.progressRing = goWreck.AddComponent<ProgressRing>();
-		coPrefab.collectTime = 0.5f;
-		GameObject go = new GameObject("WrecksManager");
-		go.SetActive(false);
-		go.AddComponent<WrecksManager>()._FriendWreckPrefab = coPrefab;
-		go.SetActive(true);
+		Levels.BuildWrecksManager();
 
 		Player coShip = Levels.BuildShip<Player>(GameCamera.singleton, Levels.BuildBulletPrefab(), 1.0f);
 		Engine.SetMousePosition(new Vector3(Screen.width * 0.5f, Screen.height * 0.2f, 0.0f));
