@@ -379,7 +379,6 @@ public class ServerTests : IDisposable
 	private static Player MakeWrecksLevel()
 	{
 		GameSettings.SelectedStage = 2;
-		GameSettings.ControlType = GameSettings.EControlType.TOUCH;		// the mouse steers, whatever control an earlier test left
 		GameplayRuleTests.MakeLevel()._EnableWeapons = false;
 		GameCamera.singleton.ScrollSpeedUp = 5.0f;
 		BonusManager.singleton.StarNoPointsPrefab = BonusManager.singleton.Star2NoPointsPrefab = Resources.Load<GameObject>("G5b/Star");
