@@ -71,6 +71,7 @@ public class StartTests
 			PressKey(KeyCode.Return, 0.5f);
 			ConsoleDialogBuilder.PushAxis("<Keyboard> Horizontal", 1.0f);
 			PressKey(KeyCode.Return, 4.0f);
+			Assert.Equal(1.0f, Time.timeScale);
 		}
 		finally
 		{

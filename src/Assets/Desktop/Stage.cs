@@ -211,6 +211,7 @@ public class Stage : TSingleton<Stage>
 		CancelInvoke();
 		StopAllCoroutines();
 		stage_state = eStageState.Quit;
+		Time.timeScale = 1.0f;		// quit from the paused game
 
 		if (EventQuitGame != null)
 			EventQuitGame();
