@@ -532,6 +532,7 @@ public static class Levels
 		BuildShip<Player>(BuildGameCamera(), BuildBulletPrefab(), 1.0f);
 		BuildStageShips(coStage);
 		BuildWrecksManager();
+		BuildBonusManager();
 
 		GameObject goMissions = Inactive("MissionsManager", null);
 		MissionsManager coMissions = goMissions.AddComponent<MissionsManager>();
@@ -568,6 +569,21 @@ public static class Levels
 		coStage._SecondPlayerPrefab = BuildShip<PlayerCoop>(null, BuildBulletPrefab(), 1.0f);
 		coStage._WingmanPrefab = BuildShip<PlayerWingman>(null, BuildBulletPrefab(), 1.0f);
 		coStage._GhostPrefab = BuildShip<PlayerGhost>(null, BuildBulletPrefab(), 1.0f);
+	}
+
+	// The bonus manager with the points popup, the stars that a friend's wreck pays and the single-shot bonus that a lost
+	// ship drops.
+	public static BonusManager BuildBonusManager()
+	{
+		GameObject go = Inactive("BonusManager", null);
+		BonusManager coManager = go.AddComponent<BonusManager>();
+		coManager.PointsPopupPrefab = Resources.Load<GameObject>("G5b/PointsPopup");
+		coManager.StarNoPointsPrefab = coManager.Star2NoPointsPrefab = Resources.Load<GameObject>("G5b/Star");
+		coManager.WeaponSingleShootPrefab = Resources.Load<GameObject>("G5b/BonusSingleShot");
+		coManager.WeaponSingleShootPrefab.AddComponent<SphereCollider>().radius = 0.2f;
+		coManager.WeaponSingleShootPrefab.AddComponent<BonusSingleShot>().Spread = 0.0f;
+		go.SetActive(true);
+		return coManager;
 	}
 
 	// The wrecks manager with its FriendWreck prefab: a friend's lost ship, picked up by flying over it for half a second.

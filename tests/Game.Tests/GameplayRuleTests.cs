@@ -28,12 +28,7 @@ public class GameplayRuleTests
 		go.AddComponent<CameraFX>().shakeDefinitions = new CameraFX.CameraFX_ShakeDef[0];
 		go.SetActive(true);
 
-		go = new GameObject("BonusManager");
-		go.SetActive(false);
-		BonusManager coManager = go.AddComponent<BonusManager>();
-		coManager.PointsPopupPrefab = Resources.Load<GameObject>("G5b/PointsPopup");
-		coManager.WeaponSingleShootPrefab = AddBonus<BonusSingleShot>(Resources.Load<GameObject>("G5b/BonusSingleShot")).gameObject;
-		go.SetActive(true);
+		Levels.BuildBonusManager();
 		return coStage;
 	}
 

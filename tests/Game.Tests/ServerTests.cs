@@ -374,14 +374,13 @@ public class ServerTests : IDisposable
 		Assert.StartsWith("news:76561197960287931:", new List<string>(m_Server.Store.News.Keys)[0]);
 	}
 
-	// Stage 2's level with the camera flying on (its speed-up), the stars that a wreck pays, the wrecks manager with
+	// Stage 2's level with the camera flying on (its speed-up), the wrecks manager with
 	// its FriendWreck prefab, and the ship sent in (the mouse keeps it low in the middle).
 	private static Player MakeWrecksLevel()
 	{
 		GameSettings.SelectedStage = 2;
 		GameplayRuleTests.MakeLevel()._EnableWeapons = false;
 		GameCamera.singleton.ScrollSpeedUp = 5.0f;
-		BonusManager.singleton.StarNoPointsPrefab = BonusManager.singleton.Star2NoPointsPrefab = Resources.Load<GameObject>("G5b/Star");
 		Levels.BuildWrecksManager();
 
 		Player coShip = Levels.BuildShip<Player>(GameCamera.singleton, Levels.BuildBulletPrefab(), 1.0f);
