@@ -97,7 +97,6 @@ public class CardsTests : System.IDisposable
 	{
 		GameSettings.SelectedStage = 1;
 		GameSettings.SelectedStageType = GameSettings.EStageType.NORMAL;
-		GameSettings.ControlType = GameSettings.EControlType.TOUCH;
 		PlayerPrefsWrapper.SetInt("Stage1Status", (int)StageDataConsole.EStageStatus.COMPLETED);
 		CardsManager coManager = MakeCardsManagerShowingCards();
 		Stage coStage = Levels.BuildStage();

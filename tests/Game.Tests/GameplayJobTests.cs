@@ -10,7 +10,6 @@ public class ShipTests
 		TestRun.Reset();
 		SaveGame.ResetSave();
 		GameSettings.SelectedStage = 1;
-		GameSettings.ControlType = GameSettings.EControlType.TOUCH;
 	}
 
 	// J12: with the mouse (taken again after a gamepad) the ship flies to the pointer's point on the main plane,
@@ -106,7 +105,6 @@ public class BonusTests
 		TestRun.Reset();
 		SaveGame.ResetSave();
 		GameSettings.SelectedStage = 1;
-		GameSettings.ControlType = GameSettings.EControlType.TOUCH;
 	}
 
 	// A destroyed enemy's stars pop out (the bonus manager); the ship's magnet pulls those in its radius
@@ -277,7 +275,6 @@ public class FxTests
 		TestRun.Reset();
 		SaveGame.ResetSave();
 		GameSettings.SelectedStage = 1;
-		GameSettings.ControlType = GameSettings.EControlType.TOUCH;
 	}
 
 	// A destroyed enemy's explosion (its destroy fx) throws its trails, shakes the camera (CameraFX) and goes
@@ -336,7 +333,6 @@ public class CoopTests
 		SaveGame.ResetSave();
 		GameSettings.SelectedStage = 1;
 		GameSettings.SelectedStageType = GameSettings.EStageType.NORMAL;
-		GameSettings.ControlType = GameSettings.EControlType.TOUCH;
 		GameSettings.CooperativeMode = false;
 	}
 
@@ -413,7 +409,6 @@ public class IntroTests
 		SaveGame.ResetSave();
 		SaveGame.IsIntroPlayed = false;
 		GameSettings.SelectedStage = 0;
-		GameSettings.ControlType = GameSettings.EControlType.TOUCH;
 	}
 
 	// The intro's animation hides the ship, flies it in and starts the game; the scripted loss of the ship
@@ -484,7 +479,6 @@ public class HumanTests
 		TestRun.Reset();
 		SaveGame.ResetSave();
 		GameSettings.SelectedStage = 1;
-		GameSettings.ControlType = GameSettings.EControlType.TOUCH;
 	}
 
 	static Renderer Part<T>(GameObject goParent, string strName, out T coPart) where T : Component

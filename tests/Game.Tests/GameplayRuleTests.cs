@@ -13,7 +13,6 @@ public class GameplayRuleTests
 		GameSettings.SelectedStage = 1;
 		GameSettings.SelectedStageType = GameSettings.EStageType.NORMAL;
 		GameSettings.SelectedDifficulty = EGameDifficulty.Default;
-		GameSettings.ControlType = GameSettings.EControlType.TOUCH;
 		GameSettings.CooperativeMode = false;
 	}
 

@@ -9,7 +9,6 @@ public class GamePanelTests
 		TestRun.Reset();
 		SaveGame.ResetSave();
 		GameSettings.SelectedStage = 1;
-		GameSettings.ControlType = GameSettings.EControlType.TOUCH;
 	}
 
 	// The panel beside the ship as the ship's prefab holds it (blank art).
