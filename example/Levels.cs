@@ -162,7 +162,8 @@ public static class Levels
 		coManager._Camera3D = Child("Camera3D", coManager.transform).AddComponent<Camera>();
 	}
 
-	// The options dialog as the main menu holds it: its options on one mover, "no" and "yes" on the other.
+	// The options dialog as the main menu holds it: its options on one mover, each with its list or volume, "no" and
+	// "yes" on the other.
 	public static DialogOptionsConsole BuildOptionsDialog(Transform coParent)
 	{
 		DialogOptionsConsole coOptions = Dialog<DialogOptionsConsole>("DialogOptions", coParent);
@@ -175,21 +176,29 @@ public static class Levels
 		coOptions._ProgressRingYesNo._Counter = Text("Counter", coOptions._ProgressRingYesNo.transform);
 		coOptions._BtnYesNoQuestion = Text("Question", coRoot);
 		coOptions._BtnCloud = Button<BtnSelectOptionCloud>("Btn_Options_Cloud", coRoot);
-		coOptions._BtnCloud._EnabledSlider = ItemsSlider(coOptions._BtnCloud.transform);
+		coOptions._BtnCloud._EnabledSlider = ItemsSlider(coOptions._BtnCloud.transform, "On", "Off");
+		BtnSelectOptionMouse coMouse = Button<BtnSelectOptionMouse>("Btn_Options_Mouse", coRoot);
+		coMouse._EnabledSlider = ItemsSlider(coMouse.transform, "On", "Off");
 		coOptions._BtnResolutions = Button<BtnSelectOptionResolution>("Btn_Options_Resolution", coRoot);
 		coOptions._BtnResolutions._ItemSlider = ItemsSlider(coOptions._BtnResolutions.transform);
+		coOptions._BtnResolutions._ItemSlider._PrefabItem = Text("Item", Inactive("Prefabs", coOptions._BtnResolutions.transform).transform).gameObject;
+		BtnSelectOptionQuality coQuality = Button<BtnSelectOptionQuality>("Btn_Options_Quality", coRoot);
+		coQuality._ItemSlider = ItemsSlider(coQuality.transform, "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic");
+		BtnSelectOptionLanguage coLanguage = Button<BtnSelectOptionLanguage>("Btn_Options_Language", coRoot);
+		coLanguage._ItemSlider = ItemsSlider(coLanguage.transform, "English", "Russian", "Japanese", "Korean", "Chinese", "Vietnamese", "Indonesian");
+		coLanguage._FontMaterial = new Font().material;
+		BtnSelectOptionSfx coSfx = Button<BtnSelectOptionSfx>("Btn_Options_Sfx", coRoot);
+		coSfx._VolumeSlider = VolumeSlider(coSfx.transform);
 		BtnSelectOptionMusic coMusic = Button<BtnSelectOptionMusic>("Btn_Options_Music", coRoot);
-		coMusic._VolumeSlider = Child("VolumeSlider", coMusic.transform).AddComponent<VerticalSliderConsole>();
-		coMusic._VolumeSlider._Indicator = Child("Indicator", coMusic._VolumeSlider.transform).transform;
-		coMusic._VolumeSlider._RendererValueBar = coMusic._VolumeSlider.gameObject.AddComponent<MeshRenderer>();
+		coMusic._VolumeSlider = VolumeSlider(coMusic.transform);
 		coOptions._Components = new TDialogComponent[]
 		{
 			coOptions._BtnCloud,
-			Button<BtnSelectOption>("Btn_Options_Mouse", coRoot),
+			coMouse,
 			coOptions._BtnResolutions,
-			Button<BtnSelectOption>("Btn_Options_Quality", coRoot),
-			Button<BtnSelectOption>("Btn_Options_Language", coRoot),
-			Button<BtnSelectOption>("Btn_Options_Sfx", coRoot),
+			coQuality,
+			coLanguage,
+			coSfx,
 			coMusic,
 			Button<BtnSelectOption>("Btn_Options_Credits", coRoot),
 			Button<BtnSelectOption>("Btn_Options_Reset_Progress", coRoot),
@@ -200,14 +209,36 @@ public static class Levels
 		return coOptions;
 	}
 
-	// A list of items to pick from (cloud on/off, resolutions), fading in while its option is selected.
-	static VerticalSliderStringsConsole ItemsSlider(Transform coParent)
+	// A list of text items to pick from (on/off, quality, language, resolution), fading in while its option is selected:
+	// the items 12 apart, one under another (as the slider lays out the items it is given), on a root that it moves.
+	static VerticalSliderStringsConsole ItemsSlider(Transform coParent, params string[] vItems)
 	{
 		GameObject go = Child("Items", coParent);
 		VerticalSliderStringsConsole coSlider = go.AddComponent<VerticalSliderStringsConsole>();
 		coSlider._FadeInOut = Fade(go);
-		coSlider._Root = go.transform;
-		coSlider._Items = new TextMesh[0];
+		coSlider._Root = Child("Root", go.transform).transform;
+		AnimationCurve coNear = new AnimationCurve();		// full on the selected item, none from a step away
+		coNear.AddKey(0.0f, 1.0f);
+		coNear.AddKey(1.0f, 0.0f);
+		coSlider._FadeCurve = coSlider._CharacterSizeCurve = coNear;
+		coSlider._MinCharacterScale = coSlider._MaxCharacterScale = Vector3.one;
+		coSlider._Items = new TextMesh[vItems.Length];
+		for (int i = 0; i < vItems.Length; ++i)
+		{
+			coSlider._Items[i] = Text(vItems[i], coSlider._Root);
+			coSlider._Items[i].text = vItems[i];
+			coSlider._Items[i].transform.localPosition = new Vector3(0.0f, -12.0f * i, 0.0f);
+		}
+		coSlider._FadeInOut._TextRenderers = coSlider._Items;
+		return coSlider;
+	}
+
+	// A volume: its indicator between the ends and the bar that it fills.
+	static VerticalSliderConsole VolumeSlider(Transform coParent)
+	{
+		VerticalSliderConsole coSlider = Child("VolumeSlider", coParent).AddComponent<VerticalSliderConsole>();
+		coSlider._Indicator = Child("Indicator", coSlider.transform).transform;
+		coSlider._RendererValueBar = coSlider.gameObject.AddComponent<MeshRenderer>();
 		return coSlider;
 	}
 

@@ -12,37 +12,73 @@ public class SettingsTests
 		Engine.PersistentDataPath = Path.Combine(TestRun.Folder, "g4-settings-tests-" + System.Guid.NewGuid().ToString("N"));
 	}
 
-	// J04: the options dialog as the main menu opens it; the keyboard (gamepad 1) moves along the options to the
-	// music volume and lowers it one step: the slider and the game's music volume follow.
+	// J04: the options dialog as the start's main menu opens it (left twice from Start, Enter), on a fresh save: the
+	// keyboard (gamepad 1) moves along the options and lowers each one step: the cloud and the mouse go off, the next of
+	// the screen's modes is kept on "yes" (right of "no"), then the quality, the language, the sfx and the music.
+	// Nothing throws, and the options are kept for the next start.
 	[Fact]
-	public void J04_TheMusicVolumeIsLoweredOnTheOptionsDialogWithTheGamePad()
+	public void J04_EachOptionIsLoweredOnTheOptionsDialogWithTheGamePadAndKept()
 	{
-		GameSettings.MusicVolume = 0.5f;
-		DialogManager coManager = ConsoleDialogBuilder.MakeManager();
-		DialogOptionsConsole coOptions = Levels.BuildOptionsDialog(null);
-		coManager.AddDialog(coOptions);
-		BtnSelectOptionMusic coMusic = (BtnSelectOptionMusic)coOptions._Components[6];
-		Engine.Step(0.02f);
-
+		Program.RegisterLevels();
+		SaveGame.IsIntroPlayed = true;
+		int nWidth = ScreenManager.Width, nHeight = ScreenManager.Height;
+		StringWriter coOut = new StringWriter();
+		TextWriter coConsole = System.Console.Out;
 		try
 		{
-			coManager.ShowDialog("DialogOptions");
+			System.Console.SetOut(coOut);
+			Application.LoadLevel(0);
+			Engine.Run(8.0f);
+			ConsoleDialogBuilder.PushAxis("<Keyboard> Horizontal", -1.0f);
+			ConsoleDialogBuilder.PushAxis("<Keyboard> Horizontal", -1.0f);
+			ConsoleDialogBuilder.PressKey(KeyCode.Return);
+			Engine.Run(3.0f);
+			DialogOptionsConsole coOptions = (DialogOptionsConsole)DialogManager.singleton.GetDialog("DialogOptions");
+			Assert.True(coOptions.Visible);
+			Assert.True(IDCloudWrapper.CloudEnabled);
+			Assert.Equal(Screen.resolutions.Length, coOptions._BtnResolutions._ItemSlider._Items.Length);
+			int nQuality = QualitySettings.GetQualityLevel();
 
-			// From the cloud option, six to the right is the music; down lowers it.
-			for (int a = 0; a < 6; ++a)
+			// Each option's list fades in (half a second) before it takes a step.
+			for (int a = 0; a < 7; ++a)
 			{
+				ConsoleDialogBuilder.PushAxis("<Keyboard> Vertical", -1.0f);
+				if (coOptions._Components[a] == coOptions._BtnResolutions)
+				{
+					ConsoleDialogBuilder.PressKey(KeyCode.Return);
+					ConsoleDialogBuilder.PushAxis("<Keyboard> Horizontal", 1.0f);
+					ConsoleDialogBuilder.PressKey(KeyCode.Return);
+				}
 				ConsoleDialogBuilder.PushAxis("<Keyboard> Horizontal", 1.0f);
+				Engine.Run(0.5f);
 			}
-			ConsoleDialogBuilder.PushAxis("<Keyboard> Vertical", -1.0f);
+			Engine.Run(2.0f);
+			System.Console.SetOut(coConsole);
 
-			Assert.Equal(0.4f, GameSettings.MusicVolume, 3);
-			Assert.Equal(0.4f, coMusic._VolumeSlider.Value, 3);
+			Assert.False(IDCloudWrapper.CloudEnabled);
+			Assert.False(GameSettings.MouseEnabled);
+			Assert.Equal(1024, Screen.width);
+			Assert.Equal(nQuality + 1, QualitySettings.GetQualityLevel());
+			Assert.Equal(LocalizationManager.ELanguageID.RUSSIAN, LocalizationManager.singleton.SelectedLanguage);
+			Assert.Equal(0.9f, GameSettings.SfxVolume, 3);
+			Assert.Equal(0.9f, GameSettings.MusicVolume, 3);
+			Assert.DoesNotContain("Exception", coOut.ToString());
+
 			TestRun.Reset();
-			Assert.Equal(0.4f, PlayerPrefs.GetFloat("MusicVolume", -1.0f), 3);
+			Assert.Equal(0, PlayerPrefs.GetInt("iCloudEnabled", -1));
+			Assert.Equal(0, PlayerPrefsWrapper.GetInt("MouseEnabled", -1));
+			Assert.Equal(1024, PlayerPrefs.GetInt("Screenmanager Resolution Width", -1));
+			Assert.Equal(nQuality + 1, PlayerPrefs.GetInt("UnityGraphicsQuality", -1));
+			Assert.Equal((int)LocalizationManager.ELanguageID.RUSSIAN, PlayerPrefsWrapper.GetInt("SelectedLanguage", -1));
+			Assert.Equal(0.9f, PlayerPrefs.GetFloat("SfxVolume", -1.0f), 3);
+			Assert.Equal(0.9f, PlayerPrefs.GetFloat("MusicVolume", -1.0f), 3);
 		}
 		finally
 		{
-			GameSettings.MusicVolume = 1.0f;
+			System.Console.SetOut(coConsole);
+			GameSettings.MusicVolume = GameSettings.SfxVolume = 1.0f;
+			GameSettings.MouseEnabled = true;
+			ScreenManager.SetResolution(nWidth, nHeight);
 		}
 	}
 

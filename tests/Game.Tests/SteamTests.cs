@@ -290,6 +290,7 @@ public class SteamTests : IDisposable
 		Net.SignInToSteam();
 		BtnSelectOptionCloud coCloud = CloudOption();
 		coCloud.EvGamePadButtonPressed(GamePad.EGamePadButton.DPadDown, null);
+		Assert.Equal("Off", coCloud._EnabledSlider._Items[coCloud._EnabledSlider.Value].text);
 
 		SteamStandIn.Running = true;
 		Net.Frames(5);
@@ -304,22 +305,12 @@ public class SteamTests : IDisposable
 		Assert.True(File.Exists(strFile));
 	}
 
-	// The cloud option of the options dialog with its on/off list.
+	// The cloud option of the options dialog as the main menu holds it, with the managers that its options read.
 	private static BtnSelectOptionCloud CloudOption()
 	{
-		GameObject goDialog = new GameObject("DialogOptions");
-		goDialog.SetActive(false);
-		BtnSelectOptionCloud coCloud = Levels.Button<BtnSelectOptionCloud>("Btn_Options_Cloud", goDialog.transform);
-		GameObject goItems = Levels.Child("Items", coCloud.transform);
-		coCloud._EnabledSlider = goItems.AddComponent<VerticalSliderStringsConsole>();
-		coCloud._EnabledSlider._FadeInOut = Levels.Fade(goItems);
-		coCloud._EnabledSlider._Root = goItems.transform;
-		coCloud._EnabledSlider._Items = new[]
-		{
-			Levels.Child("On", goItems.transform).AddComponent<TextMesh>(),
-			Levels.Child("Off", goItems.transform).AddComponent<TextMesh>(),
-		};
-		goDialog.SetActive(true);
-		return coCloud;
+		new GameObject("LocalizationManager").AddComponent<LocalizationManager>();
+		DialogOptionsConsole coOptions = Levels.BuildOptionsDialog(null);
+		ConsoleDialogBuilder.MakeManager().AddDialog(coOptions);
+		return coOptions._BtnCloud;
 	}
 }
