@@ -162,8 +162,8 @@ public static class Levels
 		coManager._Camera3D = Child("Camera3D", coManager.transform).AddComponent<Camera>();
 	}
 
-	// The options dialog as the main menu holds it: its options on one mover, each with its list or volume, "no" and
-	// "yes" on the other.
+	// The options dialog as the main menu holds it: its options on one mover, each with its list, volume or scrolled
+	// credits, "no" and "yes" on the other.
 	public static DialogOptionsConsole BuildOptionsDialog(Transform coParent)
 	{
 		DialogOptionsConsole coOptions = Dialog<DialogOptionsConsole>("DialogOptions", coParent);
@@ -191,6 +191,16 @@ public static class Levels
 		coSfx._VolumeSlider = VolumeSlider(coSfx.transform);
 		BtnSelectOptionMusic coMusic = Button<BtnSelectOptionMusic>("Btn_Options_Music", coRoot);
 		coMusic._VolumeSlider = VolumeSlider(coMusic.transform);
+		BtnSelectOptionCredits coCredits = Button<BtnSelectOptionCredits>("Btn_Options_Credits", coRoot);
+		// The credits' text rolls up 20 units from the button, then starts again.
+		CreditsScroller coScroller = Child("Credits", coCredits.transform).AddComponent<CreditsScroller>();
+		coScroller._Fade = Fade(coScroller.gameObject);
+		TextMesh coCreditsText = Text("Text", coScroller.transform);
+		coCreditsText.text = "Credits";
+		coScroller._Fade._TextRenderers = new TextMesh[] { coCreditsText };
+		coScroller._Scroll = coCreditsText.gameObject;
+		coScroller._MaxPosY = 20.0f;
+		coCredits._CreditsSctroller = coScroller;
 		coOptions._Components = new TDialogComponent[]
 		{
 			coOptions._BtnCloud,
@@ -200,7 +210,7 @@ public static class Levels
 			coLanguage,
 			coSfx,
 			coMusic,
-			Button<BtnSelectOption>("Btn_Options_Credits", coRoot),
+			coCredits,
 			Button<BtnSelectOption>("Btn_Options_Reset_Progress", coRoot),
 			Button<BtnSelectOption>("Btn_Options_No", coRoot),
 			Button<BtnSelectOption>("Btn_Options_Yes", coRoot),

@@ -14,8 +14,8 @@ public class SettingsTests
 
 	// J04: the options dialog as the start's main menu opens it (left twice from Start, Enter), on a fresh save: the
 	// keyboard (gamepad 1) moves along the options and lowers each one step: the cloud and the mouse go off, the next of
-	// the screen's modes is kept on "yes" (right of "no"), then the quality, the language, the sfx and the music.
-	// Nothing throws, and the options are kept for the next start.
+	// the screen's modes is kept on "yes" (right of "no"), then the quality, the language, the sfx and the music; the
+	// credits roll. Nothing throws, and the options are kept for the next start.
 	[Fact]
 	public void J04_EachOptionIsLoweredOnTheOptionsDialogWithTheGamePadAndKept()
 	{
@@ -55,6 +55,7 @@ public class SettingsTests
 			Engine.Run(2.0f);
 			System.Console.SetOut(coConsole);
 
+			Assert.InRange(((BtnSelectOptionCredits)coOptions._Components[7])._CreditsSctroller._Scroll.transform.localPosition.y, 2.0f, 3.0f);
 			Assert.False(IDCloudWrapper.CloudEnabled);
 			Assert.False(GameSettings.MouseEnabled);
 			Assert.Equal(1024, Screen.width);
