@@ -150,7 +150,8 @@ public static class Levels
 		coMenu._Components = new TDialogComponent[vNames.Length];
 		for (int i = 0; i < vNames.Length; ++i)
 		{
-			coMenu._Components[i] = Button<BtnSelectOption>(vNames[i], (i < 8 ? coMenu._ButtonsMover : coMenu._ButtonsMoverConfirm).transform);
+			Transform coMover = (i < 8 ? coMenu._ButtonsMover : coMenu._ButtonsMoverConfirm).transform;
+			coMenu._Components[i] = (vNames[i] == "Btn_MainMenu_Cards") ? Button<BtnSelectOptionCards>(vNames[i], coMover) : Button<BtnSelectOption>(vNames[i], coMover);
 		}
 		coMenu.gameObject.SetActive(true);
 
@@ -928,18 +929,23 @@ public static class Levels
 		return coData;
 	}
 
-	// The cards manager with the game's 24 cards, none collected.
+	// The cards manager with the game's 24 cards and their icons.
 	public static CardsManager BuildCardsManager()
 	{
 		GameObject go = Inactive("CardsManager", null);
 		CardsManager coManager = go.AddComponent<CardsManager>();
+		coManager._CardIconss = new Sprite[24];
 		coManager._AllCards = new TCard[24];
 		for (int i = 0; i < 24; i++)
 		{
-			coManager._AllCards[i] = Child("CCard" + (i + 1), go.transform).AddComponent<TCard>();
-			coManager._AllCards[i]._CardID = "CCard" + (i + 1);
-			coManager._AllCards[i]._AvailableAtStage = new bool[0];
-			coManager._AllCards[i]._AvailableAtTournament = new bool[0];
+			coManager._CardIconss[i] = new Sprite();
+			TCard coCard = Child("CCard" + (i + 1), go.transform).AddComponent<TCard>();
+			coCard._CardID = "CCard" + (i + 1);
+			coCard._CardNumber = i + 1;
+			coCard._IconID = i + 1;
+			coCard._AvailableAtStage = new bool[0];
+			coCard._AvailableAtTournament = new bool[0];
+			coManager._AllCards[i] = coCard;
 		}
 		go.SetActive(true);
 		return coManager;

@@ -16,9 +16,8 @@ public class BestiaryTests
 	public void ACollectedCardFlipsToItsBack()
 	{
 		new GameObject("Localization").AddComponent<LocalizationManager>();
-		CardsManager coManager = HangarTests.MakeCardsManager(1);
-		coManager._AllCards[0]._IconID = 1;
-		coManager._CardIconss = new Sprite[1];
+		PlayerPrefsWrapper.SetIntSecure("CCard18", 1);
+		CardsManager coManager = Levels.BuildCardsManager();
 
 		BestiaryCard coCard = Levels.BuildBestiaryCard(null);
 
@@ -44,12 +43,7 @@ public class BestiaryTests
 		new GameObject("Localization").AddComponent<LocalizationManager>();
 		PlayerPrefsWrapper.SetIntSecure("CCard3", 1);
 		PlayerPrefsWrapper.SetIntSecure("CCard5", 2);
-		CardsManager coCards = Levels.BuildCardsManager();
-		coCards._CardIconss = new Sprite[1];
-		foreach (TCard coCard in coCards._AllCards)
-		{
-			coCard._IconID = 1;
-		}
+		Levels.BuildCardsManager();
 		DialogManager coManager = ConsoleDialogBuilder.MakeManager();
 		coManager._Camera3D = new GameObject("Camera3D").AddComponent<Camera>();
 		coManager._Camera3D.transform.position = new Vector3(0.0f, 0.0f, -10.0f);

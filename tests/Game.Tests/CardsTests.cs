@@ -176,13 +176,10 @@ public class CardsTests : System.IDisposable
 		CardsManager coManager = Levels.BuildCardsManager();
 		coManager._PrefabMovingCollectedCard = Resources.Load<GameObject>("G5b/MovingCollectedCard");
 		coManager._PrefabShowingCollectedCard = goShowing;
-		coManager._CardIconss = new Sprite[] { new Sprite() };
 		for (int i = 0; i < coManager._AllCards.Length; i++)
 		{
 			coManager._AllCards[i]._AvailableAtStage = new bool[] { i == 1 };
 			coManager._AllCards[i]._ProbNormal = 1.0f;
-			coManager._AllCards[i]._CardNumber = i + 1;
-			coManager._AllCards[i]._IconID = 1;
 		}
 		return coManager;
 	}

@@ -40,6 +40,7 @@ public class StartTests
 	{
 		SaveGame.IsIntroPlayed = true;
 		GameSettings.SelectedStage = 1;
+		PlayerPrefsWrapper.SetIntSecure("CCard3", 1);		// Cards is offered once a card is collected
 		StringWriter coOut = new StringWriter();
 		TextWriter coConsole = System.Console.Out;
 		System.Console.SetOut(coOut);
