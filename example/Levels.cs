@@ -7,7 +7,7 @@ public static class Levels
 	public const int DialogLayer = 8;
 
 	// The first level: the splash (TitleScreen) and the managers that it and the next levels use. The sign-in, statistics,
-	// server's features and news are on the system manager's object, which is kept across levels.
+	// server's features, news and the cards are on (or under) the system manager's object, which is kept across levels.
 	public static void BuildStart()
 	{
 		GameObject goSystem = new GameObject("SystemManager");
@@ -17,6 +17,7 @@ public static class Levels
 		goSystem.AddComponent<GameStatistics>();
 		goSystem.AddComponent<NetConfig>();
 		goSystem.AddComponent<GameNews>();
+		BuildCardsManager().transform.parent = goSystem.transform;
 		HerokuStatistics coStatistics = new GameObject("HerokuStatistics").AddComponent<HerokuStatistics>();
 		coStatistics.AliasL = coStatistics.AliasR = coStatistics.Title = string.Empty;		// a scene keeps its strings empty, not null
 		new GameObject("Tournament").AddComponent<Tournament>();
@@ -128,8 +129,8 @@ public static class Levels
 		return coNews;
 	}
 
-	// The main menu: its camera, music, the cards and the dialog manager with the PC main menu dialog and the dialogs
-	// that it opens.
+	// The main menu: its camera, music and the dialog manager with the PC main menu dialog and the dialogs that it opens
+	// (Cards, the bestiary, only once a card is collected).
 	public static void BuildMainMenu()
 	{
 		GameObject goMusic = Inactive("MainMenuMusicManager", null);
@@ -137,8 +138,6 @@ public static class Levels
 		coMusic._Songs = new MusicData[] { new MusicData() };
 		coMusic._Songs[0]._Clip = new AudioClip();
 		goMusic.SetActive(true);
-
-		BuildCardsManager();
 
 		// The dialogs' prefabs are kept out of the level, under an inactive holder.
 		Transform coPrefabs = Inactive("Prefabs", null).transform;
@@ -363,7 +362,6 @@ public static class Levels
 	// chosen and the hangar.
 	public static void BuildStageSelector()
 	{
-		BuildCardsManager();
 		BuildGlobalGameData();
 		new GameObject("UpgradeManager").AddComponent<UpgradeManager>();
 
@@ -528,7 +526,6 @@ public static class Levels
 	// in-game panel and the pause menu.
 	public static void BuildStageLevel()
 	{
-		BuildCardsManager();
 		Stage coStage = BuildStage();
 		BuildShip<Player>(BuildGameCamera(), BuildBulletPrefab(), 1.0f);
 		BuildStageShips(coStage);
@@ -648,6 +645,7 @@ public static class Levels
 	public static T BuildShip<T>(GameCamera coCamera, BulletSimple coBullet, float fDamage) where T : Player
 	{
 		bool bPrefab = coCamera == null;
+		// the start's cards manager, or the stage's own when it is built without the start
 		if (!TSingleton<CardsManager>.IsSingletonCreated)
 		{
 			BuildCardsManager();
@@ -929,11 +927,34 @@ public static class Levels
 		return coData;
 	}
 
-	// The cards manager with the game's 24 cards and their icons.
+	// The cards manager with the game's 24 cards and their icons, each card on every stage with a chance on each
+	// difficulty; the icon that flies up when a card is collected and the card shown, turning, when it is won.
 	public static CardsManager BuildCardsManager()
 	{
 		GameObject go = Inactive("CardsManager", null);
 		CardsManager coManager = go.AddComponent<CardsManager>();
+		coManager._PrefabMovingCollectedCard = NewObject("MovingCollectedCard", true);
+		coManager._PrefabShowingCollectedCard = NewObject("ShowingCollectedCard", true);
+		CollectedCardIntro coIntro = coManager._PrefabShowingCollectedCard.AddComponent<CollectedCardIntro>();
+		coIntro._Camera = ShipPart(coIntro.gameObject, "Camera", Vector3.zero, true).gameObject.AddComponent<Camera>();
+		coIntro._MovingObject = ShipPart(coIntro.gameObject, "Moving", Vector3.zero, true);
+		CollectedCardRotator coRotator = ShipPart(coIntro._MovingObject.gameObject, "Rotator", Vector3.zero, true).gameObject.AddComponent<CollectedCardRotator>();
+		coRotator._RotatedObject = coRotator.transform;
+		string[] vParts = { "Card", "Icon", "Number", "Label", "Trail" };
+		GameObject[] vPartObjects = new GameObject[vParts.Length];
+		for (int i = 0; i < vParts.Length; i++)
+		{
+			vPartObjects[i] = ShipPart(coRotator.gameObject, vParts[i], Vector3.zero, true).gameObject;
+			vPartObjects[i].AddComponent<MeshRenderer>();
+		}
+		coRotator._Card = vPartObjects[0];
+		coRotator._Icon = vPartObjects[1];
+		coRotator._Number = vPartObjects[2].AddComponent<TextMesh>();
+		coRotator._Label = vPartObjects[3].AddComponent<TextMesh>();
+		coRotator._Label.font = new Font();
+		coRotator._Label.gameObject.AddComponent<LocalizationTextMesh>();
+		coRotator._Trails = new Renderer[] { vPartObjects[4].renderer };
+
 		coManager._CardIconss = new Sprite[24];
 		coManager._AllCards = new TCard[24];
 		for (int i = 0; i < 24; i++)
@@ -943,8 +964,13 @@ public static class Levels
 			coCard._CardID = "CCard" + (i + 1);
 			coCard._CardNumber = i + 1;
 			coCard._IconID = i + 1;
-			coCard._AvailableAtStage = new bool[0];
+			coCard._AvailableAtStage = new bool[GlobalGameData.TOTAL_NUM_STAGES];
+			System.Array.Fill(coCard._AvailableAtStage, true);
 			coCard._AvailableAtTournament = new bool[0];
+			coCard._ProbNormal = 0.1f;
+			coCard._ProbHard = 0.15f;
+			coCard._ProbInsine = 0.2f;
+			coCard._ProbNightmare = 0.25f;
 			coManager._AllCards[i] = coCard;
 		}
 		go.SetActive(true);

@@ -147,9 +147,8 @@ public class CardsTests : System.IDisposable
 		}
 	}
 
-	// The cards manager as a level holds it, CCard2 to win on stage 1 (certain on Default): the icon that flies up
-	// when the card is collected, the card shown at the end (its camera, the rotator and its parts), the GUI camera,
-	// the sfx and the texts.
+	// The start's cards manager, CCard2 to win on stage 1 (certain on Default), with the GUI camera, the sfx and the
+	// texts that showing a card uses.
 	private static CardsManager MakeCardsManagerShowingCards()
 	{
 		new GameObject("Localization").AddComponent<LocalizationManager>();
@@ -159,38 +158,13 @@ public class CardsTests : System.IDisposable
 		go.SetActive(true);
 		Levels.BuildGUICamera();
 
-		GameObject goShowing = Resources.Load<GameObject>("G5b/ShowingCollectedCard");
-		CollectedCardIntro coIntro = goShowing.AddComponent<CollectedCardIntro>();
-		coIntro._Camera = Part("Camera", goShowing.transform).AddComponent<Camera>();
-		coIntro._MovingObject = Part("Moving", goShowing.transform).transform;
-		CollectedCardRotator coRotator = Part("Rotator", coIntro._MovingObject).AddComponent<CollectedCardRotator>();
-		coRotator._RotatedObject = coRotator.transform;
-		coRotator._Card = Part("Card", coRotator.transform);
-		coRotator._Icon = Part("Icon", coRotator.transform);
-		coRotator._Number = Part("Number", coRotator.transform).AddComponent<TextMesh>();
-		coRotator._Label = Part("Label", coRotator.transform).AddComponent<TextMesh>();
-		coRotator._Label.font = new Font();
-		coRotator._Label.gameObject.AddComponent<LocalizationTextMesh>();
-		coRotator._Trails = new Renderer[] { Part("Trail", coRotator.transform).renderer };
-
 		CardsManager coManager = Levels.BuildCardsManager();
-		coManager._PrefabMovingCollectedCard = Resources.Load<GameObject>("G5b/MovingCollectedCard");
-		coManager._PrefabShowingCollectedCard = goShowing;
 		for (int i = 0; i < coManager._AllCards.Length; i++)
 		{
 			coManager._AllCards[i]._AvailableAtStage = new bool[] { i == 1 };
 			coManager._AllCards[i]._ProbNormal = 1.0f;
 		}
 		return coManager;
-	}
-
-	// A part of a prefab (an asset out of the scene) with its renderer.
-	private static GameObject Part(string strName, Transform coParent)
-	{
-		GameObject go = Resources.Load<GameObject>("G5b/" + strName);
-		go.AddComponent<MeshRenderer>();
-		go.transform.parent = coParent;
-		return go;
 	}
 
 	// Stage 1's difficulty dialog, its "Default" in focus (Enter starts the stage), and the fade screen that loads it.

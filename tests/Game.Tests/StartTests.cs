@@ -48,6 +48,7 @@ public class StartTests
 		{
 			Application.LoadLevel(0);
 			Engine.Run(8.0f);
+			CardsManager coCards = TSingleton<CardsManager>.singleton;
 			foreach (string strButton in new[] { "Options", "Leaderboard", "Cards", "Stats", "Help" })
 			{
 				Click(DialogManager.singleton.GetDialog("DialogMainMenu").GetDialogComponent("Btn_MainMenu_" + strButton));
@@ -67,6 +68,7 @@ public class StartTests
 			PressKey(KeyCode.Return, 2.0f);
 			PressKey(KeyCode.Return, 5.0f);
 			Assert.True(Player.singleton.IsFlying);
+			Assert.Same(coCards, TSingleton<CardsManager>.singleton);		// the start's, kept across levels
 
 			PressKey(KeyCode.Escape, 0.5f);
 			PressKey(KeyCode.Return, 0.5f);
