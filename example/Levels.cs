@@ -450,11 +450,13 @@ public static class Levels
 		return coDialog;
 	}
 
-	// The hangar: the eight upgrades on its mover, the price of the selected one and the stars.
+	// The hangar: the eight upgrades on its mover, the price of the selected one, the stars, the sound of a refused
+	// purchase and the tutorial, hidden until the game shows it.
 	static DialogUpgradeShopConsole BuildUpgradeShopDialog(Transform coParent)
 	{
 		DialogUpgradeShopConsole coShop = Dialog<DialogUpgradeShopConsole>("DialogUpgradeShopConsole", coParent);
 		Transform coRoot = coShop.transform;
+		coShop.gameObject.AddComponent<AudioSource>();
 		coShop._ButtonsMover = Mover("Buttons", coRoot);
 		string[] vNames = { "1_shield", "2_single_shot", "3_double_shot", "4_magnet", "5_missile", "6_laser", "7_energy_shield", "8_mega_bomb" };
 		BtnBuyUpgrade[] vButtons = new BtnBuyUpgrade[vNames.Length];
@@ -477,8 +479,10 @@ public static class Levels
 		coShop._TextCurrentStars = Text("Stars", coRoot);
 		coShop._BlinkBtnA = Child("BlinkBtnA", coRoot);
 		coShop._Tutorial = Child("Tutorial", coRoot).AddComponent<DialogUpgradeShopConsoleTutorial>();
-		coShop._Tutorial._FadeInOut = Fade(coShop._Tutorial.gameObject);
+		coShop._Tutorial._FadeInOut = Hidden(coShop._Tutorial.gameObject);
+		coShop._Tutorial._TutFxPressBtnA = Inactive("TutFxPressBtnA", coShop._Tutorial.transform);
 		TButton coBtnB = Child("Btn_B", coRoot).AddComponent<TButton>();
+		coBtnB.gameObject.AddComponent<AudioSource>();
 		coShop._Tutorial._BtnA = coBtnB;
 		coShop._Components = new TDialogComponent[vButtons.Length + 1];
 		vButtons.CopyTo(coShop._Components, 0);

@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -92,6 +93,49 @@ public class HangarTests
 		Assert.Equal(2, SaveGame.UpgradeLevelShield);
 		Assert.Equal(10, SaveGame.CurrentNumCollectedStars);
 		Assert.False(coDialog.CanBuyUpgrade(SaveGame.CurrentNumCollectedStars));
+
+		// The start's hangar, from the stage selector's home base (left of stage 1), with a fresh save and with one past
+		// the tutorial that holds upgrades: Enter buys the shield for 110 and 120 of 350 stars, and refuses it for 130.
+		foreach (bool bUpgrades in new[] { false, true })
+		{
+			TestRun.Reset();
+			SaveGame.ResetSave();
+			SaveGame.IsIntroPlayed = true;
+			GameSettings.SelectedStage = 1;
+			SaveGame.CurrentNumCollectedStars = 350;
+			if (bUpgrades)
+			{
+				SaveGame.ShowTutorial = 0;
+				SaveGame.UpgradeLevelLaser = 2;
+				SaveGame.UpgradeLevelMegaBomb = 3;
+			}
+			Program.RegisterLevels();
+			StringWriter coOut = new StringWriter();
+			TextWriter coConsole = System.Console.Out;
+			System.Console.SetOut(coOut);
+			try
+			{
+				Application.LoadLevel(0);
+				Engine.Run(8.0f);
+				TSingleton<FadeScreen>.singleton.LoadLevel("StageSelector");
+				Engine.Run(5.0f);
+				ConsoleDialogBuilder.PushAxis("<Keyboard> Horizontal", -1.0f);
+				ConsoleDialogBuilder.PressKey(KeyCode.Return);
+				Engine.Run(2.0f);
+				for (int i = 0; i < 3; i++)
+				{
+					ConsoleDialogBuilder.PressKey(KeyCode.Return);
+				}
+			}
+			finally
+			{
+				System.Console.SetOut(coConsole);
+			}
+			Assert.True(DialogManager.singleton.IsDialogVisible("DialogUpgradeShopConsole"));
+			Assert.Equal(2, SaveGame.UpgradeLevelShield);
+			Assert.Equal(120, SaveGame.CurrentNumCollectedStars);
+			Assert.DoesNotContain("Exception", coOut.ToString());
+		}
 	}
 
 	// A promotion halves an upgrade's price for as many purchases as it holds: each purchase of that upgrade eats
