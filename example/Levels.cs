@@ -848,9 +848,12 @@ public static class Levels
 		coDialog._EnergyShieldDemo = goDemo.AddComponent<DialogScaleInOut>();
 		coDialog._LaserDemo = goDemo.AddComponent<BulletLaserDemo>();
 		coDialog._LaserDemo.emitters = new ParticleSystem[0];
+		goDemo.AddComponent<AudioSource>();
 		coDialog._LaserDemo._SfxBeam = goDemo.AddComponent<SfxStage>();
 		coDialog._LaserDemo._SfxSTurnOn = coDialog._LaserDemo._SfxBeam;
 		goDemo.AddComponent<Animation>();
+		coDialog._MegabombDemo = NewObject("MegabombDemo", true);
+		coDialog._MegabombDemo.AddComponent<MegabombWaveDemo>().GrowthSpeed = 10.0f;
 		coDialog._SfxStartStage = Inactive("SfxStartStage", null);
 		coDialog._SfxMenuSelect = Inactive("SfxMenuSelect", null);
 		coDialog.gameObject.SetActive(true);
