@@ -646,8 +646,9 @@ public static class Levels
 	}
 
 	// The player's ship as its prefab holds it: the ship's collider and body, the flash, the model, the engine's
-	// particles and the five weapon slots. It flies under the game camera (the stage's pivot); its single shot fires
-	// coBullet. As a prefab (coCamera null) it stays out of the scene until the game instantiates it.
+	// particles, the five weapon slots (each weapon with its levels and bullets) and the energy shield. It flies under
+	// the game camera (the stage's pivot); its single shot fires coBullet, each gun does fDamage at its first level. As a
+	// prefab (coCamera null) it stays out of the scene until the game instantiates it.
 	public static T BuildShip<T>(GameCamera coCamera, BulletSimple coBullet, float fDamage) where T : Player
 	{
 		bool bPrefab = coCamera == null;
@@ -681,27 +682,29 @@ public static class Levels
 
 		Weapon_SingleShot coSingle = WeaponPrefab<Weapon_SingleShot>(eWeaponType.SingleShot);
 		coSingle._UpgradeProbabilityCurve = new AnimationCurve();
-		coSingle._WeaponLevels = new Weapon_SingleShot.WeaponLevel_SingleShot[]
-		{
-			new Weapon_SingleShot.WeaponLevel_SingleShot
-			{
-				_Prefabs = new WeaponPlayer.WeaponBullet[] { new WeaponPlayer.WeaponBullet { _Prefab = coBullet } },
-				_Damage = fDamage,
-				_FireRate = 0.25f,
-				_Speed = 10.0f
-			}
-		};
+		coSingle._WeaponLevels = WeaponLevels(coBullet, fDamage,
+			new Weapon_SingleShot.WeaponLevel_SingleShot { _FireRate = 0.25f, _Speed = 10.0f },
+			new Weapon_SingleShot.WeaponLevel_SingleShot { _FireRate = 0.25f, _Speed = 10.0f });
 		Weapon_Laser coLaser = WeaponPrefab<Weapon_Laser>(eWeaponType.Laser);
-		coLaser._WeaponLevels = new Weapon_Laser.WeaponLevel_Laser[]
-		{
-			new Weapon_Laser.WeaponLevel_Laser { _Prefabs = new WeaponPlayer.WeaponBullet[] { new WeaponPlayer.WeaponBullet() } }
-		};
+		coLaser._WeaponLevels = WeaponLevels(BuildLaserPrefab(), fDamage, new Weapon_Laser.WeaponLevel_Laser(), new Weapon_Laser.WeaponLevel_Laser());
 		Weapon_DoubleShot coDouble = WeaponPrefab<Weapon_DoubleShot>(eWeaponType.DoubleShot);
-		coDouble._WeaponLevels = new Weapon_DoubleShot.WeaponLevel_DobleShot[0];
+		coDouble._WeaponLevels = WeaponLevels(BuildBulletPrefab(), fDamage,
+			new Weapon_DoubleShot.WeaponLevel_DobleShot { _FireRate = 0.25f, _Speed = 10.0f },
+			new Weapon_DoubleShot.WeaponLevel_DobleShot { _FireRate = 0.25f, _Speed = 10.0f });
+		GameObject goMissile = NewObject("PlayerMissile", true);
+		goMissile.AddComponent<SphereCollider>().radius = 0.1f;
 		Weapon_Missile coMissile = WeaponPrefab<Weapon_Missile>(eWeaponType.Missile);
-		coMissile._WeaponLevels = new Weapon_Missile.WeaponLevel_Missile[0];
+		coMissile._WeaponLevels = WeaponLevels(goMissile.AddComponent<BulletMissile>(), fDamage,
+			new Weapon_Missile.WeaponLevel_Missile { _FireRate = 1.0f, _StartSpeed = 4.0f, _EndSpeed = 10.0f },
+			new Weapon_Missile.WeaponLevel_Missile { _FireRate = 1.0f, _StartSpeed = 4.0f, _EndSpeed = 10.0f });
+		GameObject goWave = NewObject("MegaBombWave", true);
+		goWave.AddComponent<SphereCollider>().radius = 0.5f;
 		Weapon_MegaBomb coBomb = WeaponPrefab<Weapon_MegaBomb>(eWeaponType.MegaBomb);
-		coBomb._WeaponLevels = new Weapon_MegaBomb.WeaponLevel_MegaBomb[0];
+		coBomb._WeaponLevels = WeaponLevels(goWave.AddComponent<BulletWave>(), fDamage,
+			new Weapon_MegaBomb.WeaponLevel_MegaBomb { _Range = 10.0f, _Speed = 10.0f },
+			new Weapon_MegaBomb.WeaponLevel_MegaBomb { _Range = 10.0f, _Speed = 10.0f });
+		coShip._EnergyShieldPrefab = NewObject("EnergyShield", true);
+		coShip._EnergyShieldPrefab.AddComponent<ShipEquipment_EnergyShield>();
 
 		// the gun's muzzle is at the ship's nose, ahead of its collider
 		WeaponPlayer[] weapons = { coSingle, coLaser, coDouble, coMissile, coBomb };
@@ -718,11 +721,45 @@ public static class Levels
 		return coShip;
 	}
 
+	// A ship's weapon, with its sound.
 	static T WeaponPrefab<T>(eWeaponType eType) where T : WeaponPlayer
 	{
 		T coWeapon = Inactive(typeof(T).Name, null).AddComponent<T>();
+		coWeapon.gameObject.AddComponent<AudioSource>();
 		coWeapon.type = eType;
 		return coWeapon;
+	}
+
+	// A weapon's levels: the first fires coPrefab at each level that the hangar sells (the weapon and its three
+	// upgrades), each upgrade a tenth of the way to the damage of the next level, twice the first's.
+	static T[] WeaponLevels<T>(Bullet coPrefab, float fDamage, params T[] vLevels) where T : WeaponPlayer.WeaponLevel
+	{
+		for (int i = 0; i < vLevels.Length; i++)
+		{
+			vLevels[i]._Damage = fDamage * (i + 1);
+			vLevels[i]._Prefabs = new WeaponPlayer.WeaponBullet[4];
+			for (int n = 0; n < vLevels[i]._Prefabs.Length; n++)
+			{
+				vLevels[i]._Prefabs[n] = new WeaponPlayer.WeaponBullet { _Prefab = coPrefab };
+			}
+		}
+		return vLevels;
+	}
+
+	// The laser's beam: its sound, its animation and a collider along the beam, ahead of the ship.
+	static BulletLaser BuildLaserPrefab()
+	{
+		GameObject go = NewObject("PlayerLaser", true);
+		go.AddComponent<AudioSource>();
+		go.AddComponent<SfxStage>();
+		go.AddComponent<Animation>();
+		BoxCollider coBeam = go.AddComponent<BoxCollider>();
+		coBeam.center = new Vector3(0.0f, 0.0f, 10.0f);
+		coBeam.size = new Vector3(0.5f, 1.0f, 20.0f);
+		BulletLaser coLaser = go.AddComponent<BulletLaser>();
+		coLaser.ttl = 0.0f;
+		coLaser.emitters = new ParticleSystem[0];
+		return coLaser;
 	}
 
 	static int s_nAssets;

@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -39,6 +40,69 @@ public class EquipShipTests
 		Assert.True(coStage.isStarted());
 		Assert.Equal(1.0f, ((Weapon_Laser)coShip.GetWeaponOfType(eWeaponType.Laser)).TotalEnergy);
 		Assert.Equal(70, SaveGame.CurrentNumCollectedStars);
+
+		// From the start's stage selector, with a save that holds the three power-ups and the guns at their second and
+		// third levels: stage 1, its difficulty and the fade's Next; each power-up is selected (its demo shows) and
+		// loaded; the ship flies with them, each gun a tenth of the way to its next level's damage for each upgrade, and
+		// the pad's Y fires the laser, B a mega bomb.
+		TestRun.Reset();
+		SaveGame.ResetSave();
+		SaveGame.IsIntroPlayed = true;
+		SaveGame.CurrentNumCollectedStars = 100;
+		SaveGame.UpgradeLevelEnergyShield = 0;
+		SaveGame.UpgradeLevelLaser = 2;
+		SaveGame.UpgradeLevelDoubleShot = 3;
+		SaveGame.UpgradeLevelMissile = 2;
+		SaveGame.UpgradeLevelMegaBomb = 3;
+		Program.RegisterLevels();
+		StringWriter coOut = new StringWriter();
+		TextWriter coConsole = System.Console.Out;
+		System.Console.SetOut(coOut);
+		try
+		{
+			Application.LoadLevel(0);
+			Engine.Run(8.0f);
+			TSingleton<FadeScreen>.singleton.LoadLevel("StageSelector");
+			Engine.Run(5.0f);
+			foreach (float fSeconds in new[] { 0.5f, 6.0f, 2.0f })
+			{
+				ConsoleDialogBuilder.PressKey(KeyCode.Return);
+				Engine.Run(fSeconds);
+			}
+			DialogEquipShip coDialog = (DialogEquipShip)DialogManager.singleton.GetDialog("DialogEquipShip");
+			for (int i = 0; i < 3; i++)
+			{
+				ConsoleDialogBuilder.PushAxis("<Keyboard> Horizontal", 1.0f);
+				Engine.Run(0.5f);
+				ConsoleDialogBuilder.PressKey(KeyCode.Return);
+			}
+			Assert.True(coDialog._LaserDemo.gameObject.activeSelf);
+			Assert.NotNull(Object.FindObjectOfType<MegabombWaveDemo>());
+			Assert.Equal(10, SaveGame.CurrentNumCollectedStars);
+			for (int i = 0; i < 3; i++)
+			{
+				ConsoleDialogBuilder.PushAxis("<Keyboard> Horizontal", -1.0f);
+			}
+			ConsoleDialogBuilder.PressKey(KeyCode.Return);
+			Engine.Run(5.0f);
+			Assert.True(Player.singleton.IsFlying);
+			Assert.NotNull(Object.FindObjectOfType<ShipEquipment_EnergyShield>());
+			Assert.Equal(1.2f, Player.singleton.GetWeaponOfType(eWeaponType.Laser).GetBulletDamage(), 3);
+			Assert.Equal(1.3f, Player.singleton.GetWeaponOfType(eWeaponType.DoubleShot).GetBulletDamage(), 3);
+
+			TDialog coPanel = DialogManager.singleton.GetDialog("DialogGamePanel");
+			coPanel.EvGamePadButtonPressed(GamePad.EGamePadButton.ButtonY, GameInput.DefaultGamePadID);
+			coPanel.EvGamePadButtonPressed(GamePad.EGamePadButton.ButtonB, GameInput.DefaultGamePadID);
+			Engine.Step(0.02f);
+			Assert.NotNull(Object.FindObjectOfType<BulletLaser>());
+			Assert.NotNull(Object.FindObjectOfType<BulletWave>());
+			Assert.Equal(0, SaveGame.CollectedNumLaser + SaveGame.CollectedNumMegaBomb);
+		}
+		finally
+		{
+			System.Console.SetOut(coConsole);
+		}
+		Assert.DoesNotContain("Exception", coOut.ToString());
 	}
 
 	// A power-up that was not bought in the hangar is locked; one that costs more than the stars cannot be loaded,

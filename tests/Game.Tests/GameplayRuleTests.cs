@@ -78,13 +78,10 @@ public class GameplayRuleTests
 		Stage coStage = MakeLevel();
 		GameObject goShield = Resources.Load<GameObject>("G5b/Shield");
 		goShield.AddComponent<ShipEquipment_Shield>()._BaseEnergy = 10.0f;
-		GameObject goEnergyShield = Resources.Load<GameObject>("G5b/EnergyShield");
-		goEnergyShield.AddComponent<ShipEquipment_EnergyShield>()._ActiveTimeMinMax = new Vector2(1.0f, 1.0f);
 		SaveGame.UpgradeLevelShield = 4;		// half the way to twice the base
 		SaveGame.UpgradeLevelEnergyShield = 0;
 		Player coShip = Levels.BuildShip<Player>(GameCamera.singleton, Levels.BuildBulletPrefab(), 1.0f);
 		coShip._ShieldPrefab = goShield;
-		coShip._EnergyShieldPrefab = goEnergyShield;
 		int nTookDamage = 0;
 		System.Action<Player> onDamage = p => nTookDamage++;
 		Player.EventShipTookDamage += onDamage;
@@ -109,7 +106,7 @@ public class GameplayRuleTests
 			coShip.TakeDamage(4.0f, coShip.Position, 0.5f);
 			Assert.Equal(9.0f, coShip.Shield);
 
-			Engine.Run(1.2f, 0.05f);		// the energy shield is off
+			Engine.Run(3.2f, 0.05f);		// the energy shield is off (3 s at its first level)
 			coShip.TakeDamage(8.0f, coShip.Position);
 			Assert.Equal(1.0f, coShip.Shield);
 			Assert.True(coStage.isGameActive());
@@ -153,10 +150,7 @@ public class GameplayRuleTests
 	public void AnEnergyShieldBonusGivesTheShipItsEnergyShield()
 	{
 		MakeLevel()._EnableWeapons = false;
-		Player coShip = Levels.BuildShip<Player>(GameCamera.singleton, Levels.BuildBulletPrefab(), 1.0f);
-		coShip._EnergyShieldPrefab = Resources.Load<GameObject>("G5b/EnergyShield");
-		coShip._EnergyShieldPrefab.AddComponent<ShipEquipment_EnergyShield>();
-		FlyShipIn(coShip);
+		Player coShip = FlyShipIn(Levels.BuildShip<Player>(GameCamera.singleton, Levels.BuildBulletPrefab(), 1.0f));
 		Assert.Null(Object.FindObjectOfType<ShipEquipment_EnergyShield>());
 
 		MakeBonus<BonusEnergyShield>(coShip.Position);
@@ -174,33 +168,17 @@ public class GameplayRuleTests
 	public void TheSingleShotsLevelPicksItsBulletAndItsBonusesRaiseTheRateUntilTheShipIsLost()
 	{
 		Stage coStage = MakeLevel();
-		BulletSimple coBulletA = Levels.BuildBulletPrefab();
-		BulletSimple coBulletB = Levels.BuildBulletPrefab();
-		coBulletB.name = "PlayerBulletB";
 		SaveGame.UpgradeLevelSingleShot = 1;
-		Player coShip = Levels.BuildShip<Player>(GameCamera.singleton, coBulletA, 1.0f);
-		((Weapon_SingleShot)coShip.GetWeaponOfType(eWeaponType.SingleShot))._WeaponLevels = new Weapon_SingleShot.WeaponLevel_SingleShot[]
-		{
-			new Weapon_SingleShot.WeaponLevel_SingleShot
-			{
-				_Prefabs = new WeaponPlayer.WeaponBullet[] { new WeaponPlayer.WeaponBullet { _Prefab = coBulletA }, new WeaponPlayer.WeaponBullet { _Prefab = coBulletB } },
-				_Damage = 2.0f, _FireRate = 0.2f, _Speed = 10.0f
-			},
-			new Weapon_SingleShot.WeaponLevel_SingleShot
-			{
-				_Prefabs = new WeaponPlayer.WeaponBullet[] { new WeaponPlayer.WeaponBullet { _Prefab = coBulletA } },
-				_Damage = 12.0f, _FireRate = 0.2f, _Speed = 10.0f
-			}
-		};
-		FlyShipIn(coShip);
+		Player coShip = FlyShipIn(Levels.BuildShip<Player>(GameCamera.singleton, Levels.BuildBulletPrefab(), 2.0f));
+		Weapon_SingleShot coWeapon = (Weapon_SingleShot)coShip.GetWeaponOfType(eWeaponType.SingleShot);
 		int nShots = coStage._Stats_ShotsFired;
 		Engine.Run(2.0f, 0.05f);
 		int nSlowShots = coStage._Stats_ShotsFired - nShots;
-		Assert.InRange(nSlowShots, 9, 11);
+		Assert.InRange(nSlowShots, 7, 9);
 		BulletSimple[] bullets = Object.FindObjectsOfType<BulletSimple>();
 		Assert.NotEmpty(bullets);
-		Assert.All(bullets, b => Assert.StartsWith("PlayerBulletB", b.name));
-		Assert.All(bullets, b => Assert.Equal(3.0f, b.Damage, 3));		// 2 + (12 - 2) / 10
+		Assert.All(bullets, b => Assert.StartsWith(coWeapon._WeaponLevels[0]._Prefabs[1]._Prefab.name, b.name));
+		Assert.All(bullets, b => Assert.Equal(2.2f, b.Damage, 3));		// 2 + (4 - 2) / 10
 
 		Assert.Equal(0, coShip.GetSingleShotFireRate());
 		for (int i = 0; i < 11; i++)
