@@ -602,13 +602,20 @@ public static class Levels
 		return coManager;
 	}
 
-	// The game camera with its three cameras, looking down on the main plane, and the game's data.
+	// The game camera with its three cameras, looking down on the main plane, its fx (the shakes, small to huge) and
+	// the game's data.
 	public static GameCamera BuildGameCamera()
 	{
 		BuildGlobalGameData();
 
 		GameObject go = Inactive("GameCamera", null);
 		GameCamera coCamera = go.AddComponent<GameCamera>();
+		CameraFX coFX = go.AddComponent<CameraFX>();
+		coFX.shakeDefinitions = new CameraFX.CameraFX_ShakeDef[4];
+		for (int i = 0; i < coFX.shakeDefinitions.Length; i++)
+		{
+			coFX.shakeDefinitions[i] = new CameraFX.CameraFX_ShakeDef { type = (CameraFX.ShakeType)(i + 1), time = 0.25f * (i + 1), amplitude = 0.15f * (i + 1), speed = 20.0f };
+		}
 
 		GameObject goMain = Child("Main Camera", go.transform);
 		goMain.tag = "MainCamera";

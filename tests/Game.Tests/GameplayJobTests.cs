@@ -286,13 +286,6 @@ public class FxTests
 		Levels.BuildStage();
 		GameCamera coCamera = Levels.BuildGameCamera();
 		Levels.BuildShip<Player>(coCamera, Levels.BuildBulletPrefab(), 1.0f);
-		GameObject go = new GameObject("CameraFX");
-		go.SetActive(false);
-		go.AddComponent<CameraFX>().shakeDefinitions = new CameraFX.CameraFX_ShakeDef[]
-		{
-			new CameraFX.CameraFX_ShakeDef { type = CameraFX.ShakeType.Medium, time = 0.5f, amplitude = 0.3f, speed = 20.0f, minMaxScale = new Vector2(1.0f, 1.0f) }
-		};
-		go.SetActive(true);
 
 		GameObject goTrail = Resources.Load<GameObject>("G5b/ExplodeTrail");
 		goTrail.AddComponent<ParticleSystem>().startLifetime = 0.2f;

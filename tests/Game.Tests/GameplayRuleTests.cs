@@ -22,11 +22,6 @@ public class GameplayRuleTests
 	{
 		Stage coStage = Levels.BuildStage();
 		Levels.BuildGameCamera();
-		GameObject go = new GameObject("CameraFX");
-		go.SetActive(false);
-		go.AddComponent<CameraFX>().shakeDefinitions = new CameraFX.CameraFX_ShakeDef[0];
-		go.SetActive(true);
-
 		Levels.BuildBonusManager();
 		return coStage;
 	}
