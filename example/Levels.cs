@@ -578,8 +578,13 @@ public static class Levels
 		GameObject go = Inactive("BonusManager", null);
 		BonusManager coManager = go.AddComponent<BonusManager>();
 		coManager.PointsPopupPrefab = Resources.Load<GameObject>("G5b/PointsPopup");
-		coManager.StarNoPointsPrefab = coManager.Star2NoPointsPrefab = Resources.Load<GameObject>("G5b/Star");
-		coManager.WeaponSingleShootPrefab = Resources.Load<GameObject>("G5b/BonusSingleShot");
+		coManager.StarNoPointsPrefab = NewObject("StarNoPoints", true);
+		coManager.StarNoPointsPrefab.AddComponent<SphereCollider>().radius = 0.2f;
+		coManager.StarNoPointsPrefab.AddComponent<BonusStar>().Type = eBonusType.Star;
+		coManager.Star2NoPointsPrefab = NewObject("Star2NoPoints", true);
+		coManager.Star2NoPointsPrefab.AddComponent<SphereCollider>().radius = 0.2f;
+		coManager.Star2NoPointsPrefab.AddComponent<BonusStar>().Type = eBonusType.Star2x;
+		coManager.WeaponSingleShootPrefab = NewObject("BonusSingleShot", true);
 		coManager.WeaponSingleShootPrefab.AddComponent<SphereCollider>().radius = 0.2f;
 		coManager.WeaponSingleShootPrefab.AddComponent<BonusSingleShot>().Spread = 0.0f;
 		go.SetActive(true);

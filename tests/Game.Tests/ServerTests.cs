@@ -361,7 +361,8 @@ public class ServerTests : IDisposable
 		FriendWreck coWreck = UnityEngine.Object.FindObjectOfType<FriendWreck>();
 		Assert.Equal("76561197960287931", coWreck.wreck.ID);
 
-		// the player flies over it until it is picked up
+		// the player flies over it, at the stage's own speed, until it is picked up
+		GameCamera.singleton.ScrollSpeedUp = 0.0f;
 		Net.RunUntil(() =>
 		{
 			Engine.SetMousePosition(GameCamera.singleton.MainCamera.WorldToScreenPoint(coWreck.transform.position));
@@ -372,6 +373,14 @@ public class ServerTests : IDisposable
 		Assert.Equal((int)ENewsType.EXTRAPLANE, news.typ);
 		Assert.Equal(SteamStandIn.UserId.ToString(), news.uid);
 		Assert.StartsWith("news:76561197960287931:", new List<string>(m_Server.Store.News.Keys)[0]);
+
+		// its stars (the player's own, worth no points) are the player's as the ship flies over them
+		for (int i = 0; i < 200 && UnityEngine.Object.FindObjectOfType<BonusStar>() != null; i++)
+		{
+			Engine.SetMousePosition(GameCamera.singleton.MainCamera.WorldToScreenPoint(UnityEngine.Object.FindObjectOfType<BonusStar>().transform.position));
+			Engine.Step(0.05f);
+		}
+		Assert.True(TSingleton<Stage>.singleton._Stats_StarsCollected > 0);
 	}
 
 	// Stage 2's level with the camera flying on (its speed-up), the wrecks manager with
