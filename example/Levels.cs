@@ -543,10 +543,27 @@ public static class Levels
 		}
 		goMissions.SetActive(true);
 
+		// the wave 20 ahead: a unit every half second flies its path in, takes three hits and fires down the screen
 		Transform coPrefabs = Inactive("Prefabs", null).transform;
 		Wave coWave = BuildWave(5, 100);
+		coWave.Trajectory = Resources.Load<TextAsset>("Trajectories/Wave");
+		coWave.SpawnTime = 0.5f;
 		coWave.EnemyPrefab = Child("Enemy", coPrefabs);
-		coWave.EnemyPrefab.AddComponent<Enemy>();
+		coWave.EnemyPrefab.layer = GameSettings.EnemyLayer;
+		coWave.EnemyPrefab.AddComponent<SphereCollider>().radius = 0.3f;
+		coWave.EnemyPrefab.AddComponent<Rigidbody>();
+		Enemy coEnemy = coWave.EnemyPrefab.AddComponent<Enemy>();
+		coEnemy.health = 3.0f;
+		coEnemy.speed = 3.0f;
+		Weapon_HostileSingleShot coWeapon = Child("Weapon", coWave.EnemyPrefab.transform).AddComponent<Weapon_HostileSingleShot>();
+		coWeapon._BulletPrefab = Child("EnemyBullet", coPrefabs).AddComponent<BulletSimple>();
+		coWeapon._BulletPrefab._ColliderRadius = 0.1f;
+		coWeapon._BulletPrefab.ttl = 0.0f;
+		coWeapon._BulletSpeed = 4.0f;
+		coWeapon._BulletDamage = 1.0f;
+		coWeapon._FirePivots = new Transform[0];
+		coWeapon.inheritRotation = false;
+		coEnemy.weaponSlots = new Enemy.WeaponSlot[] { new Enemy.WeaponSlot { pivot = coWeapon.transform, weapon = coWeapon, fireRate = 1.5f } };
 		coWave.transform.position = new Vector3(0.0f, 0.0f, 20.0f);
 		coWave.gameObject.SetActive(true);
 
@@ -607,14 +624,15 @@ public static class Levels
 		return coManager;
 	}
 
-	// The game camera with its three cameras, looking down on the main plane, its fx (the shakes, small to huge) and
-	// the game's data.
+	// The game camera with its three cameras, looking down on the main plane and scrolling up the stage, its fx (the
+	// shakes, small to huge) and the game's data.
 	public static GameCamera BuildGameCamera()
 	{
 		BuildGlobalGameData();
 
 		GameObject go = Inactive("GameCamera", null);
 		GameCamera coCamera = go.AddComponent<GameCamera>();
+		coCamera.Speed = 1.0f;
 		CameraFX coFX = go.AddComponent<CameraFX>();
 		coFX.shakeDefinitions = new CameraFX.CameraFX_ShakeDef[4];
 		for (int i = 0; i < coFX.shakeDefinitions.Length; i++)

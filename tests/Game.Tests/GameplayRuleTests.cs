@@ -243,7 +243,7 @@ public class GameplayRuleTests
 		Engine.SetMousePosition(new Vector3(Screen.width * 0.5f, Screen.height * 0.2f, 0.0f));
 		Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 		Vector3 vPointer = ray.origin + ray.direction * (-ray.origin.y / ray.direction.y);
-		Human coNear = HumanTests.MakeHuman(vPointer);
+		Human coNear = HumanTests.MakeHuman(vPointer + new Vector3(0.0f, 0.0f, 3.0f));		// where the stage's scroll takes the ship
 		HumanTests.MakeHuman(vPointer + new Vector3(4.0f, 0.0f, 0.0f));
 		Boss coBoss = StageBuilder.MakeBoss(100);
 		FlyShipIn(coShip);

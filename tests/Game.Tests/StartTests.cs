@@ -33,8 +33,9 @@ public class StartTests
 
 	// J03: a player's run of the start's levels, as the start registers them: from the main menu each of its dialogs and
 	// back (the mouse, then Escape), Exit's question and Escape's no; Start; stage 1 and its difficulty (Enter, Enter);
-	// the fade's Next and the equip dialog's start; the flight; then Escape's pause menu quits (Enter on its exit,
-	// right to yes, Enter) back to the stage selector. Each level and dialog is printed, and nothing throws.
+	// the fade's Next and the equip dialog's start; the flight, where the mouse takes the ship low in the middle and the
+	// stage scrolls up to its wave, whose five units fly in and are shot down; then Escape's pause menu quits (Enter on
+	// its exit, right to yes, Enter) back to the stage selector. Each level and dialog is printed, and nothing throws.
 	[Fact]
 	public void J03_AStartRunGoesThroughTheMainMenuAndAStageBackToTheSelector()
 	{
@@ -65,6 +66,13 @@ public class StartTests
 			PressKey(KeyCode.Return, 6.0f);
 			PressKey(KeyCode.Return, 2.0f);
 			PressKey(KeyCode.Return, 5.0f);
+			Assert.True(Player.singleton.IsFlying);
+			Engine.SetMousePosition(new Vector3(Screen.width * 0.5f, Screen.height * 0.2f, 0.0f));
+			Engine.SetMouseButton(0, true);
+			Engine.Step(1.0f / 60.0f);
+			Engine.SetMouseButton(0, false);
+			Engine.Run(16.0f);
+			Assert.Equal(5, TSingleton<Stage>.singleton._Stats_UnitsDestroyed);
 			Assert.True(Player.singleton.IsFlying);
 
 			PressKey(KeyCode.Escape, 0.5f);
