@@ -586,10 +586,27 @@ public static class Levels
 		}
 		goMissions.SetActive(true);
 
+		// the wave 20 ahead: a unit every half second flies its path in, takes three hits and fires down the screen
 		Transform coPrefabs = Inactive("Prefabs", null).transform;
 		Wave coWave = BuildWave(5, 100);
+		coWave.Trajectory = Resources.Load<TextAsset>("Trajectories/Wave");
+		coWave.SpawnTime = 0.5f;
 		coWave.EnemyPrefab = Child("Enemy", coPrefabs);
-		coWave.EnemyPrefab.AddComponent<Enemy>();
+		coWave.EnemyPrefab.layer = GameSettings.EnemyLayer;
+		coWave.EnemyPrefab.AddComponent<SphereCollider>().radius = 0.3f;
+		coWave.EnemyPrefab.AddComponent<Rigidbody>();
+		Enemy coEnemy = coWave.EnemyPrefab.AddComponent<Enemy>();
+		coEnemy.health = 3.0f;
+		coEnemy.speed = 3.0f;
+		Weapon_HostileSingleShot coWeapon = Child("Weapon", coWave.EnemyPrefab.transform).AddComponent<Weapon_HostileSingleShot>();
+		coWeapon._BulletPrefab = Child("EnemyBullet", coPrefabs).AddComponent<BulletSimple>();
+		coWeapon._BulletPrefab._ColliderRadius = 0.1f;
+		coWeapon._BulletPrefab.ttl = 0.0f;
+		coWeapon._BulletSpeed = 4.0f;
+		coWeapon._BulletDamage = 1.0f;
+		coWeapon._FirePivots = new Transform[0];
+		coWeapon.inheritRotation = false;
+		coEnemy.weaponSlots = new Enemy.WeaponSlot[] { new Enemy.WeaponSlot { pivot = coWeapon.transform, weapon = coWeapon, fireRate = 1.5f } };
 		coWave.transform.position = new Vector3(0.0f, 0.0f, 20.0f);
 		coWave.gameObject.SetActive(true);
 
@@ -621,8 +638,13 @@ public static class Levels
 		GameObject go = Inactive("BonusManager", null);
 		BonusManager coManager = go.AddComponent<BonusManager>();
 		coManager.PointsPopupPrefab = Resources.Load<GameObject>("G5b/PointsPopup");
-		coManager.StarNoPointsPrefab = coManager.Star2NoPointsPrefab = Resources.Load<GameObject>("G5b/Star");
-		coManager.WeaponSingleShootPrefab = Resources.Load<GameObject>("G5b/BonusSingleShot");
+		coManager.StarNoPointsPrefab = NewObject("StarNoPoints", true);
+		coManager.StarNoPointsPrefab.AddComponent<SphereCollider>().radius = 0.2f;
+		coManager.StarNoPointsPrefab.AddComponent<BonusStar>().Type = eBonusType.Star;
+		coManager.Star2NoPointsPrefab = NewObject("Star2NoPoints", true);
+		coManager.Star2NoPointsPrefab.AddComponent<SphereCollider>().radius = 0.2f;
+		coManager.Star2NoPointsPrefab.AddComponent<BonusStar>().Type = eBonusType.Star2x;
+		coManager.WeaponSingleShootPrefab = NewObject("BonusSingleShot", true);
 		coManager.WeaponSingleShootPrefab.AddComponent<SphereCollider>().radius = 0.2f;
 		coManager.WeaponSingleShootPrefab.AddComponent<BonusSingleShot>().Spread = 0.0f;
 		go.SetActive(true);
@@ -645,13 +667,21 @@ public static class Levels
 		return coManager;
 	}
 
-	// The game camera with its three cameras, looking down on the main plane, and the game's data.
+	// The game camera with its three cameras, looking down on the main plane and scrolling up the stage, its fx (the
+	// shakes, small to huge) and the game's data.
 	public static GameCamera BuildGameCamera()
 	{
 		BuildGlobalGameData();
 
 		GameObject go = Inactive("GameCamera", null);
 		GameCamera coCamera = go.AddComponent<GameCamera>();
+		coCamera.Speed = 1.0f;
+		CameraFX coFX = go.AddComponent<CameraFX>();
+		coFX.shakeDefinitions = new CameraFX.CameraFX_ShakeDef[4];
+		for (int i = 0; i < coFX.shakeDefinitions.Length; i++)
+		{
+			coFX.shakeDefinitions[i] = new CameraFX.CameraFX_ShakeDef { type = (CameraFX.ShakeType)(i + 1), time = 0.25f * (i + 1), amplitude = 0.15f * (i + 1), speed = 20.0f };
+		}
 
 		GameObject goMain = Child("Main Camera", go.transform);
 		goMain.tag = "MainCamera";
