@@ -631,22 +631,38 @@ public static class Levels
 		coStage._GhostPrefab = BuildShip<PlayerGhost>(null, BuildBulletPrefab(), 1.0f);
 	}
 
-	// The bonus manager with the points popup, the stars that a friend's wreck pays and the single-shot bonus that a lost
-	// ship drops.
+	// The bonus manager with the points popup, the stars that a friend's wreck pays, the single-shot bonus that a lost
+	// ship drops and the card that a unit drops; and the sfx manager with the stars' sound.
 	public static BonusManager BuildBonusManager()
 	{
+		GameObject goSfx = Inactive("SfxManager", null);
+		SfxManager coSfx = goSfx.AddComponent<SfxManager>();
+		GameObject goSfxStar = NewObject("SfxStar", true);
+		goSfxStar.AddComponent<AudioSource>();
+		coSfx._SfxPrefabs = new SfxManager.SfxData[] { new SfxManager.SfxData { _PrefabSfx = goSfxStar } };
+		goSfx.SetActive(true);
+
 		GameObject go = Inactive("BonusManager", null);
 		BonusManager coManager = go.AddComponent<BonusManager>();
 		coManager.PointsPopupPrefab = Resources.Load<GameObject>("G5b/PointsPopup");
 		coManager.StarNoPointsPrefab = NewObject("StarNoPoints", true);
 		coManager.StarNoPointsPrefab.AddComponent<SphereCollider>().radius = 0.2f;
-		coManager.StarNoPointsPrefab.AddComponent<BonusStar>().Type = eBonusType.Star;
+		BonusStar coStar = coManager.StarNoPointsPrefab.AddComponent<BonusStar>();
+		coStar.Type = eBonusType.Star;
+		coStar._PrefabSfxOnCollected = goSfxStar;
 		coManager.Star2NoPointsPrefab = NewObject("Star2NoPoints", true);
 		coManager.Star2NoPointsPrefab.AddComponent<SphereCollider>().radius = 0.2f;
-		coManager.Star2NoPointsPrefab.AddComponent<BonusStar>().Type = eBonusType.Star2x;
+		BonusStar coStar2 = coManager.Star2NoPointsPrefab.AddComponent<BonusStar>();
+		coStar2.Type = eBonusType.Star2x;
+		coStar2._PrefabSfxOnCollected = goSfxStar;
 		coManager.WeaponSingleShootPrefab = NewObject("BonusSingleShot", true);
 		coManager.WeaponSingleShootPrefab.AddComponent<SphereCollider>().radius = 0.2f;
 		coManager.WeaponSingleShootPrefab.AddComponent<BonusSingleShot>().Spread = 0.0f;
+		coManager.Card = NewObject("BonusCard", true);
+		coManager.Card.AddComponent<SphereCollider>().radius = 0.3f;
+		BonusCard coCard = coManager.Card.AddComponent<BonusCard>();
+		coCard.Type = eBonusType.Card;
+		coCard.Spread = 0.0f;
 		go.SetActive(true);
 		return coManager;
 	}

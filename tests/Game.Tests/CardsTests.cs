@@ -102,15 +102,7 @@ public class CardsTests : System.IDisposable
 		Stage coStage = Levels.BuildStage();
 		coStage._EnableWeapons = false;
 		GameCamera coCamera = Levels.BuildGameCamera();
-		GameObject goCard = Resources.Load<GameObject>("G5b/BonusCard");
-		goCard.AddComponent<SphereCollider>().radius = 0.3f;
-		BonusCard coBonusCard = goCard.AddComponent<BonusCard>();
-		coBonusCard.Type = eBonusType.Card;
-		coBonusCard.Spread = 0.0f;
-		GameObject go = new GameObject("BonusManager");
-		go.SetActive(false);
-		go.AddComponent<BonusManager>().Card = goCard;
-		go.SetActive(true);
+		Levels.BuildBonusManager();
 		Player coShip = Levels.BuildShip<Player>(coCamera, Levels.BuildBulletPrefab(), 1.0f);
 		MakeDifficultyDialog().EvGamePadButtonPressed(GamePad.EGamePadButton.ButtonEnter, 0);
 		Engine.SetMousePosition(new Vector3(Screen.width * 0.5f, Screen.height * 0.2f, 0.0f));
@@ -147,15 +139,11 @@ public class CardsTests : System.IDisposable
 		}
 	}
 
-	// The start's cards manager, CCard2 to win on stage 1 (certain on Default), with the GUI camera, the sfx and the
-	// texts that showing a card uses.
+	// The start's cards manager, CCard2 to win on stage 1 (certain on Default), with the GUI camera and the texts that
+	// showing a card uses.
 	private static CardsManager MakeCardsManagerShowingCards()
 	{
 		new GameObject("Localization").AddComponent<LocalizationManager>();
-		GameObject go = new GameObject("SfxManager");
-		go.SetActive(false);
-		go.AddComponent<SfxManager>()._SfxPrefabs = new SfxManager.SfxData[0];
-		go.SetActive(true);
 		Levels.BuildGUICamera();
 
 		CardsManager coManager = Levels.BuildCardsManager();
