@@ -870,7 +870,8 @@ public static class Levels
 	{
 		DialogGamePanel coPanel = Dialog<DialogGamePanel>("DialogGamePanel", coParent);
 		Transform coRoot = coPanel.transform;
-		coPanel._BtnNext = Child("BtnNext", coRoot).AddComponent<TButton>();
+		coPanel._BtnNext = Child("BtnCollect", coRoot).AddComponent<TButton>();
+		coPanel._BtnNext.gameObject.AddComponent<BoxCollider>();
 		coPanel._BtnPause = Child("BtnPause", coRoot).AddComponent<TButton>();
 		coPanel._IconBtnNext = Hidden(Child("IconBtnNext", coRoot));
 		GameObject goCollect = Child("AnimBtnCollect", coRoot);
