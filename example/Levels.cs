@@ -771,6 +771,11 @@ public static class Levels
 		coSingle._WeaponLevels = WeaponLevels(coBullet, fDamage,
 			new Weapon_SingleShot.WeaponLevel_SingleShot { _FireRate = 0.25f, _Speed = 10.0f },
 			new Weapon_SingleShot.WeaponLevel_SingleShot { _FireRate = 0.25f, _Speed = 10.0f });
+		for (int n = 1; n < coSingle._WeaponLevels[0]._Prefabs.Length; n++)		// each upgrade fires its own bullet
+		{
+			coSingle._WeaponLevels[0]._Prefabs[n]._Prefab = BuildBulletPrefab();
+			coSingle._WeaponLevels[0]._Prefabs[n]._Prefab.name += n;
+		}
 		Weapon_Laser coLaser = WeaponPrefab<Weapon_Laser>(eWeaponType.Laser);
 		coLaser._WeaponLevels = WeaponLevels(BuildLaserPrefab(), fDamage, new Weapon_Laser.WeaponLevel_Laser(), new Weapon_Laser.WeaponLevel_Laser());
 		Weapon_DoubleShot coDouble = WeaponPrefab<Weapon_DoubleShot>(eWeaponType.DoubleShot);

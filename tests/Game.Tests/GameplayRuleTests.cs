@@ -165,14 +165,13 @@ public class GameplayRuleTests
 		Stage coStage = MakeLevel();
 		SaveGame.UpgradeLevelSingleShot = 1;
 		Player coShip = FlyShipIn(Levels.BuildShip<Player>(GameCamera.singleton, Levels.BuildBulletPrefab(), 2.0f));
-		Weapon_SingleShot coWeapon = (Weapon_SingleShot)coShip.GetWeaponOfType(eWeaponType.SingleShot);
 		int nShots = coStage._Stats_ShotsFired;
 		Engine.Run(2.0f, 0.05f);
 		int nSlowShots = coStage._Stats_ShotsFired - nShots;
 		Assert.InRange(nSlowShots, 7, 9);
 		BulletSimple[] bullets = Object.FindObjectsOfType<BulletSimple>();
 		Assert.NotEmpty(bullets);
-		Assert.All(bullets, b => Assert.StartsWith(coWeapon._WeaponLevels[0]._Prefabs[1]._Prefab.name, b.name));
+		Assert.All(bullets, b => Assert.StartsWith("PlayerBullet1", b.name));
 		Assert.All(bullets, b => Assert.Equal(2.2f, b.Damage, 3));		// 2 + (4 - 2) / 10
 
 		Assert.Equal(0, coShip.GetSingleShotFireRate());
