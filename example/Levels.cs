@@ -577,6 +577,13 @@ public static class Levels
 		BuildWrecksManager();
 		BuildBonusManager();
 
+		// the hit effects (none, art is blank) that a lost wingman plays
+		GameObject goFx = Inactive("FXManager", null);
+		FXManager coFx = goFx.AddComponent<FXManager>();
+		coFx._BulletHitEffects = new FXManager.FxNode[0];
+		coFx._FxPrefabs = new GameObject[0];
+		goFx.SetActive(true);
+
 		GameObject goMissions = Inactive("MissionsManager", null);
 		MissionsManager coMissions = goMissions.AddComponent<MissionsManager>();
 		coMissions._GameMissions = new MissionsManager.LevelMissionsContainer[GlobalGameData.TOTAL_NUM_STAGES];
