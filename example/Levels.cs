@@ -568,7 +568,7 @@ public static class Levels
 
 	// A stage (one level for every stage; art is blank): the stage with its other ships, its camera and the ship under
 	// it, the friends' wrecks, a wave of units and the dialogs: the equip dialog that the fade screen's Next opens, the
-	// in-game panel and the pause menu.
+	// in-game panel, the pause menu, and after a lost ship's Next the game over, the summary and the friends' ranking.
 	public static void BuildStageLevel()
 	{
 		Stage coStage = BuildStage();
@@ -617,7 +617,8 @@ public static class Levels
 		coWave.transform.position = new Vector3(0.0f, 0.0f, 20.0f);
 		coWave.gameObject.SetActive(true);
 
-		BuildDialogManager(BuildGamePanel(coPrefabs), BuildEquipDialog(coPrefabs), BuildPauseMenu(coPrefabs));
+		BuildDialogManager(BuildGamePanel(coPrefabs), BuildEquipDialog(coPrefabs), BuildPauseMenu(coPrefabs), BuildGameOverDialog(coPrefabs),
+			BuildSummaryDialog(coPrefabs), BuildFriendsRankDialog(coPrefabs));
 	}
 
 	// The stage, completed a second after its boss is killed.
@@ -1055,6 +1056,109 @@ public static class Levels
 		return coPause;
 	}
 
+	// The game over, shown when the in-game panel's Next is pressed: its dark background; once shown it opens the summary.
+	public static DialogGameOver BuildGameOverDialog(Transform coParent)
+	{
+		DialogGameOver coDialog = Dialog<DialogGameOver>("DialogGameOver", coParent);
+		coDialog._DialogInOut = Hidden(coDialog.gameObject);
+		coDialog._FadeOutBgr = Inactive("FadeOutBgr", coDialog.transform);
+		coDialog._Components = new TDialogComponent[0];
+		coDialog.gameObject.SetActive(true);
+		return coDialog;
+	}
+
+	// The stage's summary ("DialogSummaryStage"): the stage's number, the statistics that count up one after another,
+	// each with its bonus when perfect, the multiplier and the total score with the new hi-score.
+	public static DialogStageSummaryConsole BuildSummaryDialog(Transform coParent)
+	{
+		DialogStageSummaryConsole coDialog = Dialog<DialogStageSummaryConsole>("DialogSummaryStage", coParent);
+		Transform coRoot = coDialog.transform;
+		coDialog._SelectedStage = Text("SelectedStage", coRoot);
+		StageSummaryStatAnimBaseScore coBase = Child("BaseScore", coRoot).AddComponent<StageSummaryStatAnimBaseScore>();
+		coBase._TextBaseScore = Text("Score", coBase.transform);
+		coDialog._StatAnimBaseScore = coBase;
+		// no stage counts survivors, a lost ship was touched and the start's one wave of five never lifts the multiplier
+		// to its first level (no chain time): these four only hide
+		StageSummaryStatAnimSurvivors coSurvivors = Child("Survivors", coRoot).AddComponent<StageSummaryStatAnimSurvivors>();
+		coSurvivors._FadePerfect = FadeMove(Child("Perfect", coSurvivors.transform));
+		coDialog._StatAnimSurvivors = coSurvivors;
+		StageSummaryStatAnimUntouched coUntouched = Child("Untouched", coRoot).AddComponent<StageSummaryStatAnimUntouched>();
+		coUntouched._Root = coUntouched.gameObject;
+		coUntouched._FadePerfect = FadeMove(Child("Perfect", coUntouched.transform));
+		coDialog._StatAnimUntouched = coUntouched;
+		StageSummaryStatAnimAccuracy coAccuracy = Child("Accuracy", coRoot).AddComponent<StageSummaryStatAnimAccuracy>();
+		coAccuracy._MoveIn = Child("MoveIn", coAccuracy.transform).AddComponent<DialogMoveFromTo>();
+		coAccuracy._MoveIn._Anim = Curve();
+		coAccuracy._FadePerfect = FadeMove(Child("Perfect", coAccuracy.transform));
+		coDialog._StatAnimAccuracy = coAccuracy;
+		StageSummaryStatAnimSpeed coSpeed = Child("Speed", coRoot).AddComponent<StageSummaryStatAnimSpeed>();
+		coSpeed._MoveIn = Child("MoveIn", coSpeed.transform).AddComponent<DialogMoveFromTo>();
+		coSpeed._MoveIn._Anim = Curve();
+		coSpeed._FadePerfect = FadeMove(Child("Perfect", coSpeed.transform));
+		coDialog._StatAnimSpeed = coSpeed;
+		StageSummaryStatAnimDestruction coDestruction = Child("Destruction", coRoot).AddComponent<StageSummaryStatAnimDestruction>();
+		coDestruction._TextPercent = SoundText("Percent", coDestruction.transform);
+		coDestruction._RootProgressRingNotMax = Child("RingNotMax", coDestruction.transform);
+		coDestruction._RootProgressRingMax = Child("RingMax", coDestruction.transform);
+		coDestruction._RendererProgressRing = Quad("Ring", coDestruction.transform);
+		coDestruction._RendererIcon = Quad("Icon", coDestruction.transform);
+		coDestruction._FadePerfect = FadeMove(Child("Perfect", coDestruction.transform));
+		coDestruction._TextPerfectExtraPoints = SoundText("ExtraPoints", coDestruction._FadePerfect.transform);
+		coDialog._StatAnimDestruction = coDestruction;
+		StageSummaryStatAnimStars coStars = Child("Stars", coRoot).AddComponent<StageSummaryStatAnimStars>();
+		coStars._TextPercent = SoundText("Percent", coStars.transform);
+		coStars._RootProgressRingNotMax = Child("RingNotMax", coStars.transform);
+		coStars._RootProgressRingMax = Child("RingMax", coStars.transform);
+		coStars._RendererProgressRing = Quad("Ring", coStars.transform);
+		coStars._RendererIcon = Quad("Icon", coStars.transform);
+		coStars._FadePerfect = FadeMove(Child("Perfect", coStars.transform));
+		coStars._TextPerfectExtraPoints = SoundText("ExtraPoints", coStars._FadePerfect.transform);
+		coDialog._StatAnimStars = coStars;
+		// the difficulty's icon for each difficulty; the start's stages have no missions, so no medals
+		StageSummaryStatAnimMultiplier coMultiplier = Child("Multiplier", coRoot).AddComponent<StageSummaryStatAnimMultiplier>();
+		coMultiplier._IconDifficulty = Quad("Difficulty", coMultiplier.transform);
+		coMultiplier._IconDifficulty.gameObject.AddComponent<AudioSource>();
+		Material coIcon = coMultiplier._IconDifficulty.material;
+		coMultiplier._DifficultyIcons = new Material[] { coIcon, coIcon, coIcon, coIcon };
+		coMultiplier._TextMultiplier = Text("Multiplier", coMultiplier.transform);
+		coDialog._StatAnimScoreMulti = coMultiplier;
+		coDialog._TotalScore = Child("TotalScore", coRoot).AddComponent<StageSummaryStatAnimTotalScore>();
+		coDialog._TotalScore._AnimCounter = Curve();
+		coDialog._TotalScore._TextTotalScore = SoundText("Score", coDialog._TotalScore.transform);
+		coDialog._TotalScore._TextNewHiScore = Text("NewHiScore", coDialog._TotalScore.transform);
+		coDialog._TotalScore._FxNewHiScore = Inactive("FxNewHiScore", coDialog._TotalScore.transform);
+		coDialog._TotalScore._AnimMultipier = coMultiplier;
+		coDialog._Components = new TDialogComponent[0];
+		coDialog.gameObject.SetActive(true);
+		return coDialog;
+	}
+
+	// The friends' ranking after the summary ("DialogStageFriendsRank"): the friends' slots on its scroller, the status
+	// line, the sign-in offer with the player's score, and Next (Btn_A), which goes back to the stage selector.
+	public static DialogStageFriendsRank BuildFriendsRankDialog(Transform coParent)
+	{
+		DialogStageFriendsRank coDialog = Dialog<DialogStageFriendsRank>("DialogStageFriendsRank", coParent);
+		Transform coRoot = coDialog.transform;
+		coDialog._Scroll = Child("Scroll", coRoot).AddComponent<DialogCOScrollerOpt>();
+		coDialog._Scroll._Slider = new DialogCOScrollerOpt.SliderData();
+		coDialog._Scroll._Items = new Transform[0];
+		coDialog._AllItems = coDialog._Scroll.transform;
+		GUIFriend coSlot = FriendSlot(Inactive("Prefabs", coRoot).transform).GetComponent<GUIFriend>();
+		coSlot._AvatarRenderer = Quad("Avatar", coSlot.transform);
+		coDialog._FriendPrefab = coSlot.gameObject;
+		coDialog._Info = new DialogStageFriendsRank.StatusInfo();
+		coDialog._Info._FadeInOut = Fade(Child("Info", coRoot));
+		coDialog._Info._Info = coDialog._Info._FadeInOut.gameObject.AddComponent<TextMesh>();
+		coDialog._DialogSocials = Fade(Child("Socials", coRoot));
+		coDialog._DialogSocialsScore = Text("Score", coDialog._DialogSocials.transform);
+		coDialog._BtnLogInToGPlus = Child("BtnLogIn", coRoot);
+		GameObject goNext = Child("Btn_A", coRoot);
+		goNext.AddComponent<BoxCollider>();
+		coDialog._Components = new TDialogComponent[] { goNext.AddComponent<TButton>() };
+		coDialog.gameObject.SetActive(true);
+		return coDialog;
+	}
+
 	// The game's data: the difficulty levels and the stages' settings.
 	static GlobalGameData BuildGlobalGameData()
 	{
@@ -1210,6 +1314,18 @@ public static class Levels
 		return coFade;
 	}
 
+	// A fade that also moves, hidden until the game shows it.
+	static DialogFadeMoveInOut FadeMove(GameObject go)
+	{
+		DialogFadeMoveInOut coFade = go.AddComponent<DialogFadeMoveInOut>();
+		coFade._Animation = Curve();
+		coFade._Renderers = new Renderer[0];
+		coFade._TextRenderers = new TextMesh[0];
+		coFade._SpriteRenderers = new SpriteRenderer[0];
+		coFade._HideOnAction = DialogInOut.EHideType.ON_START;
+		return coFade;
+	}
+
 	public static AnimationCurve Curve()
 	{
 		AnimationCurve coCurve = new AnimationCurve();
@@ -1235,6 +1351,14 @@ public static class Levels
 	static TextMesh Text(string strName, Transform coParent)
 	{
 		return Child(strName, coParent).AddComponent<TextMesh>();
+	}
+
+	// A text with the sound that plays while it counts.
+	static TextMesh SoundText(string strName, Transform coParent)
+	{
+		TextMesh coText = Text(strName, coParent);
+		coText.gameObject.AddComponent<AudioSource>();
+		return coText;
 	}
 
 	// A part drawn by a renderer (blank).

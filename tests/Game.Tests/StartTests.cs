@@ -34,8 +34,10 @@ public class StartTests
 	// J03: a player's run of the start's levels, as the start registers them: from the main menu each of its dialogs and
 	// back (the mouse, then Escape), Exit's question and Escape's no; Start; stage 1 and its difficulty (Enter, Enter);
 	// the fade's Next and the equip dialog's start; the flight, where the mouse takes the ship low in the middle and the
-	// stage scrolls up to its wave, whose five units fly in and are shot down; then Escape's pause menu quits (Enter on
-	// its exit, right to yes, Enter) back to the stage selector. Each level and dialog is printed, and nothing throws.
+	// stage scrolls up to its wave, whose five units fly in and are shot down; Escape's pause menu and Escape back; then
+	// the ship is lost: a click on the in-game panel's Next, the game over, the summary (Enter fast-forwards it, Enter
+	// again), the friends' ranking and its Enter back to the stage selector. Each level and dialog is printed, and
+	// nothing throws.
 	[Fact]
 	public void J03_AStartRunGoesThroughTheMainMenuAndAStageBackToTheSelector()
 	{
@@ -79,9 +81,19 @@ public class StartTests
 			Assert.True(Player.singleton.IsFlying);
 
 			PressKey(KeyCode.Escape, 0.5f);
-			PressKey(KeyCode.Return, 0.5f);
-			ConsoleDialogBuilder.PushAxis("<Keyboard> Horizontal", 1.0f);
+			PressKey(KeyCode.Escape, 0.5f);
+			Assert.False(DialogManager.singleton.IsDialogVisible("DialogQuitGame"));
+			Player.singleton.TakeDamage(10000.0f, Player.singleton.Position);
+			Engine.Run(3.0f);
+			Assert.True(TSingleton<Stage>.singleton.isGameOver());
+			Click(DialogManager.singleton.GetDialog("DialogGamePanel").GetDialogComponent("BtnCollect"));
+			Engine.Run(1.6f);
+			PressKey(KeyCode.Return, 0.1f);
+			Assert.True(DialogManager.singleton.IsDialogVisible("DialogSummaryStage"));
+			PressKey(KeyCode.Return, 3.0f);
+			Assert.True(DialogManager.singleton.IsDialogVisible("DialogStageFriendsRank"));
 			PressKey(KeyCode.Return, 4.0f);
+			Assert.Equal("StageSelector", Application.loadedLevelName);
 			Assert.Equal(1.0f, Time.timeScale);
 		}
 		finally
@@ -95,7 +107,8 @@ public class StartTests
 			"Dialog shown: DialogOptions|Dialog shown: DialogMainMenu|Dialog shown: DialogLeaderboards|Dialog shown: DialogMainMenu|" +
 			"Dialog shown: DialogBestiary|Dialog shown: DialogMainMenu|Dialog shown: DialogStats|Dialog shown: DialogMainMenu|" +
 			"Dialog shown: DialogHelp|Dialog shown: DialogMainMenu|Loading level: StageSelector|Dialog shown: DialogSelectDifficultyConsole|" +
-			"Loading level: Stage_1|Dialog shown: DialogEquipShip|Dialog shown: DialogQuitGame|Loading level: StageSelector",
+			"Loading level: Stage_1|Dialog shown: DialogEquipShip|Dialog shown: DialogQuitGame|Dialog shown: DialogGameOver|" +
+			"Dialog shown: DialogSummaryStage|Dialog shown: DialogStageFriendsRank|Loading level: StageSelector",
 			string.Join("|", strOut.Split('\n').Where(strLine => strLine.StartsWith("Loading level") || strLine.StartsWith("Dialog shown"))));
 	}
 
