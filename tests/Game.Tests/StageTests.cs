@@ -141,8 +141,8 @@ public class StageTests
 
 	// The pause menu (opened by the game panel's pause button while the stage is on) asks before it quits: Enter on
 	// its exit and Enter on "no" (or the back key) take it back to its options; there the back key resumes the game
-	// when it is paused. Enter on its exit, right to "yes", Enter: the stage is quit and the fade screen loads the
-	// stage selector.
+	// when it is paused. Enter on its exit, right to "yes", Enter: the paused stage is quit at the normal speed and the
+	// fade screen loads the stage selector.
 	[Fact]
 	public void ThePauseMenusYesQuitsTheStageAndTheFadeScreenLoadsTheStageSelector()
 	{
@@ -179,6 +179,7 @@ public class StageTests
 			Time.timeScale = 1.0f;
 			Assert.Equal(1, nResumed);
 			Assert.False(coPause.Visible);
+			Time.timeScale = 0.0f;
 			coManager.ShowDialog("DialogQuitGame");
 
 			ConsoleDialogBuilder.PressKey(KeyCode.Return);
@@ -189,6 +190,7 @@ public class StageTests
 			ConsoleDialogBuilder.PressKey(KeyCode.Return);
 			Assert.Equal(1, nQuit);
 			Assert.False(coStage.isGameActive());
+			Assert.Equal(1.0f, Time.timeScale);		// the next stage flies
 
 			Engine.Run(3.0f);
 			Assert.Equal("StageSelector", Application.loadedLevelName);
