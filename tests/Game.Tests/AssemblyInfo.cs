@@ -22,6 +22,28 @@ internal static class TestRun
 		GameInput.LockDefaultGamePad(false);
 	}
 
+	// The start as a player runs it, the intro seen: its levels registered and the splash run up to the main menu; then
+	// play. Returns what the game printed (each level loaded, each dialog shown and the game's log).
+	internal static string Start(Action play)
+	{
+		Program.RegisterLevels();
+		SaveGame.IsIntroPlayed = true;
+		StringWriter coOut = new StringWriter();
+		TextWriter coConsole = System.Console.Out;
+		System.Console.SetOut(coOut);
+		try
+		{
+			Application.LoadLevel(0);
+			Engine.Run(8.0f);
+			play();
+		}
+		finally
+		{
+			System.Console.SetOut(coConsole);
+		}
+		return coOut.ToString();
+	}
+
 	[System.Runtime.CompilerServices.ModuleInitializer]
 	internal static void Init()
 	{

@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -47,21 +46,14 @@ public class EquipShipTests
 		// the pad's Y fires the laser, B a mega bomb.
 		TestRun.Reset();
 		SaveGame.ResetSave();
-		SaveGame.IsIntroPlayed = true;
 		SaveGame.CurrentNumCollectedStars = 100;
 		SaveGame.UpgradeLevelEnergyShield = 0;
 		SaveGame.UpgradeLevelLaser = 2;
 		SaveGame.UpgradeLevelDoubleShot = 3;
 		SaveGame.UpgradeLevelMissile = 2;
 		SaveGame.UpgradeLevelMegaBomb = 3;
-		Program.RegisterLevels();
-		StringWriter coOut = new StringWriter();
-		TextWriter coConsole = System.Console.Out;
-		System.Console.SetOut(coOut);
-		try
+		string strOut = TestRun.Start(() =>
 		{
-			Application.LoadLevel(0);
-			Engine.Run(8.0f);
 			TSingleton<FadeScreen>.singleton.LoadLevel("StageSelector");
 			Engine.Run(5.0f);
 			foreach (float fSeconds in new[] { 0.5f, 6.0f, 2.0f })
@@ -97,12 +89,8 @@ public class EquipShipTests
 			Assert.NotNull(Object.FindObjectOfType<BulletLaser>());
 			Assert.NotNull(Object.FindObjectOfType<BulletWave>());
 			Assert.Equal(0, SaveGame.CollectedNumLaser + SaveGame.CollectedNumMegaBomb);
-		}
-		finally
-		{
-			System.Console.SetOut(coConsole);
-		}
-		Assert.DoesNotContain("Exception", coOut.ToString());
+		});
+		Assert.DoesNotContain("Exception", strOut);
 	}
 
 	// A power-up that was not bought in the hangar is locked; one that costs more than the stars cannot be loaded,

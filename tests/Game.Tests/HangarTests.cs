@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -100,7 +99,6 @@ public class HangarTests
 		{
 			TestRun.Reset();
 			SaveGame.ResetSave();
-			SaveGame.IsIntroPlayed = true;
 			GameSettings.SelectedStage = 1;
 			SaveGame.CurrentNumCollectedStars = 350;
 			if (bUpgrades)
@@ -109,14 +107,8 @@ public class HangarTests
 				SaveGame.UpgradeLevelLaser = 2;
 				SaveGame.UpgradeLevelMegaBomb = 3;
 			}
-			Program.RegisterLevels();
-			StringWriter coOut = new StringWriter();
-			TextWriter coConsole = System.Console.Out;
-			System.Console.SetOut(coOut);
-			try
+			string strOut = TestRun.Start(() =>
 			{
-				Application.LoadLevel(0);
-				Engine.Run(8.0f);
 				TSingleton<FadeScreen>.singleton.LoadLevel("StageSelector");
 				Engine.Run(5.0f);
 				ConsoleDialogBuilder.PushAxis("<Keyboard> Horizontal", -1.0f);
@@ -126,15 +118,11 @@ public class HangarTests
 				{
 					ConsoleDialogBuilder.PressKey(KeyCode.Return);
 				}
-			}
-			finally
-			{
-				System.Console.SetOut(coConsole);
-			}
+			});
 			Assert.True(DialogManager.singleton.IsDialogVisible("DialogUpgradeShopConsole"));
 			Assert.Equal(2, SaveGame.UpgradeLevelShield);
 			Assert.Equal(120, SaveGame.CurrentNumCollectedStars);
-			Assert.DoesNotContain("Exception", coOut.ToString());
+			Assert.DoesNotContain("Exception", strOut);
 		}
 	}
 

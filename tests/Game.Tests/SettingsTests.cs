@@ -19,41 +19,38 @@ public class SettingsTests
 	[Fact]
 	public void J04_EachOptionIsLoweredOnTheOptionsDialogWithTheGamePadAndKept()
 	{
-		Program.RegisterLevels();
-		SaveGame.IsIntroPlayed = true;
 		int nWidth = ScreenManager.Width, nHeight = ScreenManager.Height;
-		StringWriter coOut = new StringWriter();
-		TextWriter coConsole = System.Console.Out;
 		try
 		{
-			System.Console.SetOut(coOut);
-			Application.LoadLevel(0);
-			Engine.Run(8.0f);
-			ConsoleDialogBuilder.PushAxis("<Keyboard> Horizontal", -1.0f);
-			ConsoleDialogBuilder.PushAxis("<Keyboard> Horizontal", -1.0f);
-			ConsoleDialogBuilder.PressKey(KeyCode.Return);
-			Engine.Run(3.0f);
-			DialogOptionsConsole coOptions = (DialogOptionsConsole)DialogManager.singleton.GetDialog("DialogOptions");
-			Assert.True(coOptions.Visible);
-			Assert.True(IDCloudWrapper.CloudEnabled);
-			Assert.Equal(Screen.resolutions.Length, coOptions._BtnResolutions._ItemSlider._Items.Length);
-			int nQuality = QualitySettings.GetQualityLevel();
-
-			// Each option's list fades in (half a second) before it takes a step.
-			for (int a = 0; a < 7; ++a)
+			DialogOptionsConsole coOptions = null;
+			int nQuality = 0;
+			string strOut = TestRun.Start(() =>
 			{
-				ConsoleDialogBuilder.PushAxis("<Keyboard> Vertical", -1.0f);
-				if (coOptions._Components[a] == coOptions._BtnResolutions)
+				ConsoleDialogBuilder.PushAxis("<Keyboard> Horizontal", -1.0f);
+				ConsoleDialogBuilder.PushAxis("<Keyboard> Horizontal", -1.0f);
+				ConsoleDialogBuilder.PressKey(KeyCode.Return);
+				Engine.Run(3.0f);
+				coOptions = (DialogOptionsConsole)DialogManager.singleton.GetDialog("DialogOptions");
+				Assert.True(coOptions.Visible);
+				Assert.True(IDCloudWrapper.CloudEnabled);
+				Assert.Equal(Screen.resolutions.Length, coOptions._BtnResolutions._ItemSlider._Items.Length);
+				nQuality = QualitySettings.GetQualityLevel();
+
+				// Each option's list fades in (half a second) before it takes a step.
+				for (int a = 0; a < 7; ++a)
 				{
-					ConsoleDialogBuilder.PressKey(KeyCode.Return);
+					ConsoleDialogBuilder.PushAxis("<Keyboard> Vertical", -1.0f);
+					if (coOptions._Components[a] == coOptions._BtnResolutions)
+					{
+						ConsoleDialogBuilder.PressKey(KeyCode.Return);
+						ConsoleDialogBuilder.PushAxis("<Keyboard> Horizontal", 1.0f);
+						ConsoleDialogBuilder.PressKey(KeyCode.Return);
+					}
 					ConsoleDialogBuilder.PushAxis("<Keyboard> Horizontal", 1.0f);
-					ConsoleDialogBuilder.PressKey(KeyCode.Return);
+					Engine.Run(0.5f);
 				}
-				ConsoleDialogBuilder.PushAxis("<Keyboard> Horizontal", 1.0f);
-				Engine.Run(0.5f);
-			}
-			Engine.Run(2.0f);
-			System.Console.SetOut(coConsole);
+				Engine.Run(2.0f);
+			});
 
 			Assert.InRange(((BtnSelectOptionCredits)coOptions._Components[7])._CreditsSctroller._Scroll.transform.localPosition.y, 2.0f, 3.0f);
 			Assert.False(IDCloudWrapper.CloudEnabled);
@@ -63,7 +60,7 @@ public class SettingsTests
 			Assert.Equal(LocalizationManager.ELanguageID.RUSSIAN, LocalizationManager.singleton.SelectedLanguage);
 			Assert.Equal(0.9f, GameSettings.SfxVolume, 3);
 			Assert.Equal(0.9f, GameSettings.MusicVolume, 3);
-			Assert.DoesNotContain("Exception", coOut.ToString());
+			Assert.DoesNotContain("Exception", strOut);
 
 			TestRun.Reset();
 			Assert.Equal(0, PlayerPrefs.GetInt("iCloudEnabled", -1));
@@ -76,7 +73,6 @@ public class SettingsTests
 		}
 		finally
 		{
-			System.Console.SetOut(coConsole);
 			GameSettings.MusicVolume = GameSettings.SfxVolume = 1.0f;
 			GameSettings.MouseEnabled = true;
 			ScreenManager.SetResolution(nWidth, nHeight);

@@ -13,7 +13,6 @@ public class StartTests
 		TestRun.Reset();
 		m_strDataPath = Path.Combine(TestRun.Folder, "start-tests-" + System.Guid.NewGuid().ToString("N"));
 		Engine.PersistentDataPath = m_strDataPath;
-		Program.RegisterLevels();
 	}
 
 	// J01: the splash loads the main menu once the intro was played, else the intro stage.
@@ -23,6 +22,7 @@ public class StartTests
 	public void J01_SplashLoadsTheNextLevel(bool bIntroPlayed, string strLevel)
 	{
 		SaveGame.IsIntroPlayed = bIntroPlayed;
+		Program.RegisterLevels();
 		Engine.RegisterLevel("Stage_0", () => { });
 
 		Levels.BuildStart();
@@ -41,16 +41,10 @@ public class StartTests
 	[Fact]
 	public void J03_AStartRunGoesThroughTheMainMenuAndAStageBackToTheSelector()
 	{
-		SaveGame.IsIntroPlayed = true;
 		GameSettings.SelectedStage = 1;
 		PlayerPrefsWrapper.SetIntSecure("CCard3", 1);		// Cards is offered once a card is collected
-		StringWriter coOut = new StringWriter();
-		TextWriter coConsole = System.Console.Out;
-		System.Console.SetOut(coOut);
-		try
+		string strOut = TestRun.Start(() =>
 		{
-			Application.LoadLevel(0);
-			Engine.Run(8.0f);
 			CardsManager coCards = TSingleton<CardsManager>.singleton;
 			foreach (string strButton in new[] { "Options", "Leaderboard", "Cards", "Stats", "Help" })
 			{
@@ -95,13 +89,8 @@ public class StartTests
 			PressKey(KeyCode.Return, 4.0f);
 			Assert.Equal("StageSelector", Application.loadedLevelName);
 			Assert.Equal(1.0f, Time.timeScale);
-		}
-		finally
-		{
-			System.Console.SetOut(coConsole);
-		}
+		});
 
-		string strOut = coOut.ToString();
 		Assert.DoesNotContain("Exception", strOut);
 		Assert.Equal("Loading level: Start|Loading level: MainMenu|Dialog shown: DialogMainMenu|" +
 			"Dialog shown: DialogOptions|Dialog shown: DialogMainMenu|Dialog shown: DialogLeaderboards|Dialog shown: DialogMainMenu|" +
