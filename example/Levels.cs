@@ -593,7 +593,8 @@ public static class Levels
 		}
 		goMissions.SetActive(true);
 
-		// the wave 20 ahead: a unit every half second flies its path in, takes three hits and fires down the screen
+		// the wave 20 ahead: a unit every half second flies its path in, takes three hits, fires down the screen and drops
+		// a star
 		Transform coPrefabs = Inactive("Prefabs", null).transform;
 		Wave coWave = BuildWave(5, 100);
 		coWave.Trajectory = Resources.Load<TextAsset>("Trajectories/Wave");
@@ -605,6 +606,7 @@ public static class Levels
 		Enemy coEnemy = coWave.EnemyPrefab.AddComponent<Enemy>();
 		coEnemy.health = 3.0f;
 		coEnemy.speed = 3.0f;
+		coEnemy.stars = 1;
 		Weapon_HostileSingleShot coWeapon = Child("Weapon", coWave.EnemyPrefab.transform).AddComponent<Weapon_HostileSingleShot>();
 		coWeapon._BulletPrefab = Child("EnemyBullet", coPrefabs).AddComponent<BulletSimple>();
 		coWeapon._BulletPrefab._ColliderRadius = 0.1f;
@@ -639,8 +641,8 @@ public static class Levels
 		coStage._GhostPrefab = BuildShip<PlayerGhost>(null, BuildBulletPrefab(), 1.0f);
 	}
 
-	// The bonus manager with the points popup, the stars that a friend's wreck pays, the single-shot bonus that a lost
-	// ship drops and the card that a unit drops; and the sfx manager with the stars' sound.
+	// The bonus manager with the points popup, the stars that a unit drops and that a friend's wreck pays, the single-shot
+	// bonus that a lost ship drops and the card that a unit drops; and the sfx manager with the stars' sound.
 	public static BonusManager BuildBonusManager()
 	{
 		GameObject goSfx = Inactive("SfxManager", null);
@@ -653,16 +655,9 @@ public static class Levels
 		GameObject go = Inactive("BonusManager", null);
 		BonusManager coManager = go.AddComponent<BonusManager>();
 		coManager.PointsPopupPrefab = Resources.Load<GameObject>("G5b/PointsPopup");
-		coManager.StarNoPointsPrefab = NewObject("StarNoPoints", true);
-		coManager.StarNoPointsPrefab.AddComponent<SphereCollider>().radius = 0.2f;
-		BonusStar coStar = coManager.StarNoPointsPrefab.AddComponent<BonusStar>();
-		coStar.Type = eBonusType.Star;
-		coStar._PrefabSfxOnCollected = goSfxStar;
-		coManager.Star2NoPointsPrefab = NewObject("Star2NoPoints", true);
-		coManager.Star2NoPointsPrefab.AddComponent<SphereCollider>().radius = 0.2f;
-		BonusStar coStar2 = coManager.Star2NoPointsPrefab.AddComponent<BonusStar>();
-		coStar2.Type = eBonusType.Star2x;
-		coStar2._PrefabSfxOnCollected = goSfxStar;
+		coManager.StarPrefab = StarBonus("Star", eBonusType.Star, goSfxStar);
+		coManager.StarNoPointsPrefab = StarBonus("StarNoPoints", eBonusType.Star, goSfxStar);
+		coManager.Star2NoPointsPrefab = StarBonus("Star2NoPoints", eBonusType.Star2x, goSfxStar);
 		coManager.WeaponSingleShootPrefab = NewObject("BonusSingleShot", true);
 		coManager.WeaponSingleShootPrefab.AddComponent<SphereCollider>().radius = 0.2f;
 		coManager.WeaponSingleShootPrefab.AddComponent<BonusSingleShot>().Spread = 0.0f;
@@ -673,6 +668,17 @@ public static class Levels
 		coCard.Spread = 0.0f;
 		go.SetActive(true);
 		return coManager;
+	}
+
+	// A star (one or five worth) as its prefab holds it, collected with the stars' sound.
+	static GameObject StarBonus(string strName, eBonusType eType, GameObject goSfx)
+	{
+		GameObject go = NewObject(strName, true);
+		go.AddComponent<SphereCollider>().radius = 0.2f;
+		BonusStar coStar = go.AddComponent<BonusStar>();
+		coStar.Type = eType;
+		coStar._PrefabSfxOnCollected = goSfx;
+		return go;
 	}
 
 	// The wrecks manager with its FriendWreck prefab: a friend's lost ship, picked up by flying over it for half a second.
@@ -739,7 +745,8 @@ public static class Levels
 	}
 
 	// The player's ship as its prefab holds it: the ship's collider and body, the flash, the model, the engine's
-	// particles, the five weapon slots (each weapon with its levels and bullets) and the energy shield. It flies under
+	// particles, the five weapon slots (each weapon with its levels and bullets), the energy shield, the shield that
+	// holds its health (10 at its base) and the magnet. It flies under
 	// the game camera (the stage's pivot); its single shot fires coBullet, each gun does fDamage at its first level. As a
 	// prefab (coCamera null) it stays out of the scene until the game instantiates it.
 	public static T BuildShip<T>(GameCamera coCamera, BulletSimple coBullet, float fDamage) where T : Player
@@ -804,6 +811,10 @@ public static class Levels
 			new Weapon_MegaBomb.WeaponLevel_MegaBomb { _Range = 10.0f, _Speed = 10.0f });
 		coShip._EnergyShieldPrefab = NewObject("EnergyShield", true);
 		coShip._EnergyShieldPrefab.AddComponent<ShipEquipment_EnergyShield>();
+		coShip._ShieldPrefab = NewObject("Shield", true);
+		coShip._ShieldPrefab.AddComponent<ShipEquipment_Shield>()._BaseEnergy = 10.0f;
+		coShip._MagnetPrefab = NewObject("Magnet", true);
+		coShip._MagnetPrefab.AddComponent<ShipEquipment_Magnet>();
 
 		// the gun's muzzle is at the ship's nose, ahead of its collider
 		WeaponPlayer[] weapons = { coSingle, coLaser, coDouble, coMissile, coBomb };

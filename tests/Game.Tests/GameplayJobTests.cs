@@ -116,20 +116,9 @@ public class BonusTests
 		Stage coStage = Levels.BuildStage();
 		coStage._EnableWeapons = false;
 		GameCamera coCamera = Levels.BuildGameCamera();
-
-		GameObject goStar = Resources.Load<GameObject>("G5b/Star");
-		goStar.AddComponent<SphereCollider>().radius = 0.2f;
-		goStar.AddComponent<BonusStar>().Type = eBonusType.Star;
-		GameObject go = new GameObject("BonusManager");
-		go.SetActive(false);
-		go.AddComponent<BonusManager>().StarPrefab = goStar;
-		go.SetActive(true);
-
-		GameObject goMagnet = Resources.Load<GameObject>("G5b/Magnet");
-		goMagnet.AddComponent<ShipEquipment_Magnet>()._RadiusMinMax = new Vector2(3.0f, 3.0f);
-		SaveGame.UpgradeLevelMagnet = 0;
+		Levels.BuildBonusManager();
+		SaveGame.UpgradeLevelMagnet = UpgradeManager._MaxUpgradeMagnetLvl - 1;		// its widest radius
 		Player coShip = Levels.BuildShip<Player>(coCamera, Levels.BuildBulletPrefab(), 1.0f);
-		coShip._MagnetPrefab = goMagnet;
 		Engine.SetMousePosition(new Vector3(Screen.width * 0.5f, Screen.height * 0.2f, 0.0f));
 		StageBuilder.SendShipIn();
 		Engine.Run(3.0f, 0.05f);
@@ -137,7 +126,7 @@ public class BonusTests
 		Enemy coEnemy = StageBuilder.MakeEnemy<Enemy>(1.0f, 0);
 		coEnemy.stars = 3;
 		coEnemy.bonusStarsSpread = 0.5f;
-		coEnemy.transform.position = coShip.Position + new Vector3(0.0f, 0.0f, 2.0f);
+		coEnemy.transform.position = coShip.Position + new Vector3(2.0f, 0.0f, 0.0f);		// beside the ship, off its way
 		Engine.Step(0.05f);
 		coEnemy.TakeDamage(1.0f);
 		Engine.Step(0.05f);

@@ -71,12 +71,9 @@ public class GameplayRuleTests
 	public void HitsLowerTheShipsHealthButNotUnderTheEnergyShieldAndTheLastEndsTheGame()
 	{
 		Stage coStage = MakeLevel();
-		GameObject goShield = Resources.Load<GameObject>("G5b/Shield");
-		goShield.AddComponent<ShipEquipment_Shield>()._BaseEnergy = 10.0f;
 		SaveGame.UpgradeLevelShield = 4;		// half the way to twice the base
 		SaveGame.UpgradeLevelEnergyShield = 0;
 		Player coShip = Levels.BuildShip<Player>(GameCamera.singleton, Levels.BuildBulletPrefab(), 1.0f);
-		coShip._ShieldPrefab = goShield;
 		int nTookDamage = 0;
 		System.Action<Player> onDamage = p => nTookDamage++;
 		Player.EventShipTookDamage += onDamage;
