@@ -430,7 +430,8 @@ public static class Levels
 		BuildDialogManager(coSelect, BuildDifficultyDialog(coPrefabs), BuildUpgradeShopDialog(coPrefabs));
 	}
 
-	// A stage's button in the stage selector: its name, hi-score, icon and the gamepad's hints.
+	// A stage's button in the stage selector: its name, hi-score, icon (locked, unlocked or completed, with its medals) and
+	// the gamepad's hints.
 	public static BtnSelectStageNormal BuildStageButton(int nStageNr, Transform coParent)
 	{
 		GameObject go = Inactive("Stage" + nStageNr, coParent);
@@ -441,6 +442,18 @@ public static class Levels
 		coBtn._StageIcon = Child("Icon", go.transform).AddComponent<StageIconNormal>();
 		coBtn._StageIcon._IconLocked = Child("Locked", coBtn._StageIcon.transform);
 		coBtn._StageIcon._IconUnlocked = Child("Unlocked", coBtn._StageIcon.transform);
+		coBtn._StageIcon._IconCompleted = Child("Completed", coBtn._StageIcon.transform);
+		// the stage's medals of all difficulties, a mark for each difficulty unlocked and the effects of a medal won
+		// and of a difficulty unlocked
+		StageIconNormal.IconMissions coMissions = coBtn._StageIcon._IconMissions;
+		coMissions._TextNumMedals = Text("NumMedals", coBtn._StageIcon.transform);
+		coMissions._Difficulties = new GameObject[4];
+		for (int d = 0; d < coMissions._Difficulties.Length; ++d)
+		{
+			coMissions._Difficulties[d] = Inactive("Difficulty" + d, coBtn._StageIcon.transform);
+		}
+		coMissions._FxMedalJustCompleted = Inactive("FxMedal", coBtn._StageIcon.transform);
+		coMissions._FxDifficultyJustUnlocked = Inactive("FxDifficulty", coBtn._StageIcon.transform);
 		go.SetActive(true);
 		return coBtn;
 	}
@@ -584,14 +597,7 @@ public static class Levels
 		coFx._FxPrefabs = new GameObject[0];
 		goFx.SetActive(true);
 
-		GameObject goMissions = Inactive("MissionsManager", null);
-		MissionsManager coMissions = goMissions.AddComponent<MissionsManager>();
-		coMissions._GameMissions = new MissionsManager.LevelMissionsContainer[GlobalGameData.TOTAL_NUM_STAGES];
-		for (int i = 0; i < coMissions._GameMissions.Length; ++i)
-		{
-			coMissions._GameMissions[i] = new MissionsManager.LevelMissionsContainer { _Missions = new TMission[0] };
-		}
-		goMissions.SetActive(true);
+		BuildMissionsManager();
 
 		// the wave 20 ahead: a unit every half second flies its path in, takes three hits, fires down the screen and drops
 		// a star
@@ -621,6 +627,38 @@ public static class Levels
 
 		BuildDialogManager(BuildGamePanel(coPrefabs), BuildEquipDialog(coPrefabs), BuildPauseMenu(coPrefabs), BuildGameOverDialog(coPrefabs),
 			BuildSummaryDialog(coPrefabs), BuildFriendsRankDialog(coPrefabs));
+	}
+
+	// The missions manager with each stage's four missions as prefabs, a medal each: no damage taken, every human rescued,
+	// 90% of the stars collected and 90% of the units destroyed, each with its description and its medal's icon.
+	public static MissionsManager BuildMissionsManager()
+	{
+		GameObject goMissions = Inactive("MissionsManager", null);
+		MissionsManager coMissions = goMissions.AddComponent<MissionsManager>();
+		MissionCollectStarsPercent coStars = NewObject("MissionCollectStarsPercent", true).AddComponent<MissionCollectStarsPercent>();
+		coStars._PercentStarsToComplete = 90;
+		MissionDestroyObjectsPercent coUnits = NewObject("MissionDestroyObjectsPercent", true).AddComponent<MissionDestroyObjectsPercent>();
+		coUnits._PercentToComplete = 90;
+		TMission[] vMissions =
+		{
+			NewObject("MissionTakeNoDamage", true).AddComponent<MissionTakeNoDamage>(),
+			NewObject("MissionSaveAllHumans", true).AddComponent<MissionSaveAllHumans>(),
+			coStars,
+			coUnits
+		};
+		string[] vTexts = { "ID_MISSION_NO_DAMAGE", "ID_MISSION_ALL_HUMANS", "ID_MISSION_STARS", "ID_MISSION_UNITS" };
+		for (int i = 0; i < vMissions.Length; ++i)
+		{
+			vMissions[i]._TextDescriptionID = vTexts[i];
+			vMissions[i]._MaterialIconMissionCompleted = new Material(Shader.Find("Unlit/Transparent"));
+		}
+		coMissions._GameMissions = new MissionsManager.LevelMissionsContainer[GlobalGameData.TOTAL_NUM_STAGES];
+		for (int i = 0; i < coMissions._GameMissions.Length; ++i)
+		{
+			coMissions._GameMissions[i] = new MissionsManager.LevelMissionsContainer { _Missions = vMissions };
+		}
+		goMissions.SetActive(true);
+		return coMissions;
 	}
 
 	// The stage, completed a second after its boss is killed.
@@ -1054,7 +1092,16 @@ public static class Levels
 		coPause._ButtonsMover = Mover("Buttons", coRoot);
 		coPause._ButtonsMoverConfirm = Mover("Confirm", coRoot);
 		Hidden(coPause._ButtonsMoverConfirm.gameObject);
-		coPause._MissionsDetails = new DialogPauseMenu.MissionData[0];
+		// a line for each mission: its description and its medal's icon, green once it is won
+		coPause._ColorMissionCompleted = Color.green;
+		coPause._ColorMissionNotCompleted = Color.white;
+		coPause._MissionsDetails = new DialogPauseMenu.MissionData[4];
+		for (int i = 0; i < coPause._MissionsDetails.Length; ++i)
+		{
+			coPause._MissionsDetails[i] = new DialogPauseMenu.MissionData();
+			coPause._MissionsDetails[i]._Description = Text("Mission" + i, coRoot);
+			coPause._MissionsDetails[i]._StatusIcon = Quad("Icon", coPause._MissionsDetails[i]._Description.transform);
+		}
 		coPause._DetailsStageName = Text("StageName", coRoot);
 		coPause._DetailsDifficultyMultiplier = Text("DifficultyMultiplier", coRoot);
 		coPause._DifficultyData_Default = Child("Default", coRoot);
@@ -1130,12 +1177,23 @@ public static class Levels
 		coStars._FadePerfect = FadeMove(Child("Perfect", coStars.transform));
 		coStars._TextPerfectExtraPoints = SoundText("ExtraPoints", coStars._FadePerfect.transform);
 		coDialog._StatAnimStars = coStars;
-		// the difficulty's icon for each difficulty; the start's stages have no missions, so no medals
+		// the difficulty's icon for each difficulty, and a medal for each mission (hidden until it is counted) with its
+		// sound and the effect of a mission won in this stage
 		StageSummaryStatAnimMultiplier coMultiplier = Child("Multiplier", coRoot).AddComponent<StageSummaryStatAnimMultiplier>();
 		coMultiplier._IconDifficulty = Quad("Difficulty", coMultiplier.transform);
 		coMultiplier._IconDifficulty.gameObject.AddComponent<AudioSource>();
 		Material coIcon = coMultiplier._IconDifficulty.material;
 		coMultiplier._DifficultyIcons = new Material[] { coIcon, coIcon, coIcon, coIcon };
+		coMultiplier._MissionsCompletedIcon = new GameObject[4];
+		for (int i = 0; i < coMultiplier._MissionsCompletedIcon.Length; ++i)
+		{
+			coMultiplier._MissionsCompletedIcon[i] = Inactive("Medal" + i, coMultiplier.transform);
+			coMultiplier._MissionsCompletedIcon[i].AddComponent<MeshRenderer>();
+			coMultiplier._MissionsCompletedIcon[i].AddComponent<AudioSource>();
+		}
+		GameObject goMedalFx = NewObject("FxMissionCompleted", true);
+		goMedalFx.AddComponent<FxMissionCompleted>()._FadeInOut = Fade(goMedalFx);
+		coMultiplier._FxMissionJustCompleted = goMedalFx;
 		coMultiplier._TextMultiplier = Text("Multiplier", coMultiplier.transform);
 		coDialog._StatAnimScoreMulti = coMultiplier;
 		coDialog._TotalScore = Child("TotalScore", coRoot).AddComponent<StageSummaryStatAnimTotalScore>();

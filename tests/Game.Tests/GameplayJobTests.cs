@@ -153,23 +153,14 @@ public class MissionTests
 		GameSettings.SelectedDifficulty = EGameDifficulty.Default;
 	}
 
-	// The stage's missions start with the stage; when it is completed with every unit destroyed, the
-	// "destroy 90%" mission is completed, said and kept for the stage selector.
+	// The stage's four missions (the start's) start with the stage; when it is completed with every unit destroyed, the
+	// "destroy 90%" mission, the fourth, is completed, said and kept for the stage selector; the stars' (none) is not.
 	// J17
 	[Fact]
 	public void TheDestroyMissionIsCompletedWhenTheStageEndsWithItsUnitsDestroyed()
 	{
 		Stage coStage = Levels.BuildStage();
-		GameObject goMission = Levels.Inactive("MissionDestroy", null);
-		goMission.AddComponent<MissionDestroyObjectsPercent>()._PercentToComplete = 90;
-		GameObject go = new GameObject("MissionsManager");
-		go.SetActive(false);
-		MissionsManager coMissions = go.AddComponent<MissionsManager>();
-		coMissions._GameMissions = new MissionsManager.LevelMissionsContainer[]
-		{
-			new MissionsManager.LevelMissionsContainer { _Missions = new TMission[] { goMission.GetComponent<TMission>() } }
-		};
-		go.SetActive(true);
+		MissionsManager coMissions = Levels.BuildMissionsManager();
 
 		Enemy coTower = StageBuilder.MakeEnemy<Enemy>(1.0f, 10);
 		Boss coBoss = StageBuilder.MakeBoss(100);
@@ -179,8 +170,10 @@ public class MissionTests
 		try
 		{
 			StageBuilder.SendShipIn();
-			Assert.Single(coMissions._Missions);
-			Assert.False(coMissions.AllMissionCompleted);
+			Assert.Equal(4, coMissions._Missions.Length);
+			TMission coDestroy = coMissions._Missions[3];
+			Assert.IsType<MissionDestroyObjectsPercent>(coDestroy);
+			Assert.False(coDestroy.Completed);
 
 			coTower.TakeDamage(1.0f);
 			Engine.Step(0.1f);
@@ -188,9 +181,10 @@ public class MissionTests
 			Engine.Run(1.2f, 0.1f);
 
 			Assert.True(coStage.isGameCompleted());
-			Assert.True(coMissions.AllMissionCompleted);
-			Assert.Equal(new[] { coMissions._Missions[0] }, completed);
-			Assert.Equal(2, PlayerPrefsWrapper.GetInt(MissionsManager.GetNameForMission(1, 0, EGameDifficulty.Default, GameSettings.EStageType.NORMAL), 0));
+			Assert.True(coDestroy.Completed);
+			Assert.Contains(coDestroy, completed);
+			Assert.False(coMissions._Missions[2].Completed);
+			Assert.Equal(2, PlayerPrefsWrapper.GetInt(MissionsManager.GetNameForMission(1, 3, EGameDifficulty.Default, GameSettings.EStageType.NORMAL), 0));
 		}
 		finally
 		{

@@ -97,28 +97,51 @@ public class StageSelectTests
 		Assert.Equal(StageDataConsole.EStageStatus.JUST_UNLOCKED, MakeStageData(3, 2).StageState);
 	}
 
+	// Stage 1 won with its four missions (no hit, no human left behind, its unit's star collected and its units destroyed):
+	// back in the selector the stage shows as completed with its four medals, each shown once, and then Hard is unlocked.
 	[Fact]
 	public void MissionsGiveMedalsAndUnlockTheNextDifficultyOnceAllAreShown()
 	{
-		SetStageStatus(1, StageDataConsole.EStageStatus.UNLOCKED);
-		for (int i = 0; i < 4; i++)
+		GameSettings.SelectedStageType = GameSettings.EStageType.NORMAL;
+		GameSettings.SelectedDifficulty = EGameDifficulty.Default;
+		Levels.BuildStage();
+		Levels.BuildMissionsManager();
+		Levels.BuildBonusManager();
+		Player coShip = Levels.BuildShip<Player>(Levels.BuildGameCamera(), Levels.BuildBulletPrefab(), 1.0f);
+		Enemy coUnit = StageBuilder.MakeEnemy<Enemy>(1.0f, 10);
+		coUnit.stars = 1;
+		coUnit.bonusStarsSpread = 0.0f;
+		Boss coBoss = StageBuilder.MakeBoss(100);
+		StageBuilder.SendShipIn();
+		Engine.Run(3.0f, 0.05f);
+		coUnit.transform.position = coShip.Position;		// its star drops on the ship
+		coUnit.TakeDamage(1.0f);
+		Engine.Step(0.05f);
+		coBoss.TakeDamage(1.0f, Vector3.zero);
+		Engine.Run(1.2f, 0.1f);
+		Assert.True(MissionsManager.singleton.AllMissionCompleted);
+		string strLast = MissionsManager.GetNameForMission(1, 3, EGameDifficulty.Default, GameSettings.EStageType.NORMAL);
+		Assert.Equal((int)StageDataConsole.MissionsData.EState.JUST_COMPLETED, PlayerPrefsWrapper.GetInt(strLast, 0));
+
+		// the selector, with the texts and the cards that the start keeps for it
+		Engine.RegisterLevel("StageSelector", () =>
 		{
-			PlayerPrefsWrapper.SetInt(MissionsManager.GetNameForMission(1, i, EGameDifficulty.Default, GameSettings.EStageType.NORMAL), i < 3 ? 1 : 2);
-		}
-		StageDataNormalConsole coData = MakeStageData(1);
-
-		Assert.Equal(4, coData.TotalNumMedals);
-		Assert.True(coData.HasMissionJustUnlocked);
-		Assert.Equal(StageDataConsole.MissionsData.EState.JUST_COMPLETED, coData.GetMissionState(EGameDifficulty.Default, 3));
-		Assert.False(coData.IsDifficultyUnlocked(EGameDifficulty.Hard));
-
-		Assert.True(coData.UpdateMissionsJustCompleted());
-		Assert.False(coData.UpdateMissionsJustCompleted());
-
-		Assert.False(coData.HasMissionJustUnlocked);
-		Assert.True(coData.IsDifficultyUnlocked(EGameDifficulty.Hard));
-		Assert.False(coData.IsDifficultyUnlocked(EGameDifficulty.Insane));
-		Assert.Equal(1, PlayerPrefsWrapper.GetInt(MissionsManager.GetNameForMission(1, 3, EGameDifficulty.Default, GameSettings.EStageType.NORMAL), 0));
+			new GameObject("LocalizationManager").AddComponent<LocalizationManager>();
+			Levels.BuildCardsManager();
+			Levels.BuildStageSelector();
+		});
+		Application.LoadLevel("StageSelector");
+		Engine.Run(0.2f);
+		DialogSelectStageConsole coSelect = (DialogSelectStageConsole)DialogManager.singleton.GetDialog("DialogSelectStageConsole");
+		BtnSelectStageNormal coStage = (BtnSelectStageNormal)coSelect._BtnStages[0];
+		Assert.True(coStage._StageIcon._IconCompleted.activeSelf);
+		Assert.False(coStage._StageIcon._IconUnlocked.activeSelf);
+		Assert.Equal("4", coStage._StageIcon._IconMissions._TextNumMedals.text);
+		Assert.False(coStage.HasMissionsJustCompleted);
+		Assert.Equal((int)StageDataConsole.MissionsData.EState.COMPLETED, PlayerPrefsWrapper.GetInt(strLast, 0));
+		Assert.True(coStage._StageData.IsDifficultyUnlocked(EGameDifficulty.Hard));
+		Assert.True(coStage._StageIcon._IconMissions._Difficulties[(int)EGameDifficulty.Hard].activeSelf);
+		Assert.False(coStage._StageData.IsDifficultyUnlocked(EGameDifficulty.Insane));
 	}
 
 	[Fact]

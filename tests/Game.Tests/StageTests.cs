@@ -142,12 +142,13 @@ public class StageTests
 	// The pause menu (opened by the game panel's pause button while the stage is on) asks before it quits: Enter on
 	// its exit and Enter on "no" (or the back key) take it back to its options; there the back key resumes the game
 	// when it is paused. Enter on its exit, right to "yes", Enter: the paused stage is quit at the normal speed and the
-	// fade screen loads the stage selector.
+	// fade screen loads the stage selector. It shows the stage's missions, a line for each with its description.
 	[Fact]
 	public void ThePauseMenusYesQuitsTheStageAndTheFadeScreenLoadsTheStageSelector()
 	{
 		Engine.RegisterLevel("StageSelector", () => { });
 		Stage coStage = Levels.BuildStage();
+		MissionsManager coMissions = Levels.BuildMissionsManager();
 		Levels.BuildShip<Player>(Levels.BuildGameCamera(), Levels.BuildBulletPrefab(), 1.0f);
 		MakeFadeScreen();
 		int nQuit = 0, nResumed = 0;
@@ -157,10 +158,14 @@ public class StageTests
 		DialogPauseMenu.EventBtnResumePressed += resumed;
 		try
 		{
-			StageBuilder.SendShipIn();
-			// made after the start: at the start it would fill in the stage's missions, whose manager is not built here
 			DialogManager coManager = MakePauseMenu();
 			DialogPauseMenu coPause = Object.FindObjectOfType<DialogPauseMenu>();
+			StageBuilder.SendShipIn();
+			for (int i = 0; i < 4; i++)
+			{
+				Assert.Equal(coMissions._Missions[i].Description, coPause._MissionsDetails[i]._Description.text);
+			}
+			Assert.Equal("Collect 90% of the stars", coPause._MissionsDetails[2]._Description.text);
 			Engine.Run(1.0f);
 			coManager.ShowDialog("DialogQuitGame");
 
