@@ -14,6 +14,7 @@ public static class Levels
 		goSystem.AddComponent<SystemManager>();
 		goSystem.AddComponent<SystemVersion>();
 		goSystem.AddComponent<IDSocial>();
+		goSystem.AddComponent<IDFacebookWrapper>();
 		goSystem.AddComponent<GameStatistics>();
 		goSystem.AddComponent<NetConfig>();
 		goSystem.AddComponent<GameNews>();
@@ -130,7 +131,8 @@ public static class Levels
 	}
 
 	// The main menu: its camera, music and the dialog manager with the PC main menu dialog and the dialogs that it opens
-	// (Cards, the bestiary, only once a card is collected).
+	// (Cards, the bestiary, only once a card is collected); the cameras' manager, whose help camera Help,
+	// Options and Stats switch to while they are open.
 	public static void BuildMainMenu()
 	{
 		GameObject goMusic = Inactive("MainMenuMusicManager", null);
@@ -160,6 +162,12 @@ public static class Levels
 
 		DialogManager coManager = BuildDialogManager(coMenu, BuildOptionsDialog(coPrefabs), coHelp, BuildStatsDialog(coPrefabs), BuildLeaderboardsDialog(coPrefabs), BuildBestiaryDialog(coPrefabs));
 		coManager._Camera3D = Child("Camera3D", coManager.transform).AddComponent<Camera>();
+
+		MainMenuCamerasManager coCameras = new GameObject("MainMenuCamerasManager").AddComponent<MainMenuCamerasManager>();
+		coCameras._DefaultCamera = Child("MainCamera", coCameras.transform);
+		coCameras._DefaultCamera.AddComponent<Camera>();
+		coCameras._HelpCamera = Inactive("HelpCamera", coCameras.transform);
+		coCameras._HelpCamera.AddComponent<Camera>();
 	}
 
 	// The options dialog as the main menu holds it: its options on one mover, each with its list, volume or scrolled
@@ -1162,6 +1170,7 @@ public static class Levels
 		GUIFriend coSlot = FriendSlot(Inactive("Prefabs", coRoot).transform).GetComponent<GUIFriend>();
 		coSlot._AvatarRenderer = Quad("Avatar", coSlot.transform);
 		coDialog._FriendPrefab = coSlot.gameObject;
+		coDialog._AnimTimeFocus = Curve();
 		coDialog._Info = new DialogStageFriendsRank.StatusInfo();
 		coDialog._Info._FadeInOut = Fade(Child("Info", coRoot));
 		coDialog._Info._Info = coDialog._Info._FadeInOut.gameObject.AddComponent<TextMesh>();
@@ -1186,8 +1195,9 @@ public static class Levels
 		return coData;
 	}
 
-	// The cards manager with the game's 24 cards and their icons, each card on every stage with a chance on each
-	// difficulty; the icon that flies up when a card is collected and the card shown, turning, when it is won.
+	// The cards manager with the game's 24 cards (each of its class, with its bonus) and their icons, each card on every
+	// stage with a chance on each difficulty; the icon that flies up when a card is collected and the card shown,
+	// turning, when it is won.
 	public static CardsManager BuildCardsManager()
 	{
 		GameObject go = Inactive("CardsManager", null);
@@ -1214,12 +1224,21 @@ public static class Levels
 		coRotator._Label.gameObject.AddComponent<LocalizationTextMesh>();
 		coRotator._Trails = new Renderer[] { vPartObjects[4].renderer };
 
+		// each card's class by its number, as the manager reads them (cards 2, 3 and 7 to 9 have none of their own)
+		System.Type[] vClasses =
+		{
+			typeof(CardExtraLuck), typeof(TCard), typeof(TCard), typeof(CardMissileExtraFrequency), typeof(CardShipExtraRescueSpeed),
+			typeof(CardEShieldLucky), typeof(TCard), typeof(TCard), typeof(TCard), typeof(CardExtraFirerate), typeof(CardExtraFirerate),
+			typeof(CardStarDoubler), typeof(CardMissileExtraForce), typeof(CardLaserExtraForce), typeof(CardMegabombExtraForce),
+			typeof(CardEShieldExtraTime), typeof(CardShipExtraRescueRange), typeof(CardUpgradeLowerPrice), typeof(CardHealthRegenSpeed),
+			typeof(CardExtraShield), typeof(CardExtraLaser), typeof(CardExtraMegabomb), typeof(CardShipExtraSpeed), typeof(CardShipExtraTexture)
+		};
 		coManager._CardIconss = new Sprite[24];
 		coManager._AllCards = new TCard[24];
 		for (int i = 0; i < 24; i++)
 		{
 			coManager._CardIconss[i] = new Sprite();
-			TCard coCard = Child("CCard" + (i + 1), go.transform).AddComponent<TCard>();
+			TCard coCard = (TCard)Child("CCard" + (i + 1), go.transform).AddComponent(vClasses[i]);
 			coCard._CardID = "CCard" + (i + 1);
 			coCard._CardNumber = i + 1;
 			coCard._IconID = i + 1;
@@ -1232,6 +1251,17 @@ public static class Levels
 			coCard._ProbNightmare = 0.25f;
 			coManager._AllCards[i] = coCard;
 		}
+		((CardMissileExtraFrequency)coManager._AllCards[3])._Modificator = 0.1f;
+		((CardShipExtraRescueSpeed)coManager._AllCards[4])._SpeedModificator = 0.1f;
+		((CardEShieldLucky)coManager._AllCards[5])._LuckModificator = 0.2f;
+		((CardMissileExtraForce)coManager._AllCards[12])._ForceModificator = 0.1f;
+		((CardLaserExtraForce)coManager._AllCards[13])._ForceModificator = 0.1f;
+		((CardMegabombExtraForce)coManager._AllCards[14])._ForceModificator = 0.1f;
+		((CardEShieldExtraTime)coManager._AllCards[15])._TimeModificator = 0.1f;
+		((CardShipExtraRescueRange)coManager._AllCards[16])._RangeModificator = 0.05f;
+		((CardUpgradeLowerPrice)coManager._AllCards[17])._PriceModificator = 0.1f;
+		((CardHealthRegenSpeed)coManager._AllCards[18])._RegenSpeed = 0.01f;
+		((CardShipExtraSpeed)coManager._AllCards[22])._SpeedModificator = 0.1f;
 		go.SetActive(true);
 		return coManager;
 	}

@@ -10,20 +10,11 @@ public class HangarTests
 		SaveGame.ResetSave();
 	}
 
-	// The cards manager holds the card that lowers the shop's prices (CCard18).
+	// The start's cards manager, with the card that lowers the shop's prices (CCard18) collected as many times as given.
 	internal static CardsManager MakeCardsManager(int nNumLowerPriceCards)
 	{
-		CardUpgradeLowerPrice coCard = new GameObject("CCard18").AddComponent<CardUpgradeLowerPrice>();
-		coCard._CardID = "CCard18";
-		coCard._PriceModificator = 0.1f;
 		PlayerPrefsWrapper.SetIntSecure("CCard18", nNumLowerPriceCards);
-
-		GameObject go = new GameObject("CardsManager");
-		go.SetActive(false);
-		CardsManager coManager = go.AddComponent<CardsManager>();
-		coManager._AllCards = new TCard[] { coCard };
-		go.SetActive(true);
-		return coManager;
+		return Levels.BuildCardsManager();
 	}
 
 	// A slot of the hangar; its price sits on it, under the upgrade's name (a promotion is looked up by that name).

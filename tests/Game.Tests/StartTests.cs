@@ -32,12 +32,11 @@ public class StartTests
 	}
 
 	// J03: a player's run of the start's levels, as the start registers them: from the main menu each of its dialogs and
-	// back (the mouse, then Escape), Exit's question and Escape's no; Start; stage 1 and its difficulty (Enter, Enter);
-	// the fade's Next and the equip dialog's start; the flight, where the mouse takes the ship low in the middle and the
-	// stage scrolls up to its wave, whose five units fly in and are shot down; Escape's pause menu and Escape back; then
-	// the ship is lost: a click on the in-game panel's Next, the game over, the summary (Enter fast-forwards it, Enter
-	// again), the friends' ranking and its Enter back to the stage selector. Each level and dialog is printed, and
-	// nothing throws.
+	// back (the mouse, then Escape; Options, Stats and Help switch to the help camera and back), Exit's question and
+	// Escape's no; Start; stage 1, its ship lost at once with no points; stage 1 again, its flight, where the mouse takes
+	// the ship low in the middle and the stage scrolls up to its wave, whose five units fly in and are shot down;
+	// Escape's pause menu and Escape back; then the ship is lost, and in the friends' ranking its score passes the first
+	// run's. Each level and dialog is printed, and nothing throws.
 	[Fact]
 	public void J03_AStartRunGoesThroughTheMainMenuAndAStageBackToTheSelector()
 	{
@@ -46,11 +45,14 @@ public class StartTests
 		string strOut = TestRun.Start(() =>
 		{
 			CardsManager coCards = TSingleton<CardsManager>.singleton;
+			GameObject goHelpCamera = Object.FindObjectOfType<MainMenuCamerasManager>()._HelpCamera;
 			foreach (string strButton in new[] { "Options", "Leaderboard", "Cards", "Stats", "Help" })
 			{
 				Click(DialogManager.singleton.GetDialog("DialogMainMenu").GetDialogComponent("Btn_MainMenu_" + strButton));
 				Engine.Run(3.0f);
+				Assert.Equal(strButton is "Options" or "Stats" or "Help", goHelpCamera.activeSelf);
 				PressKey(KeyCode.Escape, 3.0f);
+				Assert.False(goHelpCamera.activeSelf);
 			}
 			DialogMainMenuConsole coMenu = (DialogMainMenuConsole)DialogManager.singleton.GetDialog("DialogMainMenu");
 			PressKey(KeyCode.Escape, 1.0f);
@@ -59,12 +61,10 @@ public class StartTests
 			Assert.False(coMenu._ButtonsMoverConfirm.Visible);
 			Click(coMenu.GetDialogComponent("Btn_MainMenu_Start"));
 			Engine.Run(4.0f);
+			StartStage();
+			LoseShip();
 
-			PressKey(KeyCode.Return, 0.5f);
-			PressKey(KeyCode.Return, 6.0f);
-			PressKey(KeyCode.Return, 2.0f);
-			PressKey(KeyCode.Return, 5.0f);
-			Assert.True(Player.singleton.IsFlying);
+			StartStage();
 			Assert.Same(coCards, TSingleton<CardsManager>.singleton);		// the start's, kept across levels
 			Engine.SetMousePosition(new Vector3(Screen.width * 0.5f, Screen.height * 0.2f, 0.0f));
 			Engine.SetMouseButton(0, true);
@@ -77,17 +77,7 @@ public class StartTests
 			PressKey(KeyCode.Escape, 0.5f);
 			PressKey(KeyCode.Escape, 0.5f);
 			Assert.False(DialogManager.singleton.IsDialogVisible("DialogQuitGame"));
-			Player.singleton.TakeDamage(10000.0f, Player.singleton.Position);
-			Engine.Run(3.0f);
-			Assert.True(TSingleton<Stage>.singleton.isGameOver());
-			Click(DialogManager.singleton.GetDialog("DialogGamePanel").GetDialogComponent("BtnCollect"));
-			Engine.Run(1.6f);
-			PressKey(KeyCode.Return, 0.1f);
-			Assert.True(DialogManager.singleton.IsDialogVisible("DialogSummaryStage"));
-			PressKey(KeyCode.Return, 3.0f);
-			Assert.True(DialogManager.singleton.IsDialogVisible("DialogStageFriendsRank"));
-			PressKey(KeyCode.Return, 4.0f);
-			Assert.Equal("StageSelector", Application.loadedLevelName);
+			LoseShip();
 			Assert.Equal(1.0f, Time.timeScale);
 		});
 
@@ -96,9 +86,38 @@ public class StartTests
 			"Dialog shown: DialogOptions|Dialog shown: DialogMainMenu|Dialog shown: DialogLeaderboards|Dialog shown: DialogMainMenu|" +
 			"Dialog shown: DialogBestiary|Dialog shown: DialogMainMenu|Dialog shown: DialogStats|Dialog shown: DialogMainMenu|" +
 			"Dialog shown: DialogHelp|Dialog shown: DialogMainMenu|Loading level: StageSelector|Dialog shown: DialogSelectDifficultyConsole|" +
+			"Loading level: Stage_1|Dialog shown: DialogEquipShip|Dialog shown: DialogGameOver|Dialog shown: DialogSummaryStage|" +
+			"Dialog shown: DialogStageFriendsRank|Loading level: StageSelector|Dialog shown: DialogSelectDifficultyConsole|Dialog shown: DialogNews|" +
 			"Loading level: Stage_1|Dialog shown: DialogEquipShip|Dialog shown: DialogQuitGame|Dialog shown: DialogGameOver|" +
 			"Dialog shown: DialogSummaryStage|Dialog shown: DialogStageFriendsRank|Loading level: StageSelector",
 			string.Join("|", strOut.Split('\n').Where(strLine => strLine.StartsWith("Loading level") || strLine.StartsWith("Dialog shown"))));
+	}
+
+	// Stage 1 from the stage selector: its difficulty (Enter, Enter), the fade's Next and the equip dialog's start.
+	private static void StartStage()
+	{
+		PressKey(KeyCode.Return, 0.5f);
+		PressKey(KeyCode.Return, 6.0f);
+		PressKey(KeyCode.Return, 2.0f);
+		PressKey(KeyCode.Return, 5.0f);
+		Assert.True(Player.singleton.IsFlying);
+	}
+
+	// The ship lost: a click on the in-game panel's Next, the game over, the summary (Enter fast-forwards it, Enter
+	// again), the friends' ranking and its Enter back to the stage selector.
+	private static void LoseShip()
+	{
+		Player.singleton.TakeDamage(10000.0f, Player.singleton.Position);
+		Engine.Run(3.0f);
+		Assert.True(TSingleton<Stage>.singleton.isGameOver());
+		Click(DialogManager.singleton.GetDialog("DialogGamePanel").GetDialogComponent("BtnCollect"));
+		Engine.Run(1.6f);
+		PressKey(KeyCode.Return, 0.1f);
+		Assert.True(DialogManager.singleton.IsDialogVisible("DialogSummaryStage"));
+		PressKey(KeyCode.Return, 3.0f);
+		Assert.True(DialogManager.singleton.IsDialogVisible("DialogStageFriendsRank"));
+		PressKey(KeyCode.Return, 4.0f);
+		Assert.Equal("StageSelector", Application.loadedLevelName);
 	}
 
 	private static void Click(TDialogComponent coButton)
