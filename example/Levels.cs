@@ -1309,17 +1309,6 @@ public static class Levels
 			coCard._ProbNightmare = 0.25f;
 			coManager._AllCards[i] = coCard;
 		}
-		((CardMissileExtraFrequency)coManager._AllCards[3])._Modificator = 0.1f;
-		((CardShipExtraRescueSpeed)coManager._AllCards[4])._SpeedModificator = 0.1f;
-		((CardEShieldLucky)coManager._AllCards[5])._LuckModificator = 0.2f;
-		((CardMissileExtraForce)coManager._AllCards[12])._ForceModificator = 0.1f;
-		((CardLaserExtraForce)coManager._AllCards[13])._ForceModificator = 0.1f;
-		((CardMegabombExtraForce)coManager._AllCards[14])._ForceModificator = 0.1f;
-		((CardEShieldExtraTime)coManager._AllCards[15])._TimeModificator = 0.1f;
-		((CardShipExtraRescueRange)coManager._AllCards[16])._RangeModificator = 0.05f;
-		((CardUpgradeLowerPrice)coManager._AllCards[17])._PriceModificator = 0.1f;
-		((CardHealthRegenSpeed)coManager._AllCards[18])._RegenSpeed = 0.01f;
-		((CardShipExtraSpeed)coManager._AllCards[22])._SpeedModificator = 0.1f;
 		go.SetActive(true);
 		return coManager;
 	}
