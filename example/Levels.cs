@@ -567,8 +567,9 @@ public static class Levels
 	}
 
 	// A stage (one level for every stage; art is blank): the stage with its other ships, its camera and the ship under
-	// it, the friends' wrecks, a wave of units and the dialogs: the equip dialog that the fade screen's Next opens, the
-	// in-game panel, the pause menu, and after a lost ship's Next the game over, the summary and the friends' ranking.
+	// it, the friends' wrecks, a wave of units, then the boss, whose end completes the stage, and the dialogs: the equip
+	// dialog that the fade screen's Next opens, the in-game panel, the pause menu, and after the panel's Next (the ship
+	// lost or the stage completed) the game over, the summary and the friends' ranking.
 	public static void BuildStageLevel()
 	{
 		Stage coStage = BuildStage();
@@ -619,8 +620,43 @@ public static class Levels
 		coWave.transform.position = new Vector3(0.0f, 0.0f, 20.0f);
 		coWave.gameObject.SetActive(true);
 
+		// the boss's wave 28 ahead, past the wave: the boss flies its way in down the middle to the top of the screen
+		Wave coBossWave = BuildWave(1, 1000);
+		coBossWave.Trajectory = Resources.Load<TextAsset>("Trajectories/BossIn");
+		coBossWave.EnemyPrefab = BuildBoss(coPrefabs).gameObject;
+		coBossWave.transform.position = new Vector3(0.0f, 0.0f, 28.0f);
+		coBossWave.gameObject.SetActive(true);
+
 		BuildDialogManager(BuildGamePanel(coPrefabs), BuildEquipDialog(coPrefabs), BuildPauseMenu(coPrefabs), BuildGameOverDialog(coPrefabs),
 			BuildSummaryDialog(coPrefabs), BuildFriendsRankDialog(coPrefabs));
+	}
+
+	// The boss as its prefab holds it (under coPrefabs): its body, which takes hits once its tower (slot 0) is destroyed,
+	// sways over the middle (Trajectories/Boss) and drops stars as it is hit and when it is destroyed; the ship's gun at
+	// its first level clears the tower in a second and the body in four.
+	public static Boss BuildBoss(Transform coPrefabs)
+	{
+		GameObject go = Child("Boss", coPrefabs);
+		go.layer = GameSettings.EnemyLayer;
+		go.AddComponent<SphereCollider>().radius = 1.0f;
+		go.AddComponent<Rigidbody>();
+		Boss coBoss = go.AddComponent<Boss>();
+		coBoss.health = 16.0f;
+		coBoss.points = 5000;
+		coBoss.stars = 20;
+		coBoss.speed = 1.0f;
+		coBoss.TrajektorieRuchu = new TextAsset[] { Resources.Load<TextAsset>("Trajectories/Boss") };
+
+		GameObject goTower = Child("Tower", go.transform);
+		goTower.layer = GameSettings.EnemyLayer;
+		goTower.AddComponent<SphereCollider>().radius = 0.5f;
+		goTower.AddComponent<Rigidbody>();
+		Enemy coTower = goTower.AddComponent<Enemy>();
+		coTower.health = 4.0f;
+		coTower.points = 500;
+		coTower.speed = 0.0f;
+		coBoss.towerSlots = new Boss.TowerSlot[] { new Boss.TowerSlot { pivot = goTower.transform, stageIdx = 0 } };
+		return coBoss;
 	}
 
 	// The stage, completed a second after its boss is killed.
@@ -641,8 +677,9 @@ public static class Levels
 		coStage._GhostPrefab = BuildShip<PlayerGhost>(null, BuildBulletPrefab(), 1.0f);
 	}
 
-	// The bonus manager with the points popup, the stars that a unit drops and that a friend's wreck pays, the single-shot
-	// bonus that a lost ship drops and the card that a unit drops; and the sfx manager with the stars' sound.
+	// The bonus manager with the points popup, the stars (one or five worth) that a unit or the boss drops and that a
+	// friend's wreck pays, the single-shot bonus that a lost ship drops and the card that a unit drops; and the sfx
+	// manager with the stars' sound.
 	public static BonusManager BuildBonusManager()
 	{
 		GameObject goSfx = Inactive("SfxManager", null);
@@ -656,6 +693,7 @@ public static class Levels
 		BonusManager coManager = go.AddComponent<BonusManager>();
 		coManager.PointsPopupPrefab = Resources.Load<GameObject>("G5b/PointsPopup");
 		coManager.StarPrefab = StarBonus("Star", eBonusType.Star, goSfxStar);
+		coManager.Star2Prefab = StarBonus("Star2", eBonusType.Star2x, goSfxStar);
 		coManager.StarNoPointsPrefab = StarBonus("StarNoPoints", eBonusType.Star, goSfxStar);
 		coManager.Star2NoPointsPrefab = StarBonus("Star2NoPoints", eBonusType.Star2x, goSfxStar);
 		coManager.WeaponSingleShootPrefab = NewObject("BonusSingleShot", true);
@@ -1093,14 +1131,21 @@ public static class Levels
 		StageSummaryStatAnimBaseScore coBase = Child("BaseScore", coRoot).AddComponent<StageSummaryStatAnimBaseScore>();
 		coBase._TextBaseScore = Text("Score", coBase.transform);
 		coDialog._StatAnimBaseScore = coBase;
-		// no stage counts survivors, a lost ship was touched and the start's one wave of five never lifts the multiplier
-		// to its first level (no chain time): these four only hide
+		// no stage counts survivors, and the start's waves never lift the multiplier to its first level (no chain time):
+		// the survivors, accuracy and speed only hide
 		StageSummaryStatAnimSurvivors coSurvivors = Child("Survivors", coRoot).AddComponent<StageSummaryStatAnimSurvivors>();
 		coSurvivors._FadePerfect = FadeMove(Child("Perfect", coSurvivors.transform));
 		coDialog._StatAnimSurvivors = coSurvivors;
+		// a stage finished without a hit: its ring fills, with its sound, and the bonus shows
 		StageSummaryStatAnimUntouched coUntouched = Child("Untouched", coRoot).AddComponent<StageSummaryStatAnimUntouched>();
+		coUntouched.gameObject.AddComponent<AudioSource>();
 		coUntouched._Root = coUntouched.gameObject;
+		coUntouched._RootProgressRingNotMax = Child("RingNotMax", coUntouched.transform);
+		coUntouched._RootProgressRingMax = Child("RingMax", coUntouched.transform);
+		coUntouched._RendererProgressRing = Quad("Ring", coUntouched.transform);
+		coUntouched._RendererIcon = Quad("Icon", coUntouched.transform);
 		coUntouched._FadePerfect = FadeMove(Child("Perfect", coUntouched.transform));
+		coUntouched._TextPerfectExtraPoints = SoundText("ExtraPoints", coUntouched._FadePerfect.transform);
 		coDialog._StatAnimUntouched = coUntouched;
 		StageSummaryStatAnimAccuracy coAccuracy = Child("Accuracy", coRoot).AddComponent<StageSummaryStatAnimAccuracy>();
 		coAccuracy._MoveIn = Child("MoveIn", coAccuracy.transform).AddComponent<DialogMoveFromTo>();

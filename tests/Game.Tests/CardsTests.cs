@@ -123,8 +123,11 @@ public class CardsTests : System.IDisposable
 			Assert.Empty(Object.FindObjectsOfType<BonusCard>());
 			Assert.True(coManager.IsCardCollected);
 
-			// the boss drops no second card; its end completes the stage and shows the card
-			StageBuilder.MakeBoss(0).TakeDamage(1.0f, Vector3.zero);
+			// the boss ahead (its tower, then its body) drops no second card; its end completes the stage and shows the card
+			Boss coBoss = (Boss)Object.Instantiate(Levels.BuildBoss(Levels.Inactive("Prefabs", null).transform), coShip.Position + Vector3.forward * 5.0f, Quaternion.identity);
+			Engine.Step(0.05f);
+			coBoss.towerSlots[0].pivot.GetComponent<Enemy>().TakeDamage(10.0f);
+			coBoss.TakeDamage(100.0f);
 			Assert.Empty(Object.FindObjectsOfType<BonusCard>());
 			Assert.Equal(0, PlayerPrefsWrapper.GetIntSecure("CCard2", 0));
 			Engine.Run(2.0f, 0.05f);

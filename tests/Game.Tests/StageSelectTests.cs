@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -29,43 +30,56 @@ public class StageSelectTests
 		return coData;
 	}
 
-	// J11
+	// J11: from a fresh save, stage 1 is chosen in the selector and flown with the mouse firing: the ship's own fire
+	// destroys its wave, then its boss's tower and body; the stage is completed, its summary shown and passed, and back
+	// in the selector stage 2 is unlocked, and pressing it selects it.
 	[Fact]
 	public void CompletingAStageUnlocksTheNextOneInTheSelectorAndPressingItSelectsIt()
 	{
-		new GameObject("Localization").AddComponent<LocalizationManager>();
-		GameObject goManager = new GameObject("DialogManager");
-		goManager.SetActive(false);
-		DialogManager coManager = goManager.AddComponent<DialogManager>();
-		coManager._DialogPrefab = new GameObject[0];
-		coManager._DefaultAudioSource = goManager.AddComponent<AudioSource>();
-		goManager.SetActive(true);
+		List<string> killed = new List<string>();
+		Action<Enemy> onKilled = e => killed.Add(e.name);
+		Enemy.onKilledEvent += onKilled;
+		string strOut;
+		try
+		{
+			strOut = TestRun.Start(() =>
+			{
+				StartTests.Click(DialogManager.singleton.GetDialog("DialogMainMenu").GetDialogComponent("Btn_MainMenu_Start"));
+				Engine.Run(4.0f);
+				StartTests.PressKey(KeyCode.Return, 0.5f);
+				StartTests.PressKey(KeyCode.Return, 6.0f);
+				StartTests.PressKey(KeyCode.Return, 2.0f);
+				StartTests.PressKey(KeyCode.Return, 5.0f);
+				Engine.SetMousePosition(new Vector3(Screen.width * 0.5f, Screen.height * 0.2f, 0.0f));
+				Engine.SetMouseButton(0, true);
+				Engine.Step(1.0f / 60.0f);
+				Engine.SetMouseButton(0, false);
+				Engine.Run(28.0f);
+				Assert.Equal(new[] { "Enemy(Clone)", "Enemy(Clone)", "Enemy(Clone)", "Enemy(Clone)", "Enemy(Clone)", "Tower", "Boss(Clone)" }, killed);
+				Assert.Equal((int)StageDataConsole.EStageStatus.COMPLETED, PlayerPrefsWrapper.GetInt("Stage1Status", 0));
 
-		SetStageStatus(1, StageDataConsole.EStageStatus.COMPLETED);
-		SetStageStatus(2, StageDataConsole.EStageStatus.LOCKED);
+				StartTests.Click(DialogManager.singleton.GetDialog("DialogGamePanel").GetDialogComponent("BtnCollect"));
+				Engine.Run(1.6f);
+				StartTests.PressKey(KeyCode.Return, 0.1f);
+				Assert.True(DialogManager.singleton.IsDialogVisible("DialogSummaryStage"));
+				StartTests.PressKey(KeyCode.Return, 3.0f);
+				StartTests.PressKey(KeyCode.Return, 4.0f);
+				Assert.Equal("StageSelector", Application.loadedLevelName);
+				DialogSelectStageConsole coSelect = (DialogSelectStageConsole)DialogManager.singleton.GetDialog("DialogSelectStageConsole");
+				BtnSelectStageNormal coStage2 = (BtnSelectStageNormal)coSelect._BtnStages[1];
+				Assert.True(coStage2.IsPlayable);
+				Assert.True(coStage2._StageIcon._IconUnlocked.activeSelf);
+				coSelect.SetGamePadSetFocus(coStage2);
+				StartTests.PressKey(KeyCode.Return, 1.0f);
+				Assert.Equal(2, GameSettings.SelectedStage);
+			});
+		}
+		finally
+		{
+			Enemy.onKilledEvent -= onKilled;
+		}
 
-		GameObject goDialog = new GameObject("DialogSelectStageConsole");
-		goDialog.SetActive(false);
-		DialogSelectStageConsole coDialog = goDialog.AddComponent<DialogSelectStageConsole>();
-		coDialog._BtnStages = new BtnSelectStage[] { Levels.BuildStageButton(1, null), Levels.BuildStageButton(2, null) };
-		coDialog._Components = coDialog._BtnStages;
-		goDialog.SetActive(true);
-
-		coDialog.Visible = true;
-
-		BtnSelectStageNormal coStage2 = (BtnSelectStageNormal)coDialog._BtnStages[1];
-		Assert.True(coStage2.IsPlayable);
-		Assert.Equal(StageDataConsole.EStageStatus.UNLOCKED_NOT_SELECTED, coStage2._StageData.StageState);
-		Assert.True(coStage2._StageIcon._IconUnlocked.activeSelf);
-		Assert.False(coStage2._StageIcon._IconLocked.activeSelf);
-		Assert.Equal((int)StageDataConsole.EStageStatus.UNLOCKED_NOT_SELECTED, PlayerPrefsWrapper.GetInt("Stage2Status", 0));
-
-		coDialog.SetGamePadSetFocus(coStage2);
-		coDialog.EvGamePadButtonPressed(GamePad.EGamePadButton.ButtonEnter, 0);
-
-		Assert.Equal(2, GameSettings.SelectedStage);
-		Assert.Equal(GameSettings.EStageType.NORMAL, GameSettings.SelectedStageType);
-		Assert.Equal(StageDataConsole.EStageStatus.UNLOCKED, coStage2._StageData.StageState);
+		Assert.DoesNotContain("Exception", strOut);
 	}
 
 	// A stage stays locked while the previous one is not completed, and when it requires a purchase, whatever the progress.

@@ -52,13 +52,17 @@ public class StageTests
 		SaveGame.ResetSave();
 	}
 
-	// J19
+	// J19: the stage starts when the ship is sent in; its boss, once its tower is down, is killed and a second later the
+	// stage is completed; untouched, its summary counts the bonus.
 	[Fact]
 	public void TheStageStartsWhenTheShipIsSentInAndIsCompletedAfterTheBossIsKilled()
 	{
 		GameSettings.SelectedStageType = GameSettings.EStageType.NORMAL;
 		GameSettings.SelectedStage = 2;
 		Stage coStage = Levels.BuildStage();
+		Levels.BuildShip<Player>(Levels.BuildGameCamera(), Levels.BuildBulletPrefab(), 1.0f);
+		Levels.BuildBonusManager();
+		MakeFadeScreen();
 		List<string> events = new List<string>();
 		System.Action start = () => events.Add("start");
 		System.Action boss = () => events.Add("boss");
@@ -77,21 +81,38 @@ public class StageTests
 			Assert.True(coStage.isStarted());
 			Assert.True(coStage.isGameActive());
 
-			Boss coBoss = StageBuilder.MakeBoss(5000);
+			Boss coBoss = (Boss)Object.Instantiate(Levels.BuildBoss(Levels.Inactive("Prefabs", null).transform));
 			Engine.Step(0.1f);
 			int nCompleted = GameStatistics.StagesCompleted;
 
-			coBoss.TakeDamage(10.0f, Vector3.zero);
+			coBoss.towerSlots[0].pivot.GetComponent<Enemy>().TakeDamage(10.0f);
+			Assert.Equal(new[] { "start" }, events);
+			coBoss.TakeDamage(100.0f);
 			Assert.Equal(new[] { "start", "boss", "delayed" }, events);
 			Assert.True(coStage.isGameCompleted());
 			Assert.False(coStage.isGameActive());
-			Assert.Equal(5000, coStage.Points);
+			Assert.Equal(5500, coStage.Points);
 
 			Engine.Run(1.2f, 0.1f);
 			Assert.Equal(new[] { "start", "boss", "delayed", "completed" }, events);
 			Assert.Equal(nCompleted + 1, GameStatistics.StagesCompleted);
 			Assert.False(coStage.isGameOver());
 			Assert.Equal((int)StageDataConsole.EStageStatus.COMPLETED, PlayerPrefsWrapper.GetInt("Stage2Status", 0));
+
+			// as the game over shows it, once the fade screen hides: the summary's figures count up one after another, the
+			// untouched bonus too (its multiplier reads the missions, none here: their manager made at the start would
+			// fill them in; its hi-score the system manager's friends and sign-in)
+			new GameObject("MissionsManager").AddComponent<MissionsManager>()._Missions = new TMission[0];
+			new GameObject("SystemManager").AddComponent<SystemManager>();
+			DialogManager coManager = Levels.BuildDialogManager(Levels.BuildSummaryDialog(null));
+			Engine.Step(0.1f);
+			coManager.ShowDialog("DialogSummaryStage");
+			TSingleton<FadeScreen>.singleton.SetVisble(true);
+			TSingleton<FadeScreen>.singleton.Visible = false;
+			Engine.Run(10.0f);
+			DialogStageSummaryConsole coSummary = (DialogStageSummaryConsole)coManager.GetDialog("DialogSummaryStage");
+			Assert.Equal("+5000", ((StageSummaryStatAnimUntouched)coSummary._StatAnimUntouched)._TextPerfectExtraPoints.text);
+			Assert.Equal(5500 + 5000, coSummary._TotalScore.TotalScore);
 		}
 		finally
 		{
@@ -288,17 +309,14 @@ public class StageTests
 		coWave.EnemyPrefab = goPrefab;
 		coWave.gameObject.SetActive(true);
 		Wave coBossWave = Levels.BuildWave(1, 0);
-		GameObject goBoss = new GameObject("BossPrefab");
-		goBoss.SetActive(false);
-		goBoss.AddComponent<Boss>().health = 20.0f;		// drops a quarter of its health in stars as it is hit
-		coBossWave.EnemyPrefab = goBoss;
+		coBossWave.EnemyPrefab = Levels.BuildBoss(Levels.Inactive("Prefabs", null).transform).gameObject;
 		coBossWave.gameObject.SetActive(true);
 
 		StageBuilder.SendShipIn();
 		coStage.AddExtraStageStars(10);
 
 		Assert.Equal(6, coStage._Stats_UnitsTotal);			// the waves' 4 + 1 and the tower (the prefabs are no units)
-		Assert.Equal(4 * 2 + 5 + 3 + 10, coStage._Stats_StarsTotal);
+		Assert.Equal(4 * 2 + (20 + 16 / 4) + 3 + 10, coStage._Stats_StarsTotal);	// the boss also drops a quarter of its health in stars as it is hit
 
 		coTower.TakeDamage(5.0f);
 		coBossPart.TakeDamage(5.0f);

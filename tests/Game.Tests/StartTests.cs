@@ -101,7 +101,7 @@ public class StartTests
 			string.Join("|", strOut.Split('\n').Where(strLine => strLine.StartsWith("Loading level") || strLine.StartsWith("Dialog shown"))));
 	}
 
-	private static void Click(TDialogComponent coButton)
+	internal static void Click(TDialogComponent coButton)
 	{
 		Engine.SetMousePosition(DialogManager.singleton._Camera.WorldToScreenPoint(coButton.transform.position));
 		Engine.SetMouseButton(0, true);
@@ -110,7 +110,7 @@ public class StartTests
 		Engine.Step(1.0f / 60.0f);
 	}
 
-	private static void PressKey(KeyCode eKey, float fSeconds)
+	internal static void PressKey(KeyCode eKey, float fSeconds)
 	{
 		ConsoleDialogBuilder.PressKey(eKey);
 		Engine.Run(fSeconds);
