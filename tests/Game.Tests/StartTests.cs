@@ -94,7 +94,7 @@ public class StartTests
 	}
 
 	// Stage 1 from the stage selector: its difficulty (Enter, Enter), the fade's Next and the equip dialog's start.
-	private static void StartStage()
+	internal static void StartStage()
 	{
 		PressKey(KeyCode.Return, 0.5f);
 		PressKey(KeyCode.Return, 6.0f);
@@ -120,7 +120,7 @@ public class StartTests
 		Assert.Equal("StageSelector", Application.loadedLevelName);
 	}
 
-	private static void Click(TDialogComponent coButton)
+	internal static void Click(TDialogComponent coButton)
 	{
 		Engine.SetMousePosition(DialogManager.singleton._Camera.WorldToScreenPoint(coButton.transform.position));
 		Engine.SetMouseButton(0, true);
@@ -129,7 +129,7 @@ public class StartTests
 		Engine.Step(1.0f / 60.0f);
 	}
 
-	private static void PressKey(KeyCode eKey, float fSeconds)
+	internal static void PressKey(KeyCode eKey, float fSeconds)
 	{
 		ConsoleDialogBuilder.PressKey(eKey);
 		Engine.Run(fSeconds);
