@@ -607,6 +607,7 @@ public static class Levels
 		goFx.SetActive(true);
 
 		BuildMissionsManager();
+		BuildMusicManager();
 
 		// the wave 20 ahead: a unit every half second flies its path in, takes three hits, fires down the screen and drops
 		// a star
@@ -703,6 +704,19 @@ public static class Levels
 		coTower.speed = 0.0f;
 		coBoss.towerSlots = new Boss.TowerSlot[] { new Boss.TowerSlot { pivot = goTower.transform, stageIdx = 0 } };
 		return coBoss;
+	}
+
+	// The stage's music and its boss's theme (blank clips), the music faded in over a second to 0.8 of the music volume.
+	public static MusicManager BuildMusicManager()
+	{
+		GameObject go = Inactive("MusicManager", null);
+		go.AddComponent<AudioSource>();
+		MusicManager coMusic = go.AddComponent<MusicManager>();
+		coMusic._Music = new AudioClip();
+		coMusic._BossTheme = new AudioClip();
+		coMusic._Volume = 0.8f;
+		go.SetActive(true);
+		return coMusic;
 	}
 
 	// The stage, completed a second after its boss is killed.

@@ -13,26 +13,12 @@ public class MusicTests
 		GameSettings.SfxVolume = 1.0f;
 	}
 
-	private static MusicManager CreateMusicManager(AudioClip coMusic, AudioClip coBossTheme)
-	{
-		GameObject goMusic = new GameObject("MusicManager");
-		goMusic.SetActive(false);
-		goMusic.AddComponent<AudioSource>();
-		MusicManager coManager = goMusic.AddComponent<MusicManager>();
-		coManager._Music = coMusic;
-		coManager._BossTheme = coBossTheme;
-		coManager._Volume = 0.8f;
-		coManager._FadeInTime = 1.0f;
-		goMusic.SetActive(true);
-		return coManager;
-	}
-
 	// J06
 	[Fact]
 	public void J06_StageMusicFadesInAtTheMusicVolumeAndFollowsIt()
 	{
-		AudioClip coMusic = new AudioClip();
-		MusicManager coManager = CreateMusicManager(coMusic, null);
+		MusicManager coManager = Levels.BuildMusicManager();
+		AudioClip coMusic = coManager._Music;
 		AudioSource coAudio = coManager.audio;
 
 		Engine.Step(0.02f);
@@ -55,9 +41,9 @@ public class MusicTests
 	[Fact]
 	public void BossThemeComesAtOnceOrAfterTheMusicHasFadedOut()
 	{
-		AudioClip coMusic = new AudioClip();
-		AudioClip coBoss = new AudioClip();
-		MusicManager coManager = CreateMusicManager(coMusic, coBoss);
+		MusicManager coManager = Levels.BuildMusicManager();
+		AudioClip coMusic = coManager._Music;
+		AudioClip coBoss = coManager._BossTheme;
 		AudioSource coAudio = coManager.audio;
 		Engine.Run(1.2f, 0.1f);
 
