@@ -140,6 +140,7 @@ public class StageSelectTests
 		Assert.True(MissionsManager.singleton.AllMissionCompleted);
 		string strLast = MissionsManager.GetNameForMission(1, 3, EGameDifficulty.Default, GameSettings.EStageType.NORMAL);
 		Assert.Equal((int)StageDataConsole.MissionsData.EState.JUST_COMPLETED, PlayerPrefsWrapper.GetInt(strLast, 0));
+		Assert.False(MakeStageData(1).IsDifficultyUnlocked(EGameDifficulty.Hard));		// not before the medals are shown
 
 		// the selector, with the texts and the cards that the start keeps for it
 		Engine.RegisterLevel("StageSelector", () =>
