@@ -28,13 +28,22 @@ internal static class TestRun
 	{
 		Program.RegisterLevels();
 		SaveGame.IsIntroPlayed = true;
+		return Log(() =>
+		{
+			Application.LoadLevel(0);
+			Engine.Run(8.0f);
+			play();
+		});
+	}
+
+	// What the game printed while it played.
+	internal static string Log(Action play)
+	{
 		StringWriter coOut = new StringWriter();
 		TextWriter coConsole = System.Console.Out;
 		System.Console.SetOut(coOut);
 		try
 		{
-			Application.LoadLevel(0);
-			Engine.Run(8.0f);
 			play();
 		}
 		finally

@@ -144,25 +144,35 @@ public class EnemyTests
 		}
 	}
 
-	// A boss's body takes no hits while its towers stand; a tower destroyed is gone at once, and the body takes the hits.
+	// A boss's body takes no hits while its towers stand; a tower that the ship rams down is gone at once, with nothing
+	// logged, and the body takes the hits.
 	[Fact]
 	public void ADestroyedTowerIsGoneAndTheBossTakesTheHits()
 	{
 		Levels.BuildStage();
+		Levels.BuildBonusManager();
+		Player coShip = Levels.BuildShip<Player>(Levels.BuildGameCamera(), Levels.BuildBulletPrefab(), 1.0f);
 		StageBuilder.SendShipIn();
-		Boss coBoss = StageBuilder.MakeBoss(100);
-		Enemy coTower = StageBuilder.MakeEnemy<Enemy>(1.0f, 10);
-		coTower.transform.parent = coBoss.transform;
-		coBoss.towerSlots = new Boss.TowerSlot[] { new Boss.TowerSlot { pivot = coTower.transform } };
+		Engine.Run(3.0f, 0.05f);
+		Boss coBoss = (Boss)Object.Instantiate(Levels.BuildBoss(Levels.Inactive("Prefabs", null).transform));
+		Enemy coTower = coBoss.towerSlots[0].pivot.GetComponent<Enemy>();
 		List<Enemy> destroyed = new List<Enemy>();
 		coTower.EventEnemyDestroyed += e => destroyed.Add(e);
-		Engine.Step(0.1f);
+		Engine.Step(0.05f);
 		Assert.False(coBoss.rigidbody.detectCollisions);
 
-		coTower.TakeDamage(1.0f);
+		string strLog = TestRun.Log(() =>
+		{
+			for (int i = 0; i < 10 && destroyed.Count == 0; ++i)
+			{
+				coBoss.transform.position = coShip.Position;
+				Engine.Step(0.05f);
+			}
+		});
 		Assert.Equal(new[] { coTower }, destroyed);
 		Assert.True(coBoss.rigidbody.detectCollisions);
-		Engine.Step(0.1f);
+		Assert.DoesNotContain("Exception", strLog);
+		Engine.Step(0.05f);
 		Assert.True(coTower == null);
 	}
 

@@ -565,7 +565,7 @@ public class Player : MonoBehaviour
 	{
 		if (m_EnemiesToRam != null)
 		{
-			foreach (Enemy coEnemy in m_EnemiesToRam)
+			foreach (Enemy coEnemy in m_EnemiesToRam.ToArray())
 			{
 				if (coEnemy != null)
 				{
