@@ -412,6 +412,7 @@ public static class Levels
 	public static void BuildStageSelector()
 	{
 		BuildGlobalGameData();
+		BuildMissionsManager();
 		new GameObject("UpgradeManager").AddComponent<UpgradeManager>();
 
 		Transform coPrefabs = Inactive("Prefabs", null).transform;
@@ -490,11 +491,13 @@ public static class Levels
 		}
 	}
 
-	// The difficulty dialog: Default, Hard, Insane and Nightmare, and the selected stage's data.
+	// The difficulty dialog: Default, Hard, Insane and Nightmare, each with a medal dot for each of its missions, and the
+	// selected stage's data, its panel and the difficulties' icons.
 	public static DialogSelectDifficultyConsole BuildDifficultyDialog(Transform coParent)
 	{
 		DialogSelectDifficultyConsole coDialog = Dialog<DialogSelectDifficultyConsole>("DialogSelectDifficultyConsole", coParent);
 		coDialog._StageData = Child("StageData", coDialog.transform).AddComponent<StageDataNormalConsole>();
+		Material[] vDots = { Blank("DotCompleted"), Blank("DotCompletedNotSelected"), Blank("DotNotCompleted"), Blank("DotNotCompletedNotSelected") };
 		string[] vNames = { "Btn_Default", "Btn_Hard", "Btn_Insane", "Btn_Nightmare" };
 		coDialog._BtnDifficulties = new BtnSelectDifficulty[vNames.Length];
 		for (int i = 0; i < vNames.Length; ++i)
@@ -502,9 +505,50 @@ public static class Levels
 			BtnSelectDifficulty coBtn = Child(vNames[i], coDialog.transform).AddComponent<BtnSelectDifficulty>();
 			coBtn._Name = coBtn.gameObject.AddComponent<TextMesh>();
 			coBtn._FadeMedalsDots = Fade(Child("Medals", coBtn.transform));
-			coBtn._DotsMedals = new BtnSelectDifficulty.MedalDotsData[0];
+			coBtn._DotsMedals = new BtnSelectDifficulty.MedalDotsData[4];
+			for (int m = 0; m < coBtn._DotsMedals.Length; ++m)
+			{
+				coBtn._DotsMedals[m] = new BtnSelectDifficulty.MedalDotsData { _Renderer = Quad("Dot" + m, coBtn._FadeMedalsDots.transform),
+					_MaterialDotCompleted = vDots[0], _MaterialDotCompletedNotSelected = vDots[1], _MaterialDotNotCompleted = vDots[2], _MaterialDotNotCompletedNotSelected = vDots[3] };
+			}
 			coDialog._BtnDifficulties[i] = coBtn;
 		}
+
+		// the panel: the stage's name and hi-score and, for each difficulty, its four missions (the focused one's shown), each
+		// with its description and its icon
+		DialogDifficultyPanel coPanel = Child("Panel", coDialog.transform).AddComponent<DialogDifficultyPanel>();
+		coPanel._TextSelectedStage = Text("Stage", coPanel.transform);
+		coPanel._TextStageHiScore = Text("HiScore", coPanel.transform);
+		coPanel._DefaultIconNotCompleted = Blank("MissionNotCompleted");
+		for (int d = 0; d < coPanel._Missions.Length; ++d)
+		{
+			DialogDifficultyPanel.MissionsData coMissions = new DialogDifficultyPanel.MissionsData();
+			coMissions._Fade = Hidden(Child("Missions" + d, coPanel.transform));
+			for (int m = 0; m < coMissions._Missions.Length; ++m)
+			{
+				coMissions._Missions[m] = new DialogDifficultyPanel.MissionSettings { _Icon = Quad("Icon" + m, coMissions._Fade.transform),
+					_MissionDescription = Text("Description" + m, coMissions._Fade.transform) };
+			}
+			coPanel._Missions[d] = coMissions;
+		}
+		coDialog._DifficultyPanel = coPanel;
+
+		// the difficulties' icons in a row, the focused one moved to the middle: its points and stars multipliers, its info and
+		// the dot of its missions
+		DialogDifficultyIconMover coIcons = Child("Icons", coDialog.transform).AddComponent<DialogDifficultyIconMover>();
+		coIcons._MaterialSelectedCompleted = vDots[0];
+		coIcons._MaterialNotSelectedCompleted = vDots[1];
+		coIcons._MaterialSelectedNotCompleted = vDots[2];
+		coIcons._MaterialNotSelectedNotCompleted = vDots[3];
+		coIcons._Icons = new DialogDifficultyIconMover.DifficultyData[vNames.Length];
+		for (int d = 0; d < coIcons._Icons.Length; ++d)
+		{
+			Transform coIcon = Child("Icon" + d, coIcons.transform).transform;
+			coIcon.localPosition = new Vector3(2.0f * d, 0.0f, 0.0f);
+			coIcons._Icons[d] = new DialogDifficultyIconMover.DifficultyData { _Root = coIcon, _TextPtsMultiplier = Text("Points", coIcon),
+				_TextStarsMultiplier = Text("Stars", coIcon), _Dot = Quad("Dot", coIcon), _InfoInOut = Fade(Child("Info", coIcon)) };
+		}
+		coDialog._DifficultyIconMover = coIcons;
 		coDialog._Components = coDialog._BtnDifficulties;
 		PadRow(coDialog._Components);
 		coDialog.gameObject.SetActive(true);
@@ -667,7 +711,7 @@ public static class Levels
 		for (int i = 0; i < vMissions.Length; ++i)
 		{
 			vMissions[i]._TextDescriptionID = vTexts[i];
-			vMissions[i]._MaterialIconMissionCompleted = new Material(Shader.Find("Unlit/Transparent"));
+			vMissions[i]._MaterialIconMissionCompleted = Blank(vTexts[i]);
 		}
 		coMissions._GameMissions = new MissionsManager.LevelMissionsContainer[GlobalGameData.TOTAL_NUM_STAGES];
 		for (int i = 0; i < coMissions._GameMissions.Length; ++i)
@@ -1302,7 +1346,7 @@ public static class Levels
 	}
 
 	// The game's data: the difficulty levels and the stages' settings.
-	static GlobalGameData BuildGlobalGameData()
+	public static GlobalGameData BuildGlobalGameData()
 	{
 		GlobalGameData coData = new GameObject("GlobalGameData").AddComponent<GlobalGameData>();
 		coData.difficultyNormal = new DifficultyLevel();
@@ -1511,6 +1555,14 @@ public static class Levels
 		TextMesh coText = Text(strName, coParent);
 		coText.gameObject.AddComponent<AudioSource>();
 		return coText;
+	}
+
+	// A material of blank art, named for what it shows.
+	static Material Blank(string strName)
+	{
+		Material coMaterial = new Material(Shader.Find("Unlit/Transparent"));
+		coMaterial.name = strName;
+		return coMaterial;
 	}
 
 	// A part drawn by a renderer (blank).

@@ -158,10 +158,13 @@ public class CardsTests : System.IDisposable
 		return coManager;
 	}
 
-	// Stage 1's difficulty dialog, its "Default" in focus (Enter starts the stage), and the fade screen that loads it.
+	// Stage 1's difficulty dialog, its "Default" in focus (Enter starts the stage), the missions and multipliers it shows
+	// and the fade screen that loads it.
 	private static DialogSelectDifficultyConsole MakeDifficultyDialog()
 	{
 		StageTests.MakeFadeScreen();
+		Levels.BuildMissionsManager();
+		Levels.BuildGlobalGameData();
 		DialogSelectDifficultyConsole coDialog = Levels.BuildDifficultyDialog(null);
 		coDialog.Visible = true;
 		return coDialog;

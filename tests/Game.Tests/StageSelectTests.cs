@@ -116,7 +116,8 @@ public class StageSelectTests
 	}
 
 	// Stage 1 won with its four missions (no hit, no human left behind, its unit's star collected and its units destroyed):
-	// back in the selector the stage shows as completed with its four medals, each shown once, and then Hard is unlocked.
+	// back in the selector the stage shows as completed with its four medals, each shown once, and then Hard is unlocked;
+	// its difficulty dialog shows the four missions won and Hard's multipliers.
 	[Fact]
 	public void MissionsGiveMedalsAndUnlockTheNextDifficultyOnceAllAreShown()
 	{
@@ -142,10 +143,11 @@ public class StageSelectTests
 		Assert.Equal((int)StageDataConsole.MissionsData.EState.JUST_COMPLETED, PlayerPrefsWrapper.GetInt(strLast, 0));
 		Assert.False(MakeStageData(1).IsDifficultyUnlocked(EGameDifficulty.Hard));		// not before the medals are shown
 
-		// the selector, with the texts and the cards that the start keeps for it
+		// the selector, with the texts, the input and the cards that the start keeps for it
 		Engine.RegisterLevel("StageSelector", () =>
 		{
 			new GameObject("LocalizationManager").AddComponent<LocalizationManager>();
+			new GameObject("GameInput").AddComponent<GameInput>();
 			Levels.BuildCardsManager();
 			Levels.BuildStageSelector();
 		});
@@ -161,6 +163,25 @@ public class StageSelectTests
 		Assert.True(coStage._StageData.IsDifficultyUnlocked(EGameDifficulty.Hard));
 		Assert.True(coStage._StageIcon._IconMissions._Difficulties[(int)EGameDifficulty.Hard].activeSelf);
 		Assert.False(coStage._StageData.IsDifficultyUnlocked(EGameDifficulty.Insane));
+
+		// its difficulty dialog: the stage, Default's four missions won, the medals on its points multiplier, Hard shown
+		coSelect.SetGamePadSetFocus(coStage);
+		StartTests.PressKey(KeyCode.Return, 1.0f);
+		DialogSelectDifficultyConsole coDifficulty = (DialogSelectDifficultyConsole)DialogManager.singleton.GetDialog("DialogSelectDifficultyConsole");
+		Assert.Equal("Stage 01", coDifficulty._DifficultyPanel._TextSelectedStage.text);
+		DialogDifficultyPanel.MissionSettings[] vMissions = coDifficulty._DifficultyPanel._Missions[(int)EGameDifficulty.Default]._Missions;
+		Assert.Equal(new[] { "Take no damage", "Rescue every human", "Collect 90% of the stars", "Destroy 90% of the units" },
+			Array.ConvertAll(vMissions, m => m._MissionDescription.text));
+		Assert.Equal(new[] { "ID_MISSION_NO_DAMAGE (Instance)", "ID_MISSION_ALL_HUMANS (Instance)", "ID_MISSION_STARS (Instance)", "ID_MISSION_UNITS (Instance)" },
+			Array.ConvertAll(vMissions, m => m._Icon.sharedMaterial.name));
+		DialogDifficultyIconMover.DifficultyData[] vIcons = coDifficulty._DifficultyIconMover._Icons;
+		Assert.Equal("x5", vIcons[(int)EGameDifficulty.Default]._TextPtsMultiplier.text);
+		Assert.True(vIcons[(int)EGameDifficulty.Default]._Dot.enabled);
+		Assert.True(vIcons[(int)EGameDifficulty.Hard]._Root.gameObject.activeSelf);
+		Assert.Equal("x6", vIcons[(int)EGameDifficulty.Hard]._TextPtsMultiplier.text);
+		Assert.False(vIcons[(int)EGameDifficulty.Insane]._Root.gameObject.activeSelf);
+		Assert.Equal(new[] { "DotCompleted", "DotNotCompletedNotSelected" }, Array.ConvertAll(new[] { EGameDifficulty.Default, EGameDifficulty.Hard },
+			d => coDifficulty._BtnDifficulties[(int)d]._DotsMedals[3]._Renderer.sharedMaterial.name));
 	}
 
 	[Fact]
