@@ -5,6 +5,8 @@ using UnityEngine;
 public static class Levels
 {
 	public const int DialogLayer = 8;
+	// the distance between two stages on the stage selector's map
+	const float StageSpacing = 2.0f;
 
 	// The first level: the splash (TitleScreen) and the managers that it and the next levels use. The sign-in, statistics,
 	// server's features, news and the cards are on (or under) the system manager's object, which is kept across levels.
@@ -417,10 +419,18 @@ public static class Levels
 
 		Transform coPrefabs = Inactive("Prefabs", null).transform;
 		DialogSelectStageConsole coSelect = Dialog<DialogSelectStageConsole>("DialogSelectStageConsole", coPrefabs);
-		GameObject goHomeBase = Child("HomeBase", coSelect.transform);
+		// the map: the home base and the stages in a row, each at its icon's place, moved by the mover (and dragged over
+		// its strip) so that the focused one comes to the middle
+		StagesMover coMover = Child("StagesMover", coSelect.transform).AddComponent<StagesMover>();
+		coMover.gameObject.AddComponent<BoxCollider>().size = new Vector3(100.0f, 2.0f, 0.1f);
+		coMover._Root = Child("Map", coSelect.transform).transform;
+		coMover._MinMaxPosX = new Vector2(-StageSpacing * GlobalGameData.TOTAL_NUM_STAGES, 0.0f);
+		coSelect._StagesMover = coMover;
+		GameObject goHomeBase = Child("HomeBase", coMover._Root);
 		coSelect._BtnHomeBase = goHomeBase.AddComponent<BtnSelectHomeBase>();
 		StageButton(coSelect._BtnHomeBase);
 		coSelect._BtnHomeBase._StageIcon = Child("Icon", goHomeBase.transform).AddComponent<StageIconHomeBase>();
+		Place(coSelect._BtnHomeBase, coSelect._BtnHomeBase._StageIcon, 0.0f);
 		coSelect._BtnHomeBase._TextCurrentNumStarts = Text("Stars", goHomeBase.transform);
 		coSelect._BtnHomeBase._IconStar = Quad("Star", goHomeBase.transform).transform;
 		coSelect._BtnHomeBase._TutFxPressBtnX = Child("TutFxPressBtnX", goHomeBase.transform);
@@ -428,12 +438,15 @@ public static class Levels
 		coSelect._BtnStages = new BtnSelectStage[GlobalGameData.TOTAL_NUM_STAGES];
 		for (int i = 0; i < coSelect._BtnStages.Length; ++i)
 		{
-			coSelect._BtnStages[i] = BuildStageButton(i + 1, coSelect.transform);
+			coSelect._BtnStages[i] = BuildStageButton(i + 1, coMover._Root);
 		}
-		coSelect._Components = new TDialogComponent[coSelect._BtnStages.Length + 1];
-		coSelect._Components[0] = coSelect._BtnHomeBase;
-		coSelect._BtnStages.CopyTo(coSelect._Components, 1);
-		PadRow(coSelect._Components);
+		TDialogComponent[] vRow = new TDialogComponent[coSelect._BtnStages.Length + 1];
+		vRow[0] = coSelect._BtnHomeBase;
+		coSelect._BtnStages.CopyTo(vRow, 1);
+		PadRow(vRow);
+		coSelect._Components = new TDialogComponent[vRow.Length + 1];
+		vRow.CopyTo(coSelect._Components, 0);
+		coSelect._Components[vRow.Length] = coMover;
 		coSelect.gameObject.SetActive(true);
 
 		BuildDialogManager(coSelect, BuildDifficultyDialog(coPrefabs), BuildUpgradeShopDialog(coPrefabs));
@@ -449,6 +462,7 @@ public static class Levels
 		coBtn._HiScore = Text("HiScore", go.transform);
 		coBtn._StageData = Child("Data", go.transform).AddComponent<StageDataNormalConsole>();
 		coBtn._StageIcon = Child("Icon", go.transform).AddComponent<StageIconNormal>();
+		Place(coBtn, coBtn._StageIcon, StageSpacing * nStageNr);
 		coBtn._StageIcon._IconLocked = Child("Locked", coBtn._StageIcon.transform);
 		coBtn._StageIcon._IconUnlocked = Child("Unlocked", coBtn._StageIcon.transform);
 		coBtn._StageIcon._IconCompleted = Child("Completed", coBtn._StageIcon.transform);
@@ -467,11 +481,17 @@ public static class Levels
 		return coBtn;
 	}
 
-	// What every button of the stage selector has: its collider, name and the gamepad's hints, aligned.
+	// A stage button's place on the map: its icon there, its click taken over the icon only.
+	static void Place(BtnSelectStage coBtn, Component coIcon, float fX)
+	{
+		coIcon.transform.localPosition = new Vector3(fX, 0.0f, 0.0f);
+		coBtn.gameObject.AddComponent<BoxCollider>().center = coIcon.transform.localPosition;
+	}
+
+	// What every button of the stage selector has: its name and the gamepad's hints, aligned.
 	static void StageButton(BtnSelectStage coBtn)
 	{
 		Transform coRoot = coBtn.transform;
-		coBtn.gameObject.AddComponent<BoxCollider>();
 		coBtn._Name = Text("Name", coRoot);
 		Border(coBtn);
 		coBtn._BtnA = Child("BtnA", coRoot).AddComponent<DialogGamePadButton>();
@@ -491,11 +511,13 @@ public static class Levels
 		}
 	}
 
-	// The difficulty dialog: Default, Hard, Insane and Nightmare, each with a medal dot for each of its missions, and the
-	// selected stage's data, its panel and the difficulties' icons.
+	// The difficulty dialog, hidden until a stage is chosen: Default, Hard, Insane and Nightmare in a row, each with its
+	// collider and a medal dot for each of its missions, and the selected stage's data, its panel and the difficulties'
+	// icons.
 	public static DialogSelectDifficultyConsole BuildDifficultyDialog(Transform coParent)
 	{
 		DialogSelectDifficultyConsole coDialog = Dialog<DialogSelectDifficultyConsole>("DialogSelectDifficultyConsole", coParent);
+		coDialog._DialogInOut = Hidden(coDialog.gameObject);
 		coDialog._StageData = Child("StageData", coDialog.transform).AddComponent<StageDataNormalConsole>();
 		Material[] vDots = { Blank("DotCompleted"), Blank("DotCompletedNotSelected"), Blank("DotNotCompleted"), Blank("DotNotCompletedNotSelected") };
 		string[] vNames = { "Btn_Default", "Btn_Hard", "Btn_Insane", "Btn_Nightmare" };
@@ -503,6 +525,8 @@ public static class Levels
 		for (int i = 0; i < vNames.Length; ++i)
 		{
 			BtnSelectDifficulty coBtn = Child(vNames[i], coDialog.transform).AddComponent<BtnSelectDifficulty>();
+			coBtn.transform.localPosition = new Vector3(2.0f * i - 3.0f, -2.0f, 0.0f);
+			coBtn.gameObject.AddComponent<BoxCollider>().size = new Vector3(1.0f, 1.0f, 0.1f);
 			coBtn._Name = coBtn.gameObject.AddComponent<TextMesh>();
 			coBtn._FadeMedalsDots = Fade(Child("Medals", coBtn.transform));
 			coBtn._DotsMedals = new BtnSelectDifficulty.MedalDotsData[4];
@@ -596,10 +620,11 @@ public static class Levels
 		return coShop;
 	}
 
-	// An upgrade's button in the hangar: its price, name, background, slots and the ship's part that it upgrades.
+	// An upgrade's button in the hangar: its collider, price, name, background, slots and the ship's part that it upgrades.
 	static BtnBuyUpgrade UpgradeButton(string strName, Transform coParent)
 	{
 		GameObject go = Child(strName, coParent);
+		go.AddComponent<BoxCollider>().size = new Vector3(1.0f, 1.0f, 0.1f);
 		BtnBuyUpgrade coBtn = go.AddComponent<BtnBuyUpgrade>();
 		coBtn._UpgradeData = go.AddComponent<UpgradeData>();
 		coBtn._UpgradeData._EquipmentPrice = go.AddComponent<ShipEqipmentPrice>();
@@ -1031,12 +1056,12 @@ public static class Levels
 	}
 
 	// The in-game panel: the multiplier and time bomb bars, the stars, a set of power-up buttons on each side of the
-	// ship, the fire rate, the missions' icons and the pause and next buttons.
+	// ship, the fire rate, the missions' icons and the pause and next buttons, the next one hidden until the game ends.
 	static DialogGamePanel BuildGamePanel(Transform coParent)
 	{
 		DialogGamePanel coPanel = Dialog<DialogGamePanel>("DialogGamePanel", coParent);
 		Transform coRoot = coPanel.transform;
-		coPanel._BtnNext = Child("BtnCollect", coRoot).AddComponent<TButton>();
+		coPanel._BtnNext = Inactive("BtnCollect", coRoot).AddComponent<TButton>();
 		coPanel._BtnNext.gameObject.AddComponent<BoxCollider>();
 		coPanel._BtnPause = Child("BtnPause", coRoot).AddComponent<TButton>();
 		coPanel._IconBtnNext = Hidden(Child("IconBtnNext", coRoot));
@@ -1116,8 +1141,8 @@ public static class Levels
 		return coIcon;
 	}
 
-	// The equip dialog: the start button and the three power-ups (shield, laser, megabomb, 30/40/50 stars each) on its
-	// mover, and the power-ups' demos.
+	// The equip dialog: the start button and the three power-ups (shield, laser, megabomb, 30/40/50 stars each), each with
+	// its collider, on its mover, and the power-ups' demos.
 	public static DialogEquipShip BuildEquipDialog(Transform coParent)
 	{
 		DialogEquipShip coDialog = Dialog<DialogEquipShip>("DialogEquipShip", coParent);
@@ -1125,6 +1150,7 @@ public static class Levels
 		coDialog.gameObject.AddComponent<AudioSource>();
 		coDialog._ButtonsMover = Mover("Buttons", coRoot);
 		GameObject goStart = Child("Btn_Start", coRoot);
+		goStart.AddComponent<BoxCollider>().size = new Vector3(1.0f, 1.0f, 0.1f);
 		coDialog._BtnStart = goStart.AddComponent<BtnSelectEquipStart>();
 		coDialog._BtnStart._Name = goStart.AddComponent<TextMesh>();
 		Border(coDialog._BtnStart);
@@ -1150,10 +1176,11 @@ public static class Levels
 		return coDialog;
 	}
 
-	// A power-up's button: its slots, name, price with its star, "MAX", lock, the bar under it and the confirm hint.
+	// A power-up's button: its collider, slots, name, price with its star, "MAX", lock, the bar under it and the confirm hint.
 	public static BtnBuyPowerUp PowerUp(string strName, Transform coParent)
 	{
 		GameObject go = Inactive(strName, coParent);
+		go.AddComponent<BoxCollider>().size = new Vector3(1.0f, 1.0f, 0.1f);
 		BtnBuyPowerUp coBtn = go.AddComponent<BtnBuyPowerUp>();
 		coBtn._PriceData = go.AddComponent<ShipEqipmentPrice>();
 		coBtn._PriceData._InterpolateValues = false;
@@ -1417,7 +1444,7 @@ public static class Levels
 	}
 
 	// A level's GUI camera and the dialog manager over it, which makes the level's dialogs from their prefabs, 10 units
-	// in front of the camera.
+	// in front of the camera, each a little in front of the ones before it, so that a click goes to the one on top.
 	public static DialogManager BuildDialogManager(params TDialog[] vPrefabs)
 	{
 		GUICamera coGUICamera = BuildGUICamera();
@@ -1431,18 +1458,19 @@ public static class Levels
 		for (int i = 0; i < vPrefabs.Length; ++i)
 		{
 			coManager._DialogPrefab[i] = vPrefabs[i].gameObject;
-			vPrefabs[i].transform.position = new Vector3(0.0f, 0.0f, 10.0f);
+			vPrefabs[i].transform.position = new Vector3(0.0f, 0.0f, 10.0f - 0.1f * i);
 		}
 		goManager.SetActive(true);
 		return coManager;
 	}
 
-	// A level's GUI camera, at the origin looking along +z.
+	// A level's GUI camera, orthographic (the GUICamera gives its size), at the origin looking along +z.
 	public static GUICamera BuildGUICamera()
 	{
 		GameObject goCamera = Inactive("GUICamera", null);
 		GUICamera coGUICamera = goCamera.AddComponent<GUICamera>();
 		coGUICamera._GUICamera = goCamera.AddComponent<Camera>();
+		coGUICamera._GUICamera.orthographic = true;
 		goCamera.SetActive(true);
 		return coGUICamera;
 	}

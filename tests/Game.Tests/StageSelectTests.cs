@@ -32,8 +32,9 @@ public class StageSelectTests
 
 	// J11: from a fresh save, stage 1 is chosen in the selector and flown with the mouse firing: the ship's own fire
 	// destroys its wave, then its boss's tower and body; the stage is completed, its summary shown with the missions won
-	// and passed, and back in the selector stage 1 shows completed with its medals, stage 2 is unlocked, and pressing it
-	// selects it.
+	// and passed, and back in the selector stage 1 shows completed with its medals, stage 2 is unlocked, and a click on it
+	// selects it and opens its difficulty dialog, whose Default loads it; a click passes the fade screen, and one on the
+	// equip dialog's Start starts the flight.
 	[Fact]
 	public void CompletingAStageUnlocksTheNextOneInTheSelectorAndPressingItSelectsIt()
 	{
@@ -73,9 +74,21 @@ public class StageSelectTests
 				BtnSelectStageNormal coStage2 = (BtnSelectStageNormal)coSelect._BtnStages[1];
 				Assert.True(coStage2.IsPlayable);
 				Assert.True(coStage2._StageIcon._IconUnlocked.activeSelf);
-				coSelect.SetGamePadSetFocus(coStage2);
-				StartTests.PressKey(KeyCode.Return, 1.0f);
+				StartTests.Click(coStage2._StageIcon);
+				Engine.Run(1.0f);
 				Assert.Equal(2, GameSettings.SelectedStage);
+				Assert.True(DialogManager.singleton.IsDialogVisible("DialogSelectDifficultyConsole"));
+				Assert.False(DialogManager.singleton.IsDialogVisible("DialogUpgradeShopConsole"));
+				StartTests.Click(DialogManager.singleton.GetDialog("DialogSelectDifficultyConsole").GetDialogComponent("Btn_Default"));
+				Engine.Run(4.0f);
+				Assert.Equal("Stage_2", Application.loadedLevelName);
+				Engine.SetMouseButton(0, true);
+				Engine.Step(1.0f / 60.0f);
+				Engine.SetMouseButton(0, false);
+				Engine.Run(2.0f);
+				StartTests.Click(DialogManager.singleton.GetDialog("DialogEquipShip").GetDialogComponent("Btn_Start"));
+				Engine.Run(5.0f);
+				Assert.True(Player.singleton.IsFlying);
 			});
 		}
 		finally

@@ -120,7 +120,7 @@ public class StartTests
 		Assert.Equal("StageSelector", Application.loadedLevelName);
 	}
 
-	internal static void Click(TDialogComponent coButton)
+	internal static void Click(Component coButton)
 	{
 		Engine.SetMousePosition(DialogManager.singleton._Camera.WorldToScreenPoint(coButton.transform.position));
 		Engine.SetMouseButton(0, true);

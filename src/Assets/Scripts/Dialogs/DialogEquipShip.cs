@@ -182,8 +182,20 @@ public class DialogEquipShip : TDialog
     //==========================================================================================
     public override void EvGamePadButtonPressed(GamePad.EGamePadButton eButton, int nGamePadId) {
         base.EvGamePadButtonPressed(eButton, nGamePadId);
-        if(eButton == GamePad.EGamePadButton.ButtonEnter && (nGamePadId == GameInput.DefaultGamePadID)) {
-            switch(_ButtonsMover.SelectedButton.Name) {
+        if(eButton == GamePad.EGamePadButton.ButtonEnter && (nGamePadId == GameInput.DefaultGamePadID))
+            EvButtonPressed(_ButtonsMover.SelectedButton.Name);
+    }
+
+    //==========================================================================================
+    protected override void ButtonPressed(TDialogComponent coDialogComponent, int nTouchID, Camera coCamera) {
+        // a click; the pad's Enter comes here with no camera, and is taken above
+        if(coCamera != null)
+            EvButtonPressed(coDialogComponent.name);
+    }
+
+    //==========================================================================================
+    void EvButtonPressed(string strButtonName) {
+            switch(strButtonName) {
                 case "Btn_Laser":
                     EvBtnBuyLaserEnergyPressed();
                     break;
@@ -197,7 +209,6 @@ public class DialogEquipShip : TDialog
                     EvEndFadingToGame();
                     break;
             }
-        }
     }
 
     //==========================================================================================
