@@ -526,7 +526,7 @@ public static class Levels
 		{
 			BtnSelectDifficulty coBtn = Child(vNames[i], coDialog.transform).AddComponent<BtnSelectDifficulty>();
 			coBtn.transform.localPosition = new Vector3(2.0f * i - 3.0f, -2.0f, 0.0f);
-			coBtn.gameObject.AddComponent<BoxCollider>().size = new Vector3(1.0f, 1.0f, 0.1f);
+			ButtonCollider(coBtn.gameObject);
 			coBtn._Name = coBtn.gameObject.AddComponent<TextMesh>();
 			coBtn._FadeMedalsDots = Fade(Child("Medals", coBtn.transform));
 			coBtn._DotsMedals = new BtnSelectDifficulty.MedalDotsData[4];
@@ -624,7 +624,7 @@ public static class Levels
 	static BtnBuyUpgrade UpgradeButton(string strName, Transform coParent)
 	{
 		GameObject go = Child(strName, coParent);
-		go.AddComponent<BoxCollider>().size = new Vector3(1.0f, 1.0f, 0.1f);
+		ButtonCollider(go);
 		BtnBuyUpgrade coBtn = go.AddComponent<BtnBuyUpgrade>();
 		coBtn._UpgradeData = go.AddComponent<UpgradeData>();
 		coBtn._UpgradeData._EquipmentPrice = go.AddComponent<ShipEqipmentPrice>();
@@ -1150,7 +1150,7 @@ public static class Levels
 		coDialog.gameObject.AddComponent<AudioSource>();
 		coDialog._ButtonsMover = Mover("Buttons", coRoot);
 		GameObject goStart = Child("Btn_Start", coRoot);
-		goStart.AddComponent<BoxCollider>().size = new Vector3(1.0f, 1.0f, 0.1f);
+		ButtonCollider(goStart);
 		coDialog._BtnStart = goStart.AddComponent<BtnSelectEquipStart>();
 		coDialog._BtnStart._Name = goStart.AddComponent<TextMesh>();
 		Border(coDialog._BtnStart);
@@ -1180,7 +1180,7 @@ public static class Levels
 	public static BtnBuyPowerUp PowerUp(string strName, Transform coParent)
 	{
 		GameObject go = Inactive(strName, coParent);
-		go.AddComponent<BoxCollider>().size = new Vector3(1.0f, 1.0f, 0.1f);
+		ButtonCollider(go);
 		BtnBuyPowerUp coBtn = go.AddComponent<BtnBuyPowerUp>();
 		coBtn._PriceData = go.AddComponent<ShipEqipmentPrice>();
 		coBtn._PriceData._InterpolateValues = false;
@@ -1491,17 +1491,22 @@ public static class Levels
 		return coMover;
 	}
 
-	// A menu button: its collider (as wide as the button, not the selected one), name text, bordered background and
-	// the confirm hint beside it.
+	// A menu button: its collider, name text, bordered background and the confirm hint beside it.
 	public static T Button<T>(string strName, Transform coParent) where T : BtnSelectOption
 	{
 		GameObject goButton = Child(strName, coParent);
-		goButton.AddComponent<BoxCollider>().size = new Vector3(1.0f, 1.0f, 0.1f);
+		ButtonCollider(goButton);
 		T coButton = goButton.AddComponent<T>();
 		coButton._Name = goButton.AddComponent<TextMesh>();
 		Border(coButton);
 		coButton._BtnConfirm = Child("Confirm", goButton.transform);
 		return coButton;
+	}
+
+	// A button's collider: as wide as the button, not the selected one.
+	static void ButtonCollider(GameObject go)
+	{
+		go.AddComponent<BoxCollider>().size = new Vector3(1.0f, 1.0f, 0.1f);
 	}
 
 	// A moving button's bordered background: as wide as the button, twice when it is selected.
