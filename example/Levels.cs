@@ -1001,7 +1001,7 @@ public static class Levels
 	// A ship's weapon, with its sound.
 	static T WeaponPrefab<T>(eWeaponType eType) where T : WeaponPlayer
 	{
-		T coWeapon = Inactive(typeof(T).Name, null).AddComponent<T>();
+		T coWeapon = NewObject(typeof(T).Name, true).AddComponent<T>();
 		coWeapon.gameObject.AddComponent<AudioSource>();
 		coWeapon.type = eType;
 		return coWeapon;

@@ -44,6 +44,17 @@ public class CardsTests : System.IDisposable
 		Assert.True(coSlot.CanBuyUpgrade(80, -1));
 	}
 
+	// A collected fire-rate card starts the ship's guns at their first fire-rate upgrade.
+	[Fact]
+	public void ACollectedFireRateCardStartsTheShipsGunsAtTheirFirstUpgrade()
+	{
+		PlayerPrefsWrapper.SetIntSecure("CCard10", 1);
+		Levels.BuildStage();
+		Player coShip = Levels.BuildShip<Player>(Levels.BuildGameCamera(), Levels.BuildBulletPrefab(), 1.0f);
+		StageBuilder.SendShipIn();
+		Assert.Equal(1, coShip.GetSingleShotFireRate());
+	}
+
 	// The card to win is drawn when a stage starts, once stage 1 is completed, one roll a stage: only a card of that
 	// stage with a chance on its difficulty and not at its maximum; the last card (CCard24) only once all the
 	// others are at theirs.

@@ -8,6 +8,7 @@ public class EnemyTests
 	public EnemyTests()
 	{
 		TestRun.Reset();
+		SaveGame.ResetSave();
 	}
 
 	// J14
