@@ -548,6 +548,7 @@ public static class Levels
 		{
 			DialogDifficultyPanel.MissionsData coMissions = new DialogDifficultyPanel.MissionsData();
 			coMissions._Fade = Hidden(Child("Missions" + d, coPanel.transform));
+			coMissions._Fade._HideOnAction = DialogInOut.EHideType.ON_AWAKE;
 			for (int m = 0; m < coMissions._Missions.Length; ++m)
 			{
 				coMissions._Missions[m] = new DialogDifficultyPanel.MissionSettings { _Icon = Quad("Icon" + m, coMissions._Fade.transform),

@@ -187,6 +187,8 @@ public class StageSelectTests
 			Array.ConvertAll(vMissions, m => m._MissionDescription.text));
 		Assert.Equal(new[] { "ID_MISSION_NO_DAMAGE (Instance)", "ID_MISSION_ALL_HUMANS (Instance)", "ID_MISSION_STARS (Instance)", "ID_MISSION_UNITS (Instance)" },
 			Array.ConvertAll(vMissions, m => m._Icon.sharedMaterial.name));
+		Assert.Equal(new[] { true, false }, Array.ConvertAll(new[] { EGameDifficulty.Default, EGameDifficulty.Hard },
+			d => coDifficulty._DifficultyPanel._Missions[(int)d]._Fade.Visible));
 		DialogDifficultyIconMover.DifficultyData[] vIcons = coDifficulty._DifficultyIconMover._Icons;
 		Assert.Equal("x5", vIcons[(int)EGameDifficulty.Default]._TextPtsMultiplier.text);
 		Assert.True(vIcons[(int)EGameDifficulty.Default]._Dot.enabled);
