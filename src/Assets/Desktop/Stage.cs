@@ -331,11 +331,6 @@ public class Stage : TSingleton<Stage>
 		LaunchPornoPointsChanged();
 	}
 
-	public void ResetPornoPoints()
-	{
-		ResetPornoPoints(false);
-	}
-
 	public virtual void ResetPornoPoints(bool bPlaySfx = false)
 	{
 		bool bHadPoints = m_nPornoPoints > 0 || m_nNewPornoPoints > 0;

@@ -17,7 +17,7 @@ public class StageIntro : Stage
 		Intro.EventIntroStarted += EvIntroStarted;
         Intro.EventIntroFlightFinished += EvIntroFlightFinished;
         Intro.EventIntroFlyInto += EvIntroFlyInto;
-        Intro.EventIntroFlightFinished += ResetPornoPoints;
+        Intro.EventIntroFlightFinished += EvIntroResetPornoPoints;
     }
 
     protected override void OnDestroy()
@@ -27,7 +27,7 @@ public class StageIntro : Stage
 		Intro.EventIntroStarted -= EvIntroStarted;
         Intro.EventIntroFlightFinished -= EvIntroFlightFinished;
         Intro.EventIntroFlyInto -= EvIntroFlyInto;
-        Intro.EventIntroFlightFinished -= ResetPornoPoints;
+        Intro.EventIntroFlightFinished -= EvIntroResetPornoPoints;
 
         if( GameSettings.SelectedStage < 1 )
         {
@@ -85,6 +85,11 @@ public class StageIntro : Stage
     private void EvIntroFlightFinished()
     {
         stage_state = eStageState.Game;
+    }
+
+    private void EvIntroResetPornoPoints()
+    {
+        ResetPornoPoints(false);
     }
 
     private void EvIntroFlyInto()
