@@ -224,6 +224,7 @@ public class DialogTournamentFriendsRank : DialogStageFriendsRank
 	
 	private void EvRetrieveTournamentScoresFailed()
 	{	
+		m_bRetrievingFriends = false;
 		if (Visible)
 		{
 			StartCoroutine(DelayedEvRetrieveTournamentScoresFailed());
