@@ -128,6 +128,8 @@ public class DialogAnimatedInOut : DialogInOut {
 	}
     //------------------------------------------
     public override void GoToEndAnimation() {
+        CancelInvoke("AnimEndShowing");
+        CancelInvoke("AnimEndHiding");
         if (_Animation.isPlaying) {
             if (_Animation[_Animation.clip.name].speed > 0f) {       //normal speed
                 _Animation[_Animation.clip.name].normalizedTime = 1f; 
