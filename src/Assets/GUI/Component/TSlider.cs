@@ -15,7 +15,7 @@ public class TSlider : TDialogComponent
 		}
 		set
 		{
-			if(value != m_fPrevValue)
+			if(value != m_fValue)
 			{
 				m_fPrevValue = m_fValue;
 				m_fValue = value;
