@@ -118,9 +118,9 @@ public class LeaderboardControlerGlobal : LeaderboardControler
 				break;
 			}
 		}
-		m_vFriendsScores = m_vFriendsScores.GetRange(start_index, end_index - start_index + 1);
+		List<IDGameCenterWrapper.GCFriend> vShownScores = m_vFriendsScores.GetRange(start_index, end_index - start_index + 1);
 		
-		InitSlots(m_vFriendsScores);
+		InitSlots(vShownScores);
 		
 		if(m_nPlayerIndex > -1)
 		{
