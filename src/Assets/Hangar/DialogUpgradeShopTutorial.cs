@@ -213,6 +213,7 @@ public class DialogUpgradeShopTutorial : MonoBehaviour {
     public void Init() {
         if (IsEnabled) {
             // Limit the shield price to the stars the user owns.
+            m_nShielLvl0UpgradePrice = _DialogUpgradeShop._ShopSlots[0]._EquipmentPrice[0];
             _DialogUpgradeShop._ShopSlots[0]._EquipmentPrice[0] = Mathf.Clamp(SaveGame.CurrentNumCollectedStars, 0, m_nShielLvl0UpgradePrice);
             _BtnInApp.Visible = false;
         }
