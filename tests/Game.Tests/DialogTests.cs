@@ -325,12 +325,13 @@ public class DialogTests
 		}
 	}
 
-	// Left alone, the timer counts down, offers the speed-up after 2 s, and at zero finishes and switches off.
+	// Left alone, the timer counts down, offers the speed-up after 2 s, and at zero finishes once and switches off;
+	// the pad's Enter at zero speeds nothing up.
 	[Fact]
 	public void TutorialTimerCountsDownToItsEnd()
 	{
-		bool bFinished = false;
-		System.Action evFinished = () => bFinished = true;
+		int nFinished = 0;
+		System.Action evFinished = () => nFinished++;
 		TutorialDialogTimer.EventCounterFinished += evFinished;
 
 		try
@@ -343,12 +344,13 @@ public class DialogTests
 			Engine.Run(2.2f, 0.1f);
 			Assert.True(coTimer._Info2.activeSelf);
 
-			Engine.Run(1.0f, 0.1f);
+			Engine.Run(0.4f, 0.1f);
 			Assert.True(coTimer._Info3.activeSelf);
 			Assert.Equal("00:00", coTimer._TextMesh.text);
 
+			PressKey(KeyCode.Return);
 			Engine.Run(1.0f, 0.1f);
-			Assert.True(bFinished);
+			Assert.Equal(1, nFinished);
 			Assert.False(coTimer.enabled);
 		}
 		finally

@@ -144,6 +144,7 @@ public class TutorialDialogTimer : MonoBehaviour
 		case GamePad.EGamePadButton.ButtonY:
 		case GamePad.EGamePadButton.ButtonEnter:
 		case GamePad.EGamePadButton.ButtonBack:
+			if ( m_fSeconds <= 0 ) break;
 			GameInput.EventGamePadButtonPressed -= EventGamePadButtonPressed;
 			EvBtnSpeedUpPressed();
 			break;
