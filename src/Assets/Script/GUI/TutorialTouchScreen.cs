@@ -39,7 +39,7 @@ public class TutorialTouchScreen : MonoBehaviour
 	public void StopAnim ( bool bHide )
 	{
 		enabled  = false;
-		gameObject.SetActive ( bHide );
+		gameObject.SetActive ( !bHide );
 	}
 
 	public void StopAnimAndDestroy ( )
