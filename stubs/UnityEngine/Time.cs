@@ -9,6 +9,9 @@ namespace UnityEngine
 
 		public static float unscaledDeltaTime { get; private set; }
 
+		// The physics step runs once a frame here, so its length is the frame's.
+		public static float fixedDeltaTime { get { return deltaTime; } }
+
 		public static float time { get; private set; }
 
 		public static float realtimeSinceStartup { get; private set; }

@@ -35,7 +35,7 @@ public class BulletLaser : Bullet
 	protected override void Update () {
 		base.Update();
 		m_sfxBeam.SetVolume(volume);
-		laserDamage = Damage * Time.deltaTime;
+		laserDamage = Damage * Time.fixedDeltaTime;
 	}
 
 	void OnTriggerStay(Collider other) {
