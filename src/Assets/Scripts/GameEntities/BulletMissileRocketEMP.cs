@@ -144,10 +144,13 @@ public class BulletMissileEMP : Bullet
 
             dir.y = 0.0f;
             dir.Normalize();
-            m_COTransform.LookAt(dir);
+            m_COTransform.LookAt(m_COTransform.position + dir);
         }
 
-        dir = (target.position - m_COTransform.position).normalized;
+        if (target != null)
+        {
+            dir = (target.position - m_COTransform.position).normalized;
+        }
         dir = Vector3.Lerp(m_COTransform.forward, dir, 0.3f);
 
         //	Adjust speed
