@@ -9,7 +9,7 @@ public class GlobalPositionPrzechyl : MonoBehaviour {
 	// Use this for initialization
 	void Start () 
     {
-	
+        prev_pos = transform.position;
 	}
 
     Vector3 prev_pos;
