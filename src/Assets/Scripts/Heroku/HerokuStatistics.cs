@@ -304,7 +304,7 @@ public class HerokuStatistics : MonoBehaviour
 			//skipt it
 			if(player_keys.Contains("GT")) player_keys.Remove("GT");
 			
-			int len = Mathf.Min( player_keys.Count , friend_keys.Count );			
+			int len = player_keys.Count;			
 			for(int i=0;i!=len;++i)
 			{				
 				if(friend_keys.Contains( player_keys[i] ) )
