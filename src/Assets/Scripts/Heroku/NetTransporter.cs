@@ -132,7 +132,7 @@ public class NetTransporter : MonoBehaviour
 			if( _onComplete!=null ) _onComplete(false,"www.error = " + www.error);
 		}	
 		
-		if(!String.IsNullOrEmpty(www.text) )
+		else if(!String.IsNullOrEmpty(www.text) )
 		{
 			if( _onComplete!=null ) _onComplete(true,www.text);
 		}
