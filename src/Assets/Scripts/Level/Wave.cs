@@ -245,7 +245,7 @@ public class Wave : MonoBehaviour
 
                 coEnemy.transform.parent = m_COTransform;
 
-                if (!BlokujRotacje)
+                if (!BlokujRotacje && trajektoria != null)
                 {
                     coEnemy.transform.rotation = Quaternion.AngleAxis(trajektoria.GetStartAngle(), Vector3.up);
                 }
