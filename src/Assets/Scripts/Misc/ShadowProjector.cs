@@ -367,7 +367,7 @@ public class ShadowProjector : MonoBehaviour
         {
             float f = CoCamera.orthographicSize * 0.5f;
 
-            cameraMatrix = Matrix4x4.Ortho(-f * CoCamera.fieldOfView, f * CoCamera.fieldOfView, f, f, CoCamera.nearClipPlane, CoCamera.farClipPlane);
+            cameraMatrix = Matrix4x4.Ortho(-f * CoCamera.fieldOfView, f * CoCamera.fieldOfView, -f, f, CoCamera.nearClipPlane, CoCamera.farClipPlane);
         }
         else
         {
