@@ -393,6 +393,11 @@ public class DofFX : MonoBehaviour
 
     private void EvResolutionChanged(int nWidth, int nHeight)
     {
+        if (!_BlurShader || !_OverlayShader || !SystemInfo.supportsImageEffects)
+        {
+            return;
+        }
+
         InitializeCamerasAndTextures();
     }
 }
