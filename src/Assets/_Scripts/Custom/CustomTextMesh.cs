@@ -77,7 +77,7 @@ public class CustomTextMesh : MonoBehaviour
 		text_local = defaultText;
 		textMesh = gameObject.GetComponent<TextMesh>();
 		
-		if(renderer.sharedMaterial.HasProperty("_DirtTex"))
+		if(renderer.sharedMaterial && renderer.sharedMaterial.HasProperty("_DirtTex"))
 		{
 			textureDirt = renderer.sharedMaterial.GetTexture("_DirtTex");
 		}
@@ -145,7 +145,10 @@ public class CustomTextMesh : MonoBehaviour
 		// just in case this will be called from inspector first
 		if(!meshFilter)
 		{
-			text_local = defaultText;
+			if(text_local == null)
+			{
+				text_local = defaultText;
+			}
 			meshFilter = GetComponent<MeshFilter>();
 		}
 		
