@@ -53,7 +53,7 @@ public class SfxFade : MonoBehaviour
 
 	public void Fade(float volume, float pitch, float time)
 	{
-		m_vVolumeChange = new Vector2(m_CoAudio.volume, volume);
+		m_vVolumeChange = new Vector2(GameSettings.SfxVolume > 0f ? m_CoAudio.volume / GameSettings.SfxVolume : m_fInitVolume, volume);
 		m_vPitchChange = new Vector2(m_CoAudio.pitch, pitch);
 		m_fChangeTime = time;
 		m_fTimer = 0;
@@ -68,7 +68,8 @@ public class SfxFade : MonoBehaviour
 	void Update()
 	{
 		m_fTimer += Time.deltaTime / m_fChangeTime;
-		m_CoAudio.volume = m_fInitVolume = Mathf.Lerp(m_vVolumeChange.x, m_vVolumeChange.y, _FadeCurve.Evaluate(m_fTimer)) * GameSettings.SfxVolume;
+		m_fInitVolume = Mathf.Lerp(m_vVolumeChange.x, m_vVolumeChange.y, _FadeCurve.Evaluate(m_fTimer));
+		m_CoAudio.volume = m_fInitVolume * GameSettings.SfxVolume;
 		m_CoAudio.pitch = Mathf.Lerp(m_vPitchChange.x, m_vPitchChange.y, _FadeCurve.Evaluate(m_fTimer));
 
 		if (m_fTimer > 1)
