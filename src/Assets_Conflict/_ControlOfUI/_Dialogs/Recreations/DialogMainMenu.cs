@@ -178,6 +178,7 @@ public class DialogMainMenu : TDialog
 		FadeScreen.EventEndShowing -= EvFadeScreenToQuitEndShowing;
 		FadeScreen.EventEndShowing += EvFadeScreenToQuitEndShowing;
 		TSingleton<IDCloudManager>.singleton.SendDataToCloud();
+		TSingleton<FadeScreen>.singleton.Visible = true;
 	}
 
 	private void EvFadeScreenToQuitEndShowing()
