@@ -113,7 +113,7 @@ public class FadeScreen : TSingleton<FadeScreen>
     public void SetVisble( bool bVisible )
 	{		
         _DialogInOut.SetVisible( bVisible );
-        GameInput.IsActive = ( bVisible == true && !m_bLockInput );
+        GameInput.IsActive = ( bVisible == false && !m_bLockInput );
         _Camera.enabled = bVisible;        
 	}
 
