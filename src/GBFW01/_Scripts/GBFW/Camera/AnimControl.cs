@@ -100,7 +100,7 @@ public class AnimControl : MonoBehaviour
 			m_fDelay = 0.0001f;
 			speed *= fFastForwardSpeed;
 			
-			if( animation && animation.isPlaying)
+			if( animation && animation.isPlaying && !enabled)
 			{
 				animation[animation.clip.name].speed = speed;
 				CancelInvoke("EvEndAnimation");
