@@ -196,10 +196,10 @@ public static class Util
 	// Opens the facebook page.
 	public static void OpenFacebookPage( string strFacebookHttp, string strFacebookLink )
 	{
-		float fStartTime = Time.timeSinceLevelLoad;
+		float fStartTime = Time.realtimeSinceStartup;
 		Application.OpenURL( strFacebookLink );
 		
-		if(Time.timeSinceLevelLoad - fStartTime <= 1.0f)
+		if(Time.realtimeSinceStartup - fStartTime <= 1.0f)
 		{
 			Application.OpenURL( strFacebookHttp );
 		}
