@@ -175,8 +175,9 @@ public class DialogFadeMoveInOut : DialogInOut
 		for (int i = 0; i < this.m_vColorData.Length; i++)
 		{
 			DialogFadeMoveInOut.ColorData colorData = this.m_vColorData[i];
-			colorData.Alpha = a;
-			colorData.SetColor(this._ColorID, colorData.Color);
+			Color color = colorData.Color;
+			color.a = a;
+			colorData.SetColor(this._ColorID, color);
 		}
 	}
 
