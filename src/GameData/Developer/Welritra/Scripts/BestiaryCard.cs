@@ -67,6 +67,8 @@ public class BestiaryCard : MonoBehaviour
 
 	private Color CardID_org;
 
+	private Color EmptyCard_org;
+
 	private GoTweenFlow flow;
 
 	private float master_size = 1f;
@@ -138,6 +140,7 @@ public class BestiaryCard : MonoBehaviour
 		Label_org = _Label.color;
 		Icon_org = _Icon.color;
 		CardID_org = _CardID.color;
+		EmptyCard_org = _EmptyCard.color;
 		MasterSize = 0f;
 		_Background.enabled = false;
 		_Card.enabled = false;
@@ -226,7 +229,7 @@ public class BestiaryCard : MonoBehaviour
 			_Icon.color = Icon_org;
 			CardID_org.a = master_alpha;
 			_CardID.color = CardID_org;
-			_EmptyCard.color *= new Color(1f, 1f, 1f, master_alpha);
+			_EmptyCard.color = EmptyCard_org * new Color(1f, 1f, 1f, master_alpha);
 		}
 	}
 
