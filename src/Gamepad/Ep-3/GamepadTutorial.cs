@@ -263,7 +263,7 @@ public class GamepadTutorial : MonoBehaviour
     {
         if (nTouchID == 0)
         {
-            EvGamePadButtonPressed(GamePad.EGamePadButton.ButtonA, 1);
+            TutorialFinished();
         }
     }
 
