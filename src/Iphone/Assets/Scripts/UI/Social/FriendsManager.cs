@@ -307,7 +307,7 @@ public class FriendsManager : TSingleton<FriendsManager>
 			
 		if(!isPlayerInAppFriends) //nie ma nas w liscie znajomych z aplikacji
 		{
-			if(TSingleton<FriendsManager>.singleton.MeGC != null)
+			if(TSingleton<FriendsManager>.singleton.MeGC != null && !string.IsNullOrEmpty(TSingleton<FriendsManager>.singleton.MeGC._Id))
 			{
 				TSingleton<FriendsManager>.singleton.MeGC._Value = nHiScore;
 				GCFriend NewPlayerGc = new GCFriend(TSingleton<FriendsManager>.singleton.MeGC);
