@@ -306,6 +306,8 @@ public class BtnBuyPowerUp : MovingMenuButton
         }
 
         InitColorForActiveCanBuy();
+		_TextPrice.transform.gameObject.SetActive(true);
+		_IconLocked.SetActive(false);
 				
 		_TextPrice.text = _PriceData._LvlUpgradePrice[m_nCurrentNumPowerUps].ToString();
 		
@@ -334,6 +336,8 @@ public class BtnBuyPowerUp : MovingMenuButton
         }
 		
 		InitColorForActiveCantBuy();
+		_TextPrice.transform.gameObject.SetActive(true);
+		_IconLocked.SetActive(false);
 		
 		_TextPrice.text = _PriceData._LvlUpgradePrice[m_nCurrentNumPowerUps].ToString();
 		
@@ -362,6 +366,7 @@ public class BtnBuyPowerUp : MovingMenuButton
 		}
 		
         InitColorForMaxNumUpgrades();
+		_IconLocked.SetActive(false);
 		
 		_TextPrice.transform.gameObject.SetActive(false);
 		_TextMax.SetActive(true);

@@ -69,6 +69,7 @@ public class EquipShipTests
 				ConsoleDialogBuilder.PressKey(KeyCode.Return);
 			}
 			Assert.True(coDialog._LaserDemo.gameObject.activeSelf);
+			Assert.False(coDialog._BtnBuyLaser._IconLocked.activeSelf);
 			Assert.NotNull(Object.FindObjectOfType<MegabombWaveDemo>());
 			Assert.Equal(10, SaveGame.CurrentNumCollectedStars);
 			for (int i = 0; i < 3; i++)
