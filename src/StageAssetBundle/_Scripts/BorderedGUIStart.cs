@@ -97,10 +97,10 @@ public class BorderedGUIStart : BorderedGUI
 		newUVs[3] = new Vector2(BorderWidthUV.x, 0);
 
 		float doubleBorderWidth = (1f-BorderWidthUV.x*2 - _CenterWidthUV)/2;
-		newUVs[4] = new Vector2(BorderWidthUV.x, 1);
-		newUVs[5] = new Vector2(BorderWidthUV.x, 0);
-		newUVs[6] = new Vector2(1-BorderWidthUV.x, 1);
-		newUVs[7] = new Vector2(1-BorderWidthUV.x, 0);
+		newUVs[4] = new Vector2(BorderWidthUV.x + doubleBorderWidth, 1);
+		newUVs[5] = new Vector2(BorderWidthUV.x + doubleBorderWidth, 0);
+		newUVs[6] = new Vector2(1-BorderWidthUV.x - doubleBorderWidth, 1);
+		newUVs[7] = new Vector2(1-BorderWidthUV.x - doubleBorderWidth, 0);
 		newUVs[8] = new Vector2(1-BorderWidthUV.x, 1);
 		newUVs[9] = new Vector2(1-BorderWidthUV.x, 0);
 		newUVs[10] = new Vector2(1f, 1);
