@@ -639,6 +639,12 @@ public class DialogFadeInOutActiveTime : DialogFadeInOut
     public float _ActiveTime = 1;
     private float m_fCurrentActiveTime = 1;
 
+    protected override void Awake()
+    {
+        m_fCurrentActiveTime = _ActiveTime;
+        base.Awake();
+    }
+
     override protected void UpdateActive()
     {
         m_fActiveTimer += Time.unscaledDeltaTime;
