@@ -162,8 +162,8 @@ public class BorderedGUI : MonoBehaviour
         {
         case eZaczepienie.Center: v2Org.x -= Wymiary.x / 2f; v2Org.y -= Wymiary.y / 2f; break;
         case eZaczepienie.PrawyGorny: v2Org.x -= Wymiary.x; break;
-        case eZaczepienie.LewyDolny: v2Org.y += Wymiary.y; break;
-        case eZaczepienie.PrawyDolny: v2Org.x -= Wymiary.x; v2Org.y += Wymiary.y; break;
+        case eZaczepienie.LewyDolny: v2Org.y -= Wymiary.y; break;
+        case eZaczepienie.PrawyDolny: v2Org.x -= Wymiary.x; v2Org.y -= Wymiary.y; break;
         }
 
 		// Widac przesuniecie jest odwrotne niz powinno (tzn gorna czesci sa u gory)
