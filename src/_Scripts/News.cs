@@ -84,6 +84,7 @@ public class GameNews : MonoBehaviour
 			if (news_queue == null)
 			{
 				PlayerPrefsWrapper.DeleteKey("NewsQueue");
+				news_queue = new List<string>();
 			}
 			
 		}
