@@ -522,8 +522,6 @@ public class DialogTournamentGC : TDialog
 	{
 		PlayerPrefsWrapper.SetInt("DGC_SNoti", 1);
 		_PushInfoPopup.Visible = true;
-		PlayerPrefsWrapper.SetInt("PushAllowed", 1);
-		_ActivatePushButton.SetActive(false);
 	}
 	
 	private void	EvBtnNotificationNoPressed()
