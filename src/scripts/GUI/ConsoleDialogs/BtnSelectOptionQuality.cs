@@ -41,6 +41,7 @@ public class BtnSelectOptionQuality : BtnSelectOption
                 m_fTimerSpeedUp -= _TimeBtwSpeedUp;
 
                 _ItemSlider.Value += m_nDeltaNextIndex;
+                SetQualityLevel(_ItemSlider.Value);
                 if ((m_nDeltaNextIndex >= 0 && _ItemSlider.Value >= _ItemSlider.MaxValue) ||
                     (m_nDeltaNextIndex <= 0 && _ItemSlider.Value <= 0))
                 {
