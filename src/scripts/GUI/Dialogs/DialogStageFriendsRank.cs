@@ -520,6 +520,8 @@ public class DialogStageFriendsRank : TDialog
 
             FriendsManager.EventLogInToGCSuccess -= EvLoggedToGCSuccess;
             FriendsManager.EventLogInToGCSuccess += EvLoggedToGCSuccess;
+            IDGameCenterWrapper.EventLogInFailed -= EvLoggedToGCFailed;
+            IDGameCenterWrapper.EventLogInFailed += EvLoggedToGCFailed;
 
             HideAllSlots();
             _Info.Show( true, TSingleton<LocalizationManager>.singleton.GetText( TEXT_ID_UPDATING ) );
