@@ -60,6 +60,7 @@ public class StageSummaryStatAnimSpeed : StageSummaryStatAnim
 		_MoveIn.SetVisible(false);
 		_MoveIn._EvEndShowing += EvEndMoveIn;
 		_FadePerfect._EvEndShowing += EvEndShowingPerfect;
+		if (_FadeIn != null) _FadeIn._EvEndShowing += EvEndFadeIn;
 		
 		SetVisible(false);
 	}
