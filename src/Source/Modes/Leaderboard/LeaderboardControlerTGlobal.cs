@@ -216,8 +216,10 @@ public class LeaderboardControlerTGlobal : LeaderboardControler
 		
 		for(int i = 0; i < m_vFriendsSlot.Count; ++i)
 		{
+			_Fade.RemoveGameObject(m_vFriendsSlot[i].gameObject);
 			Destroy(m_vFriendsSlot[i].gameObject);
 		}
+		_Scroll.RemoveAllItems();
 		m_vFriendsSlot.Clear();
 		m_vFriendsSlotDictionary.Clear();
 		

@@ -231,8 +231,10 @@ public class LeaderboardControlerGlobal : LeaderboardControler
 		yield return null;
 		for(int i = 0; i < m_vFriendsSlot.Count; i++)
 		{
+			_Fade.RemoveGameObject(m_vFriendsSlot[i].gameObject);
 			Destroy(m_vFriendsSlot[i].gameObject);
 		}
+		_Scroll.RemoveAllItems();
 		m_vFriendsSlot.Clear();
 		m_vFriendsSlotDictionary.Clear();
 		
