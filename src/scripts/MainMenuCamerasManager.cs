@@ -26,13 +26,13 @@ public class MainMenuCamerasManager : MonoBehaviour
 	    DialogManager.singleton.GetDialog( "DialogStats" ).EvDialogEndHiding -= EvDialogClosed;
     }
     //------------------------------------------------------------------
-    public void EvDialogOpened( string bla )
+    public void EvDialogOpened( string strDialogName )
     {
 	    _DefaultCamera.SetActive( false );
 	    _HelpCamera.SetActive( true );
     }
     //------------------------------------------------------------------
-    public void EvDialogClosed( string bla )
+    public void EvDialogClosed( string strDialogName )
     {
 	    _DefaultCamera.SetActive( true );
 	    _HelpCamera.SetActive( false );
