@@ -326,7 +326,7 @@ public class DialogTests
 	}
 
 	// Left alone, the timer counts down, offers the speed-up after 2 s, and at zero finishes once and switches off;
-	// the pad's Enter at zero speeds nothing up.
+	// a press of the pad's Enter just then does not finish it a second time.
 	[Fact]
 	public void TutorialTimerCountsDownToItsEnd()
 	{
