@@ -10,8 +10,8 @@ public class InstantiateOnStart : MonoBehaviour
 	void Start () 
 	{
 		Transform	tObject = (Instantiate( _Prefab, ( _OverridePosition ? transform.position : _Prefab.transform.position ), ( _OverrideRotation ? transform.rotation : _Prefab.transform.rotation ) ) as GameObject).transform;
-		if( _OverrideLocalScale ) tObject.localScale = Vector3.one;
 		tObject.parent = transform;
+		if( _OverrideLocalScale ) tObject.localScale = Vector3.one;
 	}
 
 	void			OnDrawGizmos()
