@@ -330,7 +330,8 @@ public class LeaderboardControlerTFriends : LeaderboardControler
 
         for (int i = m_vFriendsLeaderboardsList.Count - 1; i >= 0; --i)
         {
-            if (!vAliases.ContainsKey(m_vFriendsLeaderboardsList[i]._Id))
+            if (!vAliases.ContainsKey(m_vFriendsLeaderboardsList[i]._Id) &&
+                !m_vFriendsLeaderboardsList[i]._Id.Contains("G:") && !m_vFriendsLeaderboardsList[i]._Id.Contains("g:"))
             {
                 m_vFriendsLeaderboardsDictionary.Remove(m_vFriendsLeaderboardsList[i]._Id);
                 m_vFriendsLeaderboardsList.RemoveAt(i);
