@@ -94,8 +94,8 @@ public class BRDF2Probe : MonoBehaviour
 				AddSHDirectionalLight(color3, dir, intensity, coefficients, i * nSHChannel);
 				AddSHDirectionalLight(color3, -dir, intensity, coefficients, i * nSHChannel);
 			}
-		}
 
-		LightmapSettings.lightProbes.coefficients = coefficients;
+			LightmapSettings.lightProbes.coefficients = coefficients;
+		}
 	}
 }
